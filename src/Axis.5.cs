@@ -1,0 +1,214 @@
+namespace DravoTec.NetIEClient {
+    using System;
+    using System.Windows.Forms;
+    using System.Drawing;
+    using System.Drawing.Design;
+
+    using DravoTec.NetIEClient.Internal;
+    using DravoTec.NetIEClient.Internal.Adornments;
+    using DravoTec.NetIEClient.Internal.Highlight;
+
+
+    /// <summary>
+    /// Represents an axis on the chart.
+    /// </summary>
+    public abstract partial class Axis: AxisSectionBase, IPersistable, ILegendItemCollection, IScrollBarContainer, IUIObjPaint, IUIObjectTrack, IHighlightObject, IRequiresAmbient, IRequiresIndex, IDisposable {
+        /// <summary>
+        ///  Finds the axis section at the given pixel position
+        /// </summary>
+        private AxisSection FindSection(SeriesPaintMark udt, int xW, int yW) {
+            if (sections != null) {
+                if (udt.IsFlag(AttributesFlags.Show3D)) {
+                    // Sections are walked from last to first, so where ranges overlap the section
+                    // added last wins the hit test.
+                    for (int nItem = sections.Count - 1; nItem >= 0; nItem--) {
+                        AxisSection section = sections[nItem];
+
+                        // In 3D view a pixel cannot be mapped back to a single value, so each
+                        // section band is filled in detect mode and the detector reports whether
+                        // the pointer fell inside it.
+                        udt.FillAxisRange(udt.m_brushFill, udt.m_attributesThis.color, section.From, section.To, this);
+                        if (udt.DetectCheck() == true) {
+                            return section;
+                        }
+                    }
+                } else {
+                    // In 2D the pointer coordinate along the axis direction is turned into an axis
+                    // value; X is used for a horizontal axis and Y otherwise.
+                    double dValue = IsHorizontal(udt.m_scaleInfo) == true ? PixelToValue(xW) : PixelToValue(yW);
+                    for (int nItem = sections.Count - 1; nItem >= 0; nItem--) {
+                        AxisSection section = sections[nItem];
+
+                        // Both ends are inclusive, so a value that lies exactly on the boundary of
+                        // two adjacent sections goes to the later one.
+                        if (dValue >= section.From && dValue <= section.To) {
+                            return section;
+                        }
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Paints the axis, or hit-tests it when udt is detecting. Returns AxisPaint.None when the
+        /// range is invalid or the step is zero, which also keeps isDirty unchanged.
+        /// </summary>
+        internal AxisPaint PaintAxis(
+            SeriesPaintMark udt,
+            Rectangle[] rects,
+            ref RepaintFlags repaintFlags,
+            AxisPaint whatToRepaint,
+            out AxisSection axisSection) {
+
+            // The out parameter is cleared first, so every early return reports no section unless
+            // one was found.
+            axisSection = null;
+            if (HasValidRange() && step != 0.0) {
+                isDirty = false;
+
+                ScaleInfoBase scaleInfo = udt.m_scaleInfo;
+                IGraphicsEx gx = udt.m_gx;
+                bool bShow3D = udt.IsFlag(AttributesFlags.Show3D);
+                AxisPaintInfo axisPaintInfo = BuildPaintInfo(scaleInfo, gx,
+                    bShow3D, rects);
+
+                if (axisPaintInfo.scrollBarVisible) {
+                    if (udt.m_bDetecting) {
+                        // A hit on the embedded scroll bar ends detection at once, before sections
+                        // or the axis area are tested.
+                        if (embeddedScrollBar.IsHit(udt.m_xDetect, udt.m_yDetect)) {
+                            return AxisPaint.Before;
+                        }
+                    } else {
+                        PaintAxis(udt, rects[5], ref axisPaintInfo);
+                    }
+                } else if (!isHitTarget) {
+                    // The scroll bar is released only while it is not the current hit target, so
+                    // an active drag keeps its instance.
+                    embeddedScrollBar = null;
+                }
+
+                HighlightState highlightState = HighlightState.Normal;
+                bool bDetectArea = false;
+
+                if (udt.m_bDetecting) {
+                    if (sections != null) {
+                        // Sections are hit-tested only inside the chart rectangle. Pointers over
+                        // labels or the title fall through to area detection.
+                        if (udt.m_rcChart.Contains(udt.m_xDetect, udt.m_yDetect)) {
+                            axisSection = FindSection(udt, udt.m_xDetect, udt.m_yDetect);
+
+                            if (axisSection != null) {
+                                // A section found by detection has its highlight suppression
+                                // cleared so that it can show as highlighted.
+                                axisSection.isHighlightSuppressed = false;
+                                return AxisPaint.Detected;
+                            }
+                        }
+                    }
+                    if (!udt.m_rotatedView && (styles & AxisStyles.DetectArea) != 0) {
+                        axisPaintInfo.axisPaintRet = DetectPaintArea(udt, ref axisPaintInfo, ref axisSection);
+                        bDetectArea = true;
+                    }
+                }
+
+                // After area detection has run, label and grid painting is skipped for this pass.
+                if (!bDetectArea && (whatToRepaint & (AxisPaint.Grid | AxisPaint.Labels)) != 0) {
+                    if (axisPaintInfo.bHorz) {
+                        // The first axis in a group is the one whose side is not yet marked in
+                        // repaintFlags. Axis2 is placed on the top or right side, the primary axis
+                        // on the bottom or left.
+                        axisPaintInfo.bFirstInGroup = ((repaintFlags & RepaintFlags.Top) == 0 && axisPaintInfo.bAxis2) || ((repaintFlags & RepaintFlags.Bottom) == 0 && !axisPaintInfo.bAxis2);
+                    } else {
+                        axisPaintInfo.bFirstInGroup = ((repaintFlags & RepaintFlags.Right) == 0 && axisPaintInfo.bAxis2) || ((repaintFlags & RepaintFlags.Left) == 0 && !axisPaintInfo.bAxis2);
+                    }
+                    if (!axisPaintInfo.scrollBarVisible && !axisPaintInfo.bFirstInGroup) {
+                        DrawAxisLine(udt, rects, ref axisPaintInfo);
+                    }
+
+                    DrawTextStyles lStyle;
+                    int offset;
+
+                    Color col = udt.IsStyle(ChartStyles.Monochrome) ? Color.Black : TextColor;
+                    Color rtLabelColor = col;
+                    Color interlacedColor = Grids.InterlacedColor;
+
+                    highlightState = GetHighlightState(udt, ref col, ref interlacedColor);
+                    axisPaintInfo.highlightGridState = highlightState;
+                    // The Highlighted state applies to the labels only. The grid is drawn in its
+                    // normal state.
+                    if (axisPaintInfo.highlightGridState == HighlightState.Highlighted) {
+                        axisPaintInfo.highlightGridState = HighlightState.Normal;
+                    }
+
+                    offset = ResolveLabelLayout(udt, rects, ref axisPaintInfo, out lStyle);
+                    Size overLabelSz = CalculateAxisSize(step, axisPaintInfo.clipped, axisPaintInfo.bHorz, axisPaintInfo.useTwoLevels, axisPaintInfo.szLabel);
+                    axisPaintInfo.rcLabel = CalculateAlignedBounds(axisPaintInfo.alignment, axisPaintInfo.lineAlignment, overLabelSz);
+
+                    if ((styles & AxisStyles.SingleLine) != 0 || axisPaintInfo.hasLabels == false || axisPaintInfo.useTwoLevels) {
+                        lStyle |= DrawTextStyles.SingleLine;
+                    } else if (axisPaintInfo.clipped) {
+                        lStyle |= DrawTextStyles.WordBreak;
+                    }
+                    if (!axisPaintInfo.clipped) {
+                        lStyle |= DrawTextStyles.NoClipping;
+                    }
+                    if ((styles & AxisStyles.FixRightAligned) != 0 && axisPaintInfo.hasLabels) {
+                        lStyle |= DrawTextStyles.RightAlignBug;
+                    }
+
+                    bool back = (whatToRepaint & AxisPaint.Before) != 0;
+                    axisPaintInfo.back = back;
+
+                    // With GridFront, the back pass asks the caller for a second pass that draws
+                    // the grid after the series.
+                    if (back && (styles & AxisStyles.GridFront) != 0) {
+                        axisPaintInfo.axisPaintRet |= AxisPaint.Grid | AxisPaint.After;
+                    }
+                    double xA, yA;
+                    GetRange(out xA, out yA, true);
+
+                    SectionAttributes sa = new SectionAttributes();
+                    sa.udt = new DrawText(col, axisPaintInfo.alignment, axisPaintInfo.lineAlignment, lStyle, offset);
+                    sa.udt.Trimming = this.labelTrimming;
+                    sa.font = ambientFont.Get(Ambient);
+                    sa.colorInterlaced = interlacedColor;
+                    sa.interlaced = Grids.Interlaced;
+
+                    PaintAxis(udt, rects, repaintFlags, whatToRepaint, ref sa,
+                        ref axisPaintInfo, xA, yA);
+                    axisSection = axisPaintInfo.axisSection;
+                    // The value marker label uses the unhighlighted text color, so highlighting
+                    // does not recolor it.
+                    sa.udt.Color = rtLabelColor;
+                    this.PaintValueLabel(udt, ref axisPaintInfo, ref sa, axisPaintInfo.xAct, axisPaintInfo.yAct);
+
+                    sa.udt.Dispose();
+                }
+
+                // When detection found a hit, the scroll bar, title and custom grid are not
+                // processed.
+                if (udt.m_bDetecting && (axisPaintInfo.axisPaintRet & AxisPaint.Detected) != 0) {
+                    return axisPaintInfo.axisPaintRet;
+                }
+
+                PaintScrollBar(rects, ref axisPaintInfo);
+
+                // This axis's own repaint sides are merged in, so axes painted later on the same
+                // side are not marked as first in their group.
+                repaintFlags |= this.repaintFlags;
+
+                if ((whatToRepaint & AxisPaint.Title) != 0) {
+                    PaintTitleArea(udt, this.bounds, ref axisPaintInfo, highlightState);
+                }
+
+                gx.CurrentObject = null;
+                PaintCustomGrid(udt, whatToRepaint, ref axisPaintInfo);
+                return axisPaintInfo.axisPaintRet;
+            }
+
+            return AxisPaint.None;
+        }
+    }
+}
