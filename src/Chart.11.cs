@@ -101,7 +101,7 @@ namespace DravoTec.NetIEClient
 			// The base handler runs first so MouseWheel subscribers see the event before the chart
 			// scrolls.
 			base.OnMouseWheel( e );
-			if( chartCore.m_bHorizontal )
+			if( scaleInfo.m_bHorizontal )
 			{
 				// One wheel notch reports a Delta of 120, so each notch moves one scroll step. A
 				// Delta of 240 gives 2. Integer division drops partial notches, so a Delta of 60
@@ -154,7 +154,7 @@ namespace DravoTec.NetIEClient
 				case Keys.Next	:
 					// One page is the number of marks divided by the current step. For example, 20
 					// marks with a step of 2 moves 10 positions. The cast truncates any fraction.
-					nDeltaX	= (int)( chartCore.m_nNumMark / AxisX.CurrentStep );
+					nDeltaX	= (int)( scaleInfo.m_nNumMark / AxisX.CurrentStep );
 					break;
 
 				case Keys.Home	:
@@ -163,7 +163,7 @@ namespace DravoTec.NetIEClient
 
 				case Keys.Prior	:
 					// This is the same page size as Next, in the other direction.
-					nDeltaX	= - (int)( chartCore.m_nNumMark / AxisX.CurrentStep );
+					nDeltaX	= - (int)( scaleInfo.m_nNumMark / AxisX.CurrentStep );
 					break;
 
 				case Keys.Left	:
@@ -183,7 +183,7 @@ namespace DravoTec.NetIEClient
 					break;
 			}
 
-			if( chartCore.m_bHorizontal )
+			if( scaleInfo.m_bHorizontal )
 			{					
 				// In horizontal layout the arrow keys apply to the other axis. Left and Right then
 				// drive Y, and Up and Down drive X, so each arrow still moves along the direction
@@ -258,9 +258,9 @@ namespace DravoTec.NetIEClient
 			System.Drawing.Rectangle	clipRectangle	= ClientRectangle;
 			// Layout is recomputed only when a position reset is pending. The second argument is
 			// true only when both arrange flags are set, not just one of them.
-			if( ( chartCore.m_pendingUpdates & RepaintFlags.ResetPositions ) != 0 )
+			if( ( scaleInfo.m_pendingUpdates & RepaintFlags.ResetPositions ) != 0 )
 			{
-				UpdateLayout( graphics, ( chartCore.m_pendingUpdates & ( RepaintFlags.ArrangeVertically | RepaintFlags.ArrangeHorizontally ) ) == ( RepaintFlags.ArrangeVertically | RepaintFlags.ArrangeHorizontally ) );
+				UpdateLayout( graphics, ( scaleInfo.m_pendingUpdates & ( RepaintFlags.ArrangeVertically | RepaintFlags.ArrangeHorizontally ) ) == ( RepaintFlags.ArrangeVertically | RepaintFlags.ArrangeHorizontally ) );
 			}
 			frame.Paint( graphics, ref clipRectangle, PaintBar.SystemDouble );
 		}

@@ -160,7 +160,7 @@ namespace DravoTec.NetIEClient
       if( ( paintBar & PaintBar.Background ) != 0 )
       {
         if( extensions != null )
-          extensions.InvokeMatchingMethods( StepKind.Step1, IPaintXMethod.PaintBackground, new object[] { gx, chartInfo.m_rcControl, chartInfo.IsPrinting, chartInfo.m_nLogX, chartInfo.m_nLogY } );
+          extensions.InvokeMatchingMethods( StepKind.Step1, IPaintXMethod.PaintBackground, new object[] { gx, scaleInfo.m_rcControl, scaleInfo.IsPrinting, scaleInfo.m_nLogX, scaleInfo.m_nLogY } );
 
         // FullBorder is added only when both the background and border bits are requested and the
         // frame draws a full border.
@@ -196,17 +196,17 @@ namespace DravoTec.NetIEClient
         bDispose = true;
       }
 
-      if( ( chartInfo.m_pendingUpdates & RepaintFlags.Layout ) != 0 )
+      if( ( scaleInfo.m_pendingUpdates & RepaintFlags.Layout ) != 0 )
         this.UpdateLayout( gx, false );
 
-      if( ( chartInfo.m_pendingUpdates & RepaintFlags.Resize ) != 0 )
+      if( ( scaleInfo.m_pendingUpdates & RepaintFlags.Resize ) != 0 )
       {
         // An empty rectangle means the caller gave no bounds, so the client area is used and
         // written back through the ref parameter.
         if( rc.IsEmpty )
           rc = this.GetClientRectangle();
 
-        chartInfo.vp( gx, bPrinting, ref rc );
+        scaleInfo.RenderScale( gx, bPrinting, ref rc );
       }
 
       if( bDispose )
@@ -216,7 +216,7 @@ namespace DravoTec.NetIEClient
     private void RefreshAll()
     {
       System.Drawing.Rectangle rc = System.Drawing.Rectangle.Empty;
-      this.RefreshLayout( null, chartInfo.IsPrinting, ref rc );
+      this.RefreshLayout( null, scaleInfo.IsPrinting, ref rc );
     }
 
     private void RefreshGraphics(IGraphicsEx gx, bool bPrinting)
@@ -228,11 +228,11 @@ namespace DravoTec.NetIEClient
     private void SetChartStyles(ChartStyles styles)
     {
       styleFlags = styles;
-      chartInfo.m_chartStyleMask = styles;
+      scaleInfo.m_chartStyleMask = styles;
     }
 
     /// <summary>
-    /// The style mask in chartInfo is kept equal to styleFlags after every change.
+    /// The style mask in scaleInfo is kept equal to styleFlags after every change.
     /// </summary>
     private void SetChartStyle(ChartStyles style, bool bSet)
     {
@@ -241,7 +241,7 @@ namespace DravoTec.NetIEClient
       else
         styleFlags &= ~style;
 
-      chartInfo.m_chartStyleMask = styleFlags;
+      scaleInfo.m_chartStyleMask = styleFlags;
     }
 
     internal bool HasChartStyle(ChartStyles style)
@@ -282,7 +282,7 @@ namespace DravoTec.NetIEClient
         nCount = 1;
         nFirst = -1;
 
-        while( nStart < chartInfo.m_seriesCount )
+        while( nStart < scaleInfo.m_seriesCount )
         {
           SeriesAttributes series = Series[ nStart ];
           IGalleryType galleryType = series.GalleryType;
@@ -507,7 +507,7 @@ namespace DravoTec.NetIEClient
       globalAttributes.BindChart( this );
 
       #region patches
-      chartInfo.m_bHorizontal = globalAttributes.ComputeHorizontal();
+      scaleInfo.m_bHorizontal = globalAttributes.ComputeHorizontal();
       #endregion
 
       ((IAmbient)this).ReloadLegendBox();

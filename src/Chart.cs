@@ -350,9 +350,9 @@ RestoreState(	bool	skip,
 				// pixel wide image give x = (375 + 0 - 32) / 2 = 171.
 				graphics.Graphics.DrawImage(
 					loadingImage,
-					(je.m_rcControl.right+je.m_rcControl.left-
+					(scaleInfo.m_rcControl.right+scaleInfo.m_rcControl.left-
 					loadingImage.Width)/2,
-					(je.m_rcControl.bottom+je.m_rcControl.top-
+					(scaleInfo.m_rcControl.bottom+scaleInfo.m_rcControl.top-
 					loadingImage.Height)/2);
 				return false;
 			}
@@ -395,7 +395,7 @@ RestoreState(	bool	skip,
 
 			// Data embedded by EmbeddedData or a download (Value7) is kept; random data is
 			// generated only when no persisted data is loading.
-			if ((je.m_flags & ScaleFlags.PersLoading) == 0 &&
+			if ((scaleInfo.m_flags & ScaleFlags.PersLoading) == 0 &&
 				(licenseFlags & PaintFlags.Value7) != 0)
 			{
 				licenseFlags &= ~(PaintFlags)0x800;
@@ -670,7 +670,7 @@ RestoreState(	bool	skip,
 					IPersistBase persist = new BinaryPersister(args.stream);
 					licenseFlags |= PaintFlags.Value7;
 					Import(persist);
-					je.TryAutoLoad();
+					scaleInfo.TryAutoLoad();
 					RequestRepaint((RepaintFlags)0x101030);
 					// The first completed data download does not write state to the page; later
 					// ones do, so the page keeps the newest data for postbacks.
@@ -891,7 +891,7 @@ RestoreState(	bool	skip,
 			margins = new Margins(this);
 			frame = new DravoTec.NetIEClient.Internal.DockableFrame(this);
 			attributes3D = new Attributes3D(this);
-			je = new ChartScaleInfo(this);
+			scaleInfo = new ChartScaleInfo(this);
 			defaultFileContents = FileContents.Default;
 			templateFileContents = FileContents.Template;
 			panes = new PaneCollection((IAmbient)this);
@@ -907,7 +907,7 @@ RestoreState(	bool	skip,
 			// Both fields point to the same DataValues at start; ActiveData is the one used for
 			// random data later.
 			ActiveData = dataValues = new DataValues(this);
-			je.LoadData();
+			scaleInfo.LoadData();
 			axesStyle = AxesStyle.FlatFrame;
 			customFont = null;
 			highlightSettings = new HighlightAttributes(this);
@@ -952,8 +952,8 @@ RestoreState(	bool	skip,
 			ApplyChartFlags(LayoutFlags.Option18);
 
 			// The 3D engine may not exist, so it is disposed only when present.
-			if (je.m_engine3D != null)
-				((IDisposable)(object)je.m_engine3D).Dispose();
+			if (scaleInfo.m_engine3D != null)
+				((IDisposable)(object)scaleInfo.m_engine3D).Dispose();
 
 			((IDisposable)xAxes).Dispose();
 			((IDisposable)panes).Dispose();

@@ -646,7 +646,7 @@ namespace DravoTec.NetIEClient {
 				paint.AllSeries.Attributes.multiMask &= ~MultiFlag.SeriesOrder;
 		}
 
-		public override bool IsXYGallery
+		public override bool UseXData
 		{
 			get {
 				// Counts as XY only with X data present and ForceDataDriven off.
