@@ -375,7 +375,7 @@ namespace DravoTec.NetIEClient
 
     internal Boolean HasLicenseError { get { return License2.GetRuntimeFlags() != 0; } }
 
-    internal Boolean IsSerializing { get { return ( internalFlags & ImageFlags.Option14 ) != 0; } }
+    internal Boolean IsSerializing { get { return ( internalFlags & ImageFlags.Serializing ) != 0; } }
     #endregion
     
     #region Control definition

@@ -16,7 +16,7 @@ namespace DravoTec.NetIEClient
             FileContents contents = 0;
             ImageFlags flags = 0;
 
-            if (!persist.Start(coreData, "CFX7", 0))
+            if (!persist.Start(scaleInfo, "CFX7", 0))
             {
                 throw new System.FormatException(LookupString("InvalidFileFormat"));
             }
@@ -41,7 +41,7 @@ namespace DravoTec.NetIEClient
                 contents = (FileContents)persist.Serialize(null, contents, contents);
                 if (!saving)
                 {
-                    persist.FileContents = (int)contents;
+                    persist.FileContents = contents;
                 }
                 if (saving)
                 {
@@ -115,7 +115,7 @@ namespace DravoTec.NetIEClient
                         randomSource.Bind(dataValues);
                     }
                 }
-                coreData.Refresh();
+                scaleInfo.LoadData();
             }
 
             panes = (PaneCollection)persist.Serialize("Panes", panes, "PaneCollection", ObjFlags.Core | ObjFlags.CallbackNeeded);

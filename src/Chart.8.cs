@@ -389,7 +389,7 @@ namespace DravoTec.NetIEClient
         public void Export(IPersistBase pers, FileContents fileContents)
         {
             // set format attribs
-            pers.FileContents = (int)fileContents;
+            pers.FileContents = fileContents;
             SerializeChart(true, pers);
         }
 
@@ -491,7 +491,7 @@ namespace DravoTec.NetIEClient
                     break;
                 case FileFormat.Xml:
                     pers = new XmlPersistReader(stream, this, Culture);
-                    pers.FileContents = (int)defaultFileContents;
+                    pers.FileContents = defaultFileContents;
                     break;
                 case FileFormat.Text:
                     // The text provider is attached only for the assignment. DataSource is cleared

@@ -149,6 +149,9 @@ namespace DravoTec.NetIEClient
 		private static DravoTec.NetIEClient.Internal.Palette defaultPalette;
 		private static string[] paletteNames;
 		private ILegendItemCollection[] LegendItems;
+		private ChartScaleInfo scaleInfo;
+		private SeriesPaintMark activePaintInfo;
+		private PointAttributes attributesCallback;
 
 		#endregion Scale objects
 
@@ -293,7 +296,7 @@ RestoreState(	bool	skip,
 				return;
 			bool bFlag = (((int)persist.Flags & 16) != 0);
 			LicenseHelper.UseJavaLicense = bFlag;
-			this.ApplyLicense(License2,key,options);
+			ApplyLicense(License2,key,options);
 		}
 
 		#endregion Misc

@@ -353,7 +353,7 @@ namespace DravoTec.NetIEClient
 		{
 			base.OnMouseDown(e);
 
-			if (this.chart.License.b())
+			if (this.chart.License.IsRuntimeAllowed())
 			{
 				DevStudioLogoAdornment.ShowUpgradeDialog(this.chart);
 				return;

@@ -80,7 +80,7 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 
 	void IPersistable.Serialize(bool save, IPersistBase ctx)
 	{
-		if ((ctx.Flags & ECollectionFlags.IncludeImpliedDefault) != 0)
+		if ((ctx.Flags & PersFlags.IncludeImpliedDefault) != 0)
 			return;
 		flags = (CommandFlags)ctx.Serialize("Flags", flags, CommandFlags.Interactive);
 

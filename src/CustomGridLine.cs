@@ -113,7 +113,7 @@ namespace DravoTec.NetIEClient
 				// In XML, the visibility flags are also written as separate booleans. ShowText and
 				// ShowLine are stored inverted from their Hide bits. The results are folded back
 				// into m_styles after the packed Flags value.
-				if((msh.Flags & PersistFlags.Xml) != 0)
+				if((msh.Flags & PersFlags.XML) != 0)
 				{
 					uint nFlags = (uint) m_styles;
 					nFlags = AdornmentPainter.SerializeFlag(msh, "ShowText", nFlags, (uint) CustomGridLineStyles.HideText, true, false);

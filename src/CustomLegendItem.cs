@@ -182,6 +182,11 @@ namespace DravoTec.NetIEClient
 			A_2 = de.Value;
 			A_1 = MakeKey((ListItemKey)de.Key);
 		}
+
+		object IListPersist.ItemFromIndex(int[] A_0)
+		{
+			return this[MakeKey(A_0)];
+		}
 #endregion
 
 // helpers offering persistence

@@ -15,7 +15,7 @@ using System.Security;
 
 namespace DravoTec.NetIEClient
 {
-	internal sealed class DevStudioLogoAdornment: IAdornment, IUIObject
+	internal sealed class DevStudioLogoAdornment: IAdornment, IDisposable, IUIObject
 	{
 		#region [-13]
 
@@ -675,7 +675,7 @@ namespace DravoTec.NetIEClient
 		/// </summary>
 		private static string GetLicenseValue(Chart chart, string key, string defaultValue)
 		{
-			string all = chart.License.t ();
+			string all = chart.License.GetLicenseString ();
 			string str = String.Format (CultureInfo.InvariantCulture, "{0}=",
                 new Object[1] { key });
 			int tempIndex = str.Length, start, end;

@@ -133,7 +133,7 @@ namespace DravoTec.NetIEClient
 			if (saving)
 				return;
 			ignoreLayoutCount++;
-			if ((persistence.Flags & PersistFlags.Recalc) != 0)
+			if ((persistence.Flags & PersFlags.Recalc) != 0)
 			{
 				if (this.fixedWidth >= 0) this.Init(this.fixedWidth, true);
 				if (this.fixedHeight >= 0) this.Init(this.fixedHeight, false);
@@ -527,7 +527,7 @@ namespace DravoTec.NetIEClient
 			persistence.Serialize("AutoSize", ref this.autoSize, true);
 			// Under Recalc, an auto-sized bar saves no Width or Height. On load it resets them to
 			// -1, so an auto-sized bar reads them as not set.
-			bool bRecalc = (persistence.Flags & PersistFlags.Recalc) != 0;
+			bool bRecalc = (persistence.Flags & PersFlags.Recalc) != 0;
 			if (bRecalc)
 			{
 				if (saving)

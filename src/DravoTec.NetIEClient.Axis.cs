@@ -337,7 +337,7 @@ namespace DravoTec.NetIEClient
                 // With SaveDefaults, each flag is also written as its own named entry. Hide is
                 // stored inverted under "Visible".
                 styles = (AxisStyles)p.Serialize("Style", (Enum)styles, (Enum)AxisStyles.Default);
-                if ((p.Flags & PersistFlags.SaveDefaults) != 0)
+                if ((p.Flags & PersFlags.SaveDefaults) != 0)
                 {
                     UInt32 style = (UInt32)styles;
                     style = AdornmentPainter.SerializeStyleFlag(p, "AutoScale", style, (UInt32)(AxisStyles.AutoScale), true, true);
@@ -424,7 +424,7 @@ namespace DravoTec.NetIEClient
                 // An empty array stands in for null so the NotNull entry can be read in
                 // SaveDefaults mode. It goes back to null right after loading, because a non-null
                 // customSteps switches CreatePointSource to CyclicAxisMapper.
-                if (!saving && customSteps == null && (p.Flags & PersistFlags.SaveDefaults) != 0)
+                if (!saving && customSteps == null && (p.Flags & PersFlags.SaveDefaults) != 0)
                 {
                     customSteps = new double[0];
                 }

@@ -130,7 +130,7 @@ namespace DravoTec.NetIEClient
         /// Option5 (0xE0) is Option2 | Option3 | Option4.
         /// </summary>
         Option1 = 0x1, Option2 =0x20, Option3 = 0x40, Option4 = 0x80, Option5 = (Option2|Option3| Option4),Option6=0x200,Option7=0x400,Option8= 0x800,
-        Option9 = 0x10000, Option10 = 0x20000, Option11 = 0x40000, Option12 =0x100000, Option13=0x200000, Option14=0x800000, Option15 =0x1000000,
+        Option9 = 0x10000, Option10 = 0x20000, Option11 = 0x40000, Option12 =0x100000, Option13=0x200000, Serializing=0x800000, Option15 =0x1000000,
         Option16 = 0x02000000, Option17 = 0x04000000, Option18 = 0x08000000, Option19 = 0x10000000
     }
 

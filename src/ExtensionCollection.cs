@@ -11,7 +11,6 @@ namespace DravoTec.NetIEClient
 	using DravoTec.NetIEClient;
 	using DravoTec.NetIEClient.Internal;
 
-	using PersistBase = DravoTec.NetIEClient.Internal.IPersistBase;
 	using ObjFlags = DravoTec.NetIEClient.Internal.ObjFlags;
 	using AmbientUtils = DravoTec.NetIEClient.Internal.AmbientUtils;
 	using IAmbient = DravoTec.NetIEClient.Internal.IAmbient;
@@ -73,7 +72,7 @@ namespace DravoTec.NetIEClient
 
 		#region Serialization ................
 
-		void DravoTec.NetIEClient.Internal.IPersistable.Serialize(bool bIsSaving, PersistBase persist)
+		void DravoTec.NetIEClient.Internal.IPersistable.Serialize(bool bIsSaving, IPersistBase persist)
 		{
 			int count = 0;
 			int i;

@@ -82,7 +82,7 @@ namespace DravoTec.NetIEClient
 			FileContents fileContents = (FileContents)aPB.FileContents;
 			if ( (fileContents & FileContents.ColorsAndStyles) != 0 )
 			{
-				if ( (((int)aPB.Flags) & (int) PersistFlags.XML ) != 0 )
+				if ( (((int)aPB.Flags) & (int) PersFlags.XML ) != 0 )
 				{
 					// In XML, each flag bit is stored as a separate named boolean, and the merged
 					// bits are written back into ss.flags only after Border and Line have been
@@ -152,7 +152,7 @@ namespace DravoTec.NetIEClient
 				// reused.
 				if ( gallery > Gallery.Gantt )
 				{
-					if ( (((int)aPB.Flags) & (int) PersistFlags.XML ) == 0 )
+					if ( (((int)aPB.Flags) & (int) PersFlags.XML ) == 0 )
 					{
 						aPB.Serialize("GalleryIndex", ref ss.galleryIndex, 0);
 						ss.galleryType = (IGalleryType) aPB.Serialize("GalleryAttributes", ss.galleryType, null, ObjFlags.Dynamic);

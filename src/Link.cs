@@ -111,7 +111,7 @@ namespace DravoTec.NetIEClient
 			persist.Serialize("OnMouseDown", ref onMouseDown);
 			persist.Serialize("OnMouseUp", ref onMouseUp);
 			persist.Serialize("OnContextMenu", ref onContextMenu);
-			if((persist.Flags & PersistFlags.ControlContext) != 0)
+			if((persist.Flags & PersFlags.ControlContext) != 0)
 			{
 				uint bits = (uint)flags;
 				bits = DateConverter.a(persist, "Reload", bits, 4u, false, true);

@@ -101,7 +101,7 @@ namespace DravoTec.NetIEClient
 			if( ( iFlags & FileContents.ColorsAndStyles) != 0 )
 			{
 				color.Serialize("BackColor", persist);
-				background = (IAdornment)persist.Serialize("InsideBackground", background, null, ObjFlags.NotNull);
+				background = (IAdornment)persist.Serialize("InsideBackground", background, null, ObjFlags.NoCreateInstance);
 			}
 
 			// The axes are always serialized, whatever the file flags, and are deep-copied on

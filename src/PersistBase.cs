@@ -44,10 +44,10 @@ internal class PersistBase
         set => this.persFlags = value;
     }
 
-    public int FileContents
+    public FileContents FileContents
     {
-        get => this.fileContentsValue;
-        set => this.fileContentsValue = value;
+        get => (FileContents)this.fileContentsValue;
+        set => this.fileContentsValue = (int)value;
     }
 
     public int FileVersion

@@ -259,15 +259,15 @@ namespace DravoTec.NetIEClient
 				this.persFlags = value;
 			}
 		}
-		int DravoTec.NetIEClient.Internal.IPersistBase.FileContents
+		FileContents DravoTec.NetIEClient.Internal.IPersistBase.FileContents
 		{
 			get
 			{
-				return this.fileContents;
+				return (FileContents)this.fileContents;
 			}
 			set
 			{
-				this.fileContents = value;
+				this.fileContents = (int)value;
 			}
 		}
 		int DravoTec.NetIEClient.Internal.IPersistBase.FileVersion

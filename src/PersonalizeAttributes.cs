@@ -38,7 +38,7 @@ namespace DravoTec.NetIEClient
       storage.Serialize("Name", ref m_key);
       // Light storage writes each option as a named boolean. Full storage writes the whole flag
       // word plus the snapshot hash, so Bit3 survives only there.
-      if ((storage.Flags & PersistFlags.LightStorage) != PersistFlags.None) {
+      if ((storage.Flags & PersFlags.LightStorage) != PersFlags.None) {
         SerializeFlag(storage, "AutoLoad", OptionFlags.Bit0, false);
         SerializeFlag(storage, "AutoSave", OptionFlags.Bit1, false);
         SerializeFlag(storage, "EnableRestore", OptionFlags.Bit2, true);

@@ -395,7 +395,7 @@ namespace DravoTec.NetIEClient
             int num = 0;
             string name = null;
             // The count is written only in the pair format. The named format is self-describing.
-            bool valueSerialization = (persistence.Flags & PersistFlags.ValueSerialization) != 0;
+            bool valueSerialization = (persistence.Flags & PersFlags.ValueSerialization) != 0;
             if (saving)
             {
                 if (!valueSerialization)
@@ -588,7 +588,7 @@ namespace DravoTec.NetIEClient
                 if (result)
                     valueObject = value;
             }
-            else if ((persistence.Flags & PersistFlags.ValueSerialization) == 0)
+            else if ((persistence.Flags & PersFlags.ValueSerialization) == 0)
             {
                 valueObject = persistence.Serialize(name, valueObject, (string)null, ObjFlags.Reference);
                 result = true;

@@ -78,7 +78,7 @@ namespace DravoTec.NetIEClient
 			item.Attributes.Apply( paint.m_attributesThis );
 			displayName = paint.m_attributesThis.text;
 			legendBoxItem = item;
-			if (paint.m_modeHighlight != HighlightMode.None)
+			if (paint.m_modeHighlight != HighlightModes.None)
 			{
 				HighlightState highlightState = paint.m_highlightManager.GetState(HighlightType.Attributes, item.Attributes);
 				paint.ApplyHighlight(highlightState);

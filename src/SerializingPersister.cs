@@ -12,7 +12,7 @@ using DravoTec.NetIEClient.Internal;
 internal sealed class SerializingPersister : IPersistBase
 {
     private PersFlags persFlags;
-    private int fileContents;
+    private FileContents fileContents;
     private int fileVersion;
     private CultureInfo culture;
 
@@ -147,7 +147,7 @@ internal sealed class SerializingPersister : IPersistBase
         set => persFlags = value;
     }
 
-    int IPersistBase.FileContents
+    FileContents IPersistBase.FileContents
     {
         get => fileContents;
         set => fileContents = value;
@@ -166,6 +166,12 @@ internal sealed class SerializingPersister : IPersistBase
         set
         {
         }
+    }
+
+    // Sets the file contents to read, e.g. FileContents.All for a full reset.
+    internal void SetFlag(int contents)
+    {
+        fileContents = (FileContents)contents;
     }
 
     public bool Start(object? target, string? name, DravoTec.NetIEClient.Internal.PersFlags flags)

@@ -340,11 +340,11 @@ namespace DravoTec.NetIEClient
 		public bool Stacked {
 			get {
 				// Any stacking mode other than No reads as true, but setting true always writes
-				// Cumulative.
+				// Normal.
 				return ((DravoTec.NetIEClient.Stacked) GetAttribute(AttributeCode.Stacked,true)) != DravoTec.NetIEClient.Stacked.No;
 			}
 			set {
-				SetAttribute(AttributeCode.Stacked, value ? DravoTec.NetIEClient.Stacked.Cumulative : DravoTec.NetIEClient.Stacked.No);
+				SetAttribute(AttributeCode.Stacked, value ? DravoTec.NetIEClient.Stacked.Normal : DravoTec.NetIEClient.Stacked.No);
 				Repaint(RepaintFlags.UpdateStacked|RepaintFlags.UpdateSeriesAreasStrips|RepaintFlags.UpdateAxesAreaLayout);
 			}
 

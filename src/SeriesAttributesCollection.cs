@@ -326,7 +326,7 @@ namespace DravoTec.NetIEClient
 			this.SyncWithData( this.Ambient.ScaleInfo.m_data );
 
 			// With interlaced top legends, stacked or horizontal charts flip the scan direction.
-			if( topInterlaced && ( mark.m_attributesThis.stacked != StackingType.General ||
+			if( topInterlaced && ( mark.m_attributesThis.stacked != Stacked.No ||
 				mark.m_scaleInfo.m_bHorizontal ) )
 				leftToRight = !leftToRight;
 

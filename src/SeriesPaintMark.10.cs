@@ -31,7 +31,7 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
       // With every series visible and no multi-gallery flag, the cell maps straight to a series by
       // dividing by the series each cell consumes.
       if (!this.IsMulti(MultiFlag.Gallery) && this.m_scaleInfo.m_visibleSeriesCount == seriesCount) {
-        this.m_currentSeries = cell / this.ty.GetReqSeries();
+        this.m_currentSeries = cell / this.m_attributesBase.GetReqSeries();
       }
       else {
         int series = 0;
@@ -39,7 +39,7 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
         // Otherwise walk series in steps of RequiredSeries, counting only visible ones, until the
         // cell-th visible series is reached; if none is left, series ends at or past seriesCount.
         while (series < seriesCount) {
-          SeriesAttributes seriesAttributes = this.tq.a(series);
+          SeriesAttributes seriesAttributes = this.m_chart.GetSeriesAttributes2(series);
           if (seriesAttributes.Visible) {
             if (visibleIndex >= cell) {
               break;
@@ -58,7 +58,7 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
       }
       // In the single-plot branch below, cell -1 and one column lay out the whole chart as one
       // area.
-      this.ArrangeSeriesRect(columns,cell,(int)this.ty.volume);
+      this.ArrangeSeriesRect(columns,cell,(int)this.m_attributesBase.volume);
     }
     else {
       this.m_firstSeries = this.m_scaleInfo.m_firstSeries;
@@ -70,8 +70,8 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
     // hit-test or paint.
     this.LoadSeriesAttributes(this.m_currentSeries);
     this.ConfigurePointLabels(true);
-    int galleryIndex = this.ty.galleryIndex;
-    IGalleryType galleryType = this.ty.galleryType;
+    int galleryIndex = this.m_attributesBase.galleryIndex;
+    IGalleryType galleryType = this.m_attributesBase.galleryType;
     bool flag = false;
     IGalleryTypeHitTest galleryTypeHitTest = galleryType as IGalleryTypeHitTest;
     IUIObject pointObject = null;
@@ -96,25 +96,25 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
     // A gallery that reports a hit without supplying an object gets a generic point object for the
     // current series and point.
     if (flag && pointObject == null) {
-      pointObject = new PointInteraction(this.tq,this.m_currentSeries,this.m_currentPoint,(this.m_flags & PaintMarkFlags.InBetween) == 0,this.uk);
+      pointObject = new PointInteraction(this.m_chart,this.m_currentSeries,this.m_currentPoint,(this.m_flags & PaintMarkFlags.InBetween) == 0,this.m_connectedMarkers);
     }
     return pointObject;
   }
   private IUIObject HitTestLayout(bool inPlot,int x,int y,bool checkAxes) {
     Rectangle[] marginsArray = this.m_scaleInfo.GetMarginsArray();
     if (checkAxes && !this.IsStyle(ChartStyles.OnlyChart)) {
-      IUIObject uiObject = this.tq.AxesX.a(this,marginsArray,x,y,false);
+      IUIObject uiObject = this.m_chart.AxesX.HitTestAxes(this,marginsArray,x,y,false);
       if (uiObject != null) {
         return uiObject;
       }
-      IUIObject uiObject1 = this.tq.Panes.a(this,marginsArray,x,y,false);
+      IUIObject uiObject1 = this.m_chart.Panes.FindUIObject(this,marginsArray,x,y,false);
       if (uiObject1 != null) {
         return uiObject1;
       }
     }
     // Titles are checked only outside the plot area.
-    if (!inPlot && this.tq.ShouldSerializeTitles()) {
-      IUIObject uiObject = this.tq.Titles.a(this,marginsArray);
+    if (!inPlot && this.m_chart.ShouldSerializeTitles()) {
+      IUIObject uiObject = this.m_chart.Titles.FindHitItem(this,marginsArray);
       if (uiObject != null) {
         return uiObject;
       }
@@ -124,11 +124,11 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
   private IUIObject HitTestAxesAndPanes(int x,int y,bool checkAxes) {
     Rectangle[] marginsArray = this.m_scaleInfo.GetMarginsArray();
     if (checkAxes && !this.IsStyle(ChartStyles.OnlyChart)) {
-      IUIObject uiObject = this.tq.AxesX.a(this,marginsArray,x,y,true);
+      IUIObject uiObject = this.m_chart.AxesX.HitTestAxes(this,marginsArray,x,y,true);
       if (uiObject != null) {
         return uiObject;
       }
-      IUIObject uiObject1 = this.tq.Panes.a(this,marginsArray,x,y,true);
+      IUIObject uiObject1 = this.m_chart.Panes.FindUIObject(this,marginsArray,x,y,true);
       if (uiObject1 != null) {
         return uiObject1;
       }
@@ -141,7 +141,7 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
     if (uiObject != null) {
       return uiObject;
     }
-    GlobalAttributes allSeries = this.tq.AllSeries;
+    GlobalAttributes allSeries = this.m_chart.AllSeries;
     IGalleryTypeHitTest galleryTypeHitTest = allSeries.GalleryType as IGalleryTypeHitTest;
     if (galleryTypeHitTest != null) {
       if (!galleryTypeHitTest.HitTest(allSeries.GalleryIndex,this,x,y,out uiObject)) {
@@ -155,7 +155,7 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
     }
     // Stacked charts keep scanning after a hit so that a later series drawn on top can take over
     // the hit.
-    this.un = this.tx.stacked != Stacked.No || this.m_scaleInfo.m_multiStacked;
+    this.m_stacked = this.m_attributesOrg.stacked != Stacked.No || this.m_scaleInfo.m_multiStacked;
     int hitSeries = -1;
     int hitPoint = -1;
     bool savedOnMarker = false;
@@ -203,7 +203,7 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
         }
         this.ScanPoints(out small,out medium);
         if (this.m_bHitMarker || this.DetectCheck()) {
-          if (!this.un) {
+          if (!this.m_stacked) {
             hitSeries = this.m_currentSeriesAttributes;
             hitPoint = this.m_currentPoint;
             break;
@@ -227,7 +227,7 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
     if (hitSeries < 0 || hitPoint < 0) {
       return this.HitTestLayout(inPlot,x,y,true);
     }
-    if (this.un) {
+    if (this.m_stacked) {
       onMarker = savedOnMarker;
     }
     this.m_attributesThis.galleryType.Reset();
@@ -239,7 +239,7 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
         hitPoint = this.m_currentPoint - 1;
       }
     }
-    PointInteraction pointObject = new PointInteraction(this.tq,hitSeries,hitPoint,onMarker,this.uk);
+    PointInteraction pointObject = new PointInteraction(this.m_chart,hitSeries,hitPoint,onMarker,this.m_connectedMarkers);
     Rectangle trackRect = Rectangle.Empty;
     if (onMarker) {
       Point position = this.m_engine3D.Project(ref this.m_p3DMarker);

@@ -22,7 +22,7 @@ namespace DravoTec.NetIEClient
             int l_range;
 
             l_range = m_scaleInfo.m_xyDist;
-            if (!m_fixedDistance)
+            if (!m_fixedSpacing)
                 l_range = m_axisX.GetDistance(l_range, m_currentPoint);
 
             // The last visible point of a connected gallery has no following point to span to, so

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using DravoTec.NetIEClient;
 using DravoTec.NetIEClient.Internal;
+using Highlight = DravoTec.NetIEClient.Internal.Highlight;
 
 namespace DravoTec.NetIEClient
 {
@@ -58,7 +59,7 @@ namespace DravoTec.NetIEClient
 				m_pointSign = -m_pointSign;
 				// Series order is reversed only when nothing is stacked; stacked series keep their
 				// drawing order.
-				if(m_attributesThis.stacked == Stacked.None && !m_scaleInfo.m_multiStacked)
+				if(m_attributesThis.stacked == Stacked.No && !m_scaleInfo.m_multiStacked)
 				{
 					m_seriesSign = -m_seriesSign;
 					AdornmentPainter.Swap(ref m_firstSeries, ref m_lastSeries);
@@ -89,9 +90,9 @@ namespace DravoTec.NetIEClient
 			m_maxXPix = m_scaleInfo.m_maxXPix;
 			if(m_chart.AllSeries.PointLabels.Visible)
 				if((m_labelOrganizer = m_chart.AllSeries.PointLabelOrganizer).Enabled)m_labelOrganizer.Begin();else m_labelOrganizer = null;
-			m_lineInfo = default(LineInfo);
-			m_hatchForeColor = m_hatchBackColor = Color.Empty;
-			m_hatchStyle = System.Drawing.Drawing2D.HatchStyle.Horizontal;
+			m_lastBorderLine = default(LineInfo);
+			m_clrLastFill = m_clrLastAlternate = Color.Empty;
+			m_lastPattern = System.Drawing.Drawing2D.HatchStyle.Horizontal;
 			// False when the window or the visible series count is empty, so the caller skips the
 			// paint loop.
 			return m_nValues>0;
@@ -248,8 +249,8 @@ namespace DravoTec.NetIEClient
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public override AttributesBase GetAttributes()
-		{ return m_attributesOrg; }
+		public override AttributesBase AttributesGlobal
+		{ get { return m_attributesOrg; } }
 
 		public override void BeginLoop()
 		{

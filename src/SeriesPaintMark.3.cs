@@ -22,7 +22,7 @@ namespace DravoTec.NetIEClient
 
 				// Loops until a series is found that belongs to the same gallery and cluster the
 				// pass started in. Hidden series are skipped when the visible multi-flag is set or
-				// ts is not null.
+				// m_panes is not null.
 				while ( true )
 				{
 					int l_lastSeries = m_currentSeries;
@@ -52,11 +52,11 @@ namespace DravoTec.NetIEClient
 						}
 					}
 
-					SeriesAttributes l_seriesAttributes = ChartEventDispatcher.a ( m_currentSeries );
+					SeriesAttributes l_seriesAttributes = m_chart.GetSeriesAttributes2 ( m_currentSeries );
 					bool l_bVisible = l_seriesAttributes.Visible;
 					Gallery l_gallery = l_seriesAttributes.Gallery;
 
-					if ( !l_bVisible && ( IsMulti ( MultiFlag.Visible ) || ts != null ) )
+					if ( !l_bVisible && ( IsMulti ( MultiFlag.Visible ) || m_panes != null ) )
 						continue;
 
 					if ( l_bAdvanced )
@@ -98,9 +98,9 @@ namespace DravoTec.NetIEClient
 					do
 					{
 						m_currentSeries += m_seriesSign;
-						l_bVisible = tp.IsSeriesVisible ( m_currentSeries );
+						l_bVisible = m_ambient.IsSeriesVisible ( m_currentSeries );
 					}
-					while ( m_currentSeries != m_lastSeries && ( IsMulti ( MultiFlag.Visible ) || ts != null ) && !l_bVisible );
+					while ( m_currentSeries != m_lastSeries && ( IsMulti ( MultiFlag.Visible ) || m_panes != null ) && !l_bVisible );
 
 					this.UpdateClusterLayout ( l_currentSeries );
 				}
@@ -127,10 +127,10 @@ namespace DravoTec.NetIEClient
 			if ( m_nThisCluster != 0 )
 				return;
 
-			SeriesAttributes l_sThis = ChartEventDispatcher.a ( A_0 );
+			SeriesAttributes l_sThis = m_chart.GetSeriesAttributes2 ( A_0 );
 			Gallery l_currentGallery = l_sThis.Gallery;
 			GalleryProp l_seriesTypeTemp = l_sThis.TypeProp;
-			SeriesAttributes l_sNext = ChartEventDispatcher.a ( m_currentSeries );
+			SeriesAttributes l_sNext = m_chart.GetSeriesAttributes2 ( m_currentSeries );
 			Gallery l_seriesGallery = l_sNext.Gallery;
 			GalleryProp l_seriesType = l_sNext.TypeProp;
 
@@ -142,12 +142,12 @@ namespace DravoTec.NetIEClient
 			}
 			else if ( m_seriesSign >= 0 )
 			{
-				bool l_bNextStacked = ChartEventDispatcher.a ( m_currentSeries ).Stacked && ( l_seriesType & GalleryProp.Stacked ) != 0;
+				bool l_bNextStacked = m_chart.GetSeriesAttributes2 ( m_currentSeries ).Stacked && ( l_seriesType & GalleryProp.Stacked ) != 0;
 				l_bNewGroup = !( l_bNextStacked && ( l_seriesTypeTemp & GalleryProp.Stacked ) != 0 && l_currentGallery == l_seriesGallery );
 			}
 			else
 			{
-				bool l_bThisStacked = ChartEventDispatcher.a ( A_0 ).Stacked && ( l_seriesTypeTemp & GalleryProp.Stacked ) != 0;
+				bool l_bThisStacked = m_chart.GetSeriesAttributes2 ( A_0 ).Stacked && ( l_seriesTypeTemp & GalleryProp.Stacked ) != 0;
 				l_bNewGroup = !( l_bThisStacked && ( l_seriesType & GalleryProp.Stacked ) != 0 && l_currentGallery == l_seriesGallery );
 			}
 
@@ -231,9 +231,9 @@ namespace DravoTec.NetIEClient
 				EndLoop ( l_begin, l_end );
 			}
 
-			if ( ul != null )
+			if ( m_labelOrganizer != null )
 			{
-				ul.a ( m_gx, m_bConnected );
+				m_labelOrganizer.a ( m_gx, m_bConnected );
 			}
 
 			m_gx.Clip = m_regionFull;
@@ -399,7 +399,7 @@ namespace DravoTec.NetIEClient
 			if (l_bValid)
 			{
 				PaintMarkerEventArgs l_eventArgs = new PaintMarkerEventArgs ( m_gx.Graphics, m_currentSeries, m_currentPoint, m_engine3D.Project ( ref m_p3DMarker ) );
-				ChartEventDispatcher.OnPrePaintMarker ( l_eventArgs );
+				m_chart.OnPrePaintMarker ( l_eventArgs );
 				if ( l_eventArgs.Handled )
 				{
 					m_bPaint = false;
@@ -424,7 +424,7 @@ namespace DravoTec.NetIEClient
 
 			if ( l_bValid )
 			{
-				ChartEventDispatcher.OnPaintMarker ( new PaintMarkerEventArgs ( m_gx.Graphics, m_currentSeries, m_currentPoint, l_markerPoint ) );
+				m_chart.OnPaintMarker ( new PaintMarkerEventArgs ( m_gx.Graphics, m_currentSeries, m_currentPoint, l_markerPoint ) );
 			}
 		}
 

@@ -63,9 +63,9 @@ namespace DravoTec.NetIEClient
                 udtLabels = m_udtLabels;
             }
 
-            // The label is moved off the marker only when this class draws the label itself (ul is
-            // null). ul.Paint gets the marker size as a z offset instead.
-            if (ul == null && (m_dwTypeProp & GalleryProp.Marker)!=0 && (m_attributesThis.markerShape != MarkerShape.None))
+            // The label is moved off the marker only when this class draws the label itself (m_labelOrganizer is
+            // null). m_labelOrganizer.Paint gets the marker size as a z offset instead.
+            if (m_labelOrganizer == null && (m_dwTypeProp & GalleryProp.Marker)!=0 && (m_attributesThis.markerShape != MarkerShape.None))
             {
                 int iOffsetX;
                 int iOffsetY;
@@ -107,7 +107,7 @@ namespace DravoTec.NetIEClient
             }
             else
             {
-                s = ChartEventDispatcher.Format(m_attributesThis.pointLabels.format, HitType.PointLabel,
+                s = m_chart.GetInfoString(m_attributesThis.pointLabels.format, HitType.PointLabel,
                                    m_currentSeries, m_currentPoint, GetInfoStringFlag.None);
             }
             // Host code may replace the text or suppress it. A null result means nothing is drawn.
@@ -148,13 +148,13 @@ namespace DravoTec.NetIEClient
             m_currentPoint = iIndexSaved;
         }
         /// <summary>
-        /// When ul is set, it does all the drawing and the fill and border brushes ua and ub are
+        /// When m_labelOrganizer is set, it does all the drawing and the fill and border brushes m_labelBackBrush and m_labelBorderPen are
         /// passed on to it. Otherwise a background polygon or rectangle is drawn first and the text
         /// on top.
         /// </summary>
         public override void PaintPointLabel(DrawText dtl,string s,Point pt)
         {
-            if (ul != null)
+            if (m_labelOrganizer != null)
             {
                 int iZOffset;
                 if ((m_dwTypeProp & GalleryProp.Marker)!=0 && m_attributesThis.markerShape != MarkerShape.None)
@@ -162,7 +162,7 @@ namespace DravoTec.NetIEClient
                     iZOffset = m_attributesThis.markerSize + 1;
                 }
                 else iZOffset = 0;
-                ul.Paint(dtl, s, pt, iZOffset, m_labelFont, ua, ub);
+                m_labelOrganizer.Paint(dtl, s, pt, iZOffset, m_labelFont, m_labelBackBrush, m_labelBorderPen);
                 return;
             }
 
@@ -170,7 +170,7 @@ namespace DravoTec.NetIEClient
             // keep their own selection.
             object arOldFont = m_gx.CurrentObject;
             m_gx.CurrentObject = null;
-            if (ua!=null || ub!=null)
+            if (m_labelBackBrush!=null || m_labelBorderPen!=null)
             {
                 Rectangle rcBounds;
                 Point[] ptBounds = dtl.GetTextBounds(m_gx, m_labelFont, s, pt, out rcBounds);
@@ -178,13 +178,13 @@ namespace DravoTec.NetIEClient
                 // rcBounds is used instead.
                 if (ptBounds != null)
                 {
-                    if (ua!=null) m_gx.FillPolygon(ua, ptBounds);
-                    if (ub!=null) m_gx.DrawPolygon(ub, ptBounds);
+                    if (m_labelBackBrush!=null) m_gx.FillPolygon(m_labelBackBrush, ptBounds);
+                    if (m_labelBorderPen!=null) m_gx.DrawPolygon(m_labelBorderPen, ptBounds);
                 }
                 else
                 {
-                    if (ua!=null) m_gx.FillRectangle(ua, rcBounds);
-                    if (ub!=null) m_gx.DrawRectangle(ub, rcBounds);
+                    if (m_labelBackBrush!=null) m_gx.FillRectangle(m_labelBackBrush, rcBounds);
+                    if (m_labelBorderPen!=null) m_gx.DrawRectangle(m_labelBorderPen, rcBounds);
                 }
             }
             dtl.DrawString(m_gx,m_labelFont,s,pt);
@@ -197,7 +197,7 @@ namespace DravoTec.NetIEClient
             {
                 PointLabelEventArgs pointLabelEventArgs = new PointLabelEventArgs(
                     strNew, iSeries, iPoint, axis);
-                ChartEventDispatcher.OnGetPointLabel(pointLabelEventArgs);
+                m_chart.OnGetPointLabel(pointLabelEventArgs);
                 // Handled means the host drew the label itself or suppressed it, so null is
                 // returned.
                 if (pointLabelEventArgs.Handled) return null;
@@ -213,7 +213,7 @@ namespace DravoTec.NetIEClient
             if((axis.Style & AxisStyles.Notify)!=0)
             {
                 AxisLabelEventArgs axisLabelEventArgs = new AxisLabelEventArgs(axis, strNew);
-                ChartEventDispatcher.OnGetAxisLabel(axisLabelEventArgs);
+                m_chart.OnGetAxisLabel(axisLabelEventArgs);
                 if (axisLabelEventArgs.TextChanged)
                 {
                     return axisLabelEventArgs.Text;

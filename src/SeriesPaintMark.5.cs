@@ -65,15 +65,15 @@ namespace DravoTec.NetIEClient {
             }
         }
         private void Setup3DEngine() {
-            tr = null;
+            m_savedEngine3D = null;
             if (m_scaleInfo.m_data.X.HasData && (m_dwTypeProp & GalleryProp.XY) != 0)
                 m_flags |= PaintMarkFlags.UseXData;
             else
                 m_flags &= (~PaintMarkFlags.UseXData);
             if ((m_dwTypeProp & GalleryProp.No3D) != 0) {
                 if (IsFlag(AttributesFlags.Show3D)) {
-                    tr = m_engine3D;
-                    // The 3D engine in use is kept in tr and replaced with a fresh one while
+                    m_savedEngine3D = m_engine3D;
+                    // The 3D engine in use is kept in m_savedEngine3D and replaced with a fresh one while
                     // Show3D is cleared. RestoreEngine3D puts back both the engine and the flag.
                     m_engine3D = Renderer3D.Create();
                     m_attributesThis.flags &= ~AttributesFlags.Show3D;
@@ -81,17 +81,17 @@ namespace DravoTec.NetIEClient {
             }
         }
         private void RestoreEngine3D() {
-            if (tr != null) {
+            if (m_savedEngine3D != null) {
                 m_attributesThis.flags |= AttributesFlags.Show3D;
-                m_engine3D = tr;
+                m_engine3D = m_savedEngine3D;
             }
         }
         public void DrawSeriesLabels() {
             if (m_scaleInfo.m_visibleSeriesCount == 0)
                 return;
             DravoTec.NetIEClient.Internal.ILabelCollection labels = null;
-            if (tq.at())
-                labels = tq.Series;
+            if (m_chart.HasMultiFlag())
+                labels = m_chart.Series;
             Color lc;
             if (IsStyle(ChartStyles.Monochrome))
                 lc = Color.Black;
@@ -208,7 +208,7 @@ namespace DravoTec.NetIEClient {
                 m_scaleInfo.m_zMax = 0;
             // The Y range is read again after the rectangle changes, because the clamping in
             // ComputeAccumulatedValue depends on m_minY and m_maxY.
-            m_axisY.a(out m_minY, out m_maxY, true);
+            m_axisY.GetRange(out m_minY, out m_maxY, true);
             // The return is 0 for a single chart. For grid cells it is the vertical margin, which
             // DrawSeriesLabels uses as the title band height above the cell.
             return nSeriesHeight;
@@ -216,8 +216,8 @@ namespace DravoTec.NetIEClient {
         public override void InitPercentageLabel(out DravoTec.NetIEClient.Internal.PercLabelInfo info) {
             info = new DravoTec.NetIEClient.Internal.PercLabelInfo();
             info.m_sb = new StringBuilder(128);
-            info.m_sFormat = "f" + m_axisY.al().Decimals;
-            info.m_pLabel = m_axisX.w();
+            info.m_sFormat = "f" + m_axisY.GetActiveValueFormat().Decimals;
+            info.m_pLabel = m_axisX.GetLabelCollection();
             info.m_nLabelCount = info.m_pLabel.Count;
             this.ConfigurePointLabels(true);
             Size zsp;
@@ -225,7 +225,7 @@ namespace DravoTec.NetIEClient {
                 // The label size is measured with a sample of 100 percent and no point index,
                 // which gives a width for the widest percentage text.
                 info.m_szSizeLabel = m_gx.MeasureString(this.BuildPercentageText(info, 1.0, -1), m_labelFont).ToSize();
-                if (!this.LegendVisible()) {
+                if (!this.LegendVisible) {
                     zsp = System.Drawing.Size.Empty;
                     if (info.m_nLabelCount != 0) {
                         bool bMultiLine;
@@ -233,7 +233,7 @@ namespace DravoTec.NetIEClient {
                     }
                     else
                         if (m_scaleInfo.m_data.X.HasData && m_scaleInfo.m_data.X.Shared) {
-                        zsp = m_axisX.a(m_gx, m_labelFont, true);
+                        zsp = m_axisX.MeasureLabels(m_gx, m_labelFont, true);
                     }
                     // When no legend is shown, point names go into the label text, so their width
                     // is added to the measured size.
@@ -244,7 +244,7 @@ namespace DravoTec.NetIEClient {
         private String BuildPercentageText(DravoTec.NetIEClient.Internal.PercLabelInfo info, double dPT, int nIndex) {
             StringBuilder a;
             if (m_attributesThis.pointLabels.format != null)
-                return tq.a(m_attributesThis.pointLabels.format, DravoTec.NetIEClient.Internal.HitType.PointLabel, m_currentSeries, m_currentPoint, 0);
+                return m_chart.GetInfoString(m_attributesThis.pointLabels.format, DravoTec.NetIEClient.Internal.HitType.PointLabel, m_currentSeries, m_currentPoint, 0);
             else {
                 a = info.m_sb;
                 // The shared builder is cleared and reused for each label, so the returned string
@@ -254,13 +254,13 @@ namespace DravoTec.NetIEClient {
             // A negative index skips the point name. InitPercentageLabel relies on this to measure
             // only the percentage part.
             if (nIndex >= 0) {
-                if (!this.LegendVisible()) {
+                if (!this.LegendVisible) {
                     if (info.m_nLabelCount != 0) {
                         a.Append(info.m_pLabel[nIndex]);
                     }
                     else
                         if (m_scaleInfo.m_data.X.HasData && m_scaleInfo.m_data.X.Shared) {
-                        a.Append(m_axisX.al().FormatNumber(m_scaleInfo.m_data.X[nIndex]));
+                        a.Append(m_axisX.GetActiveValueFormat().FormatNumber(m_scaleInfo.m_data.X[nIndex]));
                     }
                 }
             }
@@ -287,10 +287,10 @@ namespace DravoTec.NetIEClient {
             }
         }
         private void LoadSeriesAttributes(int nSeries) {
-            if (tq.at()) {
-                ty = tx.Clone();
-                if (tq.Series.ApplyAttributeAt(nSeries, ty)) {
-                    m_attributesThis = ty;
+            if (m_chart.HasMultiFlag()) {
+                m_attributesBase = m_attributesOrg.Clone();
+                if (m_chart.Series.ApplyAttributeAt(nSeries, m_attributesBase)) {
+                    m_attributesThis = m_attributesBase;
                     this.ApplyGalleryProps(m_attributesThis.typeProp);
                 }
             }
@@ -298,51 +298,51 @@ namespace DravoTec.NetIEClient {
         }
         private void PrepareSeriesAttributes(int nSeries) {
             DravoTec.NetIEClient.Internal.MultiFlag xorMask;
-            // The mask in use before ty is replaced is kept, so tv combines the multi flags of the
+            // The mask in use before m_attributesBase is replaced is kept, so m_multiMaskPoint combines the multi flags of the
             // previous and the new attributes.
-            xorMask = ty.multiMask;
+            xorMask = m_attributesBase.multiMask;
             bool bDefaultColors = !IsFlag(AttributesFlags.EachBar);
-            if (tq.at()) {
-                ty = tx.Clone();
+            if (m_chart.HasMultiFlag()) {
+                m_attributesBase = m_attributesOrg.Clone();
                 if (bDefaultColors) {
                     int index = nSeries;
-                    if (tq.Series.Count > 0)
-                        index = tq.a(nSeries).OriginalPosition;
-                    this.ApplyDefaultColors(ty, index);
+                    if (m_chart.Series.Count > 0)
+                        index = m_chart.GetSeriesAttributes2(nSeries).OriginalPosition;
+                    this.ApplyDefaultColors(m_attributesBase, index);
                 }
-                tq.Series.ApplyAttributeAt(nSeries, ty);
+                m_chart.Series.ApplyAttributeAt(nSeries, m_attributesBase);
                 // The marker size is stored in logical units and converted to physical units only
                 // after the series attributes have been applied.
-                ty.markerSize = (short)m_scaleInfo.LogicalToPhysical((int)ty.markerSize);
+                m_attributesBase.markerSize = (short)m_scaleInfo.LogicalToPhysical((int)m_attributesBase.markerSize);
                 // Non-stacked gallery types have their stacked setting cleared, so a per-series
                 // setting cannot turn stacking on.
-                if ((ty.typeProp & GalleryProp.Stacked) == 0)
-                    ty.stacked = DravoTec.NetIEClient.Internal.Stacked.No;
+                if ((m_attributesBase.typeProp & GalleryProp.Stacked) == 0)
+                    m_attributesBase.stacked = Stacked.No;
             }
             else {
                 if ((m_flags & PaintMarkFlags.HighlightSeries) != 0)
-                    ty = tx.Clone();
+                    m_attributesBase = m_attributesOrg.Clone();
                 if (bDefaultColors)
-                    this.ApplyDefaultColors(ty, nSeries);
+                    this.ApplyDefaultColors(m_attributesBase, nSeries);
             }
-            this.ApplyMonochromeColors(ty);
-            m_attributesThis = ty;
+            this.ApplyMonochromeColors(m_attributesBase);
+            m_attributesThis = m_attributesBase;
             m_attributesThis.seriesIndex = nSeries;
             if ((m_flags & PaintMarkFlags.HighlightSeries) != 0)
                 DimOrHighlight(nSeries, -2, false);
             this.ApplyGalleryProps(m_attributesThis.typeProp);
             m_axisX = m_attributesThis.axisX;
             m_axisY = m_attributesThis.axisY;
-            tv = xorMask | ty.multiMask;
+            m_multiMaskPoint = xorMask | m_attributesBase.multiMask;
             m_currentSeriesAttributes = nSeries;
         }
         private void ApplyPaneLayout(int nPane) {
-            if (tt == null)
+            if (m_paneStates == null)
                 return;
             // The current pane's side and cluster state is saved first, so the pane being switched
             // to can resume from where it left off.
-            tt[nPane].a = m_nSide;
-            tt[nPane].b = m_nCluster;
+            m_paneStates[nPane].side = m_nSide;
+            m_paneStates[nPane].cluster = m_nCluster;
             int idx = m_axisY.Pane.Index;
             if (idx != nPane) {
                 // Stacks are per pane, so switching panes resets the running totals and loads that
@@ -352,10 +352,10 @@ namespace DravoTec.NetIEClient {
                 // info from producing zero divisors.
                 m_nDepth = Math.Max(m_scaleInfo.m_paneInfo[idx].depth, 1);
                 m_nSideBySide = Math.Max(m_scaleInfo.m_paneInfo[idx].sideBySide, 1);
-                m_nSide = tt[idx].a;
-                m_nCluster = tt[idx].b;
-                m_minYPix = m_scaleInfo.m_minYPix + m_scaleInfo.m_ySign * ts[idx].OffsetFromMin;
-                m_maxYPix = m_scaleInfo.m_maxYPix - m_scaleInfo.m_ySign * ts[idx].OffsetFromMax;
+                m_nSide = m_paneStates[idx].side;
+                m_nCluster = m_paneStates[idx].cluster;
+                m_minYPix = m_scaleInfo.m_minYPix + m_scaleInfo.m_ySign * m_panes[idx].OffsetFromMin;
+                m_maxYPix = m_scaleInfo.m_maxYPix - m_scaleInfo.m_ySign * m_panes[idx].OffsetFromMax;
                 m_rcThisPane = m_scaleInfo.m_paneInfo[idx].bounds;
                 this.SetClipRegion(m_rcThisPane);
             }
@@ -368,8 +368,8 @@ namespace DravoTec.NetIEClient {
         }
         public override void SelectSeriesUIObject(int sIdx) {
             Object user = null;
-            if (tq.at()) {
-                user = tq.Series.GetItemAt(sIdx);
+            if (m_chart.HasMultiFlag()) {
+                user = m_chart.Series.GetItemAt(sIdx);
             }
             // The current object is replaced only when a series object exists, so otherwise the
             // previous selection stays in effect.
@@ -381,8 +381,8 @@ namespace DravoTec.NetIEClient {
             Object user = null;
             // The point index is mapped through the data before the point object is looked up.
             idx = m_scaleInfo.m_data.GetPointIndex(idx);
-            if (tq.ShouldSerializePoint()) {
-                user = tq.Points.a(-1, idx);
+            if (m_chart.ShouldSerializePoint()) {
+                user = m_chart.Points.GetAttributes(-1, idx);
             }
             if (null != user) {
                 m_gx.CurrentObject = user;

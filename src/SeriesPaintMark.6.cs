@@ -14,8 +14,8 @@ namespace DravoTec.NetIEClient
 		{
 			if (m_bAxis)
 			{
-				m_axisY.GetMinMax(out m_minY, out m_maxY, true);
-				m_axisX.GetMinMax(out m_minX, out m_maxX, true);
+				m_axisY.GetRange(out m_minY, out m_maxY, true);
+				m_axisX.GetRange(out m_minX, out m_maxX, true);
 
 				double minAxisY = m_axisY.Min, maxAxisY = m_axisY.Max;
 				// Inverted axes can report min above max, so the pair is ordered before use.
@@ -53,7 +53,7 @@ namespace DravoTec.NetIEClient
 			}
 			else if (!IsMulti(FlagsMulti.MarkerShape))
 			{
-				m_attributesThis.markerShape = m_seriesAttributes.markerShape;
+				m_attributesThis.markerShape = m_attributesOrg.markerShape;
 			}
 
 			if (IsMulti(FlagsMulti.Gallery))
@@ -76,7 +76,7 @@ namespace DravoTec.NetIEClient
 				m_zWidth = m_zDist;
 			}
 
-            if (!m_chartData.ShouldSerializePoint())
+            if (!m_chart.ShouldSerializePoint())
             {
                 ConfigurePointLabels(false);
             }
@@ -95,10 +95,10 @@ namespace DravoTec.NetIEClient
                 // The main gallery is only consulted when both the gallery type and the gallery
                 // index differ from the series'.
                 if (objDyn == null &&
-                    m_attributesThis.galleryType != m_seriesAttributes.galleryType &&
-                    m_attributesThis.galleryIndex != m_seriesAttributes.galleryIndex)
+                    m_attributesThis.galleryType != m_attributesOrg.galleryType &&
+                    m_attributesThis.galleryIndex != m_attributesOrg.galleryIndex)
                 {
-                    objDyn = m_seriesAttributes.galleryType.GetAttr(m_seriesAttributes.galleryIndex,
+                    objDyn = m_attributesOrg.galleryType.GetAttr(m_attributesOrg.galleryIndex,
                         GalleryAttribute.DynamicSeriesOnMainGallery, 0, this);
                 }
 
@@ -119,7 +119,7 @@ namespace DravoTec.NetIEClient
 			FlagsMulti cur_multiMask = 0;
 			// Capture the mask of the previous point's attributes before they are replaced, so
 			// their varying properties still reach the series mask.
-			if (m_attributesThis != m_baseAttributes)
+			if (m_attributesThis != m_attributesBase)
 			{
 				cur_multiMask = m_attributesThis.multiMask;
 			}
@@ -141,14 +141,14 @@ namespace DravoTec.NetIEClient
 
 			if (bUserPoints)
 			{
-				m_attributesThis = m_baseAttributes;
+				m_attributesThis = m_attributesBase;
 			}
 
 			if (eachBar)
 			{
 				// The base attributes are cloned so that per-point changes never alter the shared
 				// base.
-				m_attributesThis = m_baseAttributes.Clone();
+				m_attributesThis = m_attributesBase.Clone();
 				ApplyDefaultColors(m_attributesThis, pointIndex);
 			}
 
@@ -156,14 +156,14 @@ namespace DravoTec.NetIEClient
 			bool labelsChanged = false;
 			bool highlight = false;
 
-			if (m_chartData.ShouldSerializePoint())
+			if (m_chart.ShouldSerializePoint())
 			{
 				if (!eachBar)
 				{
-					m_attributesThis = m_baseAttributes.Clone();
+					m_attributesThis = m_attributesBase.Clone();
 				}
 
-				m_chartData.Points.ApplyAttributes(subPointIndex, pointIndex, m_attributesThis);
+				m_chart.Points.ApplyAttributes(subPointIndex, pointIndex, m_attributesThis);
 				labelsChanged = true;
 
 				if (m_modeHighlight != 0)
@@ -184,7 +184,7 @@ namespace DravoTec.NetIEClient
 				{
 					if (!eachBar)
 					{
-						m_attributesThis = m_baseAttributes.Clone();
+						m_attributesThis = m_attributesBase.Clone();
 					}
 
 					labelsChanged = true;
@@ -215,9 +215,9 @@ namespace DravoTec.NetIEClient
 			// Monochrome runs last so it overrides any per-point or axis colors.
 			ApplyMonochromeColors(m_attributesThis);
 
-			if (m_attributesThis != m_baseAttributes)
+			if (m_attributesThis != m_attributesBase)
 			{
-				m_multiMask |= cur_multiMask | m_attributesThis.multiMask;
+				m_multiMaskPoint |= cur_multiMask | m_attributesThis.multiMask;
 			}
 
 			if (labelsChanged)
@@ -242,7 +242,7 @@ namespace DravoTec.NetIEClient
 
             // POINT LABELS FONT
             if (m_labelFont == null ||
-                (m_multiMask & (FlagsMulti.PointLabelAlignment | FlagsMulti.PointLabelAngle |
+                (m_multiMaskPoint & (FlagsMulti.PointLabelAlignment | FlagsMulti.PointLabelAngle |
                        FlagsMulti.AxisY | FlagsMulti.PointLabelTextColor |
                        FlagsMulti.PointLabelFont)) != 0)
             {
@@ -268,7 +268,7 @@ namespace DravoTec.NetIEClient
 
                 // Stacked series flip the vertical label alignment and negate the label height, so
                 // the label offset runs the other way from the baseline.
-                if (m_seriesAttributes.stacked != StackedOptions.None)
+                if (m_attributesOrg.stacked != Stacked.No)
                 {
                     m_labelsLineAlignment = InvertAlignment(m_labelsLineAlignment);
                     m_cyLabel = -m_cyLabel;
@@ -313,11 +313,11 @@ namespace DravoTec.NetIEClient
 
             // POINT LABELS BACK BRUSH
             if ((m_labelBackBrush == null && !m_attributesThis.pointLabels.backColor.IsEmpty) ||
-                (m_multiMask & FlagsMulti.PointLabelBackColor) != 0)
+                (m_multiMaskPoint & FlagsMulti.PointLabelBackColor) != 0)
             {
                 // Brushes owned by shared label objects are left alone; only a privately created
                 // brush is disposed.
-                if (m_labelBackBrush != null && m_sharedLabelObjects == null)
+                if (m_labelBackBrush != null && m_labelOrganizer == null)
                 {
                     m_labelBackBrush.Dispose();
                     m_labelBackBrush = null;
@@ -331,10 +331,10 @@ namespace DravoTec.NetIEClient
 
             // POINT LABELS BORDER PEN
             if ((m_labelBorderPen == null && !m_attributesThis.pointLabels.borderColor.IsEmpty) ||
-                (m_multiMask & (FlagsMulti.PointLabelBorderColor | FlagsMulti.PointLabelBorderWidth)) != 0)
+                (m_multiMaskPoint & (FlagsMulti.PointLabelBorderColor | FlagsMulti.PointLabelBorderWidth)) != 0)
             {
                 // A shared pen is never disposed here.
-                if (m_labelBorderPen != null && m_sharedLabelObjects == null)
+                if (m_labelBorderPen != null && m_labelOrganizer == null)
                 {
                     m_labelBorderPen.Dispose();
                 }
@@ -360,7 +360,7 @@ namespace DravoTec.NetIEClient
 
             // During the shadow pass, objects are rebuilt only when some point varies the matching
             // attributes.
-            if (!fShadows || (m_multiMask & fAreaAttrib) != 0)
+            if (!fShadows || (m_multiMaskPoint & fAreaAttrib) != 0)
             {
                 Rectangle rect = m_rcChart;
 
@@ -373,12 +373,12 @@ namespace DravoTec.NetIEClient
             FlagsMulti fLineAttrib = FlagsMulti.BorderWidth | FlagsMulti.BorderStyle | FlagsMulti.BorderColor |
                 FlagsMulti.BorderEffect | FlagsMulti.Color | FlagsMulti.LineCap;
 
-            if (!fShadows || (m_multiMask & fLineAttrib) != 0)
+            if (!fShadows || (m_multiMaskPoint & fLineAttrib) != 0)
             {
                 UpdatePens();
             }
 
-            bool fMarkerAttrib = (m_multiMask & (FlagsMulti.MarkerSize | FlagsMulti.MarkerFont)) != 0;
+            bool fMarkerAttrib = (m_multiMaskPoint & (FlagsMulti.MarkerSize | FlagsMulti.MarkerFont)) != 0;
 
 			if (!fShadows ||
 				((m_dwTypeProp & FlagsProp.Marker) != 0 && (fMarkerAttrib || m_markerFont == null)))
@@ -417,10 +417,10 @@ namespace DravoTec.NetIEClient
 
 			// A series pattern of -1 means each point takes its own pattern, chosen by its point
 			// index.
-			attr.pattern = m_seriesAttributes.pattern == (HatchStyle)(-1) ? (HatchStyle) pointIndex : m_seriesAttributes.pattern;
-			attr.color = m_seriesAttributes.color.IsEmpty ? m_chart.GetDefaultSeriesColor(pointIndex) : m_seriesAttributes.color;
+			attr.pattern = m_attributesOrg.pattern == (HatchStyle)(-1) ? (HatchStyle) pointIndex : m_attributesOrg.pattern;
+			attr.color = m_attributesOrg.color.IsEmpty ? m_ambient.GetDefaultSeriesColor(pointIndex) : m_attributesOrg.color;
 			// When no alternate color is set, a border color is derived from the fill color.
-			attr.alternateColor = m_seriesAttributes.alternateColor.IsEmpty ? AdornmentPainter.CreateAutoBorderColor(BorderEffect.Opposite, attr.color) : m_seriesAttributes.alternateColor;
+			attr.alternateColor = m_attributesOrg.alternateColor.IsEmpty ? AdornmentPainter.CreateAutoBorderColor(BorderEffect.Opposite, attr.color) : m_attributesOrg.alternateColor;
 		}
 
 		public void ApplyMonochromeColors (AttributesBase attr)

@@ -20,7 +20,7 @@ namespace DravoTec.NetIEClient
 				m_nAccumulate=0;
 			// 100% stacking on this series or on the whole set adds per-value accumulation and
 			// replaces values with percentages.
-			if((m_attributesThis!=null && m_attributesThis.stacked==Stacked.Stacked100) || m_seriesAttributes.stacked==Stacked.Stacked100)
+			if((m_attributesThis!=null && m_attributesThis.stacked==Stacked.Stacked100) || m_attributesOrg.stacked==Stacked.Stacked100)
 			{
 				m_nAccumulate|=ACCUMFLAG.PerValue|ACCUMFLAG.ReplacePercentage;
 			}
@@ -38,7 +38,7 @@ namespace DravoTec.NetIEClient
 				}
 			}
 			if(m_modeHighlight!=0)
-				m_allSeries.ConnectedMarkers=m_connectedMarkers;
+				m_highlightPoint.ConnectedMarkers=m_connectedMarkers;
 		}
 
 		private void DrawGridFront(bool bValue,bool bSeries)

@@ -28,7 +28,7 @@ namespace DravoTec.NetIEClient
 			{
 				// Horizontal charts pass no panes, so the enumerator walks the scale info's own
 				// area instead.
-				foreach (Rectangle rectangle in new PaneEnumerator (m_scaleInfo.m_bHorizontal ? null : tq.Panes, m_scaleInfo))
+				foreach (Rectangle rectangle in new PaneEnumerator (m_scaleInfo.m_bHorizontal ? null : m_chart.Panes, m_scaleInfo))
 				{
 					// Each pane's wall is inset by a pixel top and bottom so neighbouring panes
 					// keep a visible separation.
@@ -48,7 +48,7 @@ namespace DravoTec.NetIEClient
 
 		public override int GetReqSeries(int series)
 		{
-			return(tq.GetSeriesAttributes2(series).RequiredSeries);
+			return(m_chart.GetSeriesAttributes2(series).RequiredSeries);
 		}
 
 		public void DrawCaption (Font font, string text)
@@ -70,19 +70,19 @@ namespace DravoTec.NetIEClient
 			drawText.Dispose ();
 		}
 
-		public override Color DefaultColor
+		public override Color BackColor
 		{
 			get
 			{
-				return IsStyle (ChartStyles.Monochrome) ? Color.White : ((IAmbientDisplay)tp).GetElementColor (ElementColor.Chart);
+				return IsStyle (ChartStyles.Monochrome) ? Color.White : ((IAmbientDisplay)m_ambient).GetElementColor (ElementColor.Chart);
 			}
 		}
 
-		public override Color SecondaryColor
+		public override Color InsideColor
 		{
 			get
 			{
-				return IsStyle (ChartStyles.Monochrome) ? Color.White : ((IAmbientDisplay)tp).GetElementColor (ElementColor.ControlBackground);
+				return IsStyle (ChartStyles.Monochrome) ? Color.White : ((IAmbientDisplay)m_ambient).GetElementColor (ElementColor.ControlBackground);
 			}
 		}
 
@@ -140,7 +140,7 @@ namespace DravoTec.NetIEClient
 					PaintInfo paintInfo = new PaintInfo ();
 					paintInfo.gx = m_gx;
 					paintInfo.adornmentInfo.ptOffset = offset;
-					paintInfo.adornmentInfo.host = tq;
+					paintInfo.adornmentInfo.host = m_chart;
 					paintInfo.paintBar = paintBar;
 
 					AdornmentPainter.a (ref paintInfo, ref rect, adornment, backColor);
@@ -155,7 +155,7 @@ namespace DravoTec.NetIEClient
 		{
 			get
 			{
-				return tq.ShouldSerializeLegendBox() && tq.LegendBox.Visible;
+				return m_chart.ShouldSerializeLegendBox() && m_chart.LegendBox.Visible;
 			}
 		}
 
@@ -165,12 +165,12 @@ namespace DravoTec.NetIEClient
 			{
 				// Depth labels are dropped when the legend is shown, there is only one depth slot,
 				// or the style hides them.
-				if (IsStyle (ChartStyles.HideZLabels) || m_scaleInfo.m_nDepth <= 1 || this.LegendVisible || !tq.HasMultiFlag())
+				if (IsStyle (ChartStyles.HideZLabels) || m_scaleInfo.m_nDepth <= 1 || this.LegendVisible || !m_chart.HasMultiFlag())
 				{
 					return null;
 				}
 
-				ILabelCollection labels = tq.Series;
+				ILabelCollection labels = m_chart.Series;
 
 				if (labels == null || labels.Count == 0)
 				{
@@ -217,7 +217,7 @@ namespace DravoTec.NetIEClient
 
 			for (int i = 0; i < nLabels; ++i)
 			{
-				if (!tq.GetSeriesAttributes2(i).Visible)
+				if (!m_chart.GetSeriesAttributes2(i).Visible)
 				{
 					continue;
 				}
@@ -245,7 +245,7 @@ namespace DravoTec.NetIEClient
 
 		private void DrawMarkers ()
 		{
-			if (m_scaleInfo.IsPrinting || tq.RealTime.Mode != RealTimeMode.Loop)
+			if (m_scaleInfo.IsPrinting || m_chart.RealTime.Mode != RealTimeMode.Loop)
 			{
 				return;
 			}
@@ -281,7 +281,7 @@ namespace DravoTec.NetIEClient
 				m_xyIndex += m_scaleInfo.m_xSign * m_scaleInfo.m_xyDist / 2;
 			}
 
-			Pen pen = CreatePen (tq.RealTime.LoopMarker, ElementColor.AxisX);
+			Pen pen = CreatePen (m_chart.RealTime.LoopMarker, ElementColor.AxisX);
 
 			if (m_scaleInfo.m_bHorizontal)
 			{
@@ -299,12 +299,12 @@ namespace DravoTec.NetIEClient
 		{
 			// The watermark image is loaded once and cached in a static field; if loading yields
 			// null it is retried on each call.
-			if (um == null)
+			if (watermarkImage == null)
 			{
-				um = (Image)Chart.GetResourceObject ("Watermark.png", true);
+				watermarkImage = (Image)Chart.GetResourceObject ("Watermark.png", true);
 			}
 
-			Image image = um;
+			Image image = watermarkImage;
 
 			if (image != null)
 			{
@@ -353,7 +353,7 @@ namespace DravoTec.NetIEClient
 				string serial = chart.GetStringFromTable ("Serial");
 				// The table string is a format pattern whose placeholder receives the license
 				// value.
-				serial = string.Format (chart.Culture, serial, chartControl.License.d());
+				serial = string.Format (chart.Culture, serial, chartControl.License.BuildSerial());
 
 				drawText = new DrawText
 				(
@@ -398,7 +398,7 @@ namespace DravoTec.NetIEClient
 				}
 				else
 				{
-					return new HatchBrush (((HatchStyle)((int)(m_attributesThis.pattern % 53))), foreColor, backColor);
+					return new HatchBrush (((HatchStyle)((int)m_attributesThis.pattern % 53)), foreColor, backColor);
 				}
 			}
 		}
@@ -472,7 +472,7 @@ namespace DravoTec.NetIEClient
 			{
 				// Hit-test drawing uses black pens and brushes so any covered pixel reads as
 				// non-white; the border is at least 3 pixels wide to give thin outlines a target.
-				m_penBorder = AdornmentPainter.a (Color.Black, System.Math.Max (3, (int)tx.border.width));
+				m_penBorder = AdornmentPainter.a (Color.Black, System.Math.Max (3, (int)m_attributesOrg.border.width));
 				m_brushFill = Brushes.Black;
 
 				m_penMarker = m_penMarkerLeft = Pens.Black;

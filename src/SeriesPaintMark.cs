@@ -5,6 +5,32 @@ namespace DravoTec.NetIEClient
 {
 	internal sealed partial class SeriesPaintMark : PaintMarkBase
 	{
+		#region Fields
+		private Chart m_chart;
+		private IAmbient m_ambient;
+		private AttributesBase m_attributesOrg, m_attributesBase;
+		private MultiFlag m_multiMaskBase, m_multiMaskPoint;
+		private PointLabelOrganizer m_labelOrganizer;
+		private Brush m_labelBackBrush, m_brushAlternate, m_brushHatch;
+		private Pen m_labelBorderPen;
+		private Color m_clrLastFill, m_clrLastAlternate;
+		private FillMode m_lastFillMode;
+		private System.Drawing.Drawing2D.HatchStyle m_lastPattern;
+		private LineInfo m_lastBorderLine;
+		private PaneCollection m_panes;
+		private PaneState[] m_paneStates;
+		private IEngine3D m_savedEngine3D;
+		private DravoTec.NetIEClient.Internal.Highlight.SeriesPointInfo m_highlightPoint;
+		private bool m_connectedMarkers, m_fixedSpacing, m_hasAxisAttributes, bUserPoints, m_contour, m_stacked;
+		private static Image watermarkImage;
+
+		// Side-by-side and cluster slot reached in each pane, so a pane resumes where it left off.
+		private struct PaneState
+		{
+			public int side, cluster;
+		}
+		#endregion Fields
+
 		public SeriesPaintMark(IGraphicsEx A_0)
 		{
 			this.m_gx = A_0;
@@ -44,17 +70,17 @@ namespace DravoTec.NetIEClient
 				if ((this.m_modeHighlight & DravoTec.NetIEClient.Internal.Highlight.HighlightModes.On) != 0)
 				{
 					DravoTec.NetIEClient.Internal.Highlight.IHighlightResolver resolver = this.m_highlightManager.Resolver;
-					this.m_seriesPointInfo = new DravoTec.NetIEClient.Internal.Highlight.SeriesPointInfo();
-					if (resolver.CanHighlight(DravoTec.NetIEClient.Internal.Highlight.HighlightType.Series, this.m_seriesPointInfo) != DravoTec.NetIEClient.Internal.Highlight.Highlightable.No)
+					this.m_highlightPoint = new DravoTec.NetIEClient.Internal.Highlight.SeriesPointInfo();
+					if (resolver.CanHighlight(DravoTec.NetIEClient.Internal.Highlight.HighlightType.Series, this.m_highlightPoint) != DravoTec.NetIEClient.Internal.Highlight.Highlightable.No)
 					{
 						this.m_flags |= PaintMarkFlags.HighlightSeries;
-						this.m_highlightedSeries = this.m_seriesPointInfo.Series;
+						this.m_highlightedSeries = this.m_highlightPoint.Series;
 					}
-					if (resolver.CanHighlight(DravoTec.NetIEClient.Internal.Highlight.HighlightType.Point, this.m_seriesPointInfo) != DravoTec.NetIEClient.Internal.Highlight.Highlightable.No)
+					if (resolver.CanHighlight(DravoTec.NetIEClient.Internal.Highlight.HighlightType.Point, this.m_highlightPoint) != DravoTec.NetIEClient.Internal.Highlight.Highlightable.No)
 					{
 						this.m_flags |= PaintMarkFlags.HighlightPoint;
 					}
-					if (resolver.CanHighlight(DravoTec.NetIEClient.Internal.Highlight.HighlightType.SeriesPoint, this.m_seriesPointInfo) != DravoTec.NetIEClient.Internal.Highlight.Highlightable.No)
+					if (resolver.CanHighlight(DravoTec.NetIEClient.Internal.Highlight.HighlightType.SeriesPoint, this.m_highlightPoint) != DravoTec.NetIEClient.Internal.Highlight.Highlightable.No)
 					{
 						this.m_flags |= PaintMarkFlags.HighlightMarker;
 					}
@@ -73,17 +99,17 @@ namespace DravoTec.NetIEClient
 			}
 			// The global attributes are cloned, so the gallery, 3D and cluster adjustments below
 			// stay local to this paint pass.
-			this.m_attributes = this.m_ambient.GlobalAttributes.Clone();
-			this.m_activeAttributes = (this.m_attributesThis = this.m_attributes);
+			this.m_attributesOrg = this.m_ambient.GlobalAttributes.Clone();
+			this.m_attributesBase = (this.m_attributesThis = this.m_attributesOrg);
 			// Marker size is held in logical units and turned into physical units here, then
 			// truncated to short.
 			this.m_attributesThis.markerSize = (short)this.m_scaleInfo.LogicalToPhysical((int)this.m_attributesThis.markerSize);
-			this.m_attributesThis.pointLabels.textColor = this.ResolveColor(ElementColor.PointLabels, this.m_attributes.pointLabels.textColor);
+			this.m_attributesThis.pointLabels.textColor = this.ResolveColor(ElementColor.PointLabels, this.m_attributesOrg.pointLabels.textColor);
 			this.m_nDepthVal = this.m_chart.View3D.Depth;
 			this.m_rotatedView = this.m_chart.View3D.Rotated;
 			this.m_dwTypeExVal = this.m_chart.ExtraStyle;
-			this.m_dwMultiMask = (this.m_globalMultiMask = this.m_ambient.GlobalAttributes.multiMask);
-			this.ApplyGalleryProps(this.m_attributes.typeProp);
+			this.m_dwMultiMask = (this.m_multiMaskBase = this.m_ambient.GlobalAttributes.multiMask);
+			this.ApplyGalleryProps(this.m_attributesOrg.typeProp);
 			// Panes are used only when they are serialized and the gallery draws axes; otherwise
 			// m_panes stays null and no pane state array is built.
 			this.m_panes = (this.m_chart.ShouldSerializePanes() && (this.m_dwTypeProp & GalleryProp.Axis) != 0) ? this.m_chart.Panes : null;
@@ -93,11 +119,11 @@ namespace DravoTec.NetIEClient
 			}
 			if ((this.m_dwTypeProp & GalleryProp.Horz) == 0)
 			{
-				this.m_attributes.flags &= ~AttributesFlags.Horizontal;
+				this.m_attributesOrg.flags &= ~AttributesFlags.Horizontal;
 			}
 			if ((this.m_dwTypeProp & GalleryProp.No3D) != 0)
 			{
-				this.m_attributes.flags &= ~AttributesFlags.Show3D;
+				this.m_attributesOrg.flags &= ~AttributesFlags.Show3D;
 			}
 			Attributes3D view = this.m_chart.View3D;
 			// A gallery that cannot be shown in a rotated view gets a fresh enabled 3D view and a
@@ -115,28 +141,28 @@ namespace DravoTec.NetIEClient
 			// one of several axis galleries.
 			if ((!this.IsFlag(AttributesFlags.Show3D) && (this.m_dwTypeProp & GalleryProp.Axis) != 0) || (this.m_dwTypeProp & GalleryProp.NoCluster) != 0)
 			{
-				this.m_attributes.flags &= ~AttributesFlags.Cluster;
+				this.m_attributesOrg.flags &= ~AttributesFlags.Cluster;
 			}
 			else if ((this.m_dwTypeProp & GalleryProp.MustCluster) != 0)
 			{
-				if ((!multiGallery || (this.m_dwTypeProp & GalleryProp.Axis) == 0) && this.m_attributes.stacked == Stacked.No && !this.m_scaleInfo.m_multiStacked)
+				if ((!multiGallery || (this.m_dwTypeProp & GalleryProp.Axis) == 0) && this.m_attributesOrg.stacked == Stacked.No && !this.m_scaleInfo.m_multiStacked)
 				{
-					this.m_attributes.flags |= AttributesFlags.Cluster;
+					this.m_attributesOrg.flags |= AttributesFlags.Cluster;
 				}
 			}
 			if (!multiGallery)
 			{
 				if ((this.m_dwTypeProp & GalleryProp.Stacked) == 0)
 				{
-					this.m_attributes.stacked = Stacked.No;
+					this.m_attributesOrg.stacked = Stacked.No;
 				}
 				if ((this.m_dwTypeProp & GalleryProp.AlwaysHorz) != 0)
 				{
-					this.m_attributes.flags |= AttributesFlags.Horizontal;
+					this.m_attributesOrg.flags |= AttributesFlags.Horizontal;
 				}
 				// Contour is drawn as a top-down 3D view (AngleX 90, no perspective) with
 				// clustering and 3D forced on.
-				if (this.m_attributes.gallery == Gallery.Contour)
+				if (this.m_attributesOrg.gallery == Gallery.Contour)
 				{
 					view = new Attributes3D(null);
 					view.Enabled = true;
@@ -145,7 +171,7 @@ namespace DravoTec.NetIEClient
 					view.Perspective = 0;
 					view.Rotated = (this.m_rotatedView = true);
 					this.m_engine3D = new Renderer3D(view);
-					this.m_attributes.flags |= (AttributesFlags.Cluster | AttributesFlags.Show3D);
+					this.m_attributesOrg.flags |= (AttributesFlags.Cluster | AttributesFlags.Show3D);
 					// Depth is the width as a percentage of the height, e.g. 800x400 gives 200. It
 					// is skipped when the height is zero, to avoid dividing by zero.
 					if (this.m_scaleInfo.m_rcControl.Height != 0)
@@ -157,7 +183,7 @@ namespace DravoTec.NetIEClient
 			}
 			// This runs after the contour case, so any 3D engine chosen above is replaced whenever
 			// 3D ends up off.
-			if ((this.m_attributes.flags & AttributesFlags.Show3D) == 0)
+			if ((this.m_attributesOrg.flags & AttributesFlags.Show3D) == 0)
 			{
 				this.m_rotatedView = false;
 				this.m_engine3D = Renderer3D.Create();
@@ -182,10 +208,10 @@ namespace DravoTec.NetIEClient
 				this.AdjustFor3DView();
 			}
 			this.m_axesStyle = A_0.AxesStyle;
-			this.m_axisX = this.m_attributes.axisX;
-			this.m_axisY = this.m_attributes.axisY;
-			this.m_linearX = ((this.m_axisX.Flags & AxisFlags.NonLinear) == 0);
-			this.m_pointAttrX = ((this.m_axisX.Flags & AxisFlags.PointAttr) != 0);
+			this.m_axisX = this.m_attributesOrg.axisX;
+			this.m_axisY = this.m_attributesOrg.axisY;
+			this.m_fixedSpacing = ((this.m_axisX.Flags & AxisFlags.NonLinear) == 0);
+			this.m_hasAxisAttributes = ((this.m_axisX.Flags & AxisFlags.PointAttr) != 0);
 		}
 
 		/// <summary>
@@ -267,7 +293,7 @@ namespace DravoTec.NetIEClient
 			// Resources are released at the end only if PrepareDrawing ran, and that happens only
 			// when the data is valid.
 			bool flag5 = flag && this.PrepareDrawing(flag2);
-			string licenseText = this.m_chart.License.GetNoticeText();
+			string licenseText = this.m_chart.License.GetNagMessage();
 			CustomPaintEventArgs paintArgs = new CustomPaintEventArgs(this.m_gx.Graphics, this.m_scaleInfo.m_rcControl.Width, this.m_scaleInfo.m_rcControl.Height);
 			this.m_chart.OnPrePaint(paintArgs);
 			// When a pre-paint handler marks the event handled, series, axes and the error caption
@@ -291,7 +317,7 @@ namespace DravoTec.NetIEClient
 						this.DrawSeriesLabels();
 					}
 				}
-				else if (this.m_chart.DrawLoadingImage(this.m_gx) && !this.m_chart.License.IsRegistered())
+				else if (this.m_chart.DrawLoadingImage(this.m_gx) && !this.m_chart.License.IsRuntimeAllowed())
 				{
 					this.DrawCaption(this.m_chart.Font, text);
 					licenseText = null;
@@ -308,7 +334,7 @@ namespace DravoTec.NetIEClient
 			this.m_chart.OnPostPaint(paintArgs);
 			// The notice is drawn as one line of the ambient font's height, centred along the
 			// bottom edge of the control.
-			if (licenseText != null && !this.m_chart.License.IsRegistered(true))
+			if (licenseText != null && !this.m_chart.License.IsAllowedHost(true))
 			{
 				Font font = ((IAmbientDisplay)this.m_ambient).AmbientFont;
 				Brush brush = new SolidBrush(((IAmbientDisplay)this.m_ambient).GetElementColor(ElementColor.Watermark));
@@ -325,9 +351,9 @@ namespace DravoTec.NetIEClient
 				this.m_gx.CurrentObject = currentObject;
 				brush.Dispose();
 			}
-			if ((this.m_chart.License.GetOptions() & LocaleOptions.Option26) != 0)
+			if ((this.m_chart.License.GetEnabledFeatures() & LocaleOptions.Option26) != 0)
 			{
-				this.DrawWatermark(this.m_gx, this.m_chart, 0f);
+				DrawWatermark(this.m_gx, this.m_chart, 0f);
 			}
 		}
 
@@ -347,12 +373,12 @@ namespace DravoTec.NetIEClient
 			else
 			{
 				this.m_chart.Panes.ApplyAdornment(this, this.m_chart.PlotAreaBackground, !this.m_contour);
-				this.m_chart.AxesX.Prepare(this);
+				this.m_chart.AxesX.LayoutAxes(this);
 				// Contour panes get only the Before layer here, and no plot-area adornment is
 				// applied to them.
 				AxisPaint paneAxisPaint = this.m_contour ? AxisPaint.Before : (AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid | AxisPaint.Before);
 				axisPaint = this.m_chart.Panes.CollectAxisPaint(this, marginsArray, paneAxisPaint);
-				axisPaint |= this.m_chart.AxesX.Paint(this, marginsArray, AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid | AxisPaint.Before);
+				axisPaint |= this.m_chart.AxesX.ComputeAxisPaint(this, marginsArray, AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid | AxisPaint.Before);
 				if (A_0 && this.IsFlag(AttributesFlags.Cluster))
 				{
 					this.DrawZLabels();
@@ -361,7 +387,7 @@ namespace DravoTec.NetIEClient
 			}
 			if (this.m_chart.ShouldSerializeTitles())
 			{
-				this.m_chart.Titles.Paint(this, marginsArray);
+				this.m_chart.Titles.PaintItems(this, marginsArray);
 			}
 			if (this.m_chart.ShouldSerializeExtensions())
 			{
@@ -389,7 +415,7 @@ namespace DravoTec.NetIEClient
 				if ((A_2 & AxisPaint.After) != AxisPaint.None)
 				{
 					Rectangle[] marginsArray = this.m_scaleInfo.GetMarginsArray();
-					this.m_chart.AxesX.Paint(this, marginsArray, A_2);
+					this.m_chart.AxesX.ComputeAxisPaint(this, marginsArray, A_2);
 					this.m_chart.Panes.CollectAxisPaint(this, marginsArray, this.m_contour ? AxisPaint.None : A_2);
 				}
 				this.DrawMarkers();

@@ -91,7 +91,7 @@ namespace DravoTec.NetIEClient
 
 			foreach( XmlNode node in m_node )
 			{
-				if( String.Compare( item_name, node.Name, true, GetCulture() ) == 0 )
+				if( String.Compare( item_name, node.Name, true, ((IPersistBase)this).Culture ) == 0 )
 					return node;
 			}
 
@@ -378,15 +378,15 @@ namespace DravoTec.NetIEClient
 			}
 		}
 		
-		int Internal.IPersistBase.FileContents
+		FileContents Internal.IPersistBase.FileContents
 		{
 			get
 			{
-				return m_contents;
+				return (FileContents)m_contents;
 			}
 			set
 			{
-				m_contents = value;
+				m_contents = (int)value;
 			}
 		}
 

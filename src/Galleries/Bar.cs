@@ -85,7 +85,7 @@ namespace DravoTec.NetIEClient.Galleries {
 
 			if (pmb.m_bPaint)
 			{
-				if(pmb.m_attributesThis.stacked != Stacked.None && pmb.IsFlag(AttributesFlags.Show3D))
+				if(pmb.m_attributesThis.stacked != Stacked.No && pmb.IsFlag(AttributesFlags.Show3D))
 				{
 					flags = Face.Front | Face.Back | Face.Right | Face.Left;
 					// While hit-testing, caps are computed only for the last series; a normal
@@ -122,7 +122,7 @@ namespace DravoTec.NetIEClient.Galleries {
 			// Returning 0..1 lets the caller go on to further series. Returning 1..0 (an empty
 			// range) stops it, which happens for stacked, multi-stacked or unclustered 3D bars.
 			if((pmb.IsFlag(AttributesFlags.Cluster) || !pmb.IsFlag(AttributesFlags.Show3D)) &&
-				(pmb.m_attributesThis.stacked == Stacked.None) && !pmb.m_scaleInfo.m_multiStacked)
+				(pmb.m_attributesThis.stacked == Stacked.No) && !pmb.m_scaleInfo.m_multiStacked)
 			{
 				startSeries=0;
 				endSeries=1;
@@ -216,7 +216,7 @@ namespace DravoTec.NetIEClient.Galleries {
 				{
 					topDiscard = 0;
 					bottomDiscard = 0;
-					if (pmb.m_attributesThis.stacked != Stacked.None)
+					if (pmb.m_attributesThis.stacked != Stacked.No)
 					{
 						// For 100% stacks the top is the full scale, either 1 or 100 depending on
 						// whether the labels are formatted as a percentage. Other stacks use the

@@ -46,7 +46,7 @@ namespace DravoTec.NetIEClient.Galleries {
 		void IPersistable.Serialize(bool loading, IPersistBase persist) {
 			// Older persisted data stores each option separately. Otherwise the whole flag set is
 			// stored as a single value.
-			if ((Flags.NotCompatible & persist.Flags) != 0) {
+			if ((PersFlags.NotCompatible & persist.Flags) != 0) {
 				uint options = (uint)flags;
 				options = GalleryUtils.a(persist, "Square", options, (uint)PieOptions.Square2, true, true);
 				options = GalleryUtils.a(persist, "Shadows", options, (uint)PieOptions.Shadows2, false, true);

@@ -35,12 +35,12 @@ namespace DravoTec.NetIEClient.Galleries
 		#region IPersistable
 		void IPersistable.Serialize(bool bUseBinarySerialization, IPersistBase store)
 		{
-			if ((store.Flags & PersistFlags.Binary) != 0)
+			if ((store.Flags & PersFlags.Binary) != 0)
 			{	// binary serialization
 				// Each option bit is read or written separately with its own default. The returned
 				// value carries the merged bits back into flags.
 				uint usedFlags = (uint)this.flags;
-				usedFlags = GalleryUtils.SerializeEnum(store, "ShowLines", usedFlags, (uint)GalleryKind.Variant1, true, true);
+				usedFlags = GalleryUtils.SerializeEnum(store, "ShowLines", usedFlags, (uint)GalleryKind.ShowLines, true, true);
 				usedFlags = GalleryUtils.SerializeEnum(store, "FillArea", usedFlags, (uint)GalleryKind.FillArea, false, true);
 				usedFlags = GalleryUtils.SerializeEnum(store, "Circular", usedFlags, (uint)GalleryKind.Circular, false, true);
 				usedFlags = GalleryUtils.SerializeEnum(store, "Closed", usedFlags, (uint)GalleryKind.Closed, true, true);
@@ -643,11 +643,11 @@ namespace DravoTec.NetIEClient.Galleries
 		{
 			get
 			{
-				return (this.flags & GalleryKind.Variant1) != 0;
+				return (this.flags & GalleryKind.ShowLines) != 0;
 			}
 			set
 			{
-				Set(GalleryKind.Variant1, value);
+				Set(GalleryKind.ShowLines, value);
 			}
 		}
 

@@ -414,12 +414,12 @@ namespace DravoTec.NetIEClient.Internal
 namespace DravoTec.NetIEClient.Galleries
 {
     /// <summary>
-    /// This enum is not [Flags], yet Variant1 to Variant6 are single bits. Variant7 (0x29) equals
-    /// Variant1 | Variant4 | Variant6. ToString on any other combination returns the number.
+    /// This enum is not [Flags], yet ShowLines to Clockwise are single bits. None2 (0x29) equals
+    /// ShowLines | Closed | Clockwise. ToString on any other combination returns the number.
     /// </summary>
     internal enum GalleryKind
     {
-        Variant1=1,Variant2=2,Variant3=4,Variant4=8,Variant5=0x10,Variant6=0x20,Variant7=0x29
+        ShowLines=1,FillArea=2,Circular=4,Closed=8,Shadows=0x10,Clockwise=0x20,None2=0x29
     }
     /// <summary>
     /// Represents the different exploding modes available.

@@ -8,6 +8,6 @@ namespace DravoTec.NetIEClient.Internal
     /// <summary>
     /// options is passed by ref, so the lookup can change the caller's options.
     /// </summary>
-    string GetValue(Type type, string key, ref LocaleOptions options);
+    string GetLicenseKey(Type type, string key, ref LocaleOptions options);
   }
 }

@@ -38,6 +38,8 @@ namespace DravoTec.NetIEClient.Internal
         // stored with the designed component.
         context.SetSavedLicenseKey(type, CachedLicense.LicenseKey);
       }
+      if (CachedLicense == null)
+        return null;
       // Runs on every call, including cache hits, because the cached license is shared across all
       // requesting types.
       CachedLicense.ValidateCaller(type);
@@ -86,7 +88,7 @@ namespace DravoTec.NetIEClient.Internal
       }
       return null;
     }
-    string IResourceLookup.a(Type A_0, string A_1, ref LocaleOptions A_2)
+    string IResourceLookup.GetLicenseKey(Type A_0, string A_1, ref LocaleOptions A_2)
     {
       string text = LicenseHelper.GetLocalizedString(A_0, "License.txt");
       return LicenseKeyProvider.ReadRegisteredLicenseKey(text, A_1, A_0, ref A_2);

@@ -8,7 +8,7 @@ namespace DravoTec.NetIEClient.Internal
 	using System.Text;
 	using System.IO;
 
-	public sealed class Palette : DravoTec.NetIEClient.IPersistable
+	public sealed class Palette : IPersistable
 	{
 		const short PAL_MAX_ELEM=16;
 		const short PAL_MAX_PAL=49;
@@ -308,7 +308,7 @@ namespace DravoTec.NetIEClient.Internal
 
 		#region IPersistable Members
 
-		void DravoTec.NetIEClient.IPersistable.Serialize(bool writing, IPersistBase persist)
+		void IPersistable.Serialize(bool writing, IPersistBase persist)
 		{
 			persist.Serialize("User",ref pUser,false);
 			if(!pUser)

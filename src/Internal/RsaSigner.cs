@@ -196,6 +196,8 @@ namespace DravoTec.NetIEClient.Internal
 					code = LocaleOptions.Option36;
 				}
 			}
+			else
+				code = LocaleOptions.Option35;
 			hash.Clear();
 			return retVal;
 		}

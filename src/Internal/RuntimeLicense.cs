@@ -612,6 +612,22 @@ namespace DravoTec.NetIEClient.Internal
 		{
 			return this.secondaryCode;
 		}
+
+		/// <summary>
+		/// The key=value;… extra data of the key (caller, callerApp, DSU, DSN, extensions).
+		/// </summary>
+		internal string GetLicenseString()
+		{
+			return this.extraData;
+		}
+
+		/// <summary>
+		/// The licence or expired message shown at the bottom of the chart, or null.
+		/// </summary>
+		internal string GetNagMessage()
+		{
+			return this.message;
+		}
 		#endregion
 
 		#region ILicense support
@@ -674,10 +690,15 @@ namespace DravoTec.NetIEClient.Internal
 		/// serial read left to right and a digit of the hash read from position 5 down to 0. For
 		/// serial 42 the seed is 42*5967 = 250614, which is then multiplied by each owner byte up
 		/// to the first zero byte. The uint wraps on overflow. If the hash string is longer than 6
-		/// characters, only its first six are used. A null ownerText makes GetBytes throw.
+		/// characters, only its first six are used. A blank licence has no owner text and no serial.
 		/// </summary>
 		internal string BuildSerial()
 		{
+			if(this.ownerText == null)
+			{
+				return string.Empty;
+			}
+
 			string ad = null;
 			string af = null;
 			int ag = 0;

@@ -1,0 +1,47 @@
+// The example host: a Form with a Chart docked in it, filled from the command line.
+//   ChartHost.exe                 the chart's own sample data (RandomData)
+//   ChartHost.exe data.csv|.txt   a text data file, read by DataProviders.TextProvider
+//   ChartHost.exe chart.xml|.bin  a saved chart, through Chart.Import
+//   ChartHost.exe http://...      data downloaded by the chart itself, through Chart.DataPath
+using System;
+using System.IO;
+using System.Windows.Forms;
+using DravoTec.NetIEClient;
+using DravoTec.NetIEClient.DataProviders;
+
+static class ChartHost
+{
+	[STAThread]
+	static void Main(string[] args)
+	{
+		Application.EnableVisualStyles();
+		Form form = new Form { Text = "ChartHost", Width = 800, Height = 600, StartPosition = FormStartPosition.Manual };
+		Chart chart = new Chart { Dock = DockStyle.Fill };
+		chart.ToolBar.Visible = true;
+		chart.LegendBox.Visible = true;
+		chart.DataGrid.Visible = true;
+		form.Controls.Add(chart);
+		if (args.Length > 0)
+		{
+			string source = args[0];
+			try
+			{
+				string ext = Path.GetExtension(source).ToLowerInvariant();
+				if (source.Contains("://"))
+					chart.DataPath = source;
+				else if (ext == ".xml")
+					chart.Import(FileFormat.Xml, source);
+				else if (ext == ".bin")
+					chart.Import(FileFormat.Binary, source);
+				else
+					chart.DataSource = new TextProvider(source);
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine(e.Message);
+				MessageBox.Show(e.Message, form.Text);
+			}
+		}
+		Application.Run(form);
+	}
+}
