@@ -140,7 +140,7 @@ namespace DravoTec.NetIEClient
 			if(bReverse) 
 			{
 				// Swaps the ends when reversing so the walk starts from the last point.
-				AdornmentPainter.Order(ref p.m_firstPoint, ref p.m_lastPoint);
+				AdornmentPainter.Swap(ref p.m_firstPoint, ref p.m_lastPoint);
 			}
 			// Direction of the walk: +1 forward, -1 when reversed.
 			p.m_pointSign = bReverse ? -1 : 1;
@@ -558,7 +558,7 @@ namespace DravoTec.NetIEClient
 				// The angle is normalised before storing, and setting it turns off automatic
 				// rotation.
 				GeometryMath.NormalizeAngle(ref labelAngle);
-				styles &= ~AxisStyles.AutoRotate;
+				styles &= ~AxisStyles.RotateText;
 				Repaint(repaintFlags | RepaintFlags.Changed | RepaintFlags.Display);
 			}
 		}
@@ -614,7 +614,7 @@ namespace DravoTec.NetIEClient
 			{
 				SetStyle(AxisStyles.Show2Levels, value);
 				// Staggering turns off automatic label rotation, as an explicit angle does.
-				styles &= ~AxisStyles.AutoRotate;
+				styles &= ~AxisStyles.RotateText;
 				Repaint(repaintFlags | RepaintFlags.Scaling | RepaintFlags.Changed | RepaintFlags.Display);
 			}
 		}

@@ -26,7 +26,7 @@ namespace DravoTec.NetIEClient
 				return;
 			if (!IsAutoStep)
 				return;
-			if (!IsValidLimit(dataMin))
+			if (!IsLimitSet(dataMin))
 				return;
 			if (logBase != 0.0)
 			{
@@ -44,7 +44,7 @@ namespace DravoTec.NetIEClient
 			double range;
 			if (axisScale.HasRange() && !isDirty)
 			{
-				if (!IsValidLimit(maxValue) || !IsValidLimit(minValue))
+				if (!IsLimitSet(maxValue) || !IsLimitSet(minValue))
 					return;
 				range = maxValue - minValue;
 			}
@@ -196,8 +196,8 @@ namespace DravoTec.NetIEClient
 
 		private void ResetBounds()
 		{
-			AdornmentPainter.ResetRange(ref minValue, ref maxValue);
-			AdornmentPainter.ResetRange(ref dataMin, ref baseValue);
+			AdornmentPainter.Swap(ref minValue, ref maxValue);
+			AdornmentPainter.Swap(ref dataMin, ref baseValue);
 		}
 
 		internal bool IncludeValue(double value)
@@ -409,9 +409,9 @@ namespace DravoTec.NetIEClient
 
 		private Size MeasureLabel(IGraphicsEx graphics, Font font, double value, double alternateValue, ValueFormat format)
 		{
-			if (!IsValidLimit(value))
+			if (!IsLimitSet(value))
 				value = alternateValue;
-			if (!IsValidLimit(value))
+			if (!IsLimitSet(value))
 				return new Size(0, 0);
 			// Labels are measured with the same scaling by interval and offset that is applied
 			// when they are shown.

@@ -297,7 +297,7 @@ namespace DravoTec.NetIEClient
 					baseValue=dataMin+sc.m_pointCount;
 
 					if((styles & AxisStyles.Inverted)!=0)
-						AdornmentPainter.a(ref dataMin,ref baseValue);
+						AdornmentPainter.Swap(ref dataMin,ref baseValue);
 				}
 				else
 				{
@@ -488,7 +488,7 @@ namespace DravoTec.NetIEClient
 
 				if(title!=null)
 				{
-					Rectangle rectTitle=ComputeTitleBounds(rtd,bounds,ref bai);
+					Rectangle rectTitle=GetTitleRect(rtd,bounds,ref bai);
 					if(rectTitle.Contains(rtd.m_xDetect,rtd.m_yDetect))
 						return AxisPaint.After;
 				}

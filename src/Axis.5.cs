@@ -5,7 +5,6 @@ namespace DravoTec.NetIEClient {
     using System.Drawing.Design;
 
     using DravoTec.NetIEClient.Internal;
-    using DravoTec.NetIEClient.Internal.Adornments;
     using DravoTec.NetIEClient.Internal.Highlight;
 
 
@@ -193,14 +192,14 @@ namespace DravoTec.NetIEClient {
                     return axisPaintInfo.axisPaintRet;
                 }
 
-                PaintScrollBar(rects, ref axisPaintInfo);
+                PaintMapAreas(udt, rects, ref axisPaintInfo);
 
                 // This axis's own repaint sides are merged in, so axes painted later on the same
                 // side are not marked as first in their group.
                 repaintFlags |= this.repaintFlags;
 
                 if ((whatToRepaint & AxisPaint.Title) != 0) {
-                    PaintTitleArea(udt, this.bounds, ref axisPaintInfo, highlightState);
+                    PaintTitle(udt, this.bounds, ref axisPaintInfo, highlightState);
                 }
 
                 gx.CurrentObject = null;
@@ -209,6 +208,76 @@ namespace DravoTec.NetIEClient {
             }
 
             return AxisPaint.None;
+        }
+
+        /// <summary>
+        /// Draws the line of an axis that shares its side with another axis, along the plot area
+        /// (rects[4]); the first axis of a side has its line drawn by the pane frame.
+        /// </summary>
+        private void DrawAxisLine(SeriesPaintMark udt, Rectangle[] rects, ref AxisPaintInfo info) {
+            if (udt.m_bDetecting || axisLine == null)
+                return;
+            Rectangle plot = rects[4];
+            Pen pen = udt.CreatePen(axisLine, ElementColor.Axis);
+            if (info.bHorz)
+                udt.m_engine3D.DrawLine(udt.m_gx, pen, plot.Left, info.xyAxis, info.zAxis, plot.Right, info.xyAxis, info.zAxis);
+            else
+                udt.m_engine3D.DrawLine(udt.m_gx, pen, info.xyAxis, plot.Top, info.zAxis, info.xyAxis, plot.Bottom, info.zAxis);
+            pen.Dispose();
+        }
+
+        /// <summary>
+        /// Returns the highlight state of the whole axis and dims the text and interlaced colors
+        /// to match. Without an active highlight the state is Normal and the colors are kept.
+        /// </summary>
+        private HighlightState GetHighlightState(SeriesPaintMark udt, ref Color textColor, ref Color interlacedColor) {
+            if (!udt.IsHighlightActive())
+                return HighlightState.Normal;
+            HighlightState state = udt.m_highlightManager.GetState(HighlightType.Axis, new AxisValue(this));
+            textColor = udt.GetHighlightColor(textColor, state);
+            interlacedColor = udt.GetHighlightColor(interlacedColor, state);
+            return state;
+        }
+
+        /// <summary>
+        /// Sets the label alignment in info and returns the label angle (tenths of a degree).
+        /// Horizontal labels are centred under (or over) their tick, or start there with
+        /// LeftAligned; rotated ones end at the tick. Vertical labels face the axis line.
+        /// </summary>
+        private int ResolveLabelLayout(SeriesPaintMark udt, Rectangle[] rects, ref AxisPaintInfo info, out DrawTextStyles style) {
+            style = DrawTextStyles.None;
+            if (info.bHorz && labelAngle == 0) {
+                info.alignment = (styles & AxisStyles.LeftAligned) != 0 ? StringAlignment.Near : StringAlignment.Center;
+                info.lineAlignment = info.bAxis2 ? StringAlignment.Far : StringAlignment.Near;
+            } else {
+                info.alignment = info.bAxis2 ? StringAlignment.Near : StringAlignment.Far;
+                info.lineAlignment = StringAlignment.Center;
+            }
+            return labelAngle;
+        }
+
+        /// <summary>
+        /// Draws the label of the highlighted axis value (HighlightValues style) over the regular
+        /// labels, at the axis row or column given by x and y.
+        /// </summary>
+        private void PaintValueLabel(SeriesPaintMark udt, ref AxisPaintInfo info, ref SectionAttributes sa, int x, int y) {
+            if (udt.m_bDetecting || (styles & AxisStyles.HighlightValues) == 0 || !udt.IsHighlightActive())
+                return;
+            if (udt.m_highlightManager.GetState(HighlightType.AxisValue, new AxisValue(this, hitContext)) != HighlightState.Highlighted)
+                return;
+            int pixel = ValueToPixel(udt.m_scaleInfo, hitContext);
+            string text = udt.GetAxisLabelFromEvent(this, axisScale.FormatValue(hitContext * labelInterval / axisOffset, GetActiveValueFormat()));
+            if (string.IsNullOrEmpty(text))
+                return;
+            Rectangle rect = info.rcLabel;
+            if (info.bHorz)
+                rect.Offset(pixel, y + info.yGap);
+            else
+                rect.Offset(x - info.xGap, pixel);
+            Brush brush = new SolidBrush(((IAmbientDisplay)Ambient).GetElementColor(ElementColor.Background));
+            udt.m_gx.FillRectangle(brush, rect);
+            brush.Dispose();
+            sa.udt.DrawString(udt.m_gx, sa.font, text, ref rect);
         }
     }
 }

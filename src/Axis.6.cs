@@ -15,7 +15,7 @@ namespace DravoTec.NetIEClient
       bool show3D = paintMark.IsFlag(AttributesFlags.Show3D);
       SmoothFlags smoothFlags = graphicsEx.Smooth;
       bool lowEdge;
-      if (paintMark.m_axesStyle == AxesStyle.Normal)
+      if (paintMark.m_axesStyle == AxesStyle.None)
         lowEdge = true;
       else if (show3D)
         lowEdge = paintMark.m_axesStyle == AxesStyle.Math;
@@ -242,13 +242,13 @@ namespace DravoTec.NetIEClient
             // Ticks lying on the rectangle edge are skipped unless that edge is flagged for
             // drawing, so lines do not overpaint the frame.
             if ((hasTicks || attributes.showGrid) && (highEdge || x < rectangles[info.nRectangleIndex].Right - 1) && (lowEdge || x > rectangles[info.nRectangleIndex].Left + 1))
-              this.PaintTickGridBack(paintMark, ref info, x, ref attributes, tickSize);
+              PaintTickX(paintMark, ref info, x, ref attributes, tickSize);
           }
           else
           {
             y = pixel;
             if ((hasTicks || attributes.showGrid) && (highEdge || y > rectangles[info.nRectangleIndex].Top + this.endMargin + 1) && (lowEdge || y < rectangles[info.nRectangleIndex].Bottom - this.bottomPadding - 1))
-              this.PaintTickGridFront(paintMark, ref info, y, ref attributes, tickSize);
+              PaintTickY(paintMark, ref info, y, ref attributes, tickSize);
           }
           if (attributes.dashLine)
             graphicsEx.Smooth = smoothFlags;

@@ -97,20 +97,20 @@ namespace DravoTec.NetIEClient
 			if (paint.m_bDetecting)
 				return;
 
-			if ((av != null) && ((axisPaint & AxisPaint.CustomGrid) != 0)) {
-				av.ApplyToItems(paint, this, (axisPaint & AxisPaint.Before) != 0);
+			if ((customGridLines != null) && ((axisPaint & AxisPaint.CustomGrid) != 0)) {
+				customGridLines.ApplyToItems(paint, this, (axisPaint & AxisPaint.Before) != 0);
 				info.axisPaintRet |= AxisPaint.CustomGrid | AxisPaint.After;
 			}
 		}
 
 		private void PaintTitle(SeriesPaintMark paint, Rectangle rc, ref AxisPaintInfo info, HighlightState highlight)
 		{
-			if (ar == null)
+			if (title == null)
 				return;
 
 			Rectangle rcTitle = GetTitleRect(paint, rc, ref info);
 			if (!paint.m_bDetecting) {
-				ar.DrawTitle(paint, null, ref rcTitle, false, highlight);
+				title.DrawTitle(paint, null, ref rcTitle, false, highlight);
 				return;
 			}
 
@@ -118,7 +118,7 @@ namespace DravoTec.NetIEClient
 			// A title hit reports After, but not when the DetectArea style is set.
 			if (paint.DetectCheck()) {
 				info.axisPaintRet |= AxisPaint.After;
-				if ((oa & AxisStyles.DetectArea) != 0)
+				if ((styles & AxisStyles.DetectArea) != 0)
 					info.axisPaintRet &= ~AxisPaint.After;
 			}
 		}
@@ -176,23 +176,23 @@ namespace DravoTec.NetIEClient
 
 		private void UpdateTitleDock(ScaleInfoBase scale)
 		{
-			if (ar == null)
+			if (title == null)
 				return;
 
-			ar.Flags &= ~RenderFlags.Option4;
+			title.Flags &= ~RenderFlags.Option4;
 			if (IsFarSide(scale))
-				ar.Dock = IsHorizontal(scale) ? DockArea.Top : DockArea.Left;
+				title.Dock = IsHorizontal(scale) ? DockArea.Top : DockArea.Left;
 			else
-				ar.Dock = IsHorizontal(scale) ? DockArea.Bottom : DockArea.Left;
-			ar.Flags |= RenderFlags.Option4;
+				title.Dock = IsHorizontal(scale) ? DockArea.Bottom : DockArea.Left;
+			title.Flags |= RenderFlags.Option4;
 		}
 
 		internal void PaintSections(SeriesPaintMark paint)
 		{
-			if ((au == null) || paint.m_bDetecting)
+			if ((sections == null) || paint.m_bDetecting)
 				return;
 
-			foreach (AxisSection section in au) {
+			foreach (AxisSection section in sections) {
 				HighlightState state, secondaryState;
 				section.GetHighlightStates(paint, out state, out secondaryState);
 				section.PaintSection(paint, this, state);
@@ -208,17 +208,17 @@ namespace DravoTec.NetIEClient
 			IGraphicsEx gx = paint.m_gx;
 			// A transparent fill made while CurrentObject is set registers the axis area without
 			// changing visible pixels.
-			if ((au == null) || (au.Count == 0)) {
+			if ((sections == null) || (sections.Count == 0)) {
 				gx.CurrentObject = this;
 				if (paint.IsFlag(AttributesFlags.Show3D)) {
 					Point3D[] corners = new Point3D[4];
-					corners[0] = new Point3D(ay.X, ay.Y, info.zAxis);
-					corners[1] = new Point3D(ay.Right, ay.Y, info.zAxis);
-					corners[2] = new Point3D(ay.Right, ay.Bottom, info.zAxis);
-					corners[3] = new Point3D(ay.X, ay.Bottom, info.zAxis);
+					corners[0] = new Point3D(bounds.X, bounds.Y, info.zAxis);
+					corners[1] = new Point3D(bounds.Right, bounds.Y, info.zAxis);
+					corners[2] = new Point3D(bounds.Right, bounds.Bottom, info.zAxis);
+					corners[3] = new Point3D(bounds.X, bounds.Bottom, info.zAxis);
 					paint.m_engine3D.Polygon3D(paint.m_gx, corners, 4, Brushes.Transparent, null);
 				} else
-					gx.FillRectangle(Brushes.Transparent, ay);
+					gx.FillRectangle(Brushes.Transparent, bounds);
 				gx.CurrentObject = null;
 			}
 
@@ -231,11 +231,11 @@ namespace DravoTec.NetIEClient
 
 		internal IUIObject HitTest(SeriesPaintMark paint, int x, int y, Rectangle[] rects, ref RepaintFlags flags, bool customGridOnly)
 		{
-			az = false;
+			isHitTarget = false;
 			if (customGridOnly) {
-				if (av == null)
+				if (customGridLines == null)
 					return null;
-				return av.HitTest(paint, this, false);
+				return customGridLines.HitTest(paint, this, false);
 			}
 
 			AxisSection section;
@@ -250,18 +250,18 @@ namespace DravoTec.NetIEClient
 				if (IsScrollEnabledFor(paint.m_scaleInfo.m_bUseXData))
 					value -= 0.5;
 
-				double step = (om != 0) ? om : ol;
+				double step = (minorStep != 0) ? minorStep : this.step;
 				// Snaps the value to the nearest step multiple below it, counted from the minimum,
 				// but only when the snapped value maps to the same pixel. Example: minimum 0, step
 				// 10, value 23.7 gives 20, which is kept only if 20 lands on the clicked pixel.
 				// The int cast truncates toward zero, so below the minimum it rounds upward.
-				double snapped = (int)((value - od) / step);
+				double snapped = (int)((value - dataMin) / step);
 				snapped *= step;
-				snapped += od;
+				snapped += dataMin;
 				if (ValueToPixel(snapped) == pixel)
 					value = snapped;
 
-				a0 = value;
+				hitContext = value;
 				if (section == null)
 					return this;
 				return section;
@@ -270,12 +270,12 @@ namespace DravoTec.NetIEClient
 			// The title sets After during detection, so a title hit returns the title object
 			// rather than the axis.
 			if ((result & AxisPaint.After) != 0)
-				return ar;
+				return title;
 
-			// Before with no detection marks az, so the caller can tell this hit apart from a hit
+			// Before with no detection marks isHitTarget, so the caller can tell this hit apart from a hit
 			// on a value.
 			if ((result & AxisPaint.Before) != 0) {
-				az = true;
+				isHitTarget = true;
 				return this;
 			}
 
@@ -284,17 +284,17 @@ namespace DravoTec.NetIEClient
 
 		internal double ValidatedMin
 		{
-			get { return od; }
+			get { return dataMin; }
 		}
 
 		internal double ValidatedMax
 		{
-			get { return oe; }
+			get { return baseValue; }
 		}
 
 		internal double LastHitValue
 		{
-			get { return a0; }
+			get { return hitContext; }
 		}
 
 		internal void SaveLabels(ref ILabelCollection labels, ref ILabelCollection keyLabels)
@@ -305,34 +305,34 @@ namespace DravoTec.NetIEClient
 			ILabelCollection newKeyLabels = keyLabels;
 			labels = Labels;
 			keyLabels = KeyLabels;
-			at = newLabels;
-			@as = newKeyLabels;
+			labelCollection = newLabels;
+			keyLabelCollection = newKeyLabels;
 		}
 
 		internal void DisposeSections()
 		{
-			if (au != null) {
-				((IDisposable)au).Dispose();
+			if (sections != null) {
+				((IDisposable)sections).Dispose();
 				// Clearing the reference makes a second call do nothing.
-				au = null;
+				sections = null;
 			}
 		}
 
 		internal bool YAxis
 		{
-			get { return nq; }
+			get { return isVertical; }
 		}
 
 		internal void ClearLabels()
 		{
-			if (at != null) {
-				at.Clear();
-				at = null;
+			if (labelCollection != null) {
+				labelCollection.Clear();
+				labelCollection = null;
 			}
 
-			if (@as != null) {
-				@as.Clear();
-				@as = null;
+			if (keyLabelCollection != null) {
+				keyLabelCollection.Clear();
+				keyLabelCollection = null;
 			}
 
 			RepaintFlags flags = RepaintFlags.Labels;
@@ -361,19 +361,19 @@ namespace DravoTec.NetIEClient
 		{
 			get 
 			{
-				return ob;
+				return minValue;
 			}
 			set
 			{
 				// MaxValue and MinValue both mean unset, and both are stored as MaxValue with
 				// AutoScale turned back on.
 				if (IsLimitSet(value)) {
-					ob = value;
-					oa &= ~AxisStyles.AutoScale;
+					minValue = value;
+					styles &= ~AxisStyles.AutoScale;
 				}  // if
 				else {
-					ob = double.MaxValue;
-					oa |= AxisStyles.AutoScale;
+					minValue = double.MaxValue;
+					styles |= AxisStyles.AutoScale;
 				}
 
 				if ((Ambient != null) && Ambient.DesignMode)

@@ -27,7 +27,7 @@ namespace DravoTec.NetIEClient
 				// The field is written before validation so an invalid value is still stored
 				// briefly; it is then replaced by the -Double.MaxValue marker, which switches the
 				// axis back to automatic scaling.
-				if(IsValidLimit(value))
+				if(IsLimitSet(value))
 				{
 					maxValue = value;
 					styles &= ~AxisStyles.AutoScale;
@@ -92,7 +92,7 @@ namespace DravoTec.NetIEClient
 					title = new Title();
 					if(Ambient!=null)
 					{
-						DockTitle(Ambient.ScaleInfo);
+						UpdateTitleDock(Ambient.ScaleInfo);
 						AmbientUtils.SetAmbient(title,Ambient);
 						title.Owner = this;
 						Repaint(RepaintFlags.RepaintTitle|repaintFlags);
@@ -377,7 +377,7 @@ namespace DravoTec.NetIEClient
 			{
 				axis.PaintAxis(scaleInfo,gr,ref rectTemp,repaint);
 			}
-			AdornmentPainter.IntersectRect(out rect,ref rectTemp);
+			AdornmentPainter.CopyRectangle(out rect,ref rectTemp);
 		}
 
 		internal Internal.AxisPaint ComputeAxisPaint(SeriesPaintMark paintMark, Rectangle[] clientRects, Internal.AxisPaint paint)

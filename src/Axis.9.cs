@@ -190,7 +190,7 @@ namespace DravoTec.NetIEClient
                 }
             }
 
-            DateTime date = DateConverter.a(value);
+            DateTime date = DateConverter.ToDateTime(value);
             if (this.monthly)
             {
                 if (this.quarterly)
@@ -228,10 +228,10 @@ namespace DravoTec.NetIEClient
             {
                 // With no calendar unit the first tick is the next whole multiple of the step,
                 // e.g. value 10.2 with step 0.5 gives 10.5.
-                date = DateConverter.a(Math.Ceiling(value / StepSize) * StepSize);
+                date = DateConverter.ToDateTime(Math.Ceiling(value / StepSize) * StepSize);
             }
 
-            double result = DateConverter.a(date);
+            double result = DateConverter.ToOADate(date);
             return FindNextValue(true, result - value, ref result);
         }
 
@@ -253,7 +253,7 @@ namespace DravoTec.NetIEClient
 
         protected override double ApplyStep(double value)
         {
-            DateTime date = DateConverter.a(value);
+            DateTime date = DateConverter.ToDateTime(value);
             if (this.monthly)
             {
                 // The month count comes from the 30-day convention used in ComputeStep, e.g. a
@@ -295,7 +295,7 @@ namespace DravoTec.NetIEClient
                 // a weekly run on Sundays.
                 return value + StepSize;
             }
-            return DateConverter.a(date);
+            return DateConverter.ToOADate(date);
         }
 
         public string FormatValue(double value, ValueFormat valueFormat)
@@ -303,7 +303,7 @@ namespace DravoTec.NetIEClient
             if (this.format == null)
                 return valueFormat.FormatNumber(value);
 
-            DateTime date = DateConverter.a(value);
+            DateTime date = DateConverter.ToDateTime(value);
             int year = date.Year;
             CultureInfo culture = valueFormat.Culture;
             string text;

@@ -251,7 +251,7 @@ namespace DravoTec.NetIEClient
             DateTime date = new DateTime(1970, 12, 21);
             DateTime widestDay = date;
             bool measureDays = false;
-            System.Drawing.Size maxSize = this.MeasureLabel(graphics, font, AdornmentPainter.a(date), 0.0, format);
+            System.Drawing.Size maxSize = this.MeasureLabel(graphics, font, DateConverter.ToOADate(date), 0.0, format);
             // A fixed culture keeps the test on the pattern independent of the user's locale.
             CultureInfo culture = new CultureInfo("en-US");
             string pattern = format.FormatDateTime(date, culture);
@@ -265,7 +265,7 @@ namespace DravoTec.NetIEClient
                 for (int i = 0; i < 6; i++)
                 {
                     date = date.AddDays(1.0);
-                    size = this.MeasureLabel(graphics, font, AdornmentPainter.a(date), 0.0, format);
+                    size = this.MeasureLabel(graphics, font, DateConverter.ToOADate(date), 0.0, format);
                     if (size.Width > maxSize.Width)
                     {
                         widestDay = date;
@@ -286,7 +286,7 @@ namespace DravoTec.NetIEClient
                 // Keeps the day of the widest weekday sample so only the month changes. That
                 // sample falls on day 21 to 27, which exists in every month.
                 date = new DateTime(widestDay.Year, month, widestDay.Day);
-                size = this.MeasureLabel(graphics, font, AdornmentPainter.a(date), 0.0, format);
+                size = this.MeasureLabel(graphics, font, DateConverter.ToOADate(date), 0.0, format);
                 if (size.Width > maxSize.Width)
                 {
                     widestMonth = date;
@@ -306,7 +306,7 @@ namespace DravoTec.NetIEClient
             {
                 date = date.AddDays(1.0);
             }
-            size = this.MeasureLabel(graphics, font, AdornmentPainter.a(date), 0.0, format);
+            size = this.MeasureLabel(graphics, font, DateConverter.ToOADate(date), 0.0, format);
             return new System.Drawing.Size(Math.Max(size.Width, maxSize.Width), Math.Max(size.Height, maxSize.Height));
         }
 
@@ -437,7 +437,7 @@ namespace DravoTec.NetIEClient
                     return;
 
                 case CommandId.Font:
-                    this.Font = AdornmentPainter.a(this.Font, ref handled);
+                    this.Font = AdornmentPainter.HandleFontDialog(this.Font, ref handled);
                     return;
 
                 case CommandId.AxisInterlaced:
@@ -491,7 +491,7 @@ namespace DravoTec.NetIEClient
         {
             switch (kind)
             {
-                case UIString.Description:
+                case UIString.Text:
                     {
                         // Over a labelled position, the nearest label is returned. Example:
                         // dataMin 0, interval 1, hit at 2.6 gives index 3.
@@ -508,7 +508,7 @@ namespace DravoTec.NetIEClient
                         IAmbient ambient = base.Ambient;
                         return ambient.GetStringFromTable(this.isVertical ? "YAxis" : "XAxis");
                     }
-                case UIString.Source:
+                case UIString.Identity:
                     {
                         AxisY axisY = this as AxisY;
                         if (axisY == null)
@@ -593,7 +593,7 @@ namespace DravoTec.NetIEClient
                     // instead of everything.
                     if ((this.styles & AxisStyles.HighlightValues) != 0)
                     {
-                        condition = HighlightCondition.Value;
+                        condition = HighlightCondition.GreaterThan;
                     }
                     args.Resolver = new AxisValueResolver(chart, this, position, condition, true);
                 }

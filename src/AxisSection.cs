@@ -212,12 +212,12 @@ namespace DravoTec.NetIEClient
 
 		string IUIObject.GetString(UIString index) {
 			switch(index) {
-				case UIString.ItemName:
+				case UIString.Text:
 					return this.ToString();
 				// The public name is the letter S, the section index and the fallback's public
 				// name, for example "S,2," followed by the axis name.
-				case UIString.ItemNamePublic: {
-					string regexBase = m_FallBackUIObject.GetString(UIString.ItemNamePublic);
+				case UIString.Identity: {
+					string regexBase = m_FallBackUIObject.GetString(UIString.Identity);
 					return string.Format(System.Globalization.CultureInfo.InvariantCulture,"{0},{1},{2}",'S',this.m_nIndex,regexBase);
 				}
 			}

@@ -182,7 +182,7 @@ namespace DravoTec.NetIEClient
 		{
 			switch(what_to_get)
 			{
-				case UIValue.ForeColor:
+				case UIValue.TextColor:
 				{
 					return TextColor;
 				}

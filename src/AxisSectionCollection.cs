@@ -268,7 +268,7 @@ namespace DravoTec.NetIEClient
             paintBase.m_lastSeries = this.Count - 1;
             if (reversedOrder)
             {
-                AdornmentPainter.SwapValues(ref paintBase.m_firstSeries, ref paintBase.m_lastSeries);
+                AdornmentPainter.Swap(ref paintBase.m_firstSeries, ref paintBase.m_lastSeries);
             }
             paintBase.m_seriesSign = reversedOrder ? -1 : 1;
             // The cursor starts one step before the first item, so the first NextItem call lands

@@ -97,7 +97,7 @@ namespace DravoTec.NetIEClient
         this.baseY = this.control.Height / 2;
       }
 
-      this.fillColor = AdornmentPainter.a(170, this.ambient.GetDefaultSeriesColor(colorIndex));
+      this.fillColor = AdornmentPainter.ApplyAlpha(170, this.ambient.GetDefaultSeriesColor(colorIndex));
       this.textColor = ((IAmbientDisplay)this.ambient).GetElementColor(TextElementColor);
       this.bounds = new Rectangle(0, 0, 100, 100);
       this.fontSize = nameIndex == 0 ? 10 : 14;

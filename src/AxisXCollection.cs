@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using DravoTec.NetIEClient.Internal;
-using DravoTec.NetIEClient.Render;
 
 namespace DravoTec.NetIEClient {
 	#region AxxisXCollection

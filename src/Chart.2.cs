@@ -30,10 +30,10 @@ namespace DravoTec.NetIEClient
     #region Frame retargeting
     internal void UpdateFont(System.Drawing.Font font_)
     {
-      // The font held before this call is passed to AdornmentPainter.a only when it differs from
+      // The font held before this call is passed to AdornmentPainter.DisposeFont only when it differs from
       // the new one; the flag test passes whether the held font was set through this method.
       if( customFont != font_ )
-        AdornmentPainter.a(ref customFont, (internalFlags & ImageFlags.Option9) == 0);
+        AdornmentPainter.DisposeFont(ref customFont, (internalFlags & ImageFlags.Option9) == 0);
       
       // Option9 records that a custom font is set, so it is cleared with a null font and set
       // otherwise.
@@ -192,7 +192,7 @@ namespace DravoTec.NetIEClient
       // owns it.
       if( gx == null )
       {
-        gx = AdornmentPainter.b( this );
+        gx = AdornmentPainter.CreateGraphics( this );
         bDispose = true;
       }
 
@@ -473,7 +473,7 @@ namespace DravoTec.NetIEClient
     void IAdornmentHost.PaintBackground(ref PaintInfo pi, ref System.Drawing.Rectangle r, DockBorder db)
     {
       if( frame != null )
-        AdornmentPainter.a( ref pi, ref r, frame.Background, BackColor );
+        AdornmentPainter.PaintAdornment( ref pi, ref r, frame.Background, BackColor );
     }
     #endregion
 

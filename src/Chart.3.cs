@@ -134,7 +134,7 @@ namespace DravoTec.NetIEClient
             // keeps them.
             if (!saving && (persist.Flags & PersFlags.Merge) == 0)
             {
-                AdornmentPainter.ResetObject(globalAttributes);
+                AdornmentPainter.DisposeObject(globalAttributes);
                 globalAttributes.InitializeAttributes(this);
             }
             globalAttributes = (GlobalAttributes)persist.Serialize("AllSeries", globalAttributes, "GlobalAttributes");

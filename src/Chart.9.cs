@@ -159,7 +159,7 @@ namespace DravoTec.NetIEClient
 				a.color = ((IAmbient)this).GetDefaultSeriesColor (pattern);
 				// The alternate colour always comes from the main colour, so it changes whenever
 				// the main colour changes.
-				a.alternateColor = AdornmentPainter.GetEffectColor (BorderEffect.Opposite, a.color);
+				a.alternateColor = AdornmentPainter.GetBorderEffectColor (BorderEffect.Opposite, a.color);
 
 #region store point and series attributes anyway
 				// The result is stored for the series and the point before the callback runs, so

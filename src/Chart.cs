@@ -20,7 +20,8 @@ namespace DravoTec.NetIEClient
 	[
 	ComSourceInterfaces(typeof(ChartEvents)),
 	ClassInterface(ClassInterfaceType.AutoDispatch),
-	ToolboxItem(false)
+	ToolboxItem(false),
+	LicenseProvider(typeof(LicenseKeyProvider))
 	]
 	public partial class Chart :
 		Control,
@@ -208,8 +209,11 @@ namespace DravoTec.NetIEClient
 			SuspendLayout();
 
 			// The license object is created before initializeComponent, which builds the axes,
-			// frames and data that may consult it.
-			License2 = new RuntimeLicense(typeof(Chart));
+			// frames and data that may consult it. A licence found by the provider (such as a key
+			// given to SetLicenseString) is shared, so it is copied; without one it stays blank.
+			System.ComponentModel.License license;
+			LicenseManager.IsValid(typeof(Chart), this, out license);
+			License2 = license != null ? ((RuntimeLicense)license).CloneLicense() : new RuntimeLicense(typeof(Chart));
 			initializeComponent();
 			ResumeLayout();
 
@@ -830,7 +834,7 @@ RestoreState(	bool	skip,
 			get
 			{
 				if (customFont == null)
-					customFont = AdornmentPainter.c();
+					customFont = AdornmentPainter.CreateDefaultFont();
 				return customFont;
 			}
 			set
@@ -882,7 +886,7 @@ RestoreState(	bool	skip,
 
 		internal static object GetResourceObject(string name, bool throwOnError)
 		{
-			return AdornmentPainter.a(sharedResourceSet, name, throwOnError);
+			return AdornmentPainter.LoadResource(sharedResourceSet, name, throwOnError);
 		}
 
 		#endregion Static members
@@ -937,7 +941,7 @@ RestoreState(	bool	skip,
 			}
 
 			// The font is disposed only when Option9 is not set.
-			AdornmentPainter.a(ref customFont,
+			AdornmentPainter.DisposeFont(ref customFont,
 				(internalFlags & ImageFlags.Option9) == 0);
 
 			if (globalAttributes != null)
@@ -960,12 +964,12 @@ RestoreState(	bool	skip,
 
 			((IDisposable)xAxes).Dispose();
 			((IDisposable)panes).Dispose();
-			AdornmentPainter.a(primaryToolBar);
-			AdornmentPainter.a(secondaryToolBar);
-			AdornmentPainter.a(legendBox);
-			AdornmentPainter.a(dataGrid);
-			AdornmentPainter.a(highlightSettings);
-			AdornmentPainter.a(printer);
+			AdornmentPainter.DisposeObject(primaryToolBar);
+			AdornmentPainter.DisposeObject(secondaryToolBar);
+			AdornmentPainter.DisposeObject(legendBox);
+			AdornmentPainter.DisposeObject(dataGrid);
+			AdornmentPainter.DisposeObject(highlightSettings);
+			AdornmentPainter.DisposeObject(printer);
 		}
 
 		#endregion Helper

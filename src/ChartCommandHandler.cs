@@ -652,7 +652,7 @@ namespace DravoTec.NetIEClient {
 
                     break;
                 case CommandId.Font:
-                    this.chart.Font = AdornmentPainter.a(this.chart.Font, ref changed);
+                    this.chart.Font = AdornmentPainter.HandleFontDialog(this.chart.Font, ref changed);
                     break;
             }
         }
@@ -687,7 +687,7 @@ namespace DravoTec.NetIEClient {
             System.Drawing.Rectangle bounds = args.Bounds;
             int subIndex = args.SubIndex;
             System.Drawing.Color paletteColor = this.ambient.GetPaletteColor(subIndex >= 0 ? subIndex : 0);
-            DravoTec.NetIEClient.Internal.IUIObject uiObject = this.chart.DrawWindow.s();
+            DravoTec.NetIEClient.Internal.IUIObject uiObject = this.chart.DrawWindow.ResolveActiveObject();
             if (id != CommandId.ColorCombo) {
                 bounds.Width = bounds.Height;
             }
@@ -736,7 +736,7 @@ namespace DravoTec.NetIEClient {
                 return;
             }
 
-            AdornmentPainter.a(args.Graphics, args.Bounds, ((DravoTec.NetIEClient.Internal.IContainerX)this.chart).PaletteNames[args.SubIndex],
+            AdornmentPainter.DrawPaletteItem(args.Graphics, args.Bounds, ((DravoTec.NetIEClient.Internal.IContainerX)this.chart).PaletteNames[args.SubIndex],
                 (args.State & DravoTec.NetIEClient.Internal.DrawItemCmdState.Selected) != 0L);
         }
 

@@ -230,9 +230,9 @@ string DravoTec.NetIEClient.Internal.ILinkHost.ExpandMacros(string pVal,DravoTec
 {
 	// The UI object supplies the point offset and the series index used to expand the macros in
 	// URL mode.
-	int 							off		= (int)obj.GetValue(UIValue.Index);
+	int 							off		= (int)obj.GetValue(UIValue.Point);
 	int 							index	= (int)obj.GetValue(UIValue.Series);
-	return GetInfoString(pVal,((IHitTestElement)obj).HitType,off,index,DravoTec.NetIEClient.Internal.GetInfoStringFlag.Url);
+	return GetInfoString(pVal,((IHitTestElement)obj).HitType,index,off,DravoTec.NetIEClient.Internal.GetInfoStringFlag.Url);
 }
 
 bool DravoTec.NetIEClient.Internal.ILinkHost.HasUrls

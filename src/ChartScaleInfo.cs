@@ -659,7 +659,7 @@ namespace DravoTec.NetIEClient {
 		public override Rectangle[] GetMarginsArray()
 		{
 			int margin = paint.NagMessageHeight;
-			return AdornmentPainter.GetMarginsArray(ref m_rcControl, ref m_rcChart, margin);
+			return AdornmentPainter.GetMarginsArray(m_rcControl, m_rcChart, margin);
 		}
 
 		public override void GetSeriesRange(int value, out int point1, out int point2)

@@ -307,7 +307,7 @@ namespace DravoTec.NetIEClient
 				return true;
 			}
 
-			if (AdornmentPainter.a(e))
+			if (AdornmentPainter.IsLogoGesture(e))
 			{
 				this.ZoomStart();
 				return false;
@@ -377,7 +377,7 @@ namespace DravoTec.NetIEClient
 			IUIObject mouseObject = this.GetObjectAt(e.X, e.Y);
 					
 			HitTestEventArgs he = new HitTestEventArgs(e, this, mouseObject);
-			int clicks = AdornmentPainter.b(e);
+			int clicks = AdornmentPainter.GetClickCount(e);
 			this.chart.OnMouseDown(he);
 			if (he.Handled)
 				return;
@@ -611,7 +611,7 @@ namespace DravoTec.NetIEClient
 			{
 				case UIValue.BackColor:
 					return this.chart.BackColor;
-				case UIValue.ForeColor:
+				case UIValue.TextColor:
 					return Color.Black;          
 			}
 
@@ -682,7 +682,7 @@ namespace DravoTec.NetIEClient
 			// In a horizontal chart the pixel coordinates are passed through AdornmentPainter
 			// before the X and Y axes convert them to values.
 			if (this.scaleInfo.m_bHorizontal)
-				AdornmentPainter.a(ref x, ref y);
+				AdornmentPainter.Swap(ref x, ref y);
 
 			string text = string.Format(this.chart.Culture, "{0}, {1}",
 				this.chart.AxisX.GetActiveValueFormat().FormatNumber(this.chart.AxisX.PixelToValue(x)),
@@ -834,14 +834,14 @@ namespace DravoTec.NetIEClient
 					chartRect.Width += axisSize;
 					chartRect.Height -= scrollAmount;
 					chartRect.Y = chartRect.Bottom - wideArea + 1;
-					AdornmentPainter.a(this, 0, -value, chartRect, EditFlags.Option2 | EditFlags.Option3);
+					AdornmentPainter.ScrollRectangle(this, 0, -value, chartRect, EditFlags.Option2 | EditFlags.Option3);
 				}
 				else
 				{
 					chartRect.Height += axisSize;
 					chartRect.X += scrollAmount + 1;
 					chartRect.Width = wideArea - 1;
-					AdornmentPainter.a(this, value, 0, chartRect, EditFlags.Option2 | EditFlags.Option3);
+					AdornmentPainter.ScrollRectangle(this, value, 0, chartRect, EditFlags.Option2 | EditFlags.Option3);
 
 					Rectangle rect = chartRect;
 
@@ -910,11 +910,11 @@ namespace DravoTec.NetIEClient
 		{
             switch (cursor)
             {
-                case UITrackDirection.H:
+                case UITrackDirection.Horizontal:
                     Cursor = Cursors.SizeWE;
                     break;
 
-                case UITrackDirection.V:
+                case UITrackDirection.Vertical:
                     Cursor = Cursors.SizeNS;
                     break;
 

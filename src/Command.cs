@@ -153,7 +153,18 @@ namespace DravoTec.NetIEClient
 
 			// State flags are only added when the collection reports a change for this id.
 			if (commands.CheckCommandChanged(id)) 
-				state |= addedState | CommandStates.Removed;
+				state |= addedState | CommandStates.Dirty;
+		}
+
+		internal CommandStates State
+		{
+			get { return state; }
+			set { state = value; }
+		}
+
+		internal int Position
+		{
+			get { return position; }
 		}
 
 		#region ICommand

@@ -389,21 +389,21 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 					{
 						int index = GetCommandIndexFromID(id);
 						ICommand command = commands[index];
-						if ((command.State & CommandStates.Pressed) != 0)
+						if ((command.State & CommandStates.Checked) != 0)
 						{
 							untouch = index;
 							message = id;
-							command.State &= ~CommandStates.Pressed;
+							command.State &= ~CommandStates.Checked;
 							break;
 						}
 					}
-					newRoot.State |= CommandStates.Pressed;
+					newRoot.State |= CommandStates.Checked;
 					rep = cmdID;
 					result = cmdParent.ID;
 				}
-				else if ((newRoot.State & CommandStates.Pressed) != 0 && !group)
+				else if ((newRoot.State & CommandStates.Checked) != 0 && !group)
 				{
-					newRoot.State &= ~CommandStates.Pressed;
+					newRoot.State &= ~CommandStates.Checked;
 				}
 				else
 				{
@@ -415,9 +415,9 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 						for (int index = position; index >= 0; index--)
 						{
 							Command command = GetCommandAt(index);
-							if ((command.State & CommandStates.Pressed) != 0)
+							if ((command.State & CommandStates.Checked) != 0)
 							{
-								command.State &= ~CommandStates.Pressed;
+								command.State &= ~CommandStates.Checked;
 								untouch = index;
 								message = command.ID;
 							}
@@ -436,9 +436,9 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 								Command nested = GetCommandAt(i);
 								if ((nested.Style & CommandStyles.GroupHead) == CommandStyles.GroupHead || (nested.Style & CommandStyles.Group) == 0)
 									break;
-								if ((nested.State & CommandStates.Pressed) != 0)
+								if ((nested.State & CommandStates.Checked) != 0)
 								{
-									nested.State &= ~CommandStates.Pressed;
+									nested.State &= ~CommandStates.Checked;
 									untouch = i;
 									message = nested.ID;
 									break;
@@ -446,7 +446,7 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 							}
 						}
 					}
-					newRoot.State |= CommandStates.Pressed;
+					newRoot.State |= CommandStates.Checked;
 					// For a group the result is the head's ID, so handlers see one ID for the
 					// whole group and rep picks the member.
 					result = commands[newRoot.Position - rep].ID;

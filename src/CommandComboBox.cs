@@ -132,7 +132,7 @@ namespace DravoTec.NetIEClient
 				nFlags |= CommandPaintFlags.ComboEdit;
 			}
 
-			m_pCommands.Painter.OnDrawItem(m_pCommands, AdornmentPainter.a(e, null, nTrueIndex), nFlags, command, nTrueIndex);
+			m_pCommands.Painter.OnDrawItem(m_pCommands, AdornmentPainter.ToCommandArgs(e, null, nTrueIndex), nFlags, command, nTrueIndex);
 		}
 
 		protected override void OnMeasureItem(MeasureItemEventArgs e)
@@ -143,7 +143,7 @@ namespace DravoTec.NetIEClient
 				return;
 			int nRealIndex = (int)this.Items[nItemIndex];
 			Command command = m_pCommands.GetCommandFromIndex(nRealIndex);
-			m_pCommands.Painter.OnMeasureItem(m_pCommands, AdornmentPainter.a(e, null, nRealIndex, e.Index), CommandPaintFlags.List | CommandPaintFlags.NoSelector | CommandPaintFlags.NoCheck | CommandPaintFlags.Text, command, nRealIndex);
+			m_pCommands.Painter.OnMeasureItem(m_pCommands, AdornmentPainter.ToCommandArgs(e, null, nRealIndex, e.Index), CommandPaintFlags.List | CommandPaintFlags.NoSelector | CommandPaintFlags.NoCheck | CommandPaintFlags.Text, command, nRealIndex);
 		}
 	}
 }

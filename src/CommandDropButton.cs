@@ -35,7 +35,7 @@ namespace DravoTec.NetIEClient
 		void DrawChecks(Graphics g)
 		{
 			Rectangle	r = ClientRectangle,
-						r2 = AdornmentPainter.a(g, r, Enabled);
+						r2 = AdornmentPainter.DrawComboFrame(g, r, Enabled);
 			HiliteFlags hilite;
 
 			if (Focused)

@@ -92,7 +92,7 @@ namespace DravoTec.NetIEClient
 			else
 			{
 				CommandsEventArgs e = new CommandsEventArgs(pCreator.Command.ID, -1);
-				e.nNotify = CommandEventNotify.SizeInfo;
+				e.nNotify = CommandEventNotify.GetSize;
 				if (pEvent != null)
 					pEvent(null, e);
 				if (!e.size.IsEmpty)
@@ -163,7 +163,7 @@ namespace DravoTec.NetIEClient
 			if (m_nDepth != 0)
 				flags |= CommandPaintFlags.IndentText;
 			// Items below the top level are drawn indented.
-			m_pDefinition.Collection.Painter.OnDrawItem(m_pDefinition.Collection, AdornmentPainter.a(e, null, m_nIndex), flags, m_command, m_nIndex);
+			m_pDefinition.Collection.Painter.OnDrawItem(m_pDefinition.Collection, AdornmentPainter.ToCommandArgs(e, null, m_nIndex), flags, m_command, m_nIndex);
 		}
 
 		private void HelperGetCommand(out ICommand command, out int nIndex)
@@ -185,7 +185,7 @@ namespace DravoTec.NetIEClient
 			ICommand command;
 			int nIndex;
 			HelperGetCommand(out command, out nIndex);
-			DravoTec.NetIEClient.Internal.MeasureItemCmdEventArgs measureArgs = AdornmentPainter.a(e, null, nIndex, e.Index);
+			DravoTec.NetIEClient.Internal.MeasureItemCmdEventArgs measureArgs = AdornmentPainter.ToCommandArgs(e, null, nIndex, e.Index);
 			CommandPaintFlags flags = m_pDefinition.PaintFlags;
 			if (m_nDepth != 0)
 				flags |= CommandPaintFlags.IndentText;

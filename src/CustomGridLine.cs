@@ -424,7 +424,7 @@ namespace DravoTec.NetIEClient
 					break;
 
 				case CommandId.Font:
-					Font = AdornmentPainter.EditFont(Font, ref bChanged);
+					Font = AdornmentPainter.HandleFontDialog(Font, ref bChanged);
 					break;
 
 				case CommandId.ShowText:
@@ -444,13 +444,13 @@ namespace DravoTec.NetIEClient
 		{
 			switch(uiStr)
 			{
-				case UIString.ElementLabel:
+				case UIString.Text:
 					return BuildLabel(null);
 
-				case UIString.MinMaxLabel:
+				case UIString.Identity:
 					if(m_axis != null)
 					{
-						string str = ((IUIObject) m_axis).GetString(UIString.MinMaxLabel);
+						string str = ((IUIObject) m_axis).GetString(UIString.Identity);
 						// Format: G, index, then the axis's own MinMax label, built with the
 						// invariant culture so it parses the same way everywhere. The result is
 						// null when no axis is attached.
@@ -466,7 +466,7 @@ namespace DravoTec.NetIEClient
 		{
 			switch(type)
 			{
-				case UIValue.Brush:
+				case UIValue.BackColor:
 					return Color;
 
 				case UIValue.Link:

@@ -55,7 +55,7 @@ namespace DravoTec.NetIEClient
 				Size sz = g.MeasureString(line.BuildLabel(axis), line.Font).ToSize();
 				// Four pixels of padding are added to the measured text width, so a 60-pixel label
 				// reserves 64.
-				AdornmentPainter.AdjustMeasure(ref label, lineFlags, sz.Width+4);
+				AdornmentPainter.AddMargin(ref label, lineFlags, sz.Width+4);
 				// The margin only grows: each side keeps the largest extent seen across all lines.
 				rect.X = Math.Max(rect.X, label.X);
 				rect.Y = Math.Max(rect.Y, label.Y);
@@ -136,7 +136,7 @@ namespace DravoTec.NetIEClient
 			painter.m_firstSeries=0;
 			painter.m_lastSeries=Count-1;
 			if (bReversed) 
-				AdornmentPainter.xor_swap(ref painter.m_firstSeries, ref painter.m_lastSeries);
+				AdornmentPainter.Swap(ref painter.m_firstSeries, ref painter.m_lastSeries);
 			painter.m_seriesSign = bReversed ? -1 : 1;
 			// The cursor starts one step before the first index, so the first NextItem lands on
 			// it. With 0 lines, last is -1 and equals the cursor, so the loop yields nothing.
@@ -146,7 +146,7 @@ namespace DravoTec.NetIEClient
 		void Internal.ILegendItemCollection.AfterLoop(Internal.PaintMarkBase painter) {}
 			
 		bool Internal.ILegendItemCollection.NextItem(Internal.PaintMarkBase painter, bool bHor, out String txt, out String legText, 
-			out ILegendBoxItem legItem, out int iItem)
+			out Internal.ILegendBoxItem legItem, out int iItem)
 		{
 			legText = txt = null;
 			iItem=-1;

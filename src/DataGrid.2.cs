@@ -11,8 +11,6 @@ namespace DravoTec.NetIEClient
   /// <summary>
   /// Represents a grid of data containing encapsulated data.
   /// </summary>
-  [TypeConverter(typeof(ExpandableObjectConverter))]
-  [ToolboxItem(false)]
   public sealed partial class DataGrid : DockableBar, 
     IRequiresAmbient, IPersistable, IUIObject, IScrollBarContainer,
     IDockableBarMouse, IHitTest, IHighlightSource, IHighlightListener

@@ -674,7 +674,7 @@ namespace DravoTec.NetIEClient
 
 			Color	solidColor, otherColor;
 
-			AdornmentPainter.ResolveColors(backColor, out solidColor, out otherColor);
+			AdornmentPainter.Blend(backColor, out solidColor, out otherColor);
 			tb.CausesValidation = false;
 			tb.ForeColor = textColor;
 
@@ -963,8 +963,8 @@ namespace DravoTec.NetIEClient
 				case BarEvent.BestSize:
 				{
 					BarBestSize	sizes	= (BarBestSize)param;
-					bool		horizontalDock	= AdornmentPainter.IsHorizontalDock(sizes.nDockPos);
-					bool		verticalDock	= AdornmentPainter.IsVerticalDock(sizes.nDockPos);
+					bool		horizontalDock	= AdornmentPainter.IsHorizontal(sizes.nDockPos);
+					bool		verticalDock	= AdornmentPainter.IsVertical(sizes.nDockPos);
 					int			width	= sizes.rTotal.Width, height = sizes.rTotal.Height;
 					Rectangle	rect;
 
@@ -1106,13 +1106,13 @@ namespace DravoTec.NetIEClient
 			CommandId id = (CommandId)e.nID;
 
 			if (id == CommandId.Font)
-				this.Font = AdornmentPainter.ChooseFont(this.Font, ref retValue);
+				this.Font = AdornmentPainter.HandleFontDialog(this.Font, ref retValue);
 			else if (id == CommandId.ToolLeft)
 				Dock = (DockArea)e.nID2;
 		}
 		string IUIObject.GetString(UIString nStringType)
 		{
-			if (nStringType == UIString.HitTest)
+			if (nStringType == UIString.Identity)
 				return GetId();
 
 			return null;

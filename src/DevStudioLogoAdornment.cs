@@ -608,7 +608,7 @@ namespace DravoTec.NetIEClient
                 previewImage = null;
             }
 
-            AdornmentPainter.a(container);
+            AdornmentPainter.DisposeObject(container);
         }
 
         #endregion	// [-37]
@@ -641,7 +641,7 @@ namespace DravoTec.NetIEClient
 		{
 			switch (uiValue)
 			{
-				case UIValue.RegisterURL:
+				case UIValue.Link:
 					// The link is built once and then reused on later requests.
 					if (upgradeLink == null)
 					{

@@ -244,7 +244,7 @@ namespace DravoTec.NetIEClient
 			if (dockBorder != DockBorder.None)
 				piSelf.adornmentInfo.host.PaintBackground(ref piSelf, ref piSelf.r, this.dockBorder);
 			else
-				AdornmentPainter.a(ref piSelf, ref piSelf.r, piSelf.adornmentBack, this.BackColor);
+				AdornmentPainter.PaintAdornment(ref piSelf, ref piSelf.r, piSelf.adornmentBack, this.BackColor);
 		}
 
 		internal void PaintWithInfo(IGraphicsEx gx, PaintBar paintBar)
@@ -952,7 +952,7 @@ namespace DravoTec.NetIEClient
 
 			paintInfo.adornmentBack = null;
 			if (bBackground && !bMirroredBorder)
-				AdornmentPainter.a(ref paintInfo, ref paintInfo.r, paintInfo.adornmentBack, BackColor);
+				AdornmentPainter.PaintAdornment(ref paintInfo, ref paintInfo.r, paintInfo.adornmentBack, BackColor);
 
 			bool bIsHoriz = IsHorizontal;
 			bool bIsVert = IsVertical;
@@ -1064,7 +1064,7 @@ namespace DravoTec.NetIEClient
 			{
 				Rectangle r0 = r9;
 				this.titleMargins.DeflateRectangle(ref r0);
-				Rectangle[] rects = AdornmentPainter.a(ref r9, ref r0, 0);
+				Rectangle[] rects = AdornmentPainter.GetMarginsArray(r9, r0, 0);
 				this.titles.PaintItems(new SeriesPaintMark(paintInfo.gx), rects);
 				r9 = r0;
 			}
@@ -1111,7 +1111,7 @@ namespace DravoTec.NetIEClient
 		{
 			ContentLayout layout;
 			Size size = this.GetCompactDisplaySizeAndLayout(gx, rect, out layout);
-			bool bAcross = AdornmentPainter.b(dockArea);
+			bool bAcross = AdornmentPainter.IsHorizontal(dockArea);
 			int extent;
 			int end;
 			if (bAcross)

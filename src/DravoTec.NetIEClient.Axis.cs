@@ -312,7 +312,7 @@ namespace DravoTec.NetIEClient
 			pixelsPerUnit = 1;
 			separation = 4;
 
-			axisPosition = usedForX ? AxisPosition.Near : AxisPosition.Min;
+			axisPosition = usedForX ? AxisPosition.Near : AxisPosition.Near;
 
 			ambientFont = new AmbientFont();
 			axisLine = new Line(ElementColor.Axis);
@@ -340,12 +340,12 @@ namespace DravoTec.NetIEClient
                 if ((p.Flags & PersFlags.SaveDefaults) != 0)
                 {
                     UInt32 style = (UInt32)styles;
-                    style = AdornmentPainter.SerializeStyleFlag(p, "AutoScale", style, (UInt32)(AxisStyles.AutoScale), true, true);
-                    style = AdornmentPainter.SerializeStyleFlag(p, "Notify", style, (UInt32)(AxisStyles.Notify), false, true);
-                    style = AdornmentPainter.SerializeStyleFlag(p, "Visible", style, (UInt32)(AxisStyles.Hide), true, false);
-                    style = AdornmentPainter.SerializeStyleFlag(p, "ForceZero", style, (UInt32)(AxisStyles.ForceZero), true, true);
-                    style = AdornmentPainter.SerializeStyleFlag(p, "Staggered", style, (UInt32)(AxisStyles.Staggered), false, true);
-                    style = AdornmentPainter.SerializeStyleFlag(p, "Inverted", style, (UInt32)(AxisStyles.Inverted), false, true);
+                    style = AdornmentPainter.SerializeFlag(p, "AutoScale", style, (UInt32)(AxisStyles.AutoScale), true, true);
+                    style = AdornmentPainter.SerializeFlag(p, "Notify", style, (UInt32)(AxisStyles.Notify), false, true);
+                    style = AdornmentPainter.SerializeFlag(p, "Visible", style, (UInt32)(AxisStyles.Hide), true, false);
+                    style = AdornmentPainter.SerializeFlag(p, "ForceZero", style, (UInt32)(AxisStyles.ForceZero), true, true);
+                    style = AdornmentPainter.SerializeFlag(p, "Staggered", style, (UInt32)(AxisStyles.Show2Levels), false, true);
+                    style = AdornmentPainter.SerializeFlag(p, "Inverted", style, (UInt32)(AxisStyles.Inverted), false, true);
                     styles = (AxisStyles)style;
                 }
 
@@ -464,7 +464,7 @@ namespace DravoTec.NetIEClient
                 }
             }
 
-            if ((fc & FileContents.ExtraUserDefinedInfo) != 0)
+            if ((fc & FileContents.CustomGridlines) != 0)
             {
                 customGridLines = (CustomGridLineCollection)p.Serialize("CustomGridlines", customGridLines, "CustomGridLineCollection", ObjFlags.New);
                 if (!saving)
@@ -644,7 +644,7 @@ namespace DravoTec.NetIEClient
 		internal void ApplyLayout(ScaleInfoBase scaleInfo, IGraphicsEx g, int width, int height, int nearMargin, int farMargin)
 		{
 			ApplyScaleRange(scaleInfo);
-			DockTitle(scaleInfo);
+			UpdateTitleDock(scaleInfo);
 			UpdateSource(scaleInfo);
 			SetMargins(nearMargin, farMargin);
 
@@ -721,7 +721,7 @@ namespace DravoTec.NetIEClient
 
 			// Date formats get the date labeler only when no explicit labels exist. Otherwise the
 			// tick calculator is used with the labels.
-			if ((labelsFormat.Format) >= ValueFormat.Date)
+			if ((labelsFormat.Format) >= AxisFormat.Date)
 			{
 				ILabelCollection labels = GetLabelCollection();
 				if ((labels.IsEmpty))

@@ -680,7 +680,11 @@ namespace DravoTec.NetIEClient
         /// Series elements are highlighted whenever they have a value greater than the specified reference value.
         /// </summary>
         GreaterThan = 1,
-        LessThan = 2
+        LessThan = 2,
+        /// <summary>
+        /// Every element on the axis is highlighted; values are not compared.
+        /// </summary>
+        All = 3
     }
     #endregion enum HighlightCondition
 

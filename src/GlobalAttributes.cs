@@ -65,15 +65,15 @@ namespace DravoTec.NetIEClient
 
         /// <summary>
         /// The point label font is released with false and the marker font with true; the flag is
-        /// passed through to DateConverter.DisposeFont.
+        /// passed through to AdornmentPainter.DisposeFont.
         /// </summary>
         void IDisposable.Dispose()
         {
             base.Dispose();
             if (st != null)
                 ((IDisposable)st).Dispose();
-			DateConverter.DisposeFont(ref ss.pointLabels.font, false);
-			DateConverter.DisposeFont(ref ss.markerFont, true);
+			AdornmentPainter.DisposeFont(ref ss.pointLabels.font, false);
+			AdornmentPainter.DisposeFont(ref ss.markerFont, true);
 			sv = null;
         }
 
@@ -88,17 +88,17 @@ namespace DravoTec.NetIEClient
 					// bits are written back into ss.flags only after Border and Line have been
 					// processed.
 					uint attrFlags = (uint)(int)ss.flags;
-					attrFlags = DateConverter.SerializeFlag(aPB, "Horizontal", attrFlags, 0x200u, false, true);
-					attrFlags = DateConverter.SerializeFlag(aPB, "MultipleColors", attrFlags, 0x10000u, false, true);
+					attrFlags = AdornmentPainter.SerializeFlag(aPB, "Horizontal", attrFlags, 0x200u, false, true);
+					attrFlags = AdornmentPainter.SerializeFlag(aPB, "MultipleColors", attrFlags, 0x10000u, false, true);
 					if ( aPB.OpenElement( "Border" ) )
 					{
 						aPB.Serialize("Width", ref ss.border.width, (short) 1);
 						aPB.Serialize("Color", ref ss.border.color);
 						ss.border.dashStyle = (DashStyle) aPB.Serialize("Style", ss.border.dashStyle, DashStyle.Solid);
 						ss.borderEffect = (BorderEffect) aPB.Serialize("Effect", ss.borderEffect, BorderEffect.Dark);
-						attrFlags = DateConverter.SerializeFlag(aPB, "Visible", attrFlags, 0x4000000u, true, false);
-						attrFlags = DateConverter.SerializeFlag(aPB, "UseForLines", attrFlags, 0x1u, false, true);
-						attrFlags = DateConverter.SerializeFlag(aPB, "BetweenSegments", attrFlags, 0x2000000u, false, true);
+						attrFlags = AdornmentPainter.SerializeFlag(aPB, "Visible", attrFlags, 0x4000000u, true, false);
+						attrFlags = AdornmentPainter.SerializeFlag(aPB, "UseForLines", attrFlags, 0x1u, false, true);
+						attrFlags = AdornmentPainter.SerializeFlag(aPB, "BetweenSegments", attrFlags, 0x2000000u, false, true);
 						aPB.CloseElement();
 					}
 					if ( aPB.OpenElement( "Line" ) )
@@ -299,7 +299,7 @@ namespace DravoTec.NetIEClient
 				case Gallery.Lines:
 				case Gallery.Step:
 				{
-					aGalleryType = new Line();
+					aGalleryType = new Galleries.Line();
 					break;
 				}
 				case Gallery.Pie:
@@ -511,7 +511,7 @@ namespace DravoTec.NetIEClient
 			// With stacking on, any change in Stackable between the old and new gallery needs an
 			// extra repaint.
 			if ( series == -1 && ss.stacked != Stacked.No
-				&& (oldGp & GalleryProp.Stackable) != (GalleryType.GetProperties((int)gallery) & GalleryProp.Stackable) )
+				&& (oldGp & GalleryProp.Stacked) != (GalleryType.GetProperties((int)gallery) & GalleryProp.Stacked) )
 			{
 				extraRepaint |= (RepaintFlags)(2097152);
 			}

@@ -216,7 +216,7 @@ namespace DravoTec.NetIEClient
 				IUIObject click = highlightManager.GetUIObject(hres);
 				if (click != null)
 				{
-					link = click.GetValue(UIValue.Url) as ILink;
+					link = click.GetValue(UIValue.Link) as ILink;
 					// An object with no link, or with a link lacking a final URL, counts as not
 					// clickable.
 					if (link == null || link.FinalUrl == null)

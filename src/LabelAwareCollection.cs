@@ -231,7 +231,7 @@ namespace DravoTec.NetIEClient
             {
                 Size size = Size.Empty;
                 Size size2 = Size.Empty;
-                IGraphicsEx ex = AdornmentPainter.GetGraphics(this.Ambient);
+                IGraphicsEx ex = AdornmentPainter.CreateGraphics(this.Ambient);
                 try
                 {
                     SizeF ef = ex.MeasureString(oldText, this.calculateExtentsFont);

@@ -66,7 +66,7 @@ namespace DravoTec.NetIEClient
 			base.Dispose(disposing);
 
 			ambientFont.Dispose();
-			AdornmentPainter.Dispose(customItems);
+			AdornmentPainter.DisposeObject(customItems);
 		}
 
 		void IPersistable.Serialize(bool read, IPersistBase p) {
@@ -355,7 +355,7 @@ namespace DravoTec.NetIEClient
 			// Handle our commands here
 			switch ((CommandId)e.nID) {
 				case CommandId.Font: // Font
-					Font = AdornmentPainter.GetFontX(Font, ref handled);
+					Font = AdornmentPainter.HandleFontDialog(Font, ref handled);
 					break;
 				case CommandId.ToolLeft: // Docking
 					Dock = (DockArea)e.nID2;
@@ -366,7 +366,7 @@ namespace DravoTec.NetIEClient
 		}
 
 		string IUIObject.GetString(UIString uiString) {
-			if (uiString == UIString.Id)
+			if (uiString == UIString.Identity)
 				return GetId();
 			return null;
 		}
@@ -548,7 +548,7 @@ namespace DravoTec.NetIEClient
 					drawTextX.DrawString(gx, font, s, ref textRect, color);
 				else {
 					size = gx.MeasureString(s, font).ToSize();
-					Rectangle rectFill = AdornmentPainter.ComputeRect(
+					Rectangle rectFill = AdornmentPainter.AlignRectangle(
 						ref textRect,
 						ref size,
 						textAlignment,
@@ -579,7 +579,7 @@ namespace DravoTec.NetIEClient
 						drawText.DrawString(gx, font, key, ref keyRect, color);
 					else {
 						size = gx.MeasureString(key, font).ToSize();
-						Rectangle rectFill = AdornmentPainter.ComputeRect(
+						Rectangle rectFill = AdornmentPainter.AlignRectangle(
 							ref keyRect,
 							ref size,
 							StringAlignment.Near,

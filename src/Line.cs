@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 
 using DravoTec.NetIEClient.Internal;
-using DravoTec.NetIEClient.Internal.PropertyGridFramework;
 
 
 namespace DravoTec.NetIEClient

@@ -659,11 +659,11 @@ namespace DravoTec.NetIEClient
 					else if(color.IsFromAmbient)
 					{	//append
 						Chart chart = (Chart)ambient;
-						chart.PlotAreaColor = AdornmentPainter.AppendColors(chart.PlotAreaColor.A, newColor);
+						chart.PlotAreaColor = AdornmentPainter.ApplyAlpha(chart.PlotAreaColor.A, newColor);
 					}
 					else 
 					{
-						BackColor = AdornmentPainter.AppendColors(color.Get(null).A, newColor);
+						BackColor = AdornmentPainter.ApplyAlpha(color.Get(null).A, newColor);
 					}
 					break;
 				}

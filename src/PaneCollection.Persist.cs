@@ -112,7 +112,7 @@ namespace DravoTec.NetIEClient
 				rc.Width = Math.Max (rc.Width, rcTmp.Width);
 				rc.Height = Math.Max(rc.Height, rcTmp.Height);
 			}
-			AdornmentPainter.RectangleRegulate(out rect, ref rc);
+			AdornmentPainter.CopyRectangle(out rect, ref rc);
 		}
 
 		/// <summary>

@@ -85,7 +85,7 @@ namespace DravoTec.NetIEClient
 					value = df;
 				return false;
 			}
-			AdornmentPainter.a(s, out value);
+			AdornmentPainter.ParseBool(s, out value);
 			return true;
 		}
 		bool DravoTec.NetIEClient.Internal.IPersistBase.Serialize(System.String name, ref int value, int df)
@@ -157,7 +157,7 @@ namespace DravoTec.NetIEClient
 					value = Color.Empty;
 				return false;
 			}
-			value = AdornmentPainter.e(s);
+			value = AdornmentPainter.ParseColor(s);
 			return true;
 		}
 		bool DravoTec.NetIEClient.Internal.IPersistBase.Serialize(System.String name, ref System.Drawing.Point value)
@@ -169,7 +169,7 @@ namespace DravoTec.NetIEClient
 					value = Point.Empty;
 				return false;
 			}
-			value = AdornmentPainter.d(s);
+			value = AdornmentPainter.ParsePoint(s);
 			return true;
 		}
 		bool DravoTec.NetIEClient.Internal.IPersistBase.Serialize(System.String name, ref System.Drawing.Image value)

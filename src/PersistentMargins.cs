@@ -3,13 +3,13 @@ using DravoTec.NetIEClient.Internal;
 
 namespace DravoTec.NetIEClient
 {
-	internal class PersistentMargins : Margins, IPersistable
+	internal class PersistentMargins : System.Drawing.Printing.Margins, IPersistable
 	{
 		public PersistentMargins(int left, int right, int top, int bottom)
 			: base (left, right, top, bottom)
 		{
 		}
-		public PersistentMargins(Margins margins)
+		public PersistentMargins(System.Drawing.Printing.Margins margins)
 			: base (margins.Left, margins.Right, margins.Top, margins.Bottom)
 		{
 		}

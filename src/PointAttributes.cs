@@ -122,7 +122,7 @@ namespace DravoTec.NetIEClient
             if (_attributes != null)
             {
                 foreach (DictionaryEntry entry in _attributes)
-                    AdornmentPainter.a(entry.Value);
+                    AdornmentPainter.DisposeObject(entry.Value);
             }
         }
 
@@ -151,8 +151,8 @@ namespace DravoTec.NetIEClient
         {
             switch (value)
             {
-                case UIValue.SeriesIndex: return Series;
-                case UIValue.PointIndex: return _point;
+                case UIValue.Series: return Series;
+                case UIValue.Point: return _point;
                 case UIValue.Link: return Link;
             }
             return null;
@@ -161,7 +161,7 @@ namespace DravoTec.NetIEClient
 
         string IUIObject.GetString(UIString value)
         {
-            if (value == UIString.ExternalFormat)
+            if (value == UIString.Identity)
                 return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2}", 'P', Series, _point);
             return null;
         }
@@ -315,7 +315,7 @@ namespace DravoTec.NetIEClient
                         // The alternate color is derived from the same default series color as
                         // Color, so the two stay paired.
                         Color c3 = _ambient.GetDefaultSeriesColor(IsSingleSeriesOrEachBar() ? point : serie);
-                        o = AdornmentPainter.a(BorderEffect.Opposite, c3);
+                        o = AdornmentPainter.GetBorderEffectColor(BorderEffect.Opposite, c3);
                     }
                     else
                         o = alt;
@@ -768,7 +768,7 @@ namespace DravoTec.NetIEClient
             set 
             {
                 // The previous picture is fetched before SetAttribute overwrites it.
-                AdornmentPainter.a(GetAttribute(AttributeCode.Picture, false));
+                AdornmentPainter.DisposeObject(GetAttribute(AttributeCode.Picture, false));
                 SetAttribute(AttributeCode.Picture, value);
                 Repaint(RepaintFlags.RepaintLegend | RepaintFlags.RptInsidePlottingRectangle);
             }

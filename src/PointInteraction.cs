@@ -1,8 +1,6 @@
 using System;
 using System.Drawing;
 using System.Globalization;
-using DravoTec.NetIEClient.Exceptions;
-using DravoTec.NetIEClient.UI;
 using DravoTec.NetIEClient.Internal;
 using DravoTec.NetIEClient.Internal.Highlight;
 
@@ -140,7 +138,7 @@ namespace DravoTec.NetIEClient {
 			ambient.GetCommand(CommandId.PointLabels).Checked = 
 				(bool)this.ReadAttribute(AttributeCode.PointLabels_Visible);
 
-			return CommandMenu.Series | CommandMenu.Point | CommandMenu.User;
+			return (int)CommandMenu.Series;
 		}
 
 		void IUIObject.OnCommandEvent(object sender, CommandsEventArgs e, ref bool refresh) {
@@ -160,7 +158,7 @@ namespace DravoTec.NetIEClient {
 				case (int)CommandId.Font: {
 						Font fn, fnNew;
 						fn = (Font)this.ReadAttribute(AttributeCode.PointLabels_Font);
-						fnNew = AdornmentPainter.a(fn, ref refresh);
+						fnNew = AdornmentPainter.HandleFontDialog(fn, ref refresh);
 						// Written back only when a different Font instance comes back, so
 						// cancelling the font command leaves the attribute untouched.
 						if (fn != fnNew) {
@@ -220,7 +218,7 @@ namespace DravoTec.NetIEClient {
 				case UIValue.Point:
 					return this.point;
 
-				case UIValue.Color:
+				case UIValue.BackColor:
 					return (Color)this.ReadAttribute(AttributeCode.Color);
 
 				case UIValue.Link:
@@ -238,7 +236,7 @@ namespace DravoTec.NetIEClient {
 					}
 					break;
 
-				case UIString.HelpText:
+				case UIString.Identity:
 					// Example: series 2, point 5 gives "P,2,5".
 					return String.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", 'P', this.series, this.point);
 			}
@@ -269,7 +267,7 @@ namespace DravoTec.NetIEClient {
 			ScaleInfoBase si = ambient.ScaleInfo;
 
 			if (si.m_bHorizontal) {
-				AdornmentPainter.a(ref x, ref y);
+				AdornmentPainter.Swap(ref x, ref y);
 			}
 
 			AxisX axisX;
@@ -290,7 +288,7 @@ namespace DravoTec.NetIEClient {
 				offsetX = axisX.LogBase == 0 ? valueX - si.m_data.X[this.series, this.point] : 0; // !log.
 			}
 
-			chart.AllSeries.PointLabelOrganizer.c();
+			chart.AllSeries.PointLabelOrganizer.Freeze();
 
 			//
 			if (si.m_bUseXData) {
@@ -308,7 +306,7 @@ namespace DravoTec.NetIEClient {
 			ScaleInfoBase si = ambient.ScaleInfo;
 
 			if (si.m_bHorizontal) {
-				AdornmentPainter.a(ref x, ref y);
+				AdornmentPainter.Swap(ref x, ref y);
 			}
 
 			bool changeX = false;
@@ -390,7 +388,7 @@ namespace DravoTec.NetIEClient {
 				this.chart.DrawWindow.ClearStatus();
 			}
 
-			chart.AllSeries.PointLabelOrganizer.f();
+			chart.AllSeries.PointLabelOrganizer.Unfreeze();
 		}
 
 		// highlight of point:

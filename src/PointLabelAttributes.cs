@@ -174,9 +174,9 @@ namespace DravoTec.NetIEClient
             }
             set
             {
-                // The previous font stored on this owner is passed to AdornmentPainter.a before it
+                // The previous font stored on this owner is passed to AdornmentPainter.DisposeObject before it
                 // is replaced; inherited fonts are not passed because useDefaults is false.
-                AdornmentPainter.a(this.GetValue(AttributeCode.PointLabels_Font, false));
+                AdornmentPainter.DisposeObject(this.GetValue(AttributeCode.PointLabels_Font, false));
                 this.SetValue(AttributeCode.PointLabels_Font, value);
                 this.Repaint(RepaintFlags.Scales);
             }

@@ -109,7 +109,7 @@ namespace DravoTec.NetIEClient
 			}
 	
 			if (m_margins != null)
-				m_doc.DefaultPageSettings.Margins = (Margins)m_margins;
+				m_doc.DefaultPageSettings.Margins = (System.Drawing.Printing.Margins)m_margins;
 			// The handlers are attached only to documents built here; a document assigned through
 			// Document has none unless the caller adds them.
 			m_doc.BeginPrint += new PrintEventHandler (_BeginPrint);
@@ -251,7 +251,7 @@ namespace DravoTec.NetIEClient
 			// fields copied back on OK.
 			PageSettings page = new PageSettings ();
 			if (m_margins != null)
-				page.Margins = (Margins)m_margins;
+				page.Margins = (System.Drawing.Printing.Margins)m_margins;
 			if (m_orientation != PageOrientation.Default)
 				page.Landscape = m_orientation == PageOrientation.Landscape;
 			pageDialog.PageSettings = page;
@@ -302,7 +302,7 @@ namespace DravoTec.NetIEClient
 			}
 
 			if (m_compress)
-				m_chart.ExtraStyle &= ~ChartStyles.Scrollable;
+				m_chart.ExtraStyle &= ~ChartStyles.AllowScroll;
 
 			// Monochrome is forced only when the printer lacks colour and ForceColors is off.
 			if (!m_doc.PrinterSettings.SupportsColor && !m_forceColors)
@@ -439,7 +439,7 @@ namespace DravoTec.NetIEClient
 		/// <summary>
 		/// Gets or sets the page margins.
 		/// </summary>
-		public Margins Margins
+		public System.Drawing.Printing.Margins Margins
 		{
 			get { return m_margins; }
 			// The value is copied into a PersistentMargins, so later edits to the passed Margins

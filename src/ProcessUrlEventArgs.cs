@@ -17,7 +17,7 @@ namespace DravoTec.NetIEClient
 			m_UIO=uio;
 			// The object must not be null; a missing or non-ILink anchor leaves Url and Target
 			// null.
-			m_Link =  m_UIO.GetValue(UIValue.Anchor) as ILink;
+			m_Link =  m_UIO.GetValue(UIValue.Link) as ILink;
 		}
 		/// <summary>
 		/// Gets the resolved URL corresponding to this object.
@@ -57,7 +57,7 @@ namespace DravoTec.NetIEClient
 		{
 			get
 			{
-				object point=m_UIO.GetValue(UIValue.DataPoint);
+				object point=m_UIO.GetValue(UIValue.Point);
 				// A missing or non-int value gives 0, which cannot be told apart from index 0.
 				return (point is int)?((int)point):0;
 			}

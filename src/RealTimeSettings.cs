@@ -332,7 +332,7 @@ namespace DravoTec.NetIEClient
 				throw new InvalidOperationException(
 					"BeginAddData and EndAddData must be called in pairs");
 
-			flags |= (action == RealTimeAction.AddPoints)
+			flags |= (action == RealTimeAction.Append)
 				? ExportOptions.Flag1
 				: ExportOptions.Flag2;
 			

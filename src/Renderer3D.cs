@@ -305,7 +305,7 @@ namespace DravoTec.NetIEClient
 			if (brush == null)
 				this.borderPen	= new Pen(color);
 			else
-				this.borderPen	= AdornmentPainter.a(brush);
+				this.borderPen	= AdornmentPainter.CreatePen(brush);
 
 			// In 2D only pens are needed. The raised effect gets a shadow pen for the lower-right
 			// edges and a highlight pen for the upper-left edges.
@@ -318,7 +318,7 @@ namespace DravoTec.NetIEClient
 					Color hiliteColor;
 					Color color3;
 
-					AdornmentPainter.a(color, out shadowColor, out color1, out hiliteColor, out color3);
+					AdornmentPainter.GetShades(color, out shadowColor, out color1, out hiliteColor, out color3);
 					this.frontShadowPen	= new Pen(shadowColor);
 					this.topShadowPen	= new Pen(hiliteColor);
 				}
@@ -330,7 +330,7 @@ namespace DravoTec.NetIEClient
 			if (this.attributes.Shadow == default(Shadow))
 			{
 				this.sideBrush		= new SolidBrush(color);
-				this.sideBorderPen	= AdornmentPainter.a(this.sideBrush);
+				this.sideBorderPen	= AdornmentPainter.CreatePen(this.sideBrush);
 				return;
 			}
 
@@ -347,31 +347,31 @@ namespace DravoTec.NetIEClient
 				// For example, z = −30 gives 80%, so a red of 200 becomes 160.
 				this.IsVisible(50, 0, 0, out p);
 				p.z = Math.Abs(p.z) + 50;
-				this.sideBrush		= new SolidBrush(AdornmentPainter.a(a, r*p.z/100, gr*p.z/100, b*p.z/100));
+				this.sideBrush		= new SolidBrush(GalleryUtils.ColorFromArgb(a, r*p.z/100, gr*p.z/100, b*p.z/100));
 
 				this.IsVisible(0, -50, 0, out p);
 				p.z = Math.Abs(p.z) + 50;
-				this.topBrush		= new SolidBrush(AdornmentPainter.a(a, r*p.z/100, gr*p.z/100, b*p.z/100));
+				this.topBrush		= new SolidBrush(GalleryUtils.ColorFromArgb(a, r*p.z/100, gr*p.z/100, b*p.z/100));
 
 				this.IsVisible(0, 0, -50, out p);
 				p.z = Math.Abs(p.z) + 50;
-				this.frontBrush		= new SolidBrush(AdornmentPainter.a(a, r*p.z/100, gr*p.z/100, b*p.z/100));
+				this.frontBrush		= new SolidBrush(GalleryUtils.ColorFromArgb(a, r*p.z/100, gr*p.z/100, b*p.z/100));
 
-				this.frontBorderPen	= AdornmentPainter.a(this.frontBrush);
+				this.frontBorderPen	= AdornmentPainter.CreatePen(this.frontBrush);
 			}
 			else
 			{
 				Color light;
 				Color dark;
 
-				AdornmentPainter.b(color, out light, out dark);
+				AdornmentPainter.Blend(color, out light, out dark);
 
 				this.sideBrush		= new SolidBrush(dark);
 				this.topBrush		= new SolidBrush(light);
 			}
 
-			this.sideBorderPen	= AdornmentPainter.a(this.sideBrush);
-			this.topBorderPen	= AdornmentPainter.a(this.topBrush);
+			this.sideBorderPen	= AdornmentPainter.CreatePen(this.sideBrush);
+			this.topBorderPen	= AdornmentPainter.CreatePen(this.topBrush);
 		}
 
 		public void Plane(IGraphicsEx g, Point3D[] points, int ptCount, Brush brush, Pen pen)
@@ -529,13 +529,13 @@ namespace DravoTec.NetIEClient
 			int bottom	= p1.y;
 
 			if (p1.y < p0.y)
-				AdornmentPainter.a(ref top, ref bottom);
+				AdornmentPainter.Swap(ref top, ref bottom);
 
 			int left	= p0.x;
 			int right	= p1.x;
 
 			if (p1.x < p0.x)
-				AdornmentPainter.a(ref left, ref right);
+				AdornmentPainter.Swap(ref left, ref right);
 
 			int width	= right - left;
 			int height	= bottom - top;
@@ -611,10 +611,10 @@ namespace DravoTec.NetIEClient
 				style = (Face)(((int)style & ~0x3C0000) | ((int)style >> 2 & 0xC0000) | ((int)style << 2 & 0x300000));
 
 			if (p0.x > p1.x)
-				AdornmentPainter.a(ref p0.x, ref p1.x);
+				AdornmentPainter.Swap(ref p0.x, ref p1.x);
 
 			if (p0.z > p1.z)
-				AdornmentPainter.a(ref p0.z, ref p1.z);
+				AdornmentPainter.Swap(ref p0.z, ref p1.z);
 
 			// Put the y range in order together with the slant offsets. When y is swapped, top and
 			// bottom are swapped and negated, so each corner keeps its absolute height.
@@ -668,7 +668,7 @@ namespace DravoTec.NetIEClient
 			if (innerBrush != null)
 			{
 				// This pen is created here and disposed at the end of the method.
-				innerPen = AdornmentPainter.a(innerBrush);
+				innerPen = AdornmentPainter.CreatePen(innerBrush);
 
 				if ((flags & Flag3D.Horizontal) == 0)
 				{
@@ -1303,10 +1303,10 @@ namespace DravoTec.NetIEClient
 					else
 						length = p1.y - p0.y;
 
-					dz0 = AdornmentPainter.a(offset + length, halfD, total);
-					dz1 = AdornmentPainter.a(offset, halfD, total);
-					dx0 = AdornmentPainter.a(offset + length, halfW, total);
-					dx1 = AdornmentPainter.a(offset, halfW, total);
+					dz0 = AdornmentPainter.MulDiv(offset + length, halfD, total);
+					dz1 = AdornmentPainter.MulDiv(offset, halfD, total);
+					dx0 = AdornmentPainter.MulDiv(offset + length, halfW, total);
+					dx1 = AdornmentPainter.MulDiv(offset, halfW, total);
 				}
 			}
 
@@ -1532,7 +1532,7 @@ namespace DravoTec.NetIEClient
 			Color color2;
 			Color color3;
 
-			AdornmentPainter.a(this.color, out color0, out hiliteColor, out color2, out color3);
+			AdornmentPainter.GetShades(this.color, out color0, out hiliteColor, out color2, out color3);
 
 			if (this.blend == null)
 			{
@@ -1605,7 +1605,7 @@ namespace DravoTec.NetIEClient
 				Swap(ref p1, cx, cy);
 
 				if (p0.x > p1.x)
-					AdornmentPainter.a(ref p0.x, ref p1.x);
+					AdornmentPainter.Swap(ref p0.x, ref p1.x);
 
 				if (oddWidth)
 					p1.y = p1.y - 1;
@@ -1628,11 +1628,11 @@ namespace DravoTec.NetIEClient
 
 			if (total != 0)
 			{
-				int dx	= AdornmentPainter.a(offset, hw2, total);
-				int dz	= AdornmentPainter.a(offset, hd2, total);
+				int dx	= AdornmentPainter.MulDiv(offset, hw2, total);
+				int dz	= AdornmentPainter.MulDiv(offset, hd2, total);
 				n		= BuildPoly(count, cx, p1.y, cz, hw2 - dx, hd2 - dz, bottomPts, out step, -1);
-				dx		= AdornmentPainter.a(offset + height, hw2, total);
-				dz		= AdornmentPainter.a(offset + height, hd2, total);
+				dx		= AdornmentPainter.MulDiv(offset + height, hw2, total);
+				dz		= AdornmentPainter.MulDiv(offset + height, hd2, total);
 
 				if (horz)
 					pointed = total - offset == p1.x - p0.x;
@@ -1732,7 +1732,7 @@ namespace DravoTec.NetIEClient
 					// For an inverted shape the vertex order of each face is reversed so its
 					// normal still faces outward.
 					if (inverted)
-						AdornmentPainter.a(ref i, ref next);
+						AdornmentPainter.Swap(ref i, ref next);
 
 					BuildSides(pointed, face, ref p0, ref p1, bottomPts, topPts, i, next);
 
@@ -1783,7 +1783,7 @@ namespace DravoTec.NetIEClient
 				if (borderStyle == BorderEffect.Raised)
 				{
 					faceColor	= Lighting(n/4, alpha, red, green, blue, n, half, divisor);
-					edgePen		= AdornmentPainter.a(pen, faceColor, borderStyle);
+					edgePen		= AdornmentPainter.CreateEffectPen(pen, faceColor, borderStyle);
 				}
 				else
 					edgePen = pen;
@@ -1939,7 +1939,7 @@ namespace DravoTec.NetIEClient
 			else
 				distance = count - index;
 
-			return AdornmentPainter.a(
+			return GalleryUtils.ColorFromArgb(
 				alpha, 
 				r - distance*r*4/divisor,
 				g - distance*g*4/divisor, 
@@ -1979,7 +1979,7 @@ namespace DravoTec.NetIEClient
 				Color centerColor;
 				Color outerColor;
 				
-				AdornmentPainter.a(color, out ctrColor, out farColor, out centerColor, out outerColor);
+				AdornmentPainter.GetShades(color, out ctrColor, out farColor, out centerColor, out outerColor);
 
 				pgb.CenterColor		= outerColor;
 				// The highlight sits at the top third of the sphere, horizontally centred.
@@ -2050,7 +2050,7 @@ namespace DravoTec.NetIEClient
 			Color hiliteColor;
 			Color shadowColor;
 
-			AdornmentPainter.a(this.color, out color, out hiliteColor, out centerColor, out shadowColor);
+			AdornmentPainter.GetShades(this.color, out color, out hiliteColor, out centerColor, out shadowColor);
 
 			// This changes the alignment of the caller's pen and leaves it changed.
 			pen.Alignment = PenAlignment.Inset;
@@ -2215,7 +2215,7 @@ namespace DravoTec.NetIEClient
 					gp.AddArc(ctr.Left, ctr.Top, ctr.Width, ctr.Height, sa, sa2 - sa);
 					gp.AddArc(beyond.Left, beyond.Top, beyond.Width, beyond.Height, sa2, sa - sa2);
 					gp.CloseFigure();
-					gp.FillMode = FillMode.Winding;
+					gp.FillMode = System.Drawing.Drawing2D.FillMode.Winding;
 					g.FillPath(sideFill, gp);
 
 					if ((flags & Flag3D.InternalBorder) == 0)

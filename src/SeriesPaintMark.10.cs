@@ -1,6 +1,4 @@
 using System.Drawing;
-using DravoTec.NetIEClient.Data;
-using DravoTec.NetIEClient.ComponentModel;
 using DravoTec.NetIEClient.Internal;
 
 namespace DravoTec.NetIEClient {
@@ -254,7 +252,7 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
         width = this.m_xyWidth / (this.m_scaleInfo.m_nSideBySide * 2);
         height = 3;
         if (this.m_scaleInfo.m_bHorizontal) {
-          AdornmentPainter.a(ref width,ref height);
+          AdornmentPainter.Swap(ref width,ref height);
         }
       }
       // The track rectangle is centred on the projected marker, twice the half-size in each

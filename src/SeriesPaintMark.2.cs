@@ -217,9 +217,9 @@ namespace DravoTec.NetIEClient
 				GalleryProp typeProp = this.m_attributesOrg.typeProp;
 				// Single-series galleries use an alpha of 96 and the rest use 32.
 				if((typeProp & GalleryProp.OneSeries) != GalleryProp.None)
-					transparentColor = AdornmentPainter.MakeTransparent(96, color);
+					transparentColor = AdornmentPainter.ApplyAlpha(96, color);
 				else
-					transparentColor = AdornmentPainter.MakeTransparent(32, color);
+					transparentColor = AdornmentPainter.ApplyAlpha(32, color);
 
 				// For galleries that cannot draw with transparency, the translucent colour is
 				// painted over white on a 1x1 bitmap and the resulting opaque pixel is read back.

@@ -233,7 +233,7 @@ namespace DravoTec.NetIEClient
 
 			if ( m_labelOrganizer != null )
 			{
-				m_labelOrganizer.a ( m_gx, m_bConnected );
+				m_labelOrganizer.ArrangeAndPaint ( m_gx, m_bConnected );
 			}
 
 			m_gx.Clip = m_regionFull;

@@ -185,15 +185,15 @@ namespace DravoTec.NetIEClient {
                 int nRow = MarkIndex / nColumns;
                 // The margin is (100 - volume) / 200 of a cell, applied on each side by Inflate.
                 // Volume 100 leaves no gap, and volume 0 shrinks the cell to nothing.
-                nSeriesWidth = AdornmentPainter.a(nWidth, 100 - volume, 200 * nColumns);
-                nSeriesHeight = AdornmentPainter.a(nHeight, 100 - volume, 200 * nRows);
-                rcView = new DravoTec.NetIEClient.Internal.RECT(m_scaleInfo.m_rcChart.left + AdornmentPainter.a(nWidth, nCol, nColumns), m_scaleInfo.m_rcChart.top + AdornmentPainter.a(nHeight, nRow, nRows), m_scaleInfo.m_rcChart.left + AdornmentPainter.a(nWidth, nCol + 1, nColumns), m_scaleInfo.m_rcChart.top + AdornmentPainter.a(nHeight, nRow + 1, nRows));
+                nSeriesWidth = AdornmentPainter.MulDiv(nWidth, 100 - volume, 200 * nColumns);
+                nSeriesHeight = AdornmentPainter.MulDiv(nHeight, 100 - volume, 200 * nRows);
+                rcView = new DravoTec.NetIEClient.Internal.RECT(m_scaleInfo.m_rcChart.left + AdornmentPainter.MulDiv(nWidth, nCol, nColumns), m_scaleInfo.m_rcChart.top + AdornmentPainter.MulDiv(nHeight, nRow, nRows), m_scaleInfo.m_rcChart.left + AdornmentPainter.MulDiv(nWidth, nCol + 1, nColumns), m_scaleInfo.m_rcChart.top + AdornmentPainter.MulDiv(nHeight, nRow + 1, nRows));
                 m_rcChart = (Rectangle)rcView;
                 m_rcChart.Inflate(-nSeriesWidth, -nSeriesHeight);
             }
             m_scaleInfo.m_zDesp = 0;
             if (IsFlag(AttributesFlags.Show3D)) {
-                m_scaleInfo.m_zMax = AdornmentPainter.a(AdornmentPainter.a(m_rcChart.Width, m_nDepthVal, 100));
+                m_scaleInfo.m_zMax = AdornmentPainter.ToShort(AdornmentPainter.MulDiv(m_rcChart.Width, m_nDepthVal, 100));
                 if (!this.m_engine3D.Rotated) {
                     // Without rotation, the depth is split so the oblique offset takes 0.35355 of
                     // the reduced depth. zMax is divided by 1.35355 so that depth plus offset

@@ -420,7 +420,7 @@ namespace DravoTec.NetIEClient
 			attr.pattern = m_attributesOrg.pattern == (HatchStyle)(-1) ? (HatchStyle) pointIndex : m_attributesOrg.pattern;
 			attr.color = m_attributesOrg.color.IsEmpty ? m_ambient.GetDefaultSeriesColor(pointIndex) : m_attributesOrg.color;
 			// When no alternate color is set, a border color is derived from the fill color.
-			attr.alternateColor = m_attributesOrg.alternateColor.IsEmpty ? AdornmentPainter.CreateAutoBorderColor(BorderEffect.Opposite, attr.color) : m_attributesOrg.alternateColor;
+			attr.alternateColor = m_attributesOrg.alternateColor.IsEmpty ? AdornmentPainter.GetBorderEffectColor(BorderEffect.Opposite, attr.color) : m_attributesOrg.alternateColor;
 		}
 
 		public void ApplyMonochromeColors (AttributesBase attr)

@@ -144,7 +144,7 @@ namespace DravoTec.NetIEClient
 				m_penMarker.Dispose();
 
 			Color clrMarker=ResolveBorderColor(!m_bBorders);
-			m_penMarker=AdornmentPainter.Pen( clrMarker,(float)m_attributesThis.border.width );
+			m_penMarker=AdornmentPainter.CreatePen( clrMarker,(float)m_attributesThis.border.width );
 
 			if(m_attributesThis.borderEffect==BorderEffect.Raised)
 				m_penMarkerLeft=Pens.White;
@@ -322,7 +322,7 @@ namespace DravoTec.NetIEClient
 				case MarkerShape.X:
 					// The centre diagonals use a pen built from the fill brush, flanked by
 					// border-pen lines one pixel to each side.
-					Pen penLeft=AdornmentPainter.Pen( brush );
+					Pen penLeft=AdornmentPainter.CreatePen( brush );
 					gx.DrawLine(penBorder,x-1,y,x2-1,y2);
 					gx.DrawLine(penLeft,x,y,x2,y2);
 					gx.DrawLine(penBorder,x+1,y,x2+1,y2);

@@ -143,7 +143,7 @@ namespace DravoTec.NetIEClient
 					paintInfo.adornmentInfo.host = m_chart;
 					paintInfo.paintBar = paintBar;
 
-					AdornmentPainter.a (ref paintInfo, ref rect, adornment, backColor);
+					AdornmentPainter.PaintAdornment (ref paintInfo, ref rect, adornment, backColor);
 				}
 			}
 
@@ -228,7 +228,7 @@ namespace DravoTec.NetIEClient
 
 				if (connectedAxis)
 				{
-					point.z = zDepth * i + AdornmentPainter.a (zDepth, i, nLabels);
+					point.z = zDepth * i + AdornmentPainter.MulDiv (zDepth, i, nLabels);
 				}
 				else
 				{
@@ -312,9 +312,9 @@ namespace DravoTec.NetIEClient
 				ScaleInfoBase scaleInfo = chart.ScaleInfo;
 
 				Rectangle	rcChart = (Rectangle)scaleInfo.m_rcChart;
-				AdornmentPainter.a (gx, ref rcChart, image, AdornmentPainter.DrawMode2.e, chartControl.PlotAreaColor, alpha);
+				AdornmentPainter.DrawImage (gx, ref rcChart, image, AdornmentPainter.DrawMode2.Center, chartControl.PlotAreaColor, alpha);
 
-				Version version13 = AdornmentPainter.a ();
+				Version version13 = AdornmentPainter.GetVersion ();
 				string szText = string.Format
 				(
 					chart.Culture,
@@ -340,7 +340,7 @@ namespace DravoTec.NetIEClient
 
 				DrawText drawText = new DrawText
 				(
-					AdornmentPainter.a((int)(alpha * 0xff), 0, 0, 0),
+					GalleryUtils.ColorFromArgb((int)(alpha * 0xff), 0, 0, 0),
 					StringAlignment.Far,
 					StringAlignment.Far
 				);
@@ -357,7 +357,7 @@ namespace DravoTec.NetIEClient
 
 				drawText = new DrawText
 				(
-					AdornmentPainter.a((int)(alpha * 0xff), 0, 0, 0),
+					GalleryUtils.ColorFromArgb((int)(alpha * 0xff), 0, 0, 0),
 					StringAlignment.Far,
 					StringAlignment.Near
 				);
@@ -472,7 +472,7 @@ namespace DravoTec.NetIEClient
 			{
 				// Hit-test drawing uses black pens and brushes so any covered pixel reads as
 				// non-white; the border is at least 3 pixels wide to give thin outlines a target.
-				m_penBorder = AdornmentPainter.a (Color.Black, System.Math.Max (3, (int)m_attributesOrg.border.width));
+				m_penBorder = AdornmentPainter.CreatePen (Color.Black, System.Math.Max (3, (int)m_attributesOrg.border.width));
 				m_brushFill = Brushes.Black;
 
 				m_penMarker = m_penMarkerLeft = Pens.Black;

@@ -55,7 +55,7 @@ namespace DravoTec.NetIEClient
 				// The owner is asked through an Enum event for the current virtual size, and the
 				// answer is cached in virtualCount.
 				CommandsEventArgs cea = new CommandsEventArgs(parentId, virtualCount);
-				cea.nNotify = CommandEventNotify.Enum;
+				cea.nNotify = CommandEventNotify.GetCount;
 				commands_.RaiseCommandEvent(cea);
 				return (virtualCount = cea.nID2);
 			}

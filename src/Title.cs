@@ -139,7 +139,7 @@ namespace DravoTec.NetIEClient
 				case CommandId.TextColor:
 					{
 						Color c = TextColor;
-						TextColor = AdornmentPainter.HandleColorDialog(c.A, m_ambient.GetPaletteColor(cmde.nID2));
+						TextColor = AdornmentPainter.ApplyAlpha(c.A, m_ambient.GetPaletteColor(cmde.nID2));
 					}
 					break;
 				default:
@@ -153,17 +153,17 @@ namespace DravoTec.NetIEClient
 		{
 			switch (id)
 			{
-				case UIString.DataIndex:
+				case UIString.Text:
 					// Rich text is reduced to plain text so the label holds no markup.
 					if (RichText)
 						return DravoTec.NetIEClient.Internal.DrawText.RichTextToPlainText(m_strText);
 					return m_strText;
 
-				case UIString.SelectionLabel:
+				case UIString.Identity:
 					// A title owned by another element is labeled through its owner; a standalone
 					// title uses its index, -1 until SetIndex runs.
 					if (m_owner != null)
-						return string.Format(CultureInfo.InvariantCulture, "t,0,{0}", m_owner.GetString(UIString.SelectionLabel));
+						return string.Format(CultureInfo.InvariantCulture, "t,0,{0}", m_owner.GetString(UIString.Identity));
 					return string.Format(CultureInfo.InvariantCulture, "{0},{1}", Keys.T, m_iIndex);
 
 				default:
@@ -509,7 +509,7 @@ namespace DravoTec.NetIEClient
 			// Vertical text is laid out in an unrotated rectangle and then turned by iBase in
 			// tenths of a degree: 90 for the left dock, 270 for the right.
 			if (fVert)
-				AdornmentPainter.Swap(ref rect);
+				AdornmentPainter.Rotate(ref rect);
 
 			if (m_dock == DockArea.Left)
 				iBase = 900;
@@ -519,7 +519,7 @@ namespace DravoTec.NetIEClient
 				iBase = 0;
 
 			DrawText dt = new DrawText(clrText, m_alignment, m_lineAlignment,
-				RichText ? DrawTextStyles.Layer0 : DrawTextStyles.Layer1,
+				RichText ? DrawTextStyles.RichText : DrawTextStyles.None,
 				iBase, true);
 
 			dt.DrawString(ao.m_gx, Font, m_strText, ref rect);
@@ -544,7 +544,7 @@ namespace DravoTec.NetIEClient
 
 			if (bRotate && IsVertical)
 			{
-				AdornmentPainter.Swap(ref size);
+				AdornmentPainter.Rotate(ref size);
 			}
 			return size;
 		}
@@ -565,7 +565,7 @@ namespace DravoTec.NetIEClient
 
 				Size size = MeasureTitle(gx, false);
 				width = Math.Max(width, size.Width);
-				AdornmentPainter.Update(ref rect, dock & rf, size.Height);
+				AdornmentPainter.AddMargin(ref rect, dock & rf, size.Height);
 			}
 		}
 

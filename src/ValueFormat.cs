@@ -206,7 +206,7 @@ namespace DravoTec.NetIEClient
 					case AxisFormat.LongDate:
 					case AxisFormat.Time:
 					case AxisFormat.DateTime:
-						return DateConverter.FromDateTime(DateTime.Parse(text, culture));
+						return DateConverter.ToOADate(DateTime.Parse(text, culture));
 					}
 				}
 				else

@@ -78,7 +78,7 @@ namespace DravoTec.NetIEClient.DataProviders
 		{
 			get
 			{
-				return !DateConverter.c(m_defaultFieldName);
+				return !AdornmentPainter.IsNullOrEmpty(m_defaultFieldName);
 			}
 		}
 
@@ -543,7 +543,7 @@ namespace DravoTec.NetIEClient.DataProviders
 				}
 				if (max < min)
 				{
-					DateConverter.a(ref min, ref max);
+					AdornmentPainter.Swap(ref min, ref max);
 				}
 				m_Interval = (max - min);
 

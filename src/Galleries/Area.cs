@@ -218,9 +218,9 @@ namespace DravoTec.NetIEClient.Galleries
       // together to keep each y with its own x.
       if (x1 > x2)
       {
-        GalleryUtils.a(ref x1, ref x2);
-        GalleryUtils.a(ref y1, ref y2);
-        GalleryUtils.a(ref zero1, ref zero2);
+        AdornmentPainter.Swap(ref x1, ref x2);
+        AdornmentPainter.Swap(ref y1, ref y2);
+        AdornmentPainter.Swap(ref zero1, ref zero2);
       }
 
       pointd.z = paintMark.m_p3DMarker.z;

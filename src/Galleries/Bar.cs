@@ -76,8 +76,8 @@ namespace DravoTec.NetIEClient.Galleries {
 				// With several series side by side, the width comes from the gap between this
 				// slot's offset and the next one, so rounding never leaves gaps or overlaps
 				// between neighbours.
-				i1 = x1 + pmb.m_scaleInfo.m_xSign * GalleryUtils.GetSideOffset(pmb.m_nSide + 1, pmb.m_xyWidth, pmb.m_nSideBySide);
-				x1 += pmb.m_scaleInfo.m_xSign * GalleryUtils.GetSideOffset(pmb.m_nSide, pmb.m_xyWidth, pmb.m_nSideBySide);
+				i1 = x1 + pmb.m_scaleInfo.m_xSign * AdornmentPainter.MulDiv(pmb.m_nSide + 1, pmb.m_xyWidth, pmb.m_nSideBySide);
+				x1 += pmb.m_scaleInfo.m_xSign * AdornmentPainter.MulDiv(pmb.m_nSide, pmb.m_xyWidth, pmb.m_nSideBySide);
 				iWidth = Math.Abs(i1 - x1);
 			}
 			else
@@ -103,9 +103,9 @@ namespace DravoTec.NetIEClient.Galleries {
 						if(closed)
 							flags |= Face.Top|Face.Bottom;
 						else if(pmb.m_dValue * pmb.m_axisY.PixelsPerUnit > 0.0)
-							flags |= Face.Positive;
+							flags |= Face.Top;
 						else
-							flags |= Face.Negative;
+							flags |= Face.Bottom;
 					}
 				}
 				if(!pmb.m_bDetecting)
@@ -171,7 +171,7 @@ namespace DravoTec.NetIEClient.Galleries {
 				i = cx - 1;
 				cx = y - cy;
 				y = x + pmb.m_scaleInfo.m_xSign * i;
-				GalleryUtils.Swap(ref x,ref cy);
+				AdornmentPainter.Swap(ref x,ref cy);
 				y--;
 				cy--;
 			}

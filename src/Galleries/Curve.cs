@@ -402,7 +402,7 @@ namespace DravoTec.NetIEClient.Galleries
 			paint.m_currentPoint = (int)paint.m_axisX.PixelToValue(paint.m_xDetect) - 1;
 			if (point > end)
 			{
-				GalleryUtils.Swap(ref point, ref end);
+				AdornmentPainter.Swap(ref point, ref end);
 			}
 			paint.m_currentPoint = Math.Max(paint.m_currentPoint, point);
 			paint.m_currentPoint = Math.Min(paint.m_currentPoint, end);
@@ -605,7 +605,7 @@ namespace DravoTec.NetIEClient.Galleries
 			{
 				if (x1 > x2)
 				{
-					GalleryUtils.Swap(ref x1, ref x2);
+					AdornmentPainter.Swap(ref x1, ref x2);
 				}
 
 				x1 = Math.Max(paint.m_minXPix, x1);
@@ -709,8 +709,8 @@ namespace DravoTec.NetIEClient.Galleries
 			Face side;
 			if (x1 > x2)
 			{
-				GalleryUtils.Swap(ref x1, ref x2);
-				GalleryUtils.Swap(ref y1, ref y2);
+				AdornmentPainter.Swap(ref x1, ref x2);
+				AdornmentPainter.Swap(ref y1, ref y2);
 				side = paint.m_bDetecting ? Face.Right : Face.Left;
 			}
 			else

@@ -48,11 +48,11 @@ namespace DravoTec.NetIEClient.Galleries {
 			// stored as a single value.
 			if ((PersFlags.NotCompatible & persist.Flags) != 0) {
 				uint options = (uint)flags;
-				options = GalleryUtils.a(persist, "Square", options, (uint)PieOptions.Square2, true, true);
-				options = GalleryUtils.a(persist, "Shadows", options, (uint)PieOptions.Shadows2, false, true);
-				options = GalleryUtils.a(persist, "LabelsInside", options, (uint)PieOptions.LabelsInside2, true, true);
-				options = GalleryUtils.a(persist, "ShowLines", options, (uint)PieOptions.ShowLines2, true, true);
-				options = GalleryUtils.a(persist, "Stacked", options, (uint)PieOptions.Stacked2, false, true);
+				options = AdornmentPainter.SerializeFlag(persist, "Square", options, (uint)PieOptions.Square2, true, true);
+				options = AdornmentPainter.SerializeFlag(persist, "Shadows", options, (uint)PieOptions.Shadows2, false, true);
+				options = AdornmentPainter.SerializeFlag(persist, "LabelsInside", options, (uint)PieOptions.LabelsInside2, true, true);
+				options = AdornmentPainter.SerializeFlag(persist, "ShowLines", options, (uint)PieOptions.ShowLines2, true, true);
+				options = AdornmentPainter.SerializeFlag(persist, "Stacked", options, (uint)PieOptions.Stacked2, false, true);
 				flags = (PieOptions)options;
 			}
 			else {
@@ -137,8 +137,8 @@ namespace DravoTec.NetIEClient.Galleries {
 				if (angle >= 90) angle = 180 - angle;
 				if (angle >= 90) angle = 85;
 
-				int totalDepth = GalleryUtils.a(area.Height, angle, 90);
-				depth = GalleryUtils.a(area.Height / 3, angle, 90);
+				int totalDepth = AdornmentPainter.MulDiv(area.Height, angle, 90);
+				depth = AdornmentPainter.MulDiv(area.Height / 3, angle, 90);
 				area.Height -= totalDepth;
 				// Height is reduced by the full depth, but only depth is drawn. Shifting by half
 				// the difference keeps the pie and its side vertically centred.
@@ -180,7 +180,7 @@ namespace DravoTec.NetIEClient.Galleries {
 				result.Height -= marginY * 2;
 				result.Y += marginY;
 			}
-			GalleryUtils.a(ref result, out centerX, out centerY, out radiusX, out radiusY, (this.flags & PieOptions.Square2) != 0);
+			GalleryUtils.Calc(ref result, out centerX, out centerY, out radiusX, out radiusY, (this.flags & PieOptions.Square2) != 0);
 			this.AdjustPieArea(paint, ref result, out depth, ref centerX, ref centerY, ref radiusX, ref radiusY, out separation);
 			return result;
 		}
@@ -390,7 +390,7 @@ namespace DravoTec.NetIEClient.Galleries {
 								// When drawing backwards, the edges are swapped so fromAngle is
 								// always the leading edge counter-clockwise.
 								if (sweep < 0)
-									GalleryUtils.a(ref fromAngle, ref toAngle);
+									AdornmentPainter.Swap(ref fromAngle, ref toAngle);
 								double tanFrom = Math.Tan(GeometryMath.ToRadians(fromAngle));
 								double tanTo = Math.Tan(GeometryMath.ToRadians(toAngle));
 								double insideX, insideY;

@@ -303,7 +303,7 @@ namespace DravoTec.NetIEClient.Galleries
 			{
 				// Half-width of the pyramid at the label height, scaled linearly from the apex at
 				// yTop.
-				amplitud=GalleryUtils.MulDiv(p3.y-yTop, chartWidth/2, chartHeight);
+				amplitud=AdornmentPainter.MulDiv(p3.y-yTop, chartWidth/2, chartHeight);
 				if(inverted) 
 					secondLabelsColumn=(sa==StringAlignment.Near);
 				else

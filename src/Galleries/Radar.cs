@@ -40,12 +40,12 @@ namespace DravoTec.NetIEClient.Galleries
 				// Each option bit is read or written separately with its own default. The returned
 				// value carries the merged bits back into flags.
 				uint usedFlags = (uint)this.flags;
-				usedFlags = GalleryUtils.SerializeEnum(store, "ShowLines", usedFlags, (uint)GalleryKind.ShowLines, true, true);
-				usedFlags = GalleryUtils.SerializeEnum(store, "FillArea", usedFlags, (uint)GalleryKind.FillArea, false, true);
-				usedFlags = GalleryUtils.SerializeEnum(store, "Circular", usedFlags, (uint)GalleryKind.Circular, false, true);
-				usedFlags = GalleryUtils.SerializeEnum(store, "Closed", usedFlags, (uint)GalleryKind.Closed, true, true);
-				usedFlags = GalleryUtils.SerializeEnum(store, "Clockwise", usedFlags, (uint)GalleryKind.Clockwise, true, true);
-				usedFlags = GalleryUtils.SerializeEnum(store, "Shadows", usedFlags, (uint)GalleryKind.Shadows, false, true);
+				usedFlags = AdornmentPainter.SerializeFlag(store, "ShowLines", usedFlags, (uint)GalleryKind.ShowLines, true, true);
+				usedFlags = AdornmentPainter.SerializeFlag(store, "FillArea", usedFlags, (uint)GalleryKind.FillArea, false, true);
+				usedFlags = AdornmentPainter.SerializeFlag(store, "Circular", usedFlags, (uint)GalleryKind.Circular, false, true);
+				usedFlags = AdornmentPainter.SerializeFlag(store, "Closed", usedFlags, (uint)GalleryKind.Closed, true, true);
+				usedFlags = AdornmentPainter.SerializeFlag(store, "Clockwise", usedFlags, (uint)GalleryKind.Clockwise, true, true);
+				usedFlags = AdornmentPainter.SerializeFlag(store, "Shadows", usedFlags, (uint)GalleryKind.Shadows, false, true);
 				this.flags = (GalleryKind)usedFlags;
 			}
 			else
@@ -361,7 +361,7 @@ namespace DravoTec.NetIEClient.Galleries
 				// The triangle vertex order is reversed for clockwise plotting. FillPolygon gives
 				// the same result for either order.
 				if (Clockwise)
-					GalleryUtils.Swap(ref aPoints[1], ref aPoints[2]);
+					AdornmentPainter.Swap(ref aPoints[1], ref aPoints[2]);
 
 				if (!m.m_bDetecting)
 				{

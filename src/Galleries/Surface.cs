@@ -180,7 +180,7 @@ namespace DravoTec.NetIEClient.Galleries
 			int seriesSign = pmb.m_lastSeries < pmb.m_firstSeries ? -1 : 1;
 
 			// depth of bars
-			int zTop = pmb.m_p3DMarker.z + GalleryUtils.a( pmb.m_zDist, pmb.m_currentSeries, pmb.m_scaleInfo.m_seriesCount );
+			int zTop = pmb.m_p3DMarker.z + AdornmentPainter.MulDiv( pmb.m_zDist, pmb.m_currentSeries, pmb.m_scaleInfo.m_seriesCount );
 			// The far edge reaches back one full series depth plus a share of it, so neighbouring
 			// quads meet without a gap.
 			int zBottom = zTop - seriesSign * (pmb.m_zDist + pmb.m_zDist/pmb.m_scaleInfo.m_seriesCount + 1);
@@ -316,7 +316,7 @@ namespace DravoTec.NetIEClient.Galleries
 				// main colour.
 				if( to.IsEmpty )
 				{
-					to = GalleryUtils.b(from, 0f);
+					to = System.Windows.Forms.ControlPaint.Light(from, 0f);
 				}
 				m_cb = new ColorBlender(from, to, count);
 			}
@@ -418,7 +418,7 @@ namespace DravoTec.NetIEClient.Galleries
 
 			if( horizontal )
 			{
-				GalleryUtils.a( ref pmb.m_firstSeries, ref pmb.m_lastSeries );
+				AdornmentPainter.Swap( ref pmb.m_firstSeries, ref pmb.m_lastSeries );
 			}
 
 			pmb.m_seriesSign = horizontal ? 1 : -1;

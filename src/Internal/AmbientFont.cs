@@ -33,22 +33,22 @@ namespace DravoTec.NetIEClient.Internal
 
 		public Font Get(IAmbientDisplay ambient)
 		{
-			// Order is own font, then the host's ambient font, then AdornmentPainter.c() when
+			// Order is own font, then the host's ambient font, then AdornmentPainter.CreateDefaultFont() when
 			// there is no host.
 			if(font!=null)
 				return font;
 			if(ambient!=null)
 				return ambient.AmbientFont;
-			return DravoTec.NetIEClient.AdornmentPainter.c();
+			return DravoTec.NetIEClient.AdornmentPainter.CreateDefaultFont();
 		}
 
 		public void Set(Font font)
 		{
 			// Setting the same instance again does nothing, so a font already held is not passed
-			// to AdornmentPainter.a and replaced by itself.
+			// to AdornmentPainter.DisposeFont and replaced by itself.
 			if(this.font!=font)
 			{
-				DravoTec.NetIEClient.AdornmentPainter.a(ref this.font,false);
+				DravoTec.NetIEClient.AdornmentPainter.DisposeFont(ref this.font,false);
 				this.font=font;
 			}
 		}
@@ -60,7 +60,7 @@ namespace DravoTec.NetIEClient.Internal
 
 		public void Dispose()
 		{
-			DravoTec.NetIEClient.AdornmentPainter.a(ref font,false);
+			DravoTec.NetIEClient.AdornmentPainter.DisposeFont(ref font,false);
 		}
 		#endregion Methods 
 	}

@@ -334,7 +334,7 @@ namespace DravoTec.NetIEClient.Internal {
 
 				if( null == adornment )
 				{
-					AdornmentPainter.a( ref info, ref backRect, background, clr );
+					AdornmentPainter.PaintAdornment( ref info, ref backRect, background, clr );
 				}
 				else if( bClientBorder )
 				{
@@ -351,7 +351,7 @@ namespace DravoTec.NetIEClient.Internal {
 					info.paintBar |=
 						PaintBar.CF1_PAINT_BACK_ADORNMENT | PaintBar.CF1_RESET_BACKCOLOR;
 
-					AdornmentPainter.a( ref info, ref backRect, background, clr );
+					AdornmentPainter.PaintAdornment( ref info, ref backRect, background, clr );
 
 					info.paintBar &=
 						~( PaintBar.CF1_PAINT_BACK_ADORNMENT | PaintBar.CF1_PAINT_FOREGROUND );

@@ -502,7 +502,7 @@ namespace DravoTec.NetIEClient.Internal
 											{
 												// A colour that throws XmlException leaves the
 												// current brush in use.
-												Color clr = AdornmentPainter.e(colorName);
+												Color clr = AdornmentPainter.ParseColor(colorName);
 												sbFore = new SolidBrush(clr);
 											} catch (XmlException) {}
 										string faceName = xr.GetAttribute("face");

@@ -6,7 +6,7 @@ namespace DravoTec.NetIEClient.Internal
 {
     #region enum CommandPaintFlags
     /// <summary>
-    /// Every member is a single bit from 0x0001 to 0x4000, with no combined members; test each with
+    /// Every member is a single bit from 0x0001 to 0x8000, with no combined members; test each with
     /// a mask.
     /// </summary>
     [Flags]
@@ -26,7 +26,8 @@ namespace DravoTec.NetIEClient.Internal
         Toolbar		= 0x0800,
         IndentText	= 0x1000,
         Combo		= 0x2000,
-        ForceDisabled=0x4000
+        ForceDisabled=0x4000,
+        Bold		= 0x8000
     }
     #endregion enum CommandPaintFlags
 
@@ -47,7 +48,8 @@ namespace DravoTec.NetIEClient.Internal
         CompactPaint = 0x0040,
         PlotAreaOnly = 0x0080,
         Resizeable = 0x0100,
-        New = 0x0200
+        New = 0x0200,
+        Print = 0x0400
     }
     #endregion enum BarFlags
 
@@ -56,6 +58,7 @@ namespace DravoTec.NetIEClient.Internal
     [Flags]
     public enum CommandMenuFlags
     {
+        None			= 0x0000,
         ExternalHandler = 0x0001,
         TopMenu			= 0x0002
     }
@@ -136,7 +139,11 @@ namespace DravoTec.NetIEClient.Internal
         /// <summary>
         /// All = Right,Left,Top,Bottom, Front, Back
         /// </summary>
-        All				=(Right|Left|Top|Bottom|Front|Back)
+        All				=(Right|Left|Top|Bottom|Front|Back),
+        /// <summary>
+        /// Sides = Right,Left,Front,Back (All without the Top and Bottom caps)
+        /// </summary>
+        Sides			=(Right|Left|Front|Back)
     }
     #endregion enum 3D Face
 
@@ -216,6 +223,7 @@ namespace DravoTec.NetIEClient.Internal
     [Flags]
     public enum GetInfoStringFlag
     {
+        None			=0x00,
         /// <summary>
         /// Get pre-defined title.
         /// </summary>
@@ -253,13 +261,13 @@ namespace DravoTec.NetIEClient.Internal
         /// int. A cast to int turns that bit into a negative value, or throws in a checked context.
         /// Bit 0x8000 has no member.
         /// </summary>
-        OneSeries=1, NeedPen=2, Connected=4, MustCluster=8, Stacked=16, Horz=32, Marker=64,
+        None=0, OneSeries=1, NeedPen=2, Connected=4, MustCluster=8, Stacked=16, Horz=32, Marker=64,
         SideBySide=128, NoDetect=256, XY=512, Centered=1024, Cylinder=2048, Axis=0x1000,
         No3D=0x2000, No3DView=0x4000, NoMulti=0x10000, Percentage = 0x20000, UseIniValues= 0x40000,
         InfoString = 0x80000, NoClip =0x100000, AcumScale=0x200000, ConnectedZAxis =0x400000,
         NoCluster = 0x800000, ClipStraight = 0x1000000, ForcesZoom= 0x2000000, ForcePointLabel= 0x4000000,
         AcumSeries = 0x8000000, AlwaysHorz = 0x10000000, NoTransparency= 0x20000000, CustomLegend = 0x40000000,
-        NoCrossTab = 0x80000000
+        NoCrossTab = 0x80000000, Exclusive = 0x100000000, ARGB = 0x200000000
     }
     #endregion enum GalleryProp
 
@@ -356,7 +364,9 @@ namespace DravoTec.NetIEClient.Internal
         DelayReadToBind		= 0x0002,
         AllocHidden			= 0x0004,
         ChangedEvent		= 0x0008,
-        RequiredDataSize	= 0x0010
+        RequiredDataSize	= 0x0010,
+        NoAutoScale			= 0x0020,
+        NoEvents			= 0x0040
     }
     #endregion enum DataProviderFlags
 

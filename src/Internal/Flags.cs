@@ -8,6 +8,8 @@ namespace DravoTec.NetIEClient.Internal
   [Flags]
   public enum MultiFlag : long
   {
+    None                  = 0x0000000000,
+    Shadow                = 0x0000000001,
     CylSides              = 0x0000000002,
     MarkerShape           = 0x0000000004,
     MarkerSize            = 0x0000000008,

@@ -7,7 +7,7 @@ namespace DravoTec.NetIEClient.Internal
     /// <summary>
     /// Interface of the container of a Bar. Abstracts a BarContainer.
     /// </summary>
-	public interface IFrameAmbient
+	public interface IFrameAmbient : IAmbientDisplay
 	{
         // Peculiar Chart Events
 

@@ -46,6 +46,7 @@ namespace DravoTec.NetIEClient.Internal
   [Flags]
   public enum PaintMarkFlags
   {
+    None					= 0x0000,
     InBetween				= 0x0001,
     UseXData				= 0x0002,
     NoHighlightAttr = 0x0004,
@@ -88,6 +89,7 @@ namespace DravoTec.NetIEClient.Internal
     EvenSpacing = 0x0020,
     Print = 0x0040,
     Floor = 0x0080,
+    StackExpand = 0x0100,
     AutoLoaded = 0x0400,
     PersLoading = 0x0800,
     IgnoreInvalDraw = 0x1000,

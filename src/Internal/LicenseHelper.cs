@@ -58,17 +58,17 @@ namespace DravoTec.NetIEClient.Internal
 			for (int i = 0; i < st.FrameCount; ++i) 
 			{
 				MethodBase m = st.GetFrame(i).GetMethod();
-				if (!m.DeclaringType.Equals(type) || !m.IsConstructor)
+				if (FrameAssembly(st.GetFrame(i)) == null || !m.DeclaringType.Equals(type) || !m.IsConstructor)
 					continue;
 
 				Assembly currentCallingAssembly = m.DeclaringType.Assembly;
 				i++;
-				while (i < st.FrameCount && st.GetFrame(i).GetMethod().DeclaringType.Assembly == currentCallingAssembly)
+				while (i < st.FrameCount && FrameAssembly(st.GetFrame(i)) == currentCallingAssembly)
 					i++;
 
 				while (i < st.FrameCount) 
 				{
-					Assembly parentAssembly = st.GetFrame(i).GetMethod().DeclaringType.Assembly;
+					Assembly parentAssembly = FrameAssembly(st.GetFrame(i));
 					string assemblyKey = GetPublicKeyTokenString(parentAssembly);
 					if (assemblyKey == null)
 					{
@@ -83,6 +83,15 @@ namespace DravoTec.NetIEClient.Internal
 				}
 			}
 			return null;
+		}
+		/// <summary>
+		/// Null for a frame without a declaring type (a dynamic method); such a caller counts as
+		/// unsigned.
+		/// </summary>
+		static Assembly FrameAssembly(StackFrame frame)
+		{
+			MethodBase m = frame.GetMethod();
+			return (m == null || m.DeclaringType == null) ? null : m.DeclaringType.Assembly;
 		}
 		public static RuntimeLicense GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions, LicenseProvider provider) 
 		{

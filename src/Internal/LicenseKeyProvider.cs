@@ -80,7 +80,7 @@ namespace DravoTec.NetIEClient.Internal
             streamReader.Close();
           }
         }
-        if (AdornmentPainter.c(text))
+        if (AdornmentPainter.IsNullOrEmpty(text))
         {
           text = null;
         }

@@ -5,7 +5,8 @@ namespace DravoTec.NetIEClient.Internal
 	/// <summary>
 	/// Parts to paint, passed from the chart to the frame and on to its bars and adornments.
 	/// The frame tests the CF1_* names and the bars the descriptive ones; both name the same
-	/// bits. Background, Border and Print have the values of the public PaintStyles.
+	/// bits. Background, Border and Print have the values of the public PaintStyles, and Print
+	/// and External those of LayoutFlag.Print and PrintLike, so PrintMask also tests a layout.
 	/// </summary>
 	[Flags]
 	public enum PaintBar

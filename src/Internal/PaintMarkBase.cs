@@ -3,8 +3,6 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Globalization;
 using System.Resources;
-using DravoTec.NetIEClient.Collections;
-using DravoTec.NetIEClient.Data;
 using DravoTec.NetIEClient.Adornments;
 
 namespace DravoTec.NetIEClient.Internal{

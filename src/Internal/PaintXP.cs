@@ -334,7 +334,7 @@ namespace DravoTec.NetIEClient.Internal {
       // Content
       bool hasText = (flags & CommandPaintFlags.Text) != 0;
       // TextOnly, on either the paint or the command, skips owner draw and images entirely.
-      if (((cmdPaint.cmdStyle | style) & CommandStyles.TextOnly) != 0) {
+      if (((cmdPaint.cmdStyle | style) & CommandStyles.ShowTextOnly) != 0) {
         hasText = true;
       }
       else {

@@ -217,7 +217,7 @@ namespace DravoTec.NetIEClient.Internal
 			// date
 			if((this.enabledFeatures & LocaleOptions.Option1) != 0)
 			{
-				this.startDate = AdornmentPainter.FromOADate(reader.ReadDouble());
+				this.startDate = DateConverter.ToDateTime(reader.ReadDouble());
 			}
 
 			// serial number

@@ -24,9 +24,9 @@ namespace DravoTec.NetIEClient.Internal
 			this.tickMark = tick;
 			this.showGrid = visible;
 			this.penGrid = pms.CreatePenWithDimming(line, highlightState);
-			// Dashed drawing is used only outside 3D mode and when AdornmentPainter.a rejects the
+			// Dashed drawing is used only outside 3D mode and when AdornmentPainter.IsSolidPen rejects the
 			// grid pen.
-			this.dashLine = !pms.IsFlag(AttributesFlags.Show3D) && !AdornmentPainter.a(this.penGrid);
+			this.dashLine = !pms.IsFlag(AttributesFlags.Show3D) && !AdornmentPainter.IsSolidPen(this.penGrid);
 		}
 		#region IDisposable Members
 

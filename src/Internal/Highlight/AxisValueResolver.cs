@@ -47,7 +47,7 @@ namespace DravoTec.NetIEClient.Internal.Highlight
         }
 
         /// <summary>
-        /// Swaps LessThan and GreaterThan; any other condition, including Equals, is returned
+        /// Swaps LessThan and GreaterThan; any other condition, including All, is returned
         /// unchanged.
         /// </summary>
         private static HighlightCondition FixCondition(HighlightCondition condition)
@@ -120,9 +120,9 @@ namespace DravoTec.NetIEClient.Internal.Highlight
                             return HighlightState.Dimmed;
                         if (!array.HasData)
                             return HighlightState.Normal;
-                        // Equals never compares values; it only separates matching axes from
+                        // All never compares values; it only separates matching axes from
                         // others.
-                        if (this.shiftCondition == HighlightCondition.Equals)
+                        if (this.shiftCondition == HighlightCondition.All)
                             return HighlightState.Normal;
                         if (itemType != HighlightType.SeriesPoint)
                             return HighlightState.Normal;
@@ -208,13 +208,13 @@ namespace DravoTec.NetIEClient.Internal.Highlight
             {
 
                 case HighlightType.Series:
-                    // Whole series can be highlighted only for Equals or when a series is fixed;
+                    // Whole series can be highlighted only for All or when a series is fixed;
                     // otherwise highlighting is decided per point.
-                    if (this.shiftCondition == HighlightCondition.Equals || Series >= 0)
+                    if (this.shiftCondition == HighlightCondition.All || Series >= 0)
                         return Highlightable.Yes | Highlightable.Unknown;
                     break;
                 case HighlightType.SeriesPoint:
-                    if (this.shiftCondition != HighlightCondition.Equals)
+                    if (this.shiftCondition != HighlightCondition.All)
                         return Highlightable.Yes | Highlightable.Unknown;
                     break;
                 case HighlightType.AxisValue:
@@ -238,7 +238,7 @@ namespace DravoTec.NetIEClient.Internal.Highlight
 
         bool IHighlightResolver.OnKey(bool down, System.Windows.Forms.KeyEventArgs args)
         {
-            // A Shift change matters only when the condition is directional; for Equals the state
+            // A Shift change matters only when the condition is directional; for All the state
             // is left untouched and false means no refresh is needed.
             if (this.ShiftPressed != args.Shift)
             {

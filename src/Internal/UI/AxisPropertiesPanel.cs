@@ -136,13 +136,13 @@ namespace DravoTec.NetIEClient.Internal.UI
 			lbLabelAngle = OptionsDialog.CreateLabel(resources, "lbLabelAngle");
 			this.groupLabels = OptionsDialog.CreateGroupBox(resources, "groupLabels", new Control[] { check2Levels, lbLabelAngle, cbLabelAngle });
 			// initialize
-			AdornmentPainter.a( cbGridStyle, typeof(System.Drawing.Drawing2D.DashStyle));	// exclude DashStyle.Custom
+			AdornmentPainter.FillWithEnum( cbGridStyle, typeof(System.Drawing.Drawing2D.DashStyle));	// exclude DashStyle.Custom
 			// The last DashStyle value is dropped, so the combo index equals the DashStyle value
 			// for every entry that remains.
 			cbGridStyle.Items.RemoveAt( cbGridStyle.Items.Count - 1 );
-			AdornmentPainter.a( cbGridWeight, 1, 5 );
-			AdornmentPainter.a( cbTickmark, typeof(TickMark));
-			AdornmentPainter.a( cbLabelAngle, (IAmbient) chart, "Label{0}", 3 );
+			AdornmentPainter.Fill( cbGridWeight, 1, 5 );
+			AdornmentPainter.FillWithEnum( cbTickmark, typeof(TickMark));
+			AdornmentPainter.FillWithStrings( cbLabelAngle, (IAmbient) chart, "Label{0}", 3 );
 
 			cbGridStyle.DrawMode = DrawMode.OwnerDrawFixed;
 			cbGridWeight.DrawMode = DrawMode.OwnerDrawFixed;
@@ -157,7 +157,7 @@ namespace DravoTec.NetIEClient.Internal.UI
 			cbLabelAngle.DrawItem += new DrawItemEventHandler (this.OnDrawLabelAngleItem);
 			cbTickmark.DrawItem += new DrawItemEventHandler (this.OnDrawTickmarkItem);
 
-			cbGridColor.AddSelectionChanged(new EventHandler (this.OnGridColorChanged));
+			cbGridColor.SelectionChanged += new EventHandler (this.OnGridColorChanged);
 			checkInterlaced.CheckedChanged += new EventHandler (this.OnInterlacedChanged);
 			udDecimals.ValueChanged += new EventHandler (this.OnDecimalsChanged);
 
@@ -173,7 +173,7 @@ namespace DravoTec.NetIEClient.Internal.UI
 			// set parameters
 			if ( gridColor != majorGrid.Color )
 				axis.Grids.Major.Color = gridColor;
-			int color = cbInterlacedColor.SelectedId();
+			int color = cbInterlacedColor.SelectedId;
 			Color interlacedColor;
 			if(color>=0)
 			{
@@ -182,7 +182,7 @@ namespace DravoTec.NetIEClient.Internal.UI
 				interlacedColor=Color.FromArgb((int)axis.Grids.InterlacedColor.A,ambient.GetPaletteColor(color));
 			}
 			else
-				interlacedColor=Color.FromArgb (cbInterlacedColor.ItemKind());
+				interlacedColor=Color.FromArgb (cbInterlacedColor.ItemKind);
 			if ( interlacedColor != axis.Grids.InterlacedColor )
 				axis.Grids.InterlacedColor = interlacedColor;
 
@@ -230,9 +230,9 @@ namespace DravoTec.NetIEClient.Internal.UI
 			ValueFormat format = axis.LabelsFormat;
 			Boolean isDateTime = format.IsDateTime;
 			if ( isDateTime )
-				AdornmentPainter.a( cbFormat, 5, 8 );
+				AdornmentPainter.Fill( cbFormat, 5, 8 );
 			else
-				AdornmentPainter.a( cbFormat, 0, 4 );
+				AdornmentPainter.Fill( cbFormat, 0, 4 );
 			// The handler is removed while the initial selection is set, so that loading does not
 			// run ChangeFormat before the scale text exists. ShowScale fills that text next.
 			cbFormat.SelectedIndexChanged -= new EventHandler (this.OnFormatChanged);
@@ -444,10 +444,10 @@ namespace DravoTec.NetIEClient.Internal.UI
 
 		private void OnGridColorChanged(object sender, System.EventArgs e)
 		{
-			int color = cbGridColor.SelectedId();
+			int color = cbGridColor.SelectedId;
 			// A palette pick keeps the current alpha. Both preview combos are invalidated so they
 			// repaint in the new colour.
-			this.gridColor = ( color < 0 ? Color.FromArgb(cbGridColor.ItemKind()) : Color.FromArgb((int)gridColor.A,ambient.GetPaletteColor(color)) );
+			this.gridColor = ( color < 0 ? Color.FromArgb(cbGridColor.ItemKind) : Color.FromArgb((int)gridColor.A,ambient.GetPaletteColor(color)) );
 			this.cbGridWeight.Invalidate();
 			this.cbGridStyle.Invalidate();
 		}

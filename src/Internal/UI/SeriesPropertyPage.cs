@@ -191,9 +191,9 @@ namespace DravoTec.NetIEClient.Internal.UI
 			cbScheme.SelectionChangeCommitted += new EventHandler(cbScheme_SelectionChangeCommitted);
 			cbGallery.SelectionChangeCommitted += new EventHandler(cbGallery_SelectionChangeCommitted);
 
-			cbAlternateColor.AddSelectionChanged(new EventHandler(cbAlternateColor_SelectedIndexChanged));
-			cbFillColor.AddSelectionChanged(new EventHandler(cbFillColor_SelectedIndexChanged));
-			cbBorderColor.AddSelectionChanged(new EventHandler(cbBorderColor_SelectedIndexChanged));
+			cbAlternateColor.SelectionChanged += new EventHandler(cbAlternateColor_SelectedIndexChanged);
+			cbFillColor.SelectionChanged += new EventHandler(cbFillColor_SelectedIndexChanged);
+			cbBorderColor.SelectionChanged += new EventHandler(cbBorderColor_SelectedIndexChanged);
 
 			checkBorder.CheckedChanged += new EventHandler(checkBorder_CheckedChanged);
 
@@ -514,7 +514,7 @@ namespace DravoTec.NetIEClient.Internal.UI
 			if (m_borderEffect == 0)
 				color = m_lineColor;
 			else
-				color = AdornmentPainter.ColorFX(m_borderEffect, color);
+				color = AdornmentPainter.GetBorderEffectColor(m_borderEffect, color);
 
 			Pen pen = new Pen(color, width);
 			pen.DashStyle = dash;
@@ -586,10 +586,10 @@ namespace DravoTec.NetIEClient.Internal.UI
 
 		private void cbFillColor_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			int palIndex = cbFillColor.SelectedId();
+			int palIndex = cbFillColor.SelectedId;
 			// A negative id means a custom color, taken from the item's ARGB value. A palette
 			// color keeps the current alpha.
-			m_color = (palIndex < 0) ? Color.FromArgb(cbFillColor.ItemKind()) : Color.FromArgb(m_color.A, m_ambient.GetPaletteColor(palIndex));
+			m_color = (palIndex < 0) ? Color.FromArgb(cbFillColor.ItemKind) : Color.FromArgb(m_color.A, m_ambient.GetPaletteColor(palIndex));
 			cbPattern.Invalidate();
 			cbMarkerShape.Invalidate();
 			cbBorderWeight.Invalidate();
@@ -598,15 +598,15 @@ namespace DravoTec.NetIEClient.Internal.UI
 
 		private void cbAlternateColor_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			int palIndex = cbAlternateColor.SelectedId();
-			m_altColor = (palIndex < 0) ? Color.FromArgb(cbAlternateColor.ItemKind()) : Color.FromArgb(m_altColor.A, m_ambient.GetPaletteColor(palIndex));
+			int palIndex = cbAlternateColor.SelectedId;
+			m_altColor = (palIndex < 0) ? Color.FromArgb(cbAlternateColor.ItemKind) : Color.FromArgb(m_altColor.A, m_ambient.GetPaletteColor(palIndex));
 			cbPattern.Invalidate();
 		}
 		
 		void cbBorderColor_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			int palIndex = cbBorderColor.SelectedId();
-			m_lineColor = (palIndex < 0) ? Color.FromArgb(cbBorderColor.ItemKind()) : Color.FromArgb(m_lineColor.A, m_ambient.GetPaletteColor(palIndex));
+			int palIndex = cbBorderColor.SelectedId;
+			m_lineColor = (palIndex < 0) ? Color.FromArgb(cbBorderColor.ItemKind) : Color.FromArgb(m_lineColor.A, m_ambient.GetPaletteColor(palIndex));
 			cbMarkerShape.Invalidate();
 			cbBorderWeight.Invalidate();
 			cbBorderStyle.Invalidate();

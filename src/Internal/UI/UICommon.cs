@@ -229,10 +229,10 @@ namespace DravoTec.NetIEClient.Internal.UI
             int selIdx = cbPalette.SelectedIndex;
             if(selIdx != -1)
                 m_chart.Palette = ((IContainerX)m_chart).PaletteNames[cbPalette.SelectedIndex];
-            int color = cbBackColor.SelectedId();
+            int color = cbBackColor.SelectedId;
             if(color != -1)
                 m_chart.BackColor = m_container.GetPaletteColor(color);
-            color = cbInsideColor.SelectedId();
+            color = cbInsideColor.SelectedId;
             if(color != -1)
                 m_chart.PlotAreaColor = m_container.GetPaletteColor(color);
             m_chart.RequestRepaint(RepaintFlags.RepaintAll);

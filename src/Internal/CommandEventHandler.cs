@@ -1,0 +1,4 @@
+namespace DravoTec.NetIEClient.Internal
+{
+	public delegate void CommandEventHandler(object sender, CommandsEventArgs e);
+}

@@ -1,0 +1,16 @@
+using System.IO;
+using System.Resources;
+
+namespace DravoTec.NetIEClient.Internal
+{
+	/// <summary>
+	/// The set that Chart.LoadResourceSet reads a dialog layout resource into; ResourceManager
+	/// creates it through its stream constructor.
+	/// </summary>
+	internal sealed class ResourceSetOptimized : ResourceSet
+	{
+		public ResourceSetOptimized(Stream stream) : base(stream)
+		{
+		}
+	}
+}
