@@ -148,12 +148,12 @@ namespace DravoTec.NetIEClient
 
 		public static bool IsHorizontal(DockArea dock)
 		{
-			return dock == DockArea.Top || dock == DockArea.Bottom || dock == DockArea.DockInTop || dock == DockArea.DockInBottom;
+			return dock == DockArea.Top || dock == DockArea.Bottom;
 		}
 
 		public static bool IsVertical(DockArea dock)
 		{
-			return dock == DockArea.Left || dock == DockArea.Right || dock == DockArea.DockInLeft || dock == DockArea.DockInRight;
+			return dock == DockArea.Left || dock == DockArea.Right;
 		}
 
 		#endregion Geometry

@@ -299,5 +299,46 @@ namespace DravoTec.NetIEClient
       info.xAct = x;
       info.yAct = y;
     }
+
+    /// <summary>
+    /// Draws the label of one tick. The text is the axis label at index (plus the real-time
+    /// label offset) or else the formatted label value, and it passes through GetAxisLabel. The
+    /// label box sits at the tick pixel, moved by labelShift; with two levels the odd labels go
+    /// one label further out. While detecting, the box is filled for the hit check instead.
+    /// </summary>
+    private void PaintTickLabel(SeriesPaintMark paint, ref AxisPaintInfo info, int x, int y, ref SectionAttributes attributes, double value, int index, int pixel, ref int lastPixel, ref int lastLabelPixel, bool forceLabel, double labelShift, double labelValue, bool isLast)
+    {
+      string text;
+      if (info.hasLabels)
+      {
+        int labelIndex = index + info.labelOffset;
+        if (labelIndex < 0 || labelIndex >= info.pLabel.Count || labelIndex == info.lastLabelIndex)
+          return;
+        info.lastLabelIndex = labelIndex;
+        text = info.pLabel[labelIndex];
+      }
+      else
+        text = this.axisScale.FormatValue(labelValue, this.GetActiveValueFormat());
+      text = paint.GetAxisLabelFromEvent(this, text);
+      if (string.IsNullOrEmpty(text))
+        return;
+      if (labelShift != 0.0)
+        pixel = this.ValueToPixel(paint.m_scaleInfo, value + labelShift + info.gridOffset);
+      int outward = info.useTwoLevels && (index & 1) != 0 ? 1 : 0;
+      int sign = info.bAxis2 ? -1 : 1;
+      Point3D anchor;
+      if (info.bHorz)
+        anchor = new Point3D(pixel, y + info.yGap + sign * outward * info.szLabel.Height, info.zAxis);
+      else
+        anchor = new Point3D(x - info.xGap - sign * outward * info.szLabel.Width, pixel, info.zAxis);
+      Point pt = info.is3D ? paint.m_engine3D.Project(ref anchor) : new Point(anchor.x, anchor.y);
+      Rectangle rect = info.rcLabel;
+      rect.Offset(pt.X, pt.Y);
+      if (paint.m_bDetecting)
+        paint.m_gx.FillRectangle(Brushes.Black, rect);
+      else
+        attributes.udt.DrawString(paint.m_gx, attributes.font, text, ref rect);
+      lastPixel = lastLabelPixel = pixel;
+    }
   }
 }

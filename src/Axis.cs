@@ -138,7 +138,7 @@ namespace DravoTec.NetIEClient
                 this.embeddedScrollBar = new EmbeddedScrollBar(this);
             }
             EmbeddedScrollBar.Flags flags = EmbeddedScrollBar.Flags.DrawBox;
-            if (Axis.IsHorizontal(scaleInfo))
+            if (this.IsHorizontal(scaleInfo))
             {
                 flags |= EmbeddedScrollBar.Flags.Horz;
             }

@@ -307,7 +307,7 @@ namespace DravoTec.NetIEClient
                 paintBase.m_attributesThis.color = section.TextColor;
             }
             paintBase.m_attributesThis.flags |= AttributesFlags.NoBorders;
-            if (paintBase.m_modeHighlight != HighlightState.Normal)
+            if (paintBase.m_modeHighlight != Internal.Highlight.HighlightModes.None)
             {
                 paintBase.DimOrHighlight(section.Series, section.Point, false);
             }

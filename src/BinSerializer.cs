@@ -558,7 +558,7 @@ namespace DravoTec.NetIEClient
                     break;
                 case TypeCode.DateTime:
                     DateTime dt = (DateTime)objValue;
-                    writer.Write(Internal.Internal.DateConverter.ToOADate(dt));
+                    writer.Write(Internal.DateConverter.ToOADate(dt));
                     break;
                 case TypeCode.String:
                     writer.Write((String)objValue);

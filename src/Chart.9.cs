@@ -167,7 +167,7 @@ namespace DravoTec.NetIEClient
 				// object.
 				Series.ApplyAttributeAt(series, a);
 
-				Points.Set(series, point, a);
+				Points.ApplyAttributes(series, point, a);
 #endregion
 				if (attributesCallback != null) 
 					attributesCallback.Apply (a);
@@ -678,6 +678,53 @@ namespace DravoTec.NetIEClient
 				}
 			}
 		}
+		#endregion
+		#region IAmbient event hooks
+		void IAmbient.OnPrePaint(CustomPaintEventArgs e) { OnPrePaint(e); }
+		void IAmbient.OnPostPaint(CustomPaintEventArgs e) { OnPostPaint(e); }
+		void IAmbient.OnGetPointLabel(PointLabelEventArgs e) { OnGetPointLabel(e); }
+		void IAmbient.OnGetAxisLabel(AxisLabelEventArgs e) { OnGetAxisLabel(e); }
+		void IAmbient.OnGetTip(GetTipEventArgs e) { OnGetTip(e); }
+		void IAmbient.OnPrePaintMarker(PaintMarkerEventArgs e) { OnPrePaintMarker(e); }
+		void IAmbient.OnPostPaintMarker(PaintMarkerEventArgs e) { OnPaintMarker(e); }
+		void IAmbient.OnMouseDown(HitTestEventArgs e) { OnMouseDown(e); }
+		void IAmbient.OnMouseMove(HitTestEventArgs e) { OnMouseMove(e); }
+		void IAmbient.OnMouseUp(HitTestEventArgs e) { OnMouseUp(e); }
+		void IAmbient.OnMouseClick(HitTestEventArgs e) { OnMouseClick(e); }
+		void IAmbient.OnMouseDoubleClick(HitTestEventArgs e) { OnMouseDoubleClick(e); }
+		void IAmbient.OnUserScroll(AxisEventArgs e) { OnUserScroll(e); }
+		void IAmbient.OnDoubleClick(EventArgs e) { OnDoubleClick(e); }
+		void IAmbient.OnUserZooming(UserZoomingEventArgs e) { OnUserZooming(e); }
+		void IAmbient.OnUserZoom(EventArgs e) { OnUserZoom(e); }
+		void IAmbient.OnChangedByUser(ChangedByUserEventArgs e) { OnChangedByUser(e); }
+		void IAmbient.OnDataChangedByUser(PointLabelEventArgs e) { OnDataChangedByUser(e); }
+		void IAmbient.OnConditionalAttributesCallback(ConditionalAttributesEventArgs e) { OnConditionalAttributes(e); }
+
+		void IAmbient.OnProcessUrl(ProcessUrlEventArgs e)
+		{
+			if (AllowEvents && processUrlHandler != null)
+				processUrlHandler(this, e);
+		}
+
+		/// <summary>
+		/// Ids below 29440 are user commands, as in ChartCommandHandler.RouteCommand.
+		/// </summary>
+		void IAmbient.OnCommand(CommandUIEventArgs e)
+		{
+			if (e.CommandId < 29440)
+				OnUserCommand(e);
+			else
+				OnInternalCommand(e);
+		}
+
+		void IAmbient.OnCommand(ICommand command)
+		{
+			((IAmbient)this).OnCommand(new CommandUIEventArgs(command.ID, null));
+		}
+
+		// The surface draws crosshairs and markers itself; the chart adds nothing to these hooks.
+		void IAmbient.OnPaintMarkers(object context, IGraphicsEx gx, int xFrom, int yFrom, int zFrom, int xTo, int yTo, int zTo) { }
+		void IAmbient.CheckCrossHairs(HitTestEventArgs e) { }
 		#endregion
 	}
 }

@@ -195,7 +195,7 @@ void DravoTec.NetIEClient.Internal.IDataAmbient.ReadFromDataProvider(DravoTec.Ne
 	object pOld						= DataSource;
 	DataSource						= dataProvider;
 	// The previous source is passed along so the data source settings can rebind from it.
-	DataSourceSettings.RebindOldDataSource(pOld);
+	DataSourceSettings.SetDataSource(pOld);
 }
 
 void DravoTec.NetIEClient.Internal.IDataAmbient.SetData(DataValues pData)

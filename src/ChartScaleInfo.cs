@@ -170,7 +170,7 @@ namespace DravoTec.NetIEClient {
 				}
 
 				view.AdjustFor3DView();
-				paint.AxesX.ArrangeAxes(this, gx, width - 1, height - 1);
+				paint.AxesX.PaintAxes(this, gx, width - 1, height - 1);
 				paint.Panes.ArrangePanes(this, gx, width - 1, height - 1);
 				ComputePaneBounds();
 
@@ -374,7 +374,7 @@ namespace DravoTec.NetIEClient {
 			if (m_paneInfo == null)
 				return;
 			for (int i = 0; i < m_paneInfo.Length; i++)
-				m_paneInfo[i].bounds = paint.Panes[i].ComputeBounds(this);
+				m_paneInfo[i].bounds = paint.Panes[i].GetInnerBounds(this);
 		}
 
 		private void Compute3DSigns(SeriesPaintMark view)
@@ -536,7 +536,7 @@ namespace DravoTec.NetIEClient {
 			if ((m_pendingUpdates & RepaintFlags.DataSource) != 0)
 			{
 				m_pendingUpdates &= ~RepaintFlags.DataSource;
-				paint.DataSourceSettings.UpdateData();
+				paint.DataSourceSettings.ReloadData();
 				changed = true;
 			}
 			else
@@ -691,7 +691,7 @@ namespace DravoTec.NetIEClient {
 			if (hasAxis)
 			{
 				paint.Panes.LayoutPanes(this, gx, pendingUpdates, ref rc);
-				paint.AxesX.LayoutAxes(this, gx, pendingUpdates, ref rc);
+				paint.AxesX.PaintAxes(this, gx, pendingUpdates, ref rc);
 				if (view.IsFlag(AttributesFlags.Show3D))
 				{
 					int wallSize = LogicalToPhysical(m_wallWidth);
@@ -730,7 +730,7 @@ namespace DravoTec.NetIEClient {
 			}
 
 			if (paint.ShouldSerializeTitles())
-				paint.Titles.ApplyLayout(gx, pendingUpdates, ref rc);
+				paint.Titles.MeasureItems(gx, pendingUpdates, ref rc);
 
 			RECT frameGaps = paint.Frame.Gaps;
 			RECT margins;

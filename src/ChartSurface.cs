@@ -505,7 +505,7 @@ namespace DravoTec.NetIEClient
 				if (this.paneSplit != null)
 					this.RestoreCursor();
 
-				this.paneSplit = this.chart.Panes.a(e.X, e.Y);
+				this.paneSplit = this.chart.Panes.CreatePaneTrack(e.X, e.Y);
 
 				if (this.paneSplit != null)
 				{

@@ -60,7 +60,7 @@ namespace DravoTec.NetIEClient
         if ((mode & HighlightModes.On) != 0) {
           highlightState = new HighlightPaintState(grid.highlight.HighlightManager);
           highlightState.TextFont = font;
-          grid.highlight.a(highlightState);
+          grid.highlight.ApplyPaintState(highlightState);
         }
         pointInfo = new SeriesPointInfo();
         // Forces lookups to resolve to the exact series and point set per cell.
@@ -132,6 +132,24 @@ namespace DravoTec.NetIEClient
         }
 
         return state;
+      }
+
+      internal bool IsMonochrome {
+        get { return monochrome; }
+      }
+
+      /// <summary>
+      /// Sets the highlight type tested for the next cells and their text styles: the normal
+      /// text, and the styled (alternate) text, which is the normal one when no alternate colour
+      /// is given or the chart is monochrome.
+      /// </summary>
+      internal void SetTextStyle(HighlightType type, Color text, Color alternate, StringAlignment alignment) {
+        ReleaseTextResources();
+        highlightType = type;
+        if (monochrome)
+          text = Color.Black;
+        normalText = new DrawText(text, alignment, StringAlignment.Center);
+        styledText = (alternate.IsEmpty || monochrome) ? normalText : new DrawText(alternate, alignment, StringAlignment.Center);
       }
 
       private void ReleaseTextResources () {

@@ -673,7 +673,7 @@ namespace DravoTec.NetIEClient {
     }
 
     static void PreAddColumns(IData chartData) {
-      chartData.GetSeriesAttributes().PreAddColumns(chartData);
+      chartData.GetSeriesAttributes().SyncWithData(chartData);
     }
 
     static DataTable GetDataTable(object obj) {

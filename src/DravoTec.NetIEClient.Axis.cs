@@ -312,7 +312,7 @@ namespace DravoTec.NetIEClient
 			pixelsPerUnit = 1;
 			separation = 4;
 
-			axisPosition = usedForX ? AxisPosition.Near : AxisPosition.Near;
+			axisPosition = usedForX ? AxisPosition.Near : AxisPosition.Far;
 
 			ambientFont = new AmbientFont();
 			axisLine = new Line(ElementColor.Axis);
@@ -359,7 +359,7 @@ namespace DravoTec.NetIEClient
 
                 // The default position depends on whether this is the first axis, and it must
                 // match the default used by the constructor's usedForX.
-                axisPosition = (AxisPosition)p.Serialize("Position", (Enum)axisPosition, (Enum)(IsFirstAxis() ? AxisPosition.Near : AxisPosition.Min));
+                axisPosition = (AxisPosition)p.Serialize("Position", (Enum)axisPosition, (Enum)(IsFirstAxis() ? AxisPosition.Near : AxisPosition.Far));
                 p.Serialize("Separation", ref separation, 4);
                 p.Serialize("LineSpacing", ref this.heightScale, 1.5);
 

@@ -383,7 +383,7 @@ namespace DravoTec.NetIEClient
 			}
 			if ( gallery > Gallery.Gantt )
 			{
-				aGTNew = su.Extensions.GetGalleryType((int)gallery, out galleryIndex);
+				aGTNew = su.Extensions.FindGalleryType((int)gallery, out galleryIndex);
 			}
 			else
 			{

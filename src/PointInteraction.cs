@@ -48,10 +48,10 @@ namespace DravoTec.NetIEClient {
 				// An index of -1 means no point, so no per-point sets are gathered.
 				if (pointsAttributes != null && pointIndex != -1) {
 					if (seriesIndex != -1) {
-						attributes[cnt++] = pointsAttributes.a(seriesIndex, pointIndex);
+						attributes[cnt++] = pointsAttributes.GetAttributes(seriesIndex, pointIndex);
 					}
 
-					attributes[cnt++] = pointsAttributes.a(-1, pointIndex);
+					attributes[cnt++] = pointsAttributes.GetAttributes(-1, pointIndex);
 				}
 
 				if (seriesAttributes != null && seriesIndex != -1) {
@@ -400,7 +400,7 @@ namespace DravoTec.NetIEClient {
 			// highlight settings ignore them.
 			if (chart.ShouldSerializePoint() && !this.chart.Highlight.IgnorePointAttributes) {
 				// get point attribute based on point
-				PointAttributes pa = chart.Points.a(si, pi);
+				PointAttributes pa = chart.Points.GetAttributes(si, pi);
 				if (pa != null) {
 					e.Resolver = new PointAttributesResolver(chart, pa);
 				}
@@ -416,7 +416,7 @@ namespace DravoTec.NetIEClient {
 			// With one-series galleries, too few series or no series index, si becomes -1 so the
 			// highlight is by point, applied immediately.
 			if ((scaleInfo.m_dwTypeProp & GalleryProp.OneSeries) != 0 ||
-				scaleInfo.m_seriesCount <= chart.AllSeries.k() || si < 0) {
+				scaleInfo.m_seriesCount <= chart.AllSeries.RequiredSeries || si < 0) {
 				e.Mode = HighlightModes.Immediate;
 				si = -1;
 			} else if (scaleInfo.m_paneInfo != null) {

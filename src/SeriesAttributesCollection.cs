@@ -89,7 +89,7 @@ namespace DravoTec.NetIEClient
 			if( index == -1 ) index = this.Count;
 			base.PrepareItemBeforeAdding( item, index );
 			series = item as SeriesAttributes;
-			if( series != null ) series.SetDataDefaults();
+			if( series != null ) series.MergeMultiMasks();
 		}
 
 		internal void SyncWithData(IData data)

@@ -663,7 +663,7 @@ namespace DravoTec.NetIEClient.DataProviders
 
 				// Under a label usage, any non-date field yields a label string instead of a
 				// number.
-				if (provider.CurrentFieldUsage == FieldUsage.Label && valueType != TypeCode.DateTime)
+				if (((DravoTec.NetIEClient.Internal.IDataProviderEx)provider).CurrentFieldUsage == FieldUsage.Label && valueType != TypeCode.DateTime)
 					valueType = TypeCode.String;
 
 				if (valueType != TypeCode.String && valueType != TypeCode.DateTime)

@@ -50,8 +50,8 @@ namespace DravoTec.NetIEClient.Galleries {
 			x = pmb.m_xyIndex + sign * ((pmb.m_xyDist - pmb.m_xyWidth + 1)/2);
 			if (pmb.m_nSideBySide > 1)
 			{
-				int next = x + sign * GalleryUtils.GetSideOffset(pmb.m_nSide + 1, pmb.m_xyWidth, pmb.m_nSideBySide);
-				x += sign * GalleryUtils.GetSideOffset(pmb.m_nSide, pmb.m_xyWidth, pmb.m_nSideBySide);
+				int next = x + sign * AdornmentPainter.MulDiv(pmb.m_nSide + 1, pmb.m_xyWidth, pmb.m_nSideBySide);
+				x += sign * AdornmentPainter.MulDiv(pmb.m_nSide, pmb.m_xyWidth, pmb.m_nSideBySide);
 				width = Math.Abs(next - x);
 			}
 			else

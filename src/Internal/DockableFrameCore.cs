@@ -220,7 +220,7 @@ namespace DravoTec.NetIEClient.Internal {
 			{
 				foreach( IDockableBar bar in bars )
 				{
-					if( bar != null && bar.Visible && bar.PaintTest( flags ) )
+					if( bar != null && bar.Visible && bar.PaintTest( (PaintBar)flags ) )
 					{
 						bar.RecalcLayout( layout );
 

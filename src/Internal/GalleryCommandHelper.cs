@@ -42,7 +42,7 @@ namespace DravoTec.NetIEClient.Internal
 			commands[29463].Script = "SFX_CopyData";
 			commands[29465].Script = "SFX_ShowFontDialog";
 			if (chart.ShouldSerializeExtensions() && !skipExtensions)
-				chart.Extensions.a(commands);
+				chart.Extensions.InitializeAllCommands(commands);
         }
 
         internal static void BuildToolBarItems(ICommandCollection commands, IToolBar toolBar, bool shortList, bool alternate)
@@ -107,7 +107,7 @@ namespace DravoTec.NetIEClient.Internal
                 // the bitmap holds count images in the same order as names.
                 command.ImageIndex = imageIndex++;
                 command.Text = names[index];
-                chart.Extensions.a(commandId, galleryType, index);
+                chart.Extensions.RegisterGalleryType(commandId, galleryType, index);
                 subCommands[index] = commandId;
                 commandId++;
                 index++;

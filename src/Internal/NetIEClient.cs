@@ -18,11 +18,45 @@ namespace DravoTec.NetIEClient.Internal
     /// <summary>
     /// This interface gathers what internal parts reach on the hosting chart: design and culture
     /// state, colors, localized strings, commands, highlighting, scale and series data, and repaint
-    /// and focus requests. It also inherits every event hook of IFrameAmbient plus ILinkHost, so an
-    /// implementer must supply all three sets.
+    /// and focus requests, and the chart's event hooks. It also inherits IFrameAmbient plus
+    /// ILinkHost, so an implementer must supply all three sets.
     /// </summary>
     public interface IAmbient : IFrameAmbient, ILinkHost
     {
+        // Peculiar Chart Events
+
+        void OnPrePaint( CustomPaintEventArgs eventPrePaint );
+        void OnPostPaint( CustomPaintEventArgs eventPostPaint );
+        void OnGetPointLabel( PointLabelEventArgs eventGetPointLabel );
+        void OnGetAxisLabel( AxisLabelEventArgs eventGetAxisLabel );
+        void OnGetTip( GetTipEventArgs e );
+        void OnPrePaintMarker( PaintMarkerEventArgs eventPrePaintMarker );
+        void OnPostPaintMarker( PaintMarkerEventArgs eventPostPaintMarker );
+        void OnMouseDown( HitTestEventArgs e );
+		void OnMouseMove( HitTestEventArgs e);
+        void OnMouseUp( HitTestEventArgs e);
+        void OnMouseClick( HitTestEventArgs e);
+        void OnMouseDoubleClick( HitTestEventArgs e);
+        void OnUserScroll( AxisEventArgs eventScroll );
+        void OnDoubleClick( EventArgs  eventDblClick );
+        void OnProcessUrl( ProcessUrlEventArgs eventProcessUrl );
+        void OnUserZooming(UserZoomingEventArgs eventUserZooming);
+        void OnUserZoom(EventArgs userZoom);
+        /// <summary>
+        /// There are two OnCommand overloads, one taking CommandUIEventArgs and one taking
+        /// ICommand. A bare null argument is ambiguous and does not compile without a cast.
+        /// </summary>
+        void OnCommand( CommandUIEventArgs eventCommand );
+        void OnChangedByUser( ChangedByUserEventArgs eventChangeByUser );
+        void OnDataChangedByUser ( PointLabelEventArgs eventDataChangedByUser );
+        void OnConditionalAttributesCallback( ConditionalAttributesEventArgs eventProcessUrl );
+        void OnCommand( ICommand command );
+        /// <summary>
+        /// The from and to coordinates arrive in x, y, z order for each end.
+        /// </summary>
+        void OnPaintMarkers( object context, IGraphicsEx gx, int xFrom, int yFrom, int zFrom, int xTo, int yTo, int zTo );
+        void CheckCrossHairs( HitTestEventArgs e );
+
         bool DesignMode { get; }
         Color GetDefaultSeriesColor( int index );
         Color GetPaletteColor( int index );

@@ -36,7 +36,7 @@ namespace DravoTec.NetIEClient.Internal.Highlight {
             else {
               // Points whose attributes are not this object are dimmed, including points without
               // custom attributes.
-              PointAttributes current = chart.Points.GetEx(info.Series, info.Point);
+              PointAttributes current = chart.Points.GetAttributes(info.Series, info.Point);
               return
                   (current == this.attrs) 
                   ? 

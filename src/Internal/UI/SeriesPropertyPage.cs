@@ -435,12 +435,12 @@ namespace DravoTec.NetIEClient.Internal.UI
 			if ((int)m_gallery <= LastBaseGallery)
 			{
 				IGalleryTypeEx galleryEx;
-				m_chart.AllSeries.GetGalleryTypes(m_gallery, out gallery, out galleryEx);
+				m_chart.AllSeries.ResolveGalleryType(m_gallery, out gallery, out galleryEx);
 				galleryID = (int)m_gallery;
 			}
 			else
 			{
-				gallery = m_chart.Extensions.GetGallery((int)m_gallery, out galleryID);
+				gallery = m_chart.Extensions.FindGalleryType((int)m_gallery, out galleryID);
 			}
 			m_galleryProperties = gallery.GetProperties(galleryID);
 		}
