@@ -452,7 +452,7 @@ namespace DravoTec.NetIEClient
                         item = arr.GetValue(index);
                     if (item == null)
                         item = SerializationHelpers.CreateSerializedObject(arrayType, createObjectHandler, defaultAssembly);
-                    item = SerializeObject(null, item, null, ObjFlags.NoElement);
+                    item = SerializeObject(null, item, null, ObjFlags.NoElement | (item is Array ? ObjFlags.Array : 0));
                 }
                 vals.Add(item);
                 CloseObject(parent);

@@ -37,7 +37,7 @@ internal static class SerializationHelpers
 
     /// <summary>
     /// Looks up a type by name in the given assembly; for names ending in "[]" that the assembly
-    /// cannot resolve, only int and double arrays from System are recognised, and anything else
+    /// cannot resolve, only int, double and double[] arrays from System are recognised, and anything else
     /// returns null.
     /// </summary>
     public static Type? ResolveType(Assembly assembly, string typeName)
@@ -67,6 +67,12 @@ internal static class SerializationHelpers
                             if (key == "Double")
                             {
                                 return typeof(double[]);
+                            }
+
+                            // The data arrays (DataArray) are written as System.Double[][].
+                            if (key == "Double[]")
+                            {
+                                return typeof(double[][]);
                             }
                         }
                     }

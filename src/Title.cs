@@ -369,9 +369,9 @@ namespace DravoTec.NetIEClient
 			Size size = MeasureTitle(gx, true);
 			int iMax = (int)m_dock;
 			bool bVert = IsVertical;
-			// In layout mode the title takes its strip from the dock-side rectangle and shrinks
-			// that rectangle, so later elements on the same side stack outward. Example: top area
-			// height 40 and title height 18 leave 22.
+			// In layout mode the title takes its strip from the outer edge of the dock-side
+			// rectangle and shrinks that rectangle, so later titles on the same side stack inward.
+			// Example: top area height 40 and title height 18 leave 22.
 			if (rcElement.IsEmpty && aRect != null)
 			{
 				rect = aRect[iMax];
@@ -379,14 +379,20 @@ namespace DravoTec.NetIEClient
 				{
 					case DockArea.Left:
 					case DockArea.Right:
-						aRect[iMax].X += size.Width;
+						if (m_dock == DockArea.Left)
+							aRect[iMax].X += size.Width;
+						else
+							rect.X = rect.Right - size.Width;
 						aRect[iMax].Width -= size.Width;
 						rect.Width = size.Width;
 						break;
 
 					case DockArea.Top:
 					case DockArea.Bottom:
-						aRect[iMax].Y += size.Height;
+						if (m_dock == DockArea.Top)
+							aRect[iMax].Y += size.Height;
+						else
+							rect.Y = rect.Bottom - size.Height;
 						aRect[iMax].Height -= size.Height;
 						rect.Height = size.Height;
 						break;

@@ -76,6 +76,12 @@ namespace DravoTec.NetIEClient
 			m_doc = doc;        
 		}
 
+		/// <summary>A document that is not XML, or has another root, is no chart file.</summary>
+		public override bool Start( object obj, string root_name, PersFlags flags )
+		{
+			return m_doc != null && String.Compare( m_node.Name, root_name, true, CultureInfo.InvariantCulture ) == 0 && base.Start( obj, root_name, flags );
+		}
+
 		protected override object FindElement( string name )
 		{
 			if( m_doc == null )
@@ -107,6 +113,9 @@ namespace DravoTec.NetIEClient
 				if( obj == null )
 					return null;
 			}
+			// A bare value is the node's own text; a node holding elements has none.
+			else if( obj.FirstChild is XmlElement )
+				return null;
 			return obj.InnerText.Trim();
 		}
 
@@ -229,7 +238,8 @@ namespace DravoTec.NetIEClient
 
 		private bool CommonSerialize( string name, object obj, object def  )
 		{
-			if( obj == null )
+			// An empty name cannot form an element; the reader finds no such element either.
+			if( obj == null || name == string.Empty )
 				return false;
 
 			// Values equal to their default are skipped and never written, so a reader must fall
@@ -623,7 +633,8 @@ namespace DravoTec.NetIEClient
 					}
 					else
 					{
-						ObjectCore( "ITEM", value_, null, attributes.ToString(), item_flags );
+						// A nested array (e.g. a row of double[][]) writes its own items.
+						ObjectCore( "ITEM", value_, null, attributes.ToString(), item_flags | ( value_ is Array ? ObjFlags.Array : 0 ) );
 					}
 				}
 				index ++;

@@ -31,6 +31,9 @@ namespace DravoTec.NetIEClient.DataProviders
 		private RandomDataStyles m_randomDataStyles;
 		private bool m_staggered;
 		private bool m_hasDateField;
+		// Series the gallery draws per point group (2 for bubbles: value and size); the designer
+		// fills one group per call.
+		private int m_designSeries = 1;
 
 		public RandomDataProvider(IAmbient a_Mind, int a_Series, int a_Points, PropertyDescriptorCollection a_Properties)
 		{
@@ -57,6 +60,7 @@ namespace DravoTec.NetIEClient.DataProviders
 				else
 				{
 					int numSeries = gSetup.galleryType.GetNumSeries(gSetup.galleryIndex);
+					m_designSeries = numSeries;
 					// Rounds the series count up to a whole multiple of what the gallery needs per
 					// group, e.g. 5 requested with 2 per group gives (5+1)/2*2 = 6.
 					m_series = (m_series + numSeries - 1) / numSeries * numSeries;
@@ -346,7 +350,7 @@ namespace DravoTec.NetIEClient.DataProviders
 				}
 				else if (!FieldMapCollection.IsNullOrEmpty(m_fieldMap) && HasColumnHeading)
 					props[i] = new RandomPropertyDescriptor(string.Format(CultureInfo.CurrentCulture, "{0}{1}", DefaultFieldName, i), typeof(double), i);
-				else if (i == 0 && (m_randomDataStyles & RandomDataStyles.Labels) != 0)
+				else if (i == ((m_randomDataStyles & RandomDataStyles.XValues) != 0 ? 1 : 0) && (m_randomDataStyles & RandomDataStyles.Labels) != 0)
 					props[i] = new RandomPropertyDescriptor("Label", typeof(string), i);
 				else
 					props[i] = new RandomPropertyDescriptor(FormatItemName(i), typeof(double), i);
@@ -481,10 +485,10 @@ namespace DravoTec.NetIEClient.DataProviders
 				return next;
 
 			if (m_values == null)
-				m_values = new double[m_series];
+				m_values = new double[m_designSeries];
 
-			// The designer fills a whole row of m_series values at once. Each later Value field in
-			// the row takes the next slot, and the buffer is refilled when the row wraps.
+			// The designer fills one group of m_designSeries values at once. Each later Value field
+			// takes the next slot, and the buffer is refilled when the group wraps.
 			if (m_currentValuesIndex == 0 || m_currentValuesIndex == m_values.Length)
 			{
 				// Slot 0 seeds the designer with the freshly drawn sample.

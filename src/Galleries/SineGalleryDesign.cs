@@ -9,7 +9,7 @@ namespace DravoTec.NetIEClient.Galleries {
 		public SineGalleryDesign()
 		{}
 
-		void Internal.IGalleryDesign.GetRandomData(double[] zarr,Random r,int pt,int pts,int ser,int sers)
+		void Internal.IGalleryDesign.GetRandomData(double[] zarr,Random r,int ser,int sers,int pt,int pts)
 		{
 			// Value is mRangeMin + (1 + sin·cos)·(range/2), so it stays within [mRangeMin,
 			// mRangeMax]. With pts = 1 the divisor pts - 1 is zero and the result is NaN.

@@ -505,6 +505,10 @@ namespace DravoTec.NetIEClient.Internal {
 
 					IDockableBar bar = ( IDockableBar )ar.Serialize( "_DockableBar", ( object )null, ( string )null, ObjFlags.Create | ObjFlags.NoEmptyObject );
 
+					// XML holds no readable bar list (its reader finds no "_DockableBar"), so the list ends there.
+					if( bar == null )
+						break;
+
 					Add( bar, false );
 				}
 			}

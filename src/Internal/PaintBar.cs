@@ -23,6 +23,7 @@ namespace DravoTec.NetIEClient.Internal
 		CF1_PAINT_IMAGE1 = 0x20,
 		/// <summary>The frame's builtin border stands in for an image border.</summary>
 		CF1_BUILTIN_BORDER = 0x40,
+		/// <summary>Each bar paints at its own rectangle (the frame's pass over its bars).</summary>
 		CF1_RESET = 0x80,
 		/// <summary>The client area of a bar (PaintStyles.Metafile).</summary>
 		CF1_PAINT_DATA_AREA = 0x100,
@@ -32,8 +33,6 @@ namespace DravoTec.NetIEClient.Internal
 		CF1_PAINT_PRINT = 0x1000,
 		/// <summary>Painting onto a surface that is not the control.</summary>
 		External = 0x2000,
-		/// <summary>The bar paints at its own rectangle.</summary>
-		Self = 0x4000,
 		DataGridEnhanced = 0x8000,
 		Errors = 0x10000,
 		Repaint = 0x20000,
@@ -41,6 +40,7 @@ namespace DravoTec.NetIEClient.Internal
 		Frame = CF1_PAINT_FRAME,
 		Background = CF1_PAINT_BACKGROUND,
 		User = CF1_PAINT_FOREGROUND,
+		Self = CF1_RESET,
 		Inner = CF1_PAINT_BACK_ADORNMENT,
 		Border = CF1_PAINT_BORDER,
 		Bitmap = CF1_PAINT_IMAGE1,

@@ -67,7 +67,9 @@ namespace DravoTec.NetIEClient.Internal
 
 		void IAdornment.RecalcLayout(AdornmentItem item, ref Rectangle inner, ref Rectangle outer, int flags)
 		{
-			if (item == AdornmentItem.Background)
+			// The frame's outer pass (Self, 0) keeps the line on the outer edge; the inner pass
+			// (1) moves the client inside it.
+			if (item == AdornmentItem.Background || (item == AdornmentItem.Self && flags == 0))
 				return;
 
 			inner.Inflate(-LineWidth, -LineWidth);

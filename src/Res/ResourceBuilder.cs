@@ -213,6 +213,7 @@ public class BuildChartResources : Task
 				offset = childBase + (int)children.Length;
 				foreach (string k in kids.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
 				{
+					if (k == "/" && (style & 8) != 0) Log.LogError("Selector {0} cannot hold a separator", c[0]);
 					cw.Write(k == "/" ? -1 : index[k]);
 					count++;
 				}
