@@ -1,0 +1,213 @@
+using System.Collections.Generic;
+using System.Drawing;
+using DravoTec.NetIEClient.Internal;
+using Xunit;
+
+namespace DravoTec.NetIEClient.Tests
+{
+	// Axes, sections, grid lines, panes and titles are painted only behind the licence check:
+	// these tests run the steps PaintFrame runs there (ComputeAxisPaint, then the After pass).
+	public class AxesTests
+	{
+		static Chart TwoSeries()
+		{
+			Chart chart = new Chart();
+			chart.Data.Series = 2;
+			chart.Data.Points = 6;
+			for (int s = 0; s < 2; s++)
+				for (int p = 0; p < 6; p++)
+					chart.Data[s, p] = 10 + s * 5 + p * 3;
+			return chart;
+		}
+
+		static Bitmap PaintAxes(Chart chart)
+		{
+			Bitmap bitmap = new Bitmap(400, 300);
+			using (Graphics g = Graphics.FromImage(bitmap))
+			{
+				chart.Size = bitmap.Size;
+				chart.Paint(g, new Rectangle(0, 0, 400, 300), PaintStyles.Background);
+				g.Clear(Color.White);
+				SeriesPaintMark mark = new SeriesPaintMark(chart, false, true);
+				mark.m_gx = new GraphicsEx(g, false);
+				mark.PrepareDrawing(true);
+				Rectangle[] margins = mark.m_scaleInfo.GetMarginsArray();
+				AxisPaint all = AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid | AxisPaint.Before;
+				chart.Panes.ApplyAdornment(mark, chart.PlotAreaBackground, true);
+				chart.AxesX.LayoutAxes(mark);
+				AxisPaint after = chart.Panes.CollectAxisPaint(mark, margins, all) | chart.AxesX.ComputeAxisPaint(mark, margins, all);
+				chart.Titles.PaintItems(mark, margins);
+				if ((after & AxisPaint.After) != 0)
+				{
+					margins = mark.m_scaleInfo.GetMarginsArray();
+					chart.AxesX.ComputeAxisPaint(mark, margins, after);
+					chart.Panes.CollectAxisPaint(mark, margins, after);
+				}
+				mark.ReleaseResources();
+			}
+			return bitmap;
+		}
+
+		// Rows where more than a quarter of the width has the colour c (horizontal lines, bands).
+		static List<int> Rows(Bitmap bitmap, Color c)
+		{
+			List<int> rows = new List<int>();
+			for (int y = 0; y < bitmap.Height; y++)
+				if (PlotPainter.Count(bitmap, c, new Rectangle(0, y, bitmap.Width, 1)) > bitmap.Width / 4)
+					rows.Add(y);
+			return rows;
+		}
+
+		static List<string> Labels(Chart chart, Axis axis)
+		{
+			List<string> texts = new List<string>();
+			axis.Style |= AxisStyles.Notify;
+			chart.GetAxisLabel += (s, e) => { if (e.Axis == axis) texts.Add(e.Text); };
+			return texts;
+		}
+
+		[Fact]
+		public void MinMaxStepAndFormatGiveTheGridAndTheLabels()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				chart.AxisY.Min = 0;
+				chart.AxisY.Max = 100;
+				chart.AxisY.Step = 25;
+				chart.AxisY.LabelsFormat.Decimals = 1;
+				chart.AxisY.Grids.Major.Color = Color.Red;
+				List<string> labels = Labels(chart, chart.AxisY);
+				using (Bitmap b = PaintAxes(chart))
+				{
+					Assert.Equal(new[] { "0.0", "25.0", "50.0", "75.0", "100.0" }, labels);
+					List<int> rows = Rows(b, Color.Red);
+					Assert.Equal(5, rows.Count);
+					for (int i = 1; i < 5; i++)
+						Assert.InRange(rows[i] - rows[i - 1], (rows[4] - rows[0]) / 4 - 1, (rows[4] - rows[0]) / 4 + 1);
+				}
+			}
+		}
+
+		[Fact]
+		public void LogScalePutsDecadesAtEqualDistances()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				for (int p = 0; p < 6; p++)
+					chart.Data[0, p] = new[] { 1, 10, 100, 1000, 10, 1 }[p];
+				chart.AxisY.LogBase = 10;
+				chart.AxisY.Grids.Major.Color = Color.Red;
+				List<string> labels = Labels(chart, chart.AxisY);
+				using (Bitmap b = PaintAxes(chart))
+				{
+					Assert.Equal(new[] { "1", "10", "100", "1000" }, labels);
+					List<int> rows = Rows(b, Color.Red);
+					int top = rows[0], bottom = rows[rows.Count - 1], decade = (bottom - top) / 3;
+					Assert.Contains(rows, y => System.Math.Abs(y - (bottom - decade)) <= 1);
+					Assert.Contains(rows, y => System.Math.Abs(y - (bottom - 2 * decade)) <= 1);
+				}
+			}
+		}
+
+		[Fact]
+		public void SecondaryAxisScalesItsOwnSeries()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				chart.Series[1].AxisY = chart.AxisY2;
+				chart.AxisY2.Visible = true;
+				List<string> primary = Labels(chart, chart.AxisY);
+				List<string> secondary = Labels(chart, chart.AxisY2);
+				using (Bitmap b = PaintAxes(chart))
+				{
+					Assert.Equal("24", primary[primary.Count - 1]);
+					Assert.Equal("30", secondary[secondary.Count - 1]);
+					Assert.Equal(chart.AxisY.ValueToPixel(25), chart.AxisY2.ValueToPixel(30));
+					int dark = 0;
+					for (int y = 0; y < 300; y++)
+						for (int x = 375; x < 400; x++)
+							if (b.GetPixel(x, y).GetBrightness() < 0.3f)
+								dark++;
+					Assert.True(dark > 20);
+				}
+			}
+		}
+
+		[Fact]
+		public void SectionFillsOnlyItsRange()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				chart.AxisY.Sections.Add(new AxisSection(10, 20, Color.Blue));
+				using (Bitmap b = PaintAxes(chart))
+				{
+					List<int> rows = Rows(b, Color.Blue);
+					int from = chart.AxisY.ValueToPixel(20), to = chart.AxisY.ValueToPixel(10);
+					Assert.InRange(rows[0], from - 1, from + 1);
+					Assert.InRange(rows[rows.Count - 1], to - 2, to);
+					Assert.InRange(rows.Count, to - from - 2, to - from + 1);
+				}
+			}
+		}
+
+		[Fact]
+		public void CustomGridLineIsDrawnAtItsValueWithItsText()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				CustomGridLine line = new CustomGridLine(15, "limit");
+				line.Color = Color.Lime;
+				line.TextColor = Color.Blue;
+				chart.AxisY.CustomGridLines.Add(line);
+				using (Bitmap b = PaintAxes(chart))
+				{
+					int y = chart.AxisY.ValueToPixel(15);
+					Assert.Equal(new List<int> { y }, Rows(b, Color.Lime));
+					Assert.True(PlotPainter.Count(b, Color.Blue, new Rectangle(0, y - 15, 400, 15)) > 0);
+				}
+			}
+		}
+
+		[Fact]
+		public void EachPaneHasItsOwnAxisAndArea()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				Pane pane = new Pane();
+				chart.Panes.Add(pane);
+				chart.Series[1].Pane = pane;
+				chart.AxisY.Grids.Major.Color = Color.Red;
+				pane.AxisY.Grids.Major.Color = Color.Blue;
+				using (Bitmap b = PaintAxes(chart))
+				{
+					List<int> upper = Rows(b, Color.Red), lower = Rows(b, Color.Blue);
+					Assert.True(upper.Count > 2 && lower.Count > 2);
+					Assert.True(upper[upper.Count - 1] < lower[0]);
+					Assert.Equal(pane.AxisY.ValueToPixel(0), lower[lower.Count - 1]);
+				}
+			}
+		}
+
+		[Fact]
+		public void TitlesDockAtTheOuterEdges()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				Font font = new Font(FontFamily.GenericSansSerif, 16, FontStyle.Bold);
+				TitleDockable top = new TitleDockable("Sales") { TextColor = Color.Red, Font = font };
+				TitleDockable bottom = new TitleDockable("Months") { TextColor = Color.Blue, Font = font, Dock = DockArea.Bottom };
+				chart.Titles.Add(top);
+				chart.Titles.Add(bottom);
+				using (Bitmap b = PaintAxes(chart))
+				{
+					int plotTop = chart.AxisY.ValueToPixel(chart.AxisY.Max), plotBottom = chart.AxisY.ValueToPixel(0);
+					Assert.True(PlotPainter.Count(b, Color.Red, new Rectangle(0, 0, 400, plotTop)) > 50);
+					Assert.Equal(0, PlotPainter.Count(b, Color.Red, new Rectangle(0, plotTop, 400, 300)));
+					// The bottom title sits below the X axis labels, not over them.
+					Assert.True(PlotPainter.Count(b, Color.Blue, new Rectangle(0, 285, 400, 15)) > 50);
+					Assert.Equal(0, PlotPainter.Count(b, Color.Blue, new Rectangle(0, 0, 400, plotBottom + 15)));
+				}
+			}
+		}
+	}
+}
