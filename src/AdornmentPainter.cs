@@ -132,17 +132,18 @@ namespace DravoTec.NetIEClient
 
 		/// <summary>
 		/// The strips between outer and inner, indexed by DockArea (a side strip spans the whole
-		/// side), and inner at index 4. margin pixels at the bottom are left out.
+		/// side), and inner at index 4 and again at 5 (the run of the axis scroll bars). margin
+		/// pixels at the bottom are left out.
 		/// </summary>
 		public static Rectangle[] GetMarginsArray(Rectangle outer, Rectangle inner, int margin)
 		{
-			Rectangle[] rects = new Rectangle[5];
+			Rectangle[] rects = new Rectangle[6];
 			int bottom = outer.Bottom - margin;
 			rects[(int)DockArea.Left] = Rectangle.FromLTRB(outer.Left, outer.Top, inner.Left, bottom);
 			rects[(int)DockArea.Top] = Rectangle.FromLTRB(outer.Left, outer.Top, outer.Right, inner.Top);
 			rects[(int)DockArea.Right] = Rectangle.FromLTRB(inner.Right, outer.Top, outer.Right, bottom);
 			rects[(int)DockArea.Bottom] = Rectangle.FromLTRB(outer.Left, inner.Bottom, outer.Right, bottom);
-			rects[4] = inner;
+			rects[4] = rects[5] = inner;
 			return rects;
 		}
 

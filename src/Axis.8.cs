@@ -435,10 +435,10 @@ namespace DravoTec.NetIEClient
 
 		public override void Clear()
 		{
-			// The main axis is kept across Clear so the collection is never empty.
-			object main = this[0];
-			base.Clear();
-			base.Add(main);
+			// The main axis is kept across Clear so the collection is never empty, not even
+			// during the repaint that each removal requests.
+			while(Count > 1)
+				base.RemoveAt(Count - 1);
 		}
 
 		internal void SetAxis(int index,Axis value)

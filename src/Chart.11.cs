@@ -784,8 +784,9 @@ namespace DravoTec.NetIEClient
 		[EditorBrowsable( EditorBrowsableState.Never ), Bindable( false ), DesignerSerializationVisibility( DesignerSerializationVisibility.Hidden ), Browsable( false )]
 		public override string Text
 		{
-			// Text always reads as null, and setting it always throws.
-			get{ return null; }
+			// Text always reads as empty (Mono cannot create a window with a null caption), and
+			// setting it always throws.
+			get{ return string.Empty; }
 			set{ throw new NotSupportedException( "Use Titles property instead." ); }
 		}
 

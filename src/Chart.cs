@@ -248,6 +248,9 @@ namespace DravoTec.NetIEClient
 		/// <returns></returns>
 		public string GetCrossPostUrl(string url, string postBack)
 		{
+			// Like GetPostBackUrl, null when the host supplied no format.
+			if (crossPostUrlFormat == null)
+				return null;
 			return string.Format(crossPostUrlFormat, url);
 		}
 
@@ -799,10 +802,9 @@ RestoreState(	bool	skip,
 					try
 					{
 						// When the host gives no page access a SecurityException turns off URL
-						// features rather than failing siting.
-						htmlBridge = new ScriptNavigator(
-							value.GetService(typeof(HtmlDocument))
-							as HtmlDocument);
+						// features rather than failing siting; a site without a page gives no bridge.
+						HtmlDocument document = value.GetService(typeof(HtmlDocument)) as HtmlDocument;
+						htmlBridge = document != null ? new ScriptNavigator(document) : null;
 					}
 					catch(System.Security.SecurityException)
 					{

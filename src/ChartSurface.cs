@@ -204,9 +204,9 @@ namespace DravoTec.NetIEClient
 			{
 				if (this.bufferGraphics != null)
 				{
-					// The cached bitmap is reused only while no scale change is pending; any scale
-					// change forces a full repaint into a new bitmap.
-					if ((this.scaleInfo.m_pendingUpdates & RepaintFlags.ScaleChanged) == 0)
+					// The cached bitmap is reused only while no scale change is pending and it still
+					// has the surface's size (a resize during a paint loses its flag at the end of it).
+					if ((this.scaleInfo.m_pendingUpdates & RepaintFlags.ScaleChanged) == 0 && this.bufferGraphics.Size == rcControl.Size)
 					{
 						//  draw the chart from the buffer bitmap
 						//

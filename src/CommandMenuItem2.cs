@@ -19,6 +19,8 @@ namespace DravoTec.NetIEClient
 		{
 			m_pDefinition = pDef;
 			this.OwnerDraw = true;
+			// Mono asks OnMeasureItem for the size only when MeasureItem has a handler.
+			this.MeasureItem += delegate { };
 
 			// An id of -1 makes a disabled separator with no command, so nothing here may assume
 			// m_command is set.

@@ -35,7 +35,8 @@ namespace DravoTec.NetIEClient.Internal
 		External = 0x2000,
 		DataGridEnhanced = 0x8000,
 		Errors = 0x10000,
-		Repaint = 0x20000,
+		/// <summary>Screen repaint of the plot surface, which paints its own background.</summary>
+		Repaint = CF1_PAINT_BACKGROUND,
 
 		Frame = CF1_PAINT_FRAME,
 		Background = CF1_PAINT_BACKGROUND,

@@ -27,9 +27,9 @@ namespace DravoTec.NetIEClient.Internal.Highlight {
         lastSeries = firstS + lastS;
       }
       else firstSeries = -1;
-      // Axes are only captured for a whole-series highlight (point == -1), so GetState can leave
-      // that series' own axes normal.
-      if (point == -1 && chart != null) {
+      // Axes are only captured for a whole-series highlight (point == -1) of a chosen series, so
+      // GetState can leave that series' own axes normal.
+      if (point == -1 && series != -1) {
         SeriesAttributes attrs = chart.Series[series];
         axisY = attrs.AxisY;
         axisX = attrs.AxisX;
