@@ -1,0 +1,77 @@
+using System.Drawing;
+using DravoTec.NetIEClient.Internal;
+using Xunit;
+
+namespace DravoTec.NetIEClient.Tests
+{
+	public class ExtensionTests
+	{
+		sealed class Marker : IExtensionX
+		{
+			public IContainerX Host;
+			public bool Attach(IContainerX container) { Host = container; return true; }
+			public ExtensionInfo ExtensionInfo { get { return new ExtensionInfo(); } }
+			public bool InitializeCommands(CommandCollection commands) { return true; }
+			public IUIObject GetUIObjectFromString(string[] argList) { return null; }
+		}
+
+		// An extension gallery with one type and its own picture: draws like Lines and counts its
+		// Paint calls.
+		sealed class CountingLine : IGalleryType
+		{
+			readonly IGalleryType line = new Galleries.Line();
+			public int Painted;
+			public int GetNumSeries(int n) { return line.GetNumSeries(n); }
+			public GalleryProp GetProperties(int n) { return line.GetProperties(n); }
+			public object GetAttr(int n, GalleryAttribute a, object p, PaintMarkBase pms)
+			{
+				switch (a)
+				{
+					case GalleryAttribute.GalleryBitmap: return new Bitmap(16, 16);
+					case GalleryAttribute.GalleryStrings: return new[] { "Counting" };
+					case GalleryAttribute.NumTypes: return 1;
+				}
+				return line.GetAttr(n, a, p, pms);
+			}
+			public void Paint(int n, PaintMarkBase pms, out int s, out int p) { Painted++; line.Paint(n, pms, out s, out p); }
+			public void Reset() { line.Reset(); }
+		}
+
+		[Fact]
+		public void ExtensionsAreAddedFoundAndRemoved()
+		{
+			using (Chart chart = new Chart())
+			{
+				Marker marker = new Marker();
+				chart.Extensions.Add(marker);
+				Assert.Same(chart, marker.Host);
+				Assert.Same(marker, chart.Extensions.Find(typeof(Marker)));
+				Assert.Same(marker, chart.Extensions.FindByName("Marker"));
+				Assert.Equal(0, chart.Extensions.IndexOf(marker));
+				chart.Extensions.Remove(marker);
+				Assert.Null(marker.Host);
+				Assert.Equal(-1, chart.Extensions.IndexOf(marker));
+			}
+		}
+
+		[Fact]
+		public void GalleryExtensionIsRegisteredAndPainted()
+		{
+			using (Chart chart = new Chart())
+			{
+				CountingLine gallery = new CountingLine();
+				chart.GalleryAttributes = gallery;
+				Assert.Same(gallery, chart.GalleryAttributes);
+				Assert.Same(gallery, chart.Extensions.Find(typeof(CountingLine)));
+				Command command = chart.Commands[(int)chart.Gallery];
+				Assert.Equal("Counting", command.Text);
+				Assert.True(chart.Commands[CommandId.Gallery].SubCommands.Contains(command.ID));
+				using (Bitmap bitmap = PlotPainter.Paint(chart))
+					Assert.True(gallery.Painted > 0);
+				chart.Extensions.Remove(gallery);
+				Assert.False(chart.Commands[CommandId.Gallery].SubCommands.Contains(command.ID));
+				Assert.Null(chart.Extensions.Find(typeof(CountingLine)));
+			}
+		}
+	}
+}

@@ -1,0 +1,72 @@
+using System.Globalization;
+using System.IO;
+using DravoTec.NetIEClient.Internal;
+using Xunit;
+
+namespace DravoTec.NetIEClient.Tests
+{
+	public class LocalizationTests
+	{
+		static Chart SalesChart()
+		{
+			Chart chart = new Chart();
+			chart.Data.Series = 2;
+			chart.Data.Points = 3;
+			chart.Data[0, 0] = 1000;
+			chart.Data[0, 1] = 1234.5;
+			chart.Data[0, 2] = 765.5;
+			chart.Data[1, 1] = 5;
+			chart.Series[0].Text = "North";
+			chart.Points[0, 1].Text = "Mid";
+			return chart;
+		}
+
+		[Fact]
+		public void CultureFormatsNumbersAndDatesAndReloadsCommandTexts()
+		{
+			using (Chart chart = SalesChart())
+			{
+				chart.AxisY.LabelsFormat.Decimals = 2;
+				chart.Commands[CommandId.Zoom].Text = "Changed";
+				chart.Culture = new CultureInfo("de-DE");
+				Assert.Equal("1234,50", chart.ExpandMacros("%v", 0, 1, true));
+				Assert.Equal("Zoom", chart.Commands[CommandId.Zoom].Text);
+				chart.AxisY.LabelsFormat.Format = AxisFormat.Date;
+				chart.Data[0, 1] = new System.DateTime(2024, 3, 5).ToOADate();
+				Assert.Equal("05.03.2024", chart.ExpandMacros("%v", 0, 1, true));
+				chart.Culture = new CultureInfo("en-US");
+				Assert.Equal("3/5/2024", chart.ExpandMacros("%v", 0, 1, true));
+			}
+		}
+
+		[Fact]
+		public void MessageTextOverridesStringsAndIsSavedWithTheChart()
+		{
+			using (Chart chart = new Chart())
+			using (Chart loaded = new Chart())
+			{
+				Assert.Equal("There is no data to display.", chart.GetMessageText("NoData"));
+				chart.SetMessageText("NoData", "Nothing yet");
+				MemoryStream saved = new MemoryStream();
+				chart.Export(FileFormat.Binary, saved);
+				saved.Position = 0;
+				loaded.Import(FileFormat.Binary, saved);
+				Assert.Equal("Nothing yet", loaded.GetMessageText("NoData"));
+				chart.SetMessageText("NoData", null);
+				Assert.Equal("There is no data to display.", chart.GetMessageText("NoData"));
+			}
+		}
+
+		[Fact]
+		public void ExpandMacrosFillsMasks()
+		{
+			using (Chart chart = SalesChart())
+			{
+				Assert.Equal("1235|41|3000|North|Mid|1|0|%|1240", chart.ExpandMacros("%v|%p|%t|%s|%L|%N|%S|%%|%T", 0, 1, true));
+				// An empty text token drops the separator after it.
+				Assert.Equal("1000", chart.ExpandMacros("%L - %v", 0, 0, true));
+				Assert.Equal("North\n1235", chart.ExpandMacros(null, 0, 1, true));
+			}
+		}
+	}
+}
