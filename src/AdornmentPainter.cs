@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Globalization;
 using System.Resources;
-using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using DravoTec.NetIEClient.Internal;
@@ -362,23 +361,13 @@ namespace DravoTec.NetIEClient
 				control.Invalidate(rect);
 		}
 
-		[DllImport("user32.dll")]
-		static extern bool OpenClipboard(IntPtr hWnd);
-		[DllImport("user32.dll")]
-		static extern bool EmptyClipboard();
-		[DllImport("user32.dll", EntryPoint = "SetClipboardData")]
-		static extern IntPtr SetClipboardDataNative(int format, IntPtr data);
-		[DllImport("user32.dll")]
-		static extern bool CloseClipboard();
-
-		/// <summary>Puts a native handle (e.g. format 14, an enhanced metafile) on the clipboard.</summary>
+		/// <summary>
+		/// Puts an enhanced metafile handle (format 14, the only one callers pass) on the clipboard
+		/// through the managed Clipboard, since user32 does not exist under Mono.
+		/// </summary>
 		public static void SetClipboardData(Control owner, int format, IntPtr data)
 		{
-			if (!OpenClipboard(owner.Handle))
-				return;
-			EmptyClipboard();
-			SetClipboardDataNative(format, data);
-			CloseClipboard();
+			Clipboard.SetDataObject(new DataObject(DataFormats.EnhancedMetafile, new Metafile(data, true)), true);
 		}
 
 		#endregion Fonts and UI

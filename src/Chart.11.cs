@@ -375,17 +375,18 @@ namespace DravoTec.NetIEClient
 				case FileFormat.Text		:
 					System.IO.MemoryStream	stream	= new System.IO.MemoryStream();
 					WriteValues( stream, new UnicodeEncoding( false, false ) );
-					char[]	buffer	= System.Text.Encoding.Unicode.GetChars( stream.GetBuffer() );
+					char[]	buffer	= System.Text.Encoding.Unicode.GetChars( stream.GetBuffer(), 0, (int)stream.Length );
 					StringBuilder	builder	= new StringBuilder( buffer.Length );
 					builder.Append( buffer );
 					// Passing true keeps the data on the clipboard after the application exits.
-					Clipboard.SetDataObject( new DataObject( DataFormats.UnicodeText, builder ), true );
+					Clipboard.SetDataObject( new DataObject( DataFormats.UnicodeText, builder.ToString() ), true );
 					stream.Close();
 					break;
 
 				case FileFormat.Bitmap		:
 					Bitmap	bitmap	= ExportBitmap( null );
-					Clipboard.SetDataObject( new DataObject( DataFormats.Bitmap, bitmap ), true );
+					// The clipboard gets a copy: Mono keeps the object itself, and this one is disposed.
+					Clipboard.SetDataObject( new DataObject( DataFormats.Bitmap, new Bitmap( bitmap ) ), true );
 					bitmap.Dispose();
 					break;
 
