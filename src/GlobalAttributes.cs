@@ -135,6 +135,9 @@ namespace DravoTec.NetIEClient
 			if ( (fileContents & FileContents.General) != 0 )
 			{
 				sv = (IGalleryType[]) aPB.Serialize("GalleryArray", sv, null, ObjFlags.XML|ObjFlags.Copy);
+				// XML stores no length: its array ends at the last stored gallery, and the cache needs a slot for each.
+				if ( sv != null && sv.Length < (int)Gallery.Gantt )
+					Array.Resize( ref sv, (int)Gallery.Gantt );
 				aPB.Serialize("Volume", ref ss.volume, (short)75);
 				aPB.Serialize("MarkerSize", ref ss.markerSize, (short)3);
 				ss.markerShape = (MarkerShape) aPB.Serialize("MarkerShape", ss.markerShape, MarkerShape.Marble);
@@ -144,6 +147,9 @@ namespace DravoTec.NetIEClient
 				ss.stacked = (Stacked) aPB.Serialize("Stacked", ss.stacked, Stacked.No);
 				aPB.Serialize("MarkerStep", ref ss.markerStep, (short)1);
 				Gallery gallery = (Gallery) aPB.Serialize("Gallery", ss.gallery, Gallery.Lines);
+				// XML omits the default Lines, and a reader keeps the re-initialized None, which has no slot.
+				if ( gallery == Gallery.None )
+					gallery = Gallery.Lines;
 				g = (PointLabelOrganizer) aPB.Serialize("PointLabelOrganizer", g, "PointLabelOrganizer", ObjFlags.Empty);
 
 				IGalleryType galleryType = null;

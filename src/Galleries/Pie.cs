@@ -278,6 +278,7 @@ namespace DravoTec.NetIEClient.Galleries {
 			}
 
 			int current = firstPoint;
+			int values = paint.m_nValues;
 			for (int count = 0; count < points; count++) {
 				current %= points;
 				paint.m_currentPoint = current;
@@ -625,7 +626,8 @@ namespace DravoTec.NetIEClient.Galleries {
 				paint.m_gx.Clip = oldClip;
 				clipRegion.Dispose();
 			}
-			paint.m_nValues -= points - 1;
+			// Each slice's EndLoop has used up a value already; the pie takes one value a point.
+			paint.m_nValues = values - (points - 1);
 			paint.m_currentPoint = paint.m_lastPoint;
 		}
 		bool IGalleryTypeHitTest.HitTest(int gallery, PaintMarkBase paint, int x, int y, out IUIObject obj) {

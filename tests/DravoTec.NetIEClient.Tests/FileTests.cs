@@ -1,0 +1,122 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using DravoTec.NetIEClient.Internal;
+using Xunit;
+
+namespace DravoTec.NetIEClient.Tests
+{
+	public class FileTests
+	{
+		static readonly Color Navy = Color.FromArgb(255, 10, 20, 30);
+
+		static Chart TwoSeriesPie()
+		{
+			Chart chart = new Chart();
+			chart.Data.Series = 2;
+			chart.Data.Points = 3;
+			for (int s = 0; s < 2; s++)
+				for (int p = 0; p < 3; p++)
+					chart.Data[s, p] = 10 * s + p + 0.5;
+			chart.Titles.Add(new TitleDockable("Sales"));
+			chart.Gallery = Gallery.Pie;
+			chart.AxisY.Min = -5;
+			chart.AxisY.Max = 50;
+			chart.Series[1].Color = Navy;
+			chart.Series[0].Stacked = true;
+			return chart;
+		}
+
+		// XML crosses XmlPersistWriter/XmlPersistReader, Binary BinarySerializer/BinaryPersister.
+		[Theory]
+		[InlineData(FileFormat.Xml)]
+		[InlineData(FileFormat.Binary)]
+		public void SavedChartLoadsIntoNewChart(FileFormat format)
+		{
+			string file = Path.GetTempFileName();
+			try
+			{
+				using (Chart chart = TwoSeriesPie())
+					chart.Export(format, file);
+				using (Chart chart = new Chart())
+				{
+					chart.Import(format, file);
+					Assert.Equal(2, chart.Data.Series);
+					Assert.Equal(3, chart.Data.Points);
+					Assert.Equal(12.5, chart.Data[1, 2]);
+					Assert.Equal(Gallery.Pie, chart.Gallery);
+					Assert.Equal("Sales", chart.Titles[0].Text);
+					Assert.Equal(-5.0, chart.AxisY.Min);
+					Assert.Equal(50.0, chart.AxisY.Max);
+					Assert.Equal(Navy.ToArgb(), chart.Series[1].Color.ToArgb());
+					Assert.True(chart.Series[0].Stacked);
+					chart.Gallery = Gallery.Gantt; // the loaded gallery cache has a slot for each gallery
+				}
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void TemplateCarriesTemplateContentsOnly()
+		{
+			MemoryStream stream = new MemoryStream();
+			using (Chart chart = TwoSeriesPie())
+			{
+				chart.TemplateContents = FileContents.Template & ~FileContents.Titles;
+				chart.Export(FileFormat.BinaryTemplate, stream);
+			}
+			stream.Position = 0;
+			using (Chart chart = new Chart())
+			{
+				chart.Data.Series = 1;
+				chart.Data.Points = 4;
+				chart.Import(FileFormat.BinaryTemplate, stream);
+				Assert.Equal(Gallery.Pie, chart.Gallery);
+				Assert.Equal(1, chart.Data.Series);
+				Assert.Equal(4, chart.Data.Points);
+				Assert.Empty(chart.Titles);
+			}
+		}
+
+		[Fact]
+		public void ResetRestoresDefaults()
+		{
+			using (Chart chart = TwoSeriesPie())
+			{
+				chart.Reset();
+				Assert.Equal(Gallery.Lines, chart.Gallery);
+				Assert.Empty(chart.Titles);
+				Assert.False(chart.Series[0].Stacked);
+			}
+		}
+
+		[Theory]
+		[InlineData(FileFormat.Xml)]
+		[InlineData(FileFormat.Binary)]
+		public void NonChartFileIsRejected(FileFormat format)
+		{
+			using (Chart chart = new Chart())
+			{
+				Exception e = Assert.Throws<FormatException>(() => chart.Import(format, new MemoryStream(new byte[] { 0x41, 0x42, 0x43, 0x44, 0x45, 0x46, 0x47, 0x48 })));
+				Assert.Equal(chart.GetMessageText("InvalidFileFormat"), e.Message);
+			}
+		}
+
+		// ImportFile and ExportFile map the dialog's FilterIndex to {Binary, Text, Xml[, Bitmap, Metafile]}.
+		[Fact]
+		public void FileDialogFiltersFollowTheFormatOrder()
+		{
+			using (Chart chart = new Chart())
+			{
+				IAmbient ambient = chart;
+				Func<string, string> extensions = key => string.Join(" ", ambient.GetStringFromTable(key).Split('|').Where((x, i) => i % 2 == 1));
+				Assert.Equal("*.chart *.txt *.xml", extensions("ImportFilter"));
+				Assert.Equal("*.chart *.txt *.xml *.bmp *.emf", extensions("ExportFilter"));
+			}
+		}
+	}
+}
