@@ -214,9 +214,10 @@ namespace DravoTec.NetIEClient {
 		}
 
 		/// <summary>
-		/// Left empty on purpose; the bar paints its own background in OnPaint.
+		/// The bar's client pass in OnPaint paints no background, so the bar paints it here.
 		/// </summary>
 		protected override void OnPaintBackground(PaintEventArgs e) {
+			m_bar.PaintBackground(new GraphicsEx(e.Graphics), ClientRectangle);
 		}
 
 		/// <summary>

@@ -109,7 +109,8 @@ namespace DravoTec.NetIEClient.Galleries
 				m_step = (int)Math.Abs(Math.Ceiling((pmb.m_maxY - pmb.m_minY) / step));
 			}
 
-			if( pmb.m_currentSeries == 0 && pmb.m_currentPoint == pmb.m_firstPoint )
+			// The first call also sets them, for a surface series that is not series 0.
+			if( ( pmb.m_currentSeries == 0 || pmb.m_bFirst ) && pmb.m_currentPoint == pmb.m_firstPoint )
 			{
 				SetColors( 
 					pmb.m_attributesThis.color, 

@@ -4,7 +4,8 @@ using DravoTec.NetIEClient.Internal;
 namespace DravoTec.NetIEClient.Tests
 {
 	// Paints what PaintFrame paints behind the licence check (the series of the chart's gallery),
-	// after Chart.Paint has laid the chart out for the bitmap and painted its background.
+	// after Chart.Paint has laid the chart out for the bitmap. The bitmap stays white when the
+	// data fails PaintFrame's other checks (no data, inconsistent gallery).
 	internal static class PlotPainter
 	{
 		public static Bitmap Paint(Chart chart, int width = 400, int height = 300)
@@ -15,9 +16,12 @@ namespace DravoTec.NetIEClient.Tests
 				chart.Size = new Size(width, height);
 				chart.Paint(g, new Rectangle(0, 0, width, height), PaintStyles.Background);
 				g.Clear(Color.White);
+				ScaleInfoBase scale = ((IAmbient)chart).ScaleInfo;
+				if (scale.m_seriesCount == 0 || scale.m_pointCount == 0 || (scale.m_flags & ScaleFlags.InvalidGallery) != 0)
+					return bitmap;
 				SeriesPaintMark mark = new SeriesPaintMark(chart, false, true);
 				mark.m_gx = new GraphicsEx(g, false);
-				bool axis = (((IAmbient)chart).ScaleInfo.m_dwTypeProp & GalleryProp.Axis) != 0;
+				bool axis = (scale.m_dwTypeProp & GalleryProp.Axis) != 0;
 				if (mark.PrepareDrawing(axis))
 				{
 					if (axis)

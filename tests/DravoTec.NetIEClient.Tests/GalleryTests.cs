@@ -1,0 +1,286 @@
+using System;
+using System.Drawing;
+using System.Threading.Tasks;
+using DravoTec.NetIEClient.Internal;
+using Xunit;
+
+namespace DravoTec.NetIEClient.Tests
+{
+	// The galleries paint only behind the licence check; PlotPainter runs that step.
+	public class GalleryTests
+	{
+		internal static Chart TwoSeries(Gallery gallery, int series = 2)
+		{
+			Chart chart = new Chart();
+			chart.Data.Series = series;
+			chart.Data.Points = 6;
+			for (int s = 0; s < series; s++)
+				for (int p = 0; p < 6; p++)
+					chart.Data[s, p] = 10 + s * 5 + p * 3;
+			chart.Series[0].Color = Color.Blue;
+			if (series > 1)
+				chart.Series[1].Color = Color.Red;
+			chart.Gallery = gallery;
+			chart.AxisY.Min = 0;
+			chart.AxisY.Max = 40;
+			return chart;
+		}
+
+		// Pixels in r of the hue of c, in any shade.
+		internal static int Hue(Bitmap b, Color c, Rectangle r)
+		{
+			int n = 0;
+			for (int y = r.Top; y < r.Bottom; y++)
+				for (int x = r.Left; x < r.Right; x++)
+				{
+					Color p = b.GetPixel(x, y);
+					if (p.GetSaturation() > 0.3 && Math.Abs(p.GetHue() - c.GetHue()) < 10)
+						n++;
+				}
+			return n;
+		}
+
+		static Rectangle Column(int x) { return new Rectangle(x, 0, 1, 300); }
+
+		static int Ink(Bitmap b, Rectangle r)
+		{
+			return r.Width * r.Height - PlotPainter.Count(b, Color.White, r);
+		}
+
+		// First row (from the top) with the hue of c between x0 and x1.
+		static int Top(Bitmap b, Color c, int x0, int x1)
+		{
+			for (int y = 0; y < b.Height; y++)
+				if (Hue(b, c, new Rectangle(x0, y, x1 - x0, 1)) > 0)
+					return y;
+			return b.Height;
+		}
+
+		[Theory]
+		[InlineData(Gallery.Lines, false)]
+		[InlineData(Gallery.Step, false)]
+		[InlineData(Gallery.Curve, false)]
+		[InlineData(Gallery.Scatter, false)]
+		[InlineData(Gallery.Cube, false)]
+		[InlineData(Gallery.Bar, true)]
+		[InlineData(Gallery.Area, true)]
+		[InlineData(Gallery.CurveArea, true)]
+		public void AxisGalleryDrawsEachSeriesAtItsValues(Gallery gallery, bool filled)
+		{
+			using (Chart chart = TwoSeries(gallery))
+			using (Bitmap b = PlotPainter.Paint(chart))
+			{
+				Rectangle all = new Rectangle(0, 0, 400, 300);
+				Assert.True(Hue(b, Color.Red, all) > 0);
+				Assert.Equal(filled, Hue(b, Color.Blue, all) > 4000);
+				Assert.True(Top(b, Color.Blue, 300, 400) < Top(b, Color.Blue, 0, 100) - 40);
+			}
+		}
+
+		// Gantt is a bar turned on its side: the values run along X.
+		[Fact]
+		public void GanttDrawsHorizontalBars()
+		{
+			using (Chart chart = TwoSeries(Gallery.Gantt))
+			using (Bitmap b = PlotPainter.Paint(chart))
+			{
+				int row = 0, column = 0;
+				for (int i = 0; i < 300; i++)
+					row = Math.Max(row, Hue(b, Color.Blue, new Rectangle(0, i, 400, 1)));
+				for (int i = 0; i < 400; i++)
+					column = Math.Max(column, Hue(b, Color.Blue, Column(i)));
+				Assert.True(row > 150 && column < 100);
+			}
+		}
+
+		// Stacked bars of one point share a column; side-by-side bars do not, and 100% stacks all
+		// end at the same height.
+		[Theory]
+		[InlineData(Stacked.No)]
+		[InlineData(Stacked.Normal)]
+		[InlineData(Stacked.Stacked100)]
+		public void StackingPutsTheSeriesOfAPointInOneColumn(Stacked stacked)
+		{
+			using (Chart chart = TwoSeries(Gallery.Bar))
+			{
+				chart.AxisY.Max = 100;
+				chart.AllSeries.Stacked = stacked;
+				using (Bitmap b = PlotPainter.Paint(chart))
+				{
+					int shared = 0;
+					for (int x = 0; x < 400; x++)
+						if (Hue(b, Color.Blue, Column(x)) > 0 && Hue(b, Color.Red, Column(x)) > 0)
+							shared++;
+					Assert.Equal(stacked != Stacked.No, shared > 10);
+					int first = Top(b, Color.Red, 0, 100), last = Top(b, Color.Red, 300, 400);
+					Assert.Equal(stacked == Stacked.Stacked100, Math.Abs(first - last) < 3);
+				}
+			}
+		}
+
+		// A gallery set on one series mixes with the chart's: bars for series 0, a line for series 1.
+		[Fact]
+		public void PerSeriesGalleryMixesWithTheChartGallery()
+		{
+			using (Chart chart = TwoSeries(Gallery.Bar))
+			{
+				chart.Series[1].Gallery = Gallery.Lines;
+				using (Bitmap b = PlotPainter.Paint(chart))
+				{
+					Rectangle all = new Rectangle(0, 0, 400, 300);
+					Assert.True(Hue(b, Color.Blue, all) > 4000);
+					Assert.InRange(Hue(b, Color.Red, all), 1, 1500);
+				}
+			}
+		}
+
+		// A slice takes the share of its value; the doughnut leaves the centre empty.
+		[Theory]
+		[InlineData(Gallery.Pie)]
+		[InlineData(Gallery.Doughnut)]
+		public void PieSlicesFollowTheValues(Gallery gallery)
+		{
+			using (Chart chart = new Chart())
+			{
+				chart.Data.Series = 1;
+				chart.Data.Points = 3;
+				Color[] colors = { Color.Blue, Color.Red, Color.Lime };
+				for (int p = 0; p < 3; p++)
+				{
+					chart.Data[0, p] = p == 2 ? 2 : 1;
+					chart.Points[0, p].Color = colors[p];
+				}
+				chart.Gallery = gallery;
+				using (Bitmap b = PlotPainter.Paint(chart))
+				{
+					Rectangle all = new Rectangle(0, 0, 400, 300);
+					int blue = Hue(b, Color.Blue, all), red = Hue(b, Color.Red, all);
+					Assert.InRange(red, blue * 9 / 10, blue * 11 / 10);
+					Assert.InRange(Hue(b, Color.Lime, all), blue * 18 / 10, blue * 22 / 10);
+					Assert.Equal(gallery == Gallery.Doughnut, Hue(b, Color.Blue, new Rectangle(195, 145, 10, 10)) + Hue(b, Color.Lime, new Rectangle(195, 145, 10, 10)) == 0);
+				}
+			}
+		}
+	
+		// Pareto adds the running total as a line that ends at the top of the plot.
+		[Fact]
+		public void ParetoLineClimbsToTheTotal()
+		{
+			using (Chart chart = TwoSeries(Gallery.Pareto, 1))
+			using (Bitmap b = PlotPainter.Paint(chart))
+				Assert.True(Top(b, Color.Blue, 300, 400) < 60 && Top(b, Color.Blue, 0, 100) > 150);
+		}
+
+		// Point 0 sits on the top spoke of the radar.
+		[Fact]
+		public void RadarPutsTheValuesOnSpokes()
+		{
+			using (Chart chart = TwoSeries(Gallery.Radar, 1))
+			{
+				for (int p = 0; p < 6; p++)
+					chart.Data[0, p] = p == 0 ? 40 : 10;
+				using (Bitmap b = PlotPainter.Paint(chart))
+					Assert.True(Hue(b, Color.Blue, new Rectangle(0, 0, 400, 120)) > 2 * Hue(b, Color.Blue, new Rectangle(0, 180, 400, 120)));
+			}
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void PyramidWidensTowardsItsBase(bool inverted)
+		{
+			using (Chart chart = TwoSeries(Gallery.Pyramid, 1))
+			{
+				chart.GalleryAttributes = new Galleries.Pyramid { Inverted = inverted };
+				using (Bitmap b = PlotPainter.Paint(chart))
+				{
+					int top = Ink(b, new Rectangle(0, 0, 400, 150)), bottom = Ink(b, new Rectangle(0, 150, 400, 150));
+					Assert.True(inverted ? top > 2 * bottom : bottom > 2 * top);
+				}
+			}
+		}
+
+		// The colour bands follow the values, which rise from left to right.
+		[Theory]
+		[InlineData(Gallery.Surface)]
+		[InlineData(Gallery.Contour)]
+		public void SurfaceColoursTheValueBands(Gallery gallery)
+		{
+			using (Chart chart = TwoSeries(gallery))
+			using (Bitmap b = PlotPainter.Paint(chart))
+			{
+				Assert.True(Ink(b, new Rectangle(0, 0, 400, 300)) > 5000);
+				Assert.True(Red(b, 0) + 20 < Red(b, 270));
+			}
+		}
+
+		// Mean red component of the ink in the 130 columns from x.
+		static int Red(Bitmap b, int x)
+		{
+			int sum = 0, n = 0;
+			for (int y = 0; y < 300; y++)
+				for (int i = x; i < x + 130; i++)
+				{
+					Color p = b.GetPixel(i, y);
+					if (p.ToArgb() != Color.White.ToArgb())
+					{
+						sum += p.R;
+						n++;
+					}
+				}
+			return sum / Math.Max(n, 1);
+		}
+
+		// The second series gives the bubble sizes.
+		[Fact]
+		public void BubbleSizesComeFromTheSecondSeries()
+		{
+			using (Chart chart = TwoSeries(Gallery.Bubble))
+			{
+				for (int p = 0; p < 6; p++)
+					chart.Data[1, p] = 1 + p;
+				using (Bitmap b = PlotPainter.Paint(chart))
+					Assert.True(Ink(b, new Rectangle(270, 0, 130, 300)) > 4 * Ink(b, new Rectangle(0, 0, 130, 300)));
+			}
+		}
+
+		// A gallery given fewer series than its groups need is marked inconsistent (PaintFrame then
+		// shows GalleryInconsistency) and paints nothing, rather than throwing.
+		[Theory]
+		[InlineData(Gallery.HighLowClose, 2, false)]
+		[InlineData(Gallery.Candlestick, 3, false)]
+		[InlineData(Gallery.Bubble, 1, false)]
+		[InlineData(Gallery.OpenHighLowClose, 2, true)]
+		public void TooFewSeriesMakeTheGalleryInconsistent(Gallery gallery, int series, bool perSeries)
+		{
+			using (Chart chart = TwoSeries(perSeries ? Gallery.Lines : gallery, series))
+			{
+				if (perSeries)
+					chart.Series[0].Gallery = gallery;
+				using (Bitmap b = PlotPainter.Paint(chart))
+				{
+					Assert.NotEqual(0, (int)(((IAmbient)chart).ScaleInfo.m_flags & ScaleFlags.InvalidGallery));
+					Assert.Equal(0, Ink(b, new Rectangle(0, 0, 400, 300)));
+				}
+			}
+		}
+	
+		// Radar and Pyramid (which paint a whole series in one call) and Surface set on one series
+		// of a 3D line chart paint and return.
+		[Theory]
+		[InlineData(Gallery.Radar)]
+		[InlineData(Gallery.Pyramid)]
+		[InlineData(Gallery.Surface)]
+		public void WholeSeriesGalleryOnOneSeriesPaintsAndReturns(Gallery gallery)
+		{
+			using (Chart chart = TwoSeries(Gallery.Lines))
+			{
+				chart.View3D.Enabled = true;
+				chart.Series[1].Gallery = gallery;
+				Task<Bitmap> paint = Task.Run(() => PlotPainter.Paint(chart));
+				Assert.True(paint.Wait(20000));
+				Assert.True(Ink(paint.Result, new Rectangle(0, 0, 400, 300)) > 1000);
+			}
+		}
+	}
+}
