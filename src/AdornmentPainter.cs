@@ -21,8 +21,6 @@ namespace DravoTec.NetIEClient
 			Center
 		}
 
-		static readonly Bitmap measureBitmap = new Bitmap(1, 1);
-
 		#region Geometry
 
 		public static void Swap<T>(ref T a, ref T b)
@@ -393,8 +391,7 @@ namespace DravoTec.NetIEClient
 		public static IGraphicsEx CreateGraphics(IAmbient ambient)
 		{
 			Control control = ambient as Control;
-			Graphics g = control != null && control.IsHandleCreated ? control.CreateGraphics() : Graphics.FromImage(measureBitmap);
-			IGraphicsEx gx = new GraphicsEx(g, true);
+			IGraphicsEx gx = new GraphicsEx(control != null && control.IsHandleCreated ? control.CreateGraphics() : null);
 			if (ambient != null)
 				ambient.PrepareGraphics(gx);
 			return gx;

@@ -241,10 +241,10 @@ namespace DravoTec.NetIEClient
 		{
 			PaintInfo piSelf = InitPaintInfo(gx);
 			piSelf.r = rect;
-			if (dockBorder != DockBorder.None)
+			// As in Paint: the frame's background shows through a bordered or see-through bar.
+			if (dockBorder != DockBorder.None || BackColor.A != 255)
 				piSelf.adornmentInfo.host.PaintBackground(ref piSelf, ref piSelf.r, this.dockBorder);
-			else
-				AdornmentPainter.PaintAdornment(ref piSelf, ref piSelf.r, piSelf.adornmentBack, this.BackColor);
+			AdornmentPainter.PaintAdornment(ref piSelf, ref piSelf.r, piSelf.adornmentBack, this.BackColor);
 		}
 
 		internal void PaintWithInfo(IGraphicsEx gx, PaintBar paintBar)

@@ -17,9 +17,6 @@ static class ChartHost
 		Application.EnableVisualStyles();
 		Form form = new Form { Text = "ChartHost", Width = 800, Height = 600, StartPosition = FormStartPosition.Manual };
 		Chart chart = new Chart { Dock = DockStyle.Fill };
-		chart.ToolBar.Visible = true;
-		chart.LegendBox.Visible = true;
-		chart.DataGrid.Visible = true;
 		form.Controls.Add(chart);
 		if (args.Length > 0)
 		{
@@ -38,10 +35,16 @@ static class ChartHost
 			}
 			catch (Exception e)
 			{
-				Console.Error.WriteLine(e.Message);
-				MessageBox.Show(e.Message, form.Text);
+				// Reported as the chart's own Open command reports a file it cannot read.
+				string text = ((DravoTec.NetIEClient.Internal.IAmbient)chart).GetStringFromTable("ErrRead");
+				Console.Error.WriteLine(text + " " + e.Message);
+				MessageBox.Show(text + Environment.NewLine + e.Message, form.Text, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}
+		// After loading, since a saved chart brings its own bar layout.
+		chart.ToolBar.Visible = true;
+		chart.LegendBox.Visible = true;
+		chart.DataGrid.Visible = true;
 		Application.Run(form);
 	}
 }

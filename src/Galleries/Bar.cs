@@ -62,26 +62,12 @@ namespace DravoTec.NetIEClient.Galleries {
 		}
 		void IGalleryType.Paint(int type,PaintMarkBase pmb,out int startSeries,out int endSeries)
 		{		
-			int			iWidth, x1, yValue, i1;
+			int			iWidth, x1, yValue;
 			Face		flags=Face.All;
 			bool		closed;
 
 			yValue = pmb.m_xyValue;
-			// Centers the bar inside its slot of m_xyDist pixels, stepping in the direction of
-			// m_xSign. For example, dist 20 and width 10 give (20-10+1)/2 = 5 pixels of margin.
-			x1 = pmb.m_xyIndex + pmb.m_scaleInfo.m_xSign * ((pmb.m_xyDist - pmb.m_xyWidth + 1)/2);
-
-			if (pmb.m_nSideBySide > 1)
-			{
-				// With several series side by side, the width comes from the gap between this
-				// slot's offset and the next one, so rounding never leaves gaps or overlaps
-				// between neighbours.
-				i1 = x1 + pmb.m_scaleInfo.m_xSign * AdornmentPainter.MulDiv(pmb.m_nSide + 1, pmb.m_xyWidth, pmb.m_nSideBySide);
-				x1 += pmb.m_scaleInfo.m_xSign * AdornmentPainter.MulDiv(pmb.m_nSide, pmb.m_xyWidth, pmb.m_nSideBySide);
-				iWidth = Math.Abs(i1 - x1);
-			}
-			else
-				iWidth	= Math.Max(pmb.m_xyWidth / pmb.m_nSideBySide,1);
+			x1 = GetSlot(pmb,out iWidth);
 
 			if (pmb.m_bPaint)
 			{
@@ -135,6 +121,31 @@ namespace DravoTec.NetIEClient.Galleries {
 		}
 			
 		//=====Utility Functions=====
+		/// <summary>
+		/// The left edge of the point's bar in its slot; iWidth gets the bar's width.
+		/// </summary>
+		internal static int GetSlot(PaintMarkBase pmb,out int iWidth)
+		{
+			int			x1, i1;
+
+			// Centers the bar inside its slot of m_xyDist pixels, stepping in the direction of
+			// m_xSign. For example, dist 20 and width 10 give (20-10+1)/2 = 5 pixels of margin.
+			x1 = pmb.m_xyIndex + pmb.m_scaleInfo.m_xSign * ((pmb.m_xyDist - pmb.m_xyWidth + 1)/2);
+
+			if (pmb.m_nSideBySide > 1)
+			{
+				// With several series side by side, the width comes from the gap between this
+				// slot's offset and the next one, so rounding never leaves gaps or overlaps
+				// between neighbours.
+				i1 = x1 + pmb.m_scaleInfo.m_xSign * AdornmentPainter.MulDiv(pmb.m_nSide + 1, pmb.m_xyWidth, pmb.m_nSideBySide);
+				x1 += pmb.m_scaleInfo.m_xSign * AdornmentPainter.MulDiv(pmb.m_nSide, pmb.m_xyWidth, pmb.m_nSideBySide);
+				iWidth = Math.Abs(i1 - x1);
+			}
+			else
+				iWidth	= Math.Max(pmb.m_xyWidth / pmb.m_nSideBySide,1);
+			return x1;
+		}
+
 		internal static void DrawBar(PaintMarkBase pmb,int x,int y,int cx,int cy,int z,int dim,Face flags)
 		{
 			bool	c3d;

@@ -43,20 +43,11 @@ namespace DravoTec.NetIEClient.Galleries {
 		void IGalleryType.Paint(int type,PaintMarkBase pmb,out int nextSeries,out int nextPoint)
 		{
 			int count=((IGalleryType)this).GetNumSeries(type);
-			int sign=pmb.m_scaleInfo.m_xSign;
-			int x, width;
+			int width;
 
 			// The bar takes its place in the point's slot the way a Bar does.
-			x = pmb.m_xyIndex + sign * ((pmb.m_xyDist - pmb.m_xyWidth + 1)/2);
-			if (pmb.m_nSideBySide > 1)
-			{
-				int next = x + sign * AdornmentPainter.MulDiv(pmb.m_nSide + 1, pmb.m_xyWidth, pmb.m_nSideBySide);
-				x += sign * AdornmentPainter.MulDiv(pmb.m_nSide, pmb.m_xyWidth, pmb.m_nSideBySide);
-				width = Math.Abs(next - x);
-			}
-			else
-				width = Math.Max(pmb.m_xyWidth,1);
-			int center = x + sign * width / 2;
+			int x = Bar.GetSlot(pmb, out width);
+			int center = x + pmb.m_scaleInfo.m_xSign * width / 2;
 
 			// m_nThisCluster counts the series of the group still to come, this one included.
 			if (pmb.m_bPaint && pmb.m_nThisCluster == count)

@@ -23,14 +23,7 @@ namespace DravoTec.NetIEClient.Internal
 			colorChecked = ProfessionalColors.CheckBackground;
 			colorBack = visualStyle == ToggleState.Off ? SystemColors.Menu : ProfessionalColors.ToolStripDropDownBackground;
 
-			if (brushHot != null)
-				brushHot.Dispose();
-			if (brushPushed != null)
-				brushPushed.Dispose();
-			if (brushNormal != null)
-				brushNormal.Dispose();
-			if (penBorder != null)
-				penBorder.Dispose();
+			DisposeGradientBrushes();
 			// Without visual styles the highlight colour is blended toward white: lightest when
 			// only checked, darkest when pushed.
 			brushNormal = Shade(SystemColors.Highlight, 0x30);
