@@ -971,7 +971,8 @@ namespace DravoTec.NetIEClient
 			// and the result is stored in paintRect. Only the title margins along the bar are then
 			// added back, so the border and titles cover the full length.
 			Rectangle r9 = paintInfo.r;
-			if ((paintBar & PaintBar.Client) != 0 && dockBorder == DockBorder.None)
+			// Only the bar rectangle holds the frame margins; the control is already moved in by them.
+			if ((paintBar & PaintBar.Client) != 0 && (paintBar & PaintBar.Self) != 0 && dockBorder == DockBorder.None)
 				this.frameMargins.DeflateRectangle(ref r9);
 			if ((this.barFlags & BarFlags.PlotAreaOnly) != 0 && ambient != null)
 			{

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Windows.Forms;
 using DravoTec.NetIEClient.Adornments;
 using DravoTec.NetIEClient.Internal;
 using Xunit;
@@ -84,6 +85,34 @@ namespace DravoTec.NetIEClient.Tests
 				using (Bitmap b = Paint(chart))
 					wide = Near(b, Color.Lime, grid);
 				Assert.True(wide > narrow);
+			}
+		}
+
+		// On screen each bar is its own control: it paints the chart's background behind it, and
+		// a grid sized to fit its rows shows them all (Mono's DrawToBitmap skips child controls).
+		[Fact]
+		public void LiveBarsPaintTheBackgroundAndEveryRow()
+		{
+			using (Form form = new Form { ClientSize = new Size(400, 300) })
+			using (Chart chart = TwoSeries())
+			{
+				chart.Data.Series = 3;
+				for (int p = 0; p < 6; p++)
+					chart.Data[2, p] = 30 + p;
+				chart.Series[2].Color = Color.Lime;
+				chart.Background = new GradientBackground { ColorFrom = Color.Yellow, ColorTo = Color.Yellow };
+				chart.LegendBox.Visible = chart.DataGrid.Visible = true;
+				chart.Dock = DockStyle.Fill;
+				form.Controls.Add(chart);
+				form.Show();
+				Application.DoEvents();
+				foreach (Control bar in new[] { chart.LegendBox.Control, chart.DataGrid.Control })
+					using (Bitmap b = new Bitmap(bar.Width, bar.Height))
+					{
+						bar.DrawToBitmap(b, new Rectangle(Point.Empty, b.Size));
+						Assert.True(Near(b, Color.Lime, new Rectangle(Point.Empty, b.Size)) > 5);
+						Assert.Equal(Color.Yellow.ToArgb(), b.GetPixel(1, 1).ToArgb());
+					}
 			}
 		}
 
