@@ -160,6 +160,7 @@ namespace DravoTec.NetIEClient.Galleries
 			else
 				faceCount=4;
 
+			int values=paint.m_nValues;
 			for(i=0;i<nPoints;i++)
 			{			
 				paint.BeginLoop();	
@@ -249,9 +250,8 @@ namespace DravoTec.NetIEClient.Galleries
 				paint.EndLoop(0, 1);
 			}
 
-			// The whole series was handled as one pass, so the value count is trimmed back by all
-			// but one point.
-			paint.m_nValues-=nPoints-1;
+			// Each slice's EndLoop has used up a value already; the pyramid takes one value a point.
+			paint.m_nValues=values-(nPoints-1);
 			paint.m_currentPoint=paint.m_lastPoint;
 		}		
 		#endregion

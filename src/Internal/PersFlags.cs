@@ -32,9 +32,10 @@ namespace DravoTec.NetIEClient.Internal
 		Self				= 0x10,
 		/// <summary>Stored by an older writer: one of the InternalFlags bits (0xE0) the chart copies in on load.</summary>
 		NotCompatible		= 0x20,
+		/// <summary>A template import: the binary reader reads into the chart's existing objects and items.</summary>
 		Merge				= 0x100,
+		Template			= Merge,
 		Reduced				= 0x200,
-		Template			= 0x400,
 		FullAssemblyName	= 0x800,
 	}
 }
