@@ -282,5 +282,20 @@ namespace DravoTec.NetIEClient.Tests
 				Assert.True(Ink(paint.Result, new Rectangle(0, 0, 400, 300)) > 1000);
 			}
 		}
+
+		// A pyramid on one series of a 3D bar chart uses up one value a call like any other
+		// gallery, so the bars of the other series reach the last point.
+		[Fact]
+		public void PyramidOnOneSeriesLeavesTheOtherSeriesWhole()
+		{
+			using (Chart chart = TwoSeries(Gallery.Bar, 3))
+			{
+				chart.View3D.Enabled = true;
+				chart.Series[0].Gallery = Gallery.Pyramid;
+				((Galleries.Pyramid)chart.Series[0].GalleryType).Inverted = true;
+				using (Bitmap b = PlotPainter.Paint(chart))
+					Assert.True(Hue(b, Color.Red, new Rectangle(300, 0, 100, 200)) > 500);
+			}
+		}
 	}
 }
