@@ -345,7 +345,7 @@ namespace DravoTec.NetIEClient
 		object IHitTestElement.ContextData { get { return spi; } }
 		int IUIObject.GetCommandMenu() {
 			// The command menu id.
-			CommandId commandId = CommandId.ToolRight + (int)this.Dock;
+			CommandId commandId = CommandId.ToolLeft + (int)this.Dock;
 			ICommand command = ambient.GetCommand(commandId);
 			command.Checked = true;
 			return 99;

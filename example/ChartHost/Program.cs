@@ -45,6 +45,7 @@ static class ChartHost
 		chart.ToolBar.Visible = true;
 		chart.LegendBox.Visible = true;
 		chart.DataGrid.Visible = true;
+		chart.DataGrid.ReadOnly = false; // so that a cell can be edited (DataChangedByUser)
 		Application.Run(form);
 	}
 }

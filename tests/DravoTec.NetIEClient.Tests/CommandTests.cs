@@ -132,6 +132,22 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// A bar's docking menu checks the side the bar sits on.
+		[Fact]
+		public void BarDockingMenuChecksTheBarsSide()
+		{
+			using (Chart chart = new Chart())
+				foreach (IUIObject bar in new IUIObject[] { chart.LegendBox, chart.DataGrid })
+				{
+					((DockableBar)bar).Dock = DockArea.Left;
+					bar.GetCommandMenu();
+					Assert.True(chart.Commands[CommandId.ToolLeft].Checked);
+					((DockableBar)bar).Dock = DockArea.Bottom;
+					bar.GetCommandMenu();
+					Assert.True(chart.Commands[CommandId.ToolBottom].Checked);
+				}
+		}
+
 		[Fact]
 		public void CustomCommandRaisesUserCommandOnly()
 		{

@@ -106,6 +106,36 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// Built on a shown dialog, a page's lists repaint while it fills them (Mono paints on Enabled).
+		[Fact]
+		public void EachTabOfToolbarOptionsOpensWithoutError()
+		{
+			using (Form form = new Form())
+			{
+				Chart chart = CommandTests.ShowChart(form);
+				Exception error = null;
+				System.Threading.ThreadExceptionEventHandler record = (s, e) => error = e.Exception;
+				Application.ThreadException += record;
+				try
+				{
+					WhenShown(() => CommandTests.ClickBar(chart.ToolBar, CommandId.Options), dialog =>
+					{
+						TabControl tabs = Find<TabControl>(dialog, t => true);
+						for (int i = 1; i < tabs.TabCount; i++)
+						{
+							tabs.SelectedIndex = i;
+							Application.DoEvents();
+						}
+					});
+				}
+				finally
+				{
+					Application.ThreadException -= record;
+				}
+				Assert.Null(error);
+			}
+		}
+
 		[Fact]
 		public void AxesDialogFromToolbarWritesScaleAndOkClosesUnlessApplyIsHandled()
 		{

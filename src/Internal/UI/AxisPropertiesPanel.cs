@@ -455,6 +455,8 @@ namespace DravoTec.NetIEClient.Internal.UI
 		private void OnDrawFormatItem(object sender, DrawItemEventArgs e)
 		{
 			this.DrawItemBackground(sender, e);
+			if (e.Index < 0)
+				return;
 			StringFormat sf = new StringFormat();
 			sf.LineAlignment = StringAlignment.Center;
 			AxisFormat format = (AxisFormat) cbFormat.Items[e.Index];

@@ -484,6 +484,8 @@ namespace DravoTec.NetIEClient.Internal.UI
 		private void cbBorderEffect_DrawItem(object sender, DrawItemEventArgs e)
 		{
 			DrawItem(sender, e);
+			if (e.Index < 0)
+				return;
 			StringFormat format = new StringFormat();
 			format.LineAlignment = StringAlignment.Center;
 			e.Graphics.DrawString(m_ambient.GetStringFromTable(cbBorderEffect.Items[e.Index].ToString()), e.Font, SystemBrushes.WindowText, e.Bounds, format);
