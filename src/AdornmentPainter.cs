@@ -308,23 +308,19 @@ namespace DravoTec.NetIEClient
 			return new Rectangle(r.X, r.Y, r.Width - w - 2, r.Height);
 		}
 
-		/// <summary>Draws a palette list item: colour swatches and the palette name.</summary>
+		/// <summary>Draws a palette list item: its first 8 series colours as swatches filling the item.</summary>
 		public static void DrawPaletteItem(Graphics g, Rectangle r, string paletteName, bool selected)
 		{
 			g.FillRectangle(selected ? SystemBrushes.Highlight : SystemBrushes.Window, r);
-			Color[] colors = new Palette(paletteName).Colors;
-			int size = Math.Max(r.Height - 4, 1), x = r.X + 2;
-			for (int i = 0; colors != null && i < colors.Length && i < 8; i++, x += size + 1)
+			Palette palette = new Palette(paletteName);
+			r.Inflate(-2, -2);
+			int cell = Math.Max(r.Width / 8, 2);
+			for (int i = 0; i < 8; i++)
 			{
-				using (Brush brush = new SolidBrush(colors[i]))
-					g.FillRectangle(brush, x, r.Y + 2, size, size);
-				g.DrawRectangle(SystemPens.WindowFrame, x, r.Y + 2, size, size);
-			}
-			using (StringFormat sf = new StringFormat())
-			{
-				sf.LineAlignment = StringAlignment.Center;
-				g.DrawString(paletteName, SystemFonts.DefaultFont, selected ? SystemBrushes.HighlightText : SystemBrushes.WindowText,
-					new Rectangle(x + 2, r.Y, Math.Max(r.Right - x - 2, 0), r.Height), sf);
+				Rectangle box = new Rectangle(r.X + i * cell, r.Y, cell - 1, r.Height - 1);
+				using (Brush brush = new SolidBrush(palette.GetSeriesColor(i)))
+					g.FillRectangle(brush, box);
+				g.DrawRectangle(SystemPens.WindowFrame, box);
 			}
 		}
 

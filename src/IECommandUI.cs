@@ -88,7 +88,7 @@ namespace DravoTec.NetIEClient
 			this.UIObject         = uiObject;
 
 			// These base flags apply to every menu item; later branches only add flags, apart from
-			// clearing Bold when images are preferred.
+			// clearing Text when images are preferred.
 			this.PaintFlags    = CommandPaintFlags.List | CommandPaintFlags.NoSelector |
 				CommandPaintFlags.MenuBar | CommandPaintFlags.Text;
 
@@ -112,7 +112,7 @@ namespace DravoTec.NetIEClient
 			if( ( this.Style & CommandStyles.PreferImage ) != 0 )
 			{
 				this.PaintFlags   |= CommandPaintFlags.MenuFixes;
-				this.PaintFlags &= ~CommandPaintFlags.Bold;
+				this.PaintFlags &= ~CommandPaintFlags.Text;
 			}
 		}
 	}

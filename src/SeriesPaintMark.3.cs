@@ -223,8 +223,8 @@ namespace DravoTec.NetIEClient
 
 			bool l_bNone = m_modeHighlight == Internal.Highlight.HighlightModes.None;
 
-			// Radar and Pyramid paint a whole series in one call and can take more values than
-			// it has, so the count may pass zero.
+			// Radar paints all its series in one call and can take more values than they have,
+			// so the count may pass zero.
 			while ( m_nValues > 0 )
 			{
 				BeginLoop ();

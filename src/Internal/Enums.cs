@@ -6,7 +6,7 @@ namespace DravoTec.NetIEClient.Internal
 {
     #region enum CommandPaintFlags
     /// <summary>
-    /// Every member is a single bit from 0x0001 to 0x8000, with no combined members; test each with
+    /// Every member is a single bit from 0x0001 to 0x4000, with no combined members; test each with
     /// a mask.
     /// </summary>
     [Flags]
@@ -26,8 +26,7 @@ namespace DravoTec.NetIEClient.Internal
         Toolbar		= 0x0800,
         IndentText	= 0x1000,
         Combo		= 0x2000,
-        ForceDisabled=0x4000,
-        Bold		= 0x8000
+        ForceDisabled=0x4000
     }
     #endregion enum CommandPaintFlags
 

@@ -43,9 +43,9 @@ namespace DravoTec.NetIEClient.Internal
 			menuPaint.cmdStyle = cmdStyle;
 			// A negative gap makes PaintImage use this painter's own gap.
 			menuPaint.imageGap = -1;
-			// Owner-drawn menu items get the check mark width added by the system; measuring
-			// takes it off again.
-			sideBarWidth = commandUI.MenuCheckSize.Width;
+			// Windows adds the check mark width to owner-drawn menu items (Mono adds nothing);
+			// measuring takes it off again.
+			sideBarWidth = System.Type.GetType("Mono.Runtime") == null ? commandUI.MenuCheckSize.Width : 0;
 		}
 	}
 }

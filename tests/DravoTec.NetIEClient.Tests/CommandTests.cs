@@ -148,6 +148,34 @@ namespace DravoTec.NetIEClient.Tests
 				}
 		}
 
+		// A palette drop-down item is the chart's 90x20 swatch strip of that palette's own series
+		// colours (Mono adds no check mark width), with no command text.
+		[Fact]
+		public void PaletteDropDownItemIsAStripOfThePalettesColours()
+		{
+			using (Chart chart = new Chart())
+			using (Bitmap bmp = new Bitmap(100, 30))
+			using (Graphics g = Graphics.FromImage(bmp))
+			{
+				GalleryCommandHelper.EnsureCommandUI();
+				ICommandCollection commands = chart.Commands;
+				Command palette = chart.Commands[CommandId.PaletteSelector];
+				CommandMenuItem list = new CommandMenuItem(commands, palette, null, false, null, null);
+				CommandMenuItem2.SyncSystemPainter(commands, list.Style);
+				MeasureItemCmdEventArgs m = new MeasureItemCmdEventArgs(g, null, palette.ID, 0);
+				commands.Painter.OnMeasureItem(commands, m, list.PaintFlags, palette, palette.ID);
+				Assert.Equal(new Size(ScaleInfoBase.LogicalToScreen(90) - 4, ScaleInfoBase.LogicalToScreen(20)), new Size(m.ItemWidth, m.ItemHeight));
+
+				commands.Painter.OnDrawItem(commands, new DrawItemCmdEventArgs(g, null, new Rectangle(0, 0, m.ItemWidth, m.ItemHeight), 1, DrawItemCmdState.None, 1, 0), list.PaintFlags, palette, 1);
+				HashSet<int> row = new HashSet<int>();
+				for (int x = 0; x < m.ItemWidth; x++)
+					row.Add(bmp.GetPixel(x, m.ItemHeight / 2).ToArgb());
+				Palette colours = new Palette(((IContainerX)chart).PaletteNames[1]);
+				for (int i = 0; i < 8; i++)
+					Assert.Contains(colours.GetSeriesColor(i).ToArgb(), row);
+			}
+		}
+
 		[Fact]
 		public void CustomCommandRaisesUserCommandOnly()
 		{

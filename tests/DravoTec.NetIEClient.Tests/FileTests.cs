@@ -74,10 +74,12 @@ namespace DravoTec.NetIEClient.Tests
 			{
 				chart.Data.Series = 1;
 				chart.Data.Points = 4;
+				chart.Data[0, 3] = 7;
 				chart.Import(FileFormat.BinaryTemplate, stream);
 				Assert.Equal(Gallery.Pie, chart.Gallery);
 				Assert.Equal(1, chart.Data.Series);
 				Assert.Equal(4, chart.Data.Points);
+				Assert.Equal(7, chart.Data[0, 3]);
 				Assert.Empty(chart.Titles);
 			}
 		}
@@ -94,14 +96,16 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// XML that does not parse, XML with another root, and a binary stream without the header.
 		[Theory]
-		[InlineData(FileFormat.Xml)]
-		[InlineData(FileFormat.Binary)]
-		public void NonChartFileIsRejected(FileFormat format)
+		[InlineData(FileFormat.Xml, "ABCDEFGH")]
+		[InlineData(FileFormat.Xml, "<x>no chart</x>")]
+		[InlineData(FileFormat.Binary, "ABCDEFGH")]
+		public void NonChartFileIsRejected(FileFormat format, string content)
 		{
 			using (Chart chart = new Chart())
 			{
-				Exception e = Assert.Throws<FormatException>(() => chart.Import(format, new MemoryStream(new byte[] { 0x41, 0x42, 0x43, 0x44, 0x45, 0x46, 0x47, 0x48 })));
+				Exception e = Assert.Throws<FormatException>(() => chart.Import(format, new MemoryStream(System.Text.Encoding.ASCII.GetBytes(content))));
 				Assert.Equal(chart.GetMessageText("InvalidFileFormat"), e.Message);
 			}
 		}

@@ -92,11 +92,6 @@ namespace DravoTec.NetIEClient.Tests
 			return form;
 		}
 
-		static Control BarControl(DockableBar bar)
-		{
-			return (Control)typeof(DockableBar).GetProperty("Control", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bar, null);
-		}
-
 		// Absolute point over a docked bar where the chart's HitTest finds the given series.
 		static Point FindInBar(Chart chart, Control bar, HitType type, int series, int point)
 		{
@@ -219,15 +214,11 @@ namespace DravoTec.NetIEClient.Tests
 		[Fact]
 		public void HoveringALegendEntryHighlightsItsSeries()
 		{
-			using (Form form = new Form { Width = 600, Height = 400 })
+			Chart chart = Sample<Chart>();
+			chart.LegendBox.Visible = true;
+			using (Host(chart))
 			{
-				Chart chart = Sample<Chart>();
-				chart.Dock = DockStyle.Fill;
-				chart.LegendBox.Visible = true;
-				form.Controls.Add(chart);
-				form.Show();
-				Application.DoEvents();
-				Point p = FindInBar(chart, BarControl(chart.LegendBox), HitType.LegendBox, 1, 0);
+				Point p = FindInBar(chart, chart.LegendBox.Control, HitType.LegendBox, 1, 0);
 				Cursor.Position = chart.PointToScreen(p);
 				IDockableBarMouse legend = chart.LegendBox;
 				for (int i = 0; i < (int)chart.Highlight.Speed; i++)
@@ -305,16 +296,12 @@ namespace DravoTec.NetIEClient.Tests
 		[Fact]
 		public void EditingADataGridCellChangesTheValueAndRaisesDataChangedByUser()
 		{
-			using (Form form = new Form { Width = 600, Height = 400 })
+			Chart chart = Sample<Chart>();
+			chart.DataGrid.Visible = true;
+			chart.DataGrid.ReadOnly = false;
+			using (Host(chart))
 			{
-				Chart chart = Sample<Chart>();
-				chart.Dock = DockStyle.Fill;
-				chart.DataGrid.Visible = true;
-				chart.DataGrid.ReadOnly = false;
-				form.Controls.Add(chart);
-				form.Show();
-				Application.DoEvents();
-				Control grid = BarControl(chart.DataGrid);
+				Control grid = chart.DataGrid.Control;
 				Point p = FindInBar(chart, grid, HitType.DataGrid, 0, 2);
 				List<string> changes = new List<string>();
 				bool claim = false;

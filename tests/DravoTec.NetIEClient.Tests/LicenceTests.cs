@@ -1,22 +1,9 @@
-using System.IO;
-using System.Text;
 using Xunit;
 
 namespace DravoTec.NetIEClient.Tests
 {
 	public class LicenceTests
 	{
-		[Fact]
-		public void ChartWithoutKeyReportsLicenceMissing()
-		{
-			using (Chart chart = new Chart())
-			{
-				string item;
-				Assert.True(chart.HasLicenseError);
-				Assert.Equal("LicMissing", chart.GetLicenseStatus(out item));
-			}
-		}
-
 		// A key given to SetLicenseString reaches the next chart and is checked there: without
 		// the CRLF between payload and signature it is malformed (0x300000); a well-formed key
 		// finds no public key to verify it (0x600000).
@@ -43,22 +30,8 @@ namespace DravoTec.NetIEClient.Tests
 			using (Chart chart = new Chart())
 			{
 				string item;
-				Assert.Equal("LicMissing", chart.GetLicenseStatus(out item));
-			}
-		}
-
-		// A licence downloaded from LicenseUrl: header lines, an empty line, then the key.
-		[Fact]
-		public void KeyLoadedFromStreamIsRefused()
-		{
-			using (Chart chart = new Chart())
-			{
-				byte[] file = Encoding.ASCII.GetBytes("Product: chart\r\n\r\nQUJD\r\nREVG");
-				chart.OnDownloadCompleted(new DownloadEventArgs((int)Chart.ChartSource.Vertical, new MemoryStream(file), null));
-				string item;
 				Assert.True(chart.HasLicenseError);
-				Assert.Equal("LicError", chart.GetLicenseStatus(out item));
-				Assert.Equal("600000", item);
+				Assert.Equal("LicMissing", chart.GetLicenseStatus(out item));
 			}
 		}
 	}

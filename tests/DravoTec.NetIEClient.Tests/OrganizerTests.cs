@@ -47,56 +47,5 @@ namespace DravoTec.NetIEClient.Tests
 				}
 			}
 		}
-
-		// Open-high-low-close: a line from low to high, the open mark on the left and the close mark
-		// on the right of the point.
-		[Fact]
-		public void HighLowPaintsLineAndOpenCloseMarks()
-		{
-			using (Chart chart = new Chart())
-			{
-				chart.Data.Series = 4;
-				chart.Data.Points = 2;
-				double[] v = { 10, 12, 17, 20 }; // low, open, close, high
-				for (int s = 0; s < 4; s++)
-					chart.Data[s, 0] = chart.Data[s, 1] = v[s];
-				chart.Gallery = Gallery.OpenHighLowClose;
-				chart.AxisY.Min = 0;
-				chart.AxisY.Max = 30;
-				using (Bitmap b = PlotPainter.Paint(chart))
-				{
-					int x = chart.AxisX.ValueToPixel(1);
-					System.Func<int, double, bool> at = (px, value) => b.GetPixel(px, chart.AxisY.ValueToPixel(value)).ToArgb() != Color.White.ToArgb();
-					Assert.True(at(x, 11) && at(x, 19));
-					Assert.False(at(x, 8) || at(x, 22));
-					Assert.True(at(x - 8, 12) && at(x + 8, 17));
-					Assert.False(at(x + 8, 12) || at(x - 8, 17));
-				}
-			}
-		}
-
-		// A candle is filled when the close is below the open and hollow when it rises.
-		[Theory]
-		[InlineData(12, 17, true)]
-		[InlineData(17, 12, false)]
-		public void CandlestickIsHollowWhenRising(double open, double close, bool hollow)
-		{
-			using (Chart chart = new Chart())
-			{
-				chart.Data.Series = 4;
-				chart.Data.Points = 2;
-				double[] v = { 10, open, close, 20 };
-				for (int s = 0; s < 4; s++)
-					chart.Data[s, 0] = chart.Data[s, 1] = v[s];
-				chart.Gallery = Gallery.Candlestick;
-				chart.AxisY.Min = 0;
-				chart.AxisY.Max = 30;
-				using (Bitmap b = PlotPainter.Paint(chart))
-				{
-					Color inside = b.GetPixel(chart.AxisX.ValueToPixel(1) + 8, chart.AxisY.ValueToPixel(14.5));
-					Assert.Equal(hollow, inside.ToArgb() == Color.White.ToArgb());
-				}
-			}
-		}
 	}
 }

@@ -87,37 +87,12 @@ namespace DravoTec.NetIEClient.Tests
 					Assert.False(next.LegendBox.Visible);
 					next.UpdateSizeNow();
 					Assert.True(next.LegendBox.Visible);
-				}
-			}
-			finally
-			{
-				Delete(name);
-			}
-		}
-
-		[Fact]
-		public void LoadReadsIntoTheSettingsObjectSoItsFlagsAndDefaultSurvive()
-		{
-			string name = NewName();
-			try
-			{
-				using (Chart chart = new Chart())
-				{
-					chart.Personalize.Name = name;
-					chart.Gallery = Gallery.Bar;
-					Assert.True(chart.Personalize.Save());
-				}
-				using (Chart next = new Chart())
-				{
-					next.Personalize.Name = name;
-					next.Personalize.AutoLoad = true;
-					next.UpdateSizeNow();
-					Assert.Equal(Gallery.Bar, next.Gallery);
-					// The saved file had AutoLoad off; the snapshot taken before the load remains.
+					// The load reads into the settings object: the saved file had AutoLoad off, and
+					// the snapshot taken before the load remains.
 					Assert.True(next.Personalize.AutoLoad);
 					Assert.True(next.Personalize.CanRestore);
 					next.Personalize.RestoreDefault();
-					Assert.NotEqual(Gallery.Bar, next.Gallery);
+					Assert.False(next.LegendBox.Visible);
 				}
 			}
 			finally

@@ -187,6 +187,7 @@ namespace DravoTec.NetIEClient.Tests
 				string item;
 				Assert.Equal("LicDownloading", chart.GetLicenseStatus(out item));
 				Assert.Equal("LicError", WaitStatus(chart, out item));
+				Assert.Equal("600000", item);
 				Assert.StartsWith("GET /chart.bin ", server.LastRequest);
 				Assert.True(chart.HasLicenseError);
 			}
