@@ -525,6 +525,7 @@ namespace DravoTec.NetIEClient
       AmbientUtils.SetAmbient( xAxes, this );
       AmbientUtils.SetAmbient( dataGrid, this );
       AmbientUtils.SetAmbient( legendBox, this );
+      AmbientUtils.SetAmbient( highlightSettings, this );
 
       AmbientUtils.SetAmbient( primaryToolBar, this );
       AmbientUtils.SetAmbient( secondaryToolBar, this );

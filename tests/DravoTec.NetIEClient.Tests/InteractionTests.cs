@@ -211,6 +211,22 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// A Binary load makes a new HighlightAttributes, which needs the chart handed to it again.
+		[Fact]
+		public void HighlightWorksAfterABinaryImport()
+		{
+			System.IO.MemoryStream stream = new System.IO.MemoryStream();
+			using (Chart chart = Sample<Chart>())
+				chart.Export(FileFormat.Binary, stream);
+			stream.Position = 0;
+			using (Chart chart = new Chart())
+			{
+				chart.Import(FileFormat.Binary, stream);
+				chart.Highlight.HighlightItem(chart.Series[1]);
+				Assert.Equal(HighlightState.Dimmed, ((IHighlightManager)chart.Highlight).GetState(HighlightType.Series, new SeriesPointInfo { Series = 0, Point = -1 }));
+			}
+		}
+
 		[Fact]
 		public void HoveringALegendEntryHighlightsItsSeries()
 		{
