@@ -83,7 +83,7 @@ namespace DravoTec.NetIEClient
 			// Default leaves the printer's own orientation untouched; only Portrait or Landscape
 			// override it in _Init and PageSetup.
 			m_orientation = (PageOrientation)persist.Serialize ("Orientation", (Enum)m_orientation, (Enum)PageOrientation.Default);
-			m_margins = (PersistentMargins)persist.Serialize ("Margins", m_margins, "MyMargins", ObjFlags.IgnoreDefaultValue);
+			m_margins = (PersistentMargins)persist.Serialize ("Margins", m_margins, "PersistentMargins", ObjFlags.IgnoreDefaultValue);
 			persist.Serialize("DrawBackground", ref m_bDrawBackground, false);
 		}
 

@@ -60,6 +60,26 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// The margins' type name has to resolve, or the rest of a binary stream is read out of step.
+		[Fact]
+		public void PrinterSettingsLoadBackFromBinary()
+		{
+			MemoryStream stream = new MemoryStream();
+			using (Chart chart = TwoSeriesPie())
+			{
+				chart.Printer.Orientation = PageOrientation.Landscape;
+				chart.Printer.Margins = new System.Drawing.Printing.Margins(10, 20, 30, 40);
+				chart.Export(FileFormat.Binary, stream);
+			}
+			stream.Position = 0;
+			using (Chart chart = new Chart())
+			{
+				chart.Import(FileFormat.Binary, stream);
+				Assert.Equal(PageOrientation.Landscape, chart.Printer.Orientation);
+				Assert.Equal(new System.Drawing.Printing.Margins(10, 20, 30, 40), chart.Printer.Margins);
+			}
+		}
+
 		[Fact]
 		public void TemplateCarriesTemplateContentsOnly()
 		{
