@@ -6,7 +6,7 @@ using Xunit;
 namespace DravoTec.NetIEClient.Tests
 {
 	// Axes, sections, grid lines, panes and titles are painted only behind the licence check:
-	// these tests run the steps PaintFrame runs there (ComputeAxisPaint, then the After pass).
+	// these tests run PaintFrame's axis pass through PlotPainter.PaintAxes.
 	public class AxesTests
 	{
 		static Chart TwoSeries()
@@ -18,34 +18,6 @@ namespace DravoTec.NetIEClient.Tests
 				for (int p = 0; p < 6; p++)
 					chart.Data[s, p] = 10 + s * 5 + p * 3;
 			return chart;
-		}
-
-		static Bitmap PaintAxes(Chart chart)
-		{
-			Bitmap bitmap = new Bitmap(400, 300);
-			using (Graphics g = Graphics.FromImage(bitmap))
-			{
-				chart.Size = bitmap.Size;
-				chart.Paint(g, new Rectangle(0, 0, 400, 300), PaintStyles.Background);
-				g.Clear(Color.White);
-				SeriesPaintMark mark = new SeriesPaintMark(chart, false, true);
-				mark.m_gx = new GraphicsEx(g, false);
-				mark.PrepareDrawing(true);
-				Rectangle[] margins = mark.m_scaleInfo.GetMarginsArray();
-				AxisPaint all = AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid | AxisPaint.Before;
-				chart.Panes.ApplyAdornment(mark, chart.PlotAreaBackground, true);
-				chart.AxesX.LayoutAxes(mark);
-				AxisPaint after = chart.Panes.CollectAxisPaint(mark, margins, all) | chart.AxesX.ComputeAxisPaint(mark, margins, all);
-				chart.Titles.PaintItems(mark, margins);
-				if ((after & AxisPaint.After) != 0)
-				{
-					margins = mark.m_scaleInfo.GetMarginsArray();
-					chart.AxesX.ComputeAxisPaint(mark, margins, after);
-					chart.Panes.CollectAxisPaint(mark, margins, after);
-				}
-				mark.ReleaseResources();
-			}
-			return bitmap;
 		}
 
 		// Rows where more than a quarter of the width has the colour c (horizontal lines, bands).
@@ -77,7 +49,7 @@ namespace DravoTec.NetIEClient.Tests
 				chart.AxisY.LabelsFormat.Decimals = 1;
 				chart.AxisY.Grids.Major.Color = Color.Red;
 				List<string> labels = Labels(chart, chart.AxisY);
-				using (Bitmap b = PaintAxes(chart))
+				using (Bitmap b = PlotPainter.PaintAxes(chart))
 				{
 					Assert.Equal(new[] { "0.0", "25.0", "50.0", "75.0", "100.0" }, labels);
 					List<int> rows = Rows(b, Color.Red);
@@ -98,7 +70,7 @@ namespace DravoTec.NetIEClient.Tests
 				chart.AxisY.LogBase = 10;
 				chart.AxisY.Grids.Major.Color = Color.Red;
 				List<string> labels = Labels(chart, chart.AxisY);
-				using (Bitmap b = PaintAxes(chart))
+				using (Bitmap b = PlotPainter.PaintAxes(chart))
 				{
 					Assert.Equal(new[] { "1", "10", "100", "1000" }, labels);
 					List<int> rows = Rows(b, Color.Red);
@@ -118,7 +90,7 @@ namespace DravoTec.NetIEClient.Tests
 				chart.AxisY2.Visible = true;
 				List<string> primary = Labels(chart, chart.AxisY);
 				List<string> secondary = Labels(chart, chart.AxisY2);
-				using (Bitmap b = PaintAxes(chart))
+				using (Bitmap b = PlotPainter.PaintAxes(chart))
 				{
 					Assert.Equal("24", primary[primary.Count - 1]);
 					Assert.Equal("30", secondary[secondary.Count - 1]);
@@ -139,7 +111,7 @@ namespace DravoTec.NetIEClient.Tests
 			using (Chart chart = TwoSeries())
 			{
 				chart.AxisY.Sections.Add(new AxisSection(10, 20, Color.Blue));
-				using (Bitmap b = PaintAxes(chart))
+				using (Bitmap b = PlotPainter.PaintAxes(chart))
 				{
 					List<int> rows = Rows(b, Color.Blue);
 					int from = chart.AxisY.ValueToPixel(20), to = chart.AxisY.ValueToPixel(10);
@@ -159,7 +131,7 @@ namespace DravoTec.NetIEClient.Tests
 				line.Color = Color.Lime;
 				line.TextColor = Color.Blue;
 				chart.AxisY.CustomGridLines.Add(line);
-				using (Bitmap b = PaintAxes(chart))
+				using (Bitmap b = PlotPainter.PaintAxes(chart))
 				{
 					int y = chart.AxisY.ValueToPixel(15);
 					Assert.Equal(new List<int> { y }, Rows(b, Color.Lime));
@@ -178,7 +150,7 @@ namespace DravoTec.NetIEClient.Tests
 				chart.Series[1].Pane = pane;
 				chart.AxisY.Grids.Major.Color = Color.Red;
 				pane.AxisY.Grids.Major.Color = Color.Blue;
-				using (Bitmap b = PaintAxes(chart))
+				using (Bitmap b = PlotPainter.PaintAxes(chart))
 				{
 					List<int> upper = Rows(b, Color.Red), lower = Rows(b, Color.Blue);
 					Assert.True(upper.Count > 2 && lower.Count > 2);
@@ -198,7 +170,7 @@ namespace DravoTec.NetIEClient.Tests
 				TitleDockable bottom = new TitleDockable("Months") { TextColor = Color.Blue, Font = font, Dock = DockArea.Bottom };
 				chart.Titles.Add(top);
 				chart.Titles.Add(bottom);
-				using (Bitmap b = PaintAxes(chart))
+				using (Bitmap b = PlotPainter.PaintAxes(chart))
 				{
 					int plotTop = chart.AxisY.ValueToPixel(chart.AxisY.Max), plotBottom = chart.AxisY.ValueToPixel(0);
 					Assert.True(PlotPainter.Count(b, Color.Red, new Rectangle(0, 0, 400, plotTop)) > 50);

@@ -10,7 +10,7 @@ using Xunit;
 namespace DravoTec.NetIEClient.Tests
 {
 	// Series and axes in the plot are painted and hit-tested only behind the licence check: these
-	// tests run the steps the guarded routines run there (PaintFrame's axis pass, HitTest's body).
+	// tests run the guarded steps through PlotPainter (PaintFrame's axis pass, HitTest's body).
 	public class InteractionTests
 	{
 		class KeyChart : Chart
@@ -35,48 +35,11 @@ namespace DravoTec.NetIEClient.Tests
 			return chart;
 		}
 
-		static void PaintAxes(Chart chart)
-		{
-			using (Bitmap bitmap = new Bitmap(400, 300))
-			using (Graphics g = Graphics.FromImage(bitmap))
-			{
-				SeriesPaintMark mark = new SeriesPaintMark(chart, false, true);
-				mark.m_gx = new GraphicsEx(g, false);
-				mark.PrepareDrawing(true);
-				chart.Panes.ApplyAdornment(mark, chart.PlotAreaBackground, true);
-				chart.AxesX.LayoutAxes(mark);
-				Rectangle[] margins = mark.m_scaleInfo.GetMarginsArray();
-				AxisPaint all = AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Before;
-				chart.Panes.CollectAxisPaint(mark, margins, all);
-				chart.AxesX.ComputeAxisPaint(mark, margins, all);
-				mark.ReleaseResources();
-			}
-		}
-
-		// SeriesPaintMark.HitTest past its licence check.
-		static IUIObject HitPlot(Chart chart, int x, int y)
-		{
-			SeriesPaintMark mark = new SeriesPaintMark(chart, true, true);
-			BindingFlags f = BindingFlags.Instance | BindingFlags.NonPublic;
-			typeof(SeriesPaintMark).GetMethod("CreateDetectGraphics", f).Invoke(mark, new object[] { x, y });
-			IUIObject hit = null;
-			if (mark.PrepareDrawing(true))
-			{
-				mark.m_penBorder = new Pen(Color.Black, 3);
-				mark.m_brushFill = Brushes.Black;
-				mark.m_penMarker = mark.m_penMarkerLeft = Pens.Black;
-				hit = (IUIObject)typeof(SeriesPaintMark).GetMethod("HitTestMarker", f, null, new[] { typeof(bool), typeof(int), typeof(int) }, null)
-					.Invoke(mark, new object[] { true, x, y });
-			}
-			mark.ReleaseResources();
-			return hit;
-		}
-
 		// The axis view after a paint: layout, then the axes.
 		static string View(Chart chart, Axis axis)
 		{
 			chart.UpdateSizeNow();
-			PaintAxes(chart);
+			PlotPainter.PaintAxes(chart, chart.Width, chart.Height).Dispose();
 			double min, max;
 			axis.GetScrollView(out min, out max);
 			return min + ".." + max;
@@ -167,9 +130,9 @@ namespace DravoTec.NetIEClient.Tests
 				View(chart, chart.AxisX);
 				Rectangle r = ((IAmbient)chart).ScaleInfo.m_rcChart;
 				int x = r.X + r.Width / 2, y = r.Bottom;
-				while (!(HitPlot(chart, x, y) is Axis))
+				while (!(PlotPainter.HitPlot(chart, x, y) is Axis))
 					Assert.True(++y < r.Bottom + 20);
-				IUIObjectTrack bar = (IUIObjectTrack)HitPlot(chart, x, y);
+				IUIObjectTrack bar = (IUIObjectTrack)PlotPainter.HitPlot(chart, x, y);
 				Assert.True(bar.MouseTrack(x, y));
 				Assert.Equal(UITrackDirection.Horizontal, bar.BeginMouseTrack(x, y));
 				bar.MouseTracking(x + r.Width / 2, y);
@@ -240,7 +203,7 @@ namespace DravoTec.NetIEClient.Tests
 				chart.Series[0].Text = "North";
 				chart.ToolTipFormat = "%s: %v";
 				Point marker = chart.MarkerToPixel(0, 3);
-				IUIObject hit = HitPlot(chart, marker.X, marker.Y);
+				IUIObject hit = PlotPainter.HitPlot(chart, marker.X, marker.Y);
 				Assert.Equal("North: 35", hit.GetString(UIString.ToolTip));
 				chart.GetTip += (s, e) => e.Text = "[" + e.Text + "]";
 				IPointFormatter tips = chart.DrawWindow;
@@ -265,7 +228,7 @@ namespace DravoTec.NetIEClient.Tests
 			using (Chart chart = Sample<Chart>())
 			{
 				Point marker = chart.MarkerToPixel(1, 4);
-				IUIObject hit = HitPlot(chart, marker.X, marker.Y);
+				IUIObject hit = PlotPainter.HitPlot(chart, marker.X, marker.Y);
 				SeriesPointIndex index = (SeriesPointIndex)hit.ContextData;
 				Assert.Equal(HitType.Point, hit.HitType);
 				Assert.Equal(1, index.series);
