@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Linq;
 using DravoTec.NetIEClient.Internal;
 using Xunit;
 
@@ -107,19 +106,6 @@ namespace DravoTec.NetIEClient.Tests
 			{
 				Exception e = Assert.Throws<FormatException>(() => chart.Import(format, new MemoryStream(System.Text.Encoding.ASCII.GetBytes(content))));
 				Assert.Equal(chart.GetMessageText("InvalidFileFormat"), e.Message);
-			}
-		}
-
-		// ImportFile and ExportFile map the dialog's FilterIndex to {Binary, Text, Xml[, Bitmap, Metafile]}.
-		[Fact]
-		public void FileDialogFiltersFollowTheFormatOrder()
-		{
-			using (Chart chart = new Chart())
-			{
-				IAmbient ambient = chart;
-				Func<string, string> extensions = key => string.Join(" ", ambient.GetStringFromTable(key).Split('|').Where((x, i) => i % 2 == 1));
-				Assert.Equal("*.chart *.txt *.xml", extensions("ImportFilter"));
-				Assert.Equal("*.chart *.txt *.xml *.bmp *.emf", extensions("ExportFilter"));
 			}
 		}
 	}

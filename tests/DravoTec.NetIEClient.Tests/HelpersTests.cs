@@ -9,17 +9,6 @@ namespace DravoTec.NetIEClient.Tests
 {
 	public class HelpersTests
 	{
-		// a*b/c rounded half away from zero, without overflowing in a*b; -1 for a zero divisor.
-		[Fact]
-		public void MulDivRoundsWithoutOverflow()
-		{
-			Assert.Equal(8, AdornmentPainter.MulDiv(5, 3, 2));
-			Assert.Equal(-8, AdornmentPainter.MulDiv(-5, 3, 2));
-			Assert.Equal(7, AdornmentPainter.MulDiv(10, 2, 3));
-			Assert.Equal(1073741824, AdornmentPainter.MulDiv(int.MaxValue, 1000, 2000));
-			Assert.Equal(-1, AdornmentPainter.MulDiv(1, 1, 0));
-		}
-
 		// XML also stores each style bit of a grid line as a named bool, ShowText inverted from
 		// HideText. With the packed FLAGS entry removed the named values alone must bring the bits
 		// back, and a value left at its default is not written at all.

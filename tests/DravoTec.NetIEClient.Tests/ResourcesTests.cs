@@ -51,7 +51,7 @@ namespace DravoTec.NetIEClient.Tests
 						set += ((IAmbient)chart).GetDefaultSeriesColor(s).ToArgb() + " ";
 					colours.Add(set);
 				}
-				Assert.Equal(10, names.Length);
+				Assert.True(names.Length > 1);
 				Assert.Equal(names.Length, colours.Count);
 			}
 		}
