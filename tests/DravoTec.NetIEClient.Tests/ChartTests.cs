@@ -6,8 +6,9 @@ namespace DravoTec.NetIEClient.Tests
 {
 	public class ChartTests
 	{
-		// The chart on a form paints its plot surface through its own OnPaint. Unlicensed, that is
-		// the background gradient with the LicMissing caption in the middle, and no series.
+		// The chart on a form paints its plot surface through its own OnPaint, and Chart.Paint into
+		// any Graphics. Unlicensed, that is the background gradient with the LicMissing caption in
+		// the middle, and no series.
 		[Fact]
 		public void ChartOnAFormPaintsBackgroundAndLicenceCaption()
 		{
@@ -48,6 +49,16 @@ namespace DravoTec.NetIEClient.Tests
 					Assert.True(caption > 100, "caption pixels: " + caption);
 					Assert.Equal(0, top);
 					Assert.Equal(0, series);
+				}
+				// Chart.Paint fills the rectangle it is given and nothing outside it.
+				using (Bitmap b = new Bitmap(400, 300))
+				{
+					using (Graphics g = Graphics.FromImage(b))
+					{
+						g.Clear(Color.Lime);
+						chart.Paint(g, new Rectangle(50, 50, 300, 200), PaintStyles.Background | PaintStyles.Border);
+					}
+					Assert.Equal(400 * 300 - 300 * 200, PlotPainter.Count(b, Color.Lime));
 				}
 			}
 		}

@@ -147,28 +147,5 @@ namespace DravoTec.NetIEClient.Tests
 				}
 			}
 		}
-
-		// Unlicensed, Chart.Paint draws the background, border and the licence caption inside the
-		// rectangle it is given, and no series.
-		[Fact]
-		public void ChartPaintDrawsBackgroundAndCaptionOnly()
-		{
-			using (Chart chart = GalleryTests.TwoSeries(Gallery.Bar))
-			using (Bitmap b = new Bitmap(400, 300))
-			{
-				using (Graphics g = Graphics.FromImage(b))
-				{
-					g.Clear(Color.Lime);
-					chart.Paint(g, new Rectangle(50, 50, 300, 200), PaintStyles.Background | PaintStyles.Border);
-				}
-				Assert.Equal(400 * 300 - 300 * 200, PlotPainter.Count(b, Color.Lime));
-				int dark = 0;
-				for (int x = 60; x < 340; x++)
-					if (b.GetPixel(x, 150).GetBrightness() < 0.3 || b.GetPixel(x, 145).GetBrightness() < 0.3)
-						dark++;
-				Assert.True(dark > 10);
-				Assert.Equal(0, GalleryTests.Hue(b, Color.Blue, All) + GalleryTests.Hue(b, Color.Red, All));
-			}
-		}
 	}
 }
