@@ -161,7 +161,7 @@ namespace DravoTec.NetIEClient.Internal
 		ValuesChanged = Data | Invalidate,
 		UpdateData = Data | Invalidate,
 		SeriesChanged = DataSource,
-		CallGetData = DataSource,
+		CallGetData = Data,
 		BuildDataMemberSelector = DataSource | Invalidate,
 		RepaintImage = DataOrder,
 		RangeChanged = Scale,

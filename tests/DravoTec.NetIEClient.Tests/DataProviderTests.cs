@@ -114,6 +114,19 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// A text reader is read once; a 3D change repaints the data without reloading it.
+		[Fact]
+		public void TextProviderChartKeepsItsDataWhen3DIsTurnedOn()
+		{
+			using (Chart chart = new Chart())
+			{
+				chart.DataSource = new TextProvider(new StringReader("Month,Sales,Cost\nJan,10,4\nFeb,20,8\nMar,40,3\n"));
+				chart.View3D.Enabled = true;
+				PlotPainter.Paint(chart).Dispose();
+				AssertSalesAndCost(chart, 3);
+			}
+		}
+
 		[Fact]
 		public void FieldsChooseColumnsAndTransposeSwapsRowsAndSeries()
 		{
