@@ -106,6 +106,21 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		[Fact]
+		public void PropertiesDialogReturnsTrueOnOkAndFalseOnCancel()
+		{
+			using (Form form = new Form())
+			{
+				Chart chart = CommandTests.ShowChart(form);
+				foreach (string button in new[] { "OK", "Cancel" })
+				{
+					bool result = false;
+					WhenShown(() => result = chart.ShowPropertiesDialog(null, 0), dialog => Press(button, dialog));
+					Assert.Equal(button == "OK", result);
+				}
+			}
+		}
+
 		// Built on a shown dialog, a page's lists repaint while it fills them (Mono paints on Enabled).
 		[Fact]
 		public void EachTabOfToolbarOptionsOpensWithoutError()

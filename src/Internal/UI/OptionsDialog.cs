@@ -728,6 +728,7 @@ namespace DravoTec.NetIEClient.Internal.UI
             // The dialog closes only when the commit succeeds. An invalid page or a handled
             // command leaves it open.
             if (OnOK()) {
+                DialogResult = DialogResult.OK;
                 Close();
             }
         }
