@@ -1007,7 +1007,7 @@ namespace DravoTec.NetIEClient
 				case BarEvent.VisibleChanged:
 					if (highlight != null)
 						highlight.SetControlVisible((bool)param);
-					RequestRepaint(RepaintFlags.Layout);
+					RequestRepaint(RepaintFlags.Layout | RepaintFlags.OptionCommands);
 					break;
 				case BarEvent.PrepareGraphics:
 					if (ambient != null)

@@ -153,7 +153,7 @@ namespace DravoTec.NetIEClient
 				case BarEvent.VisibleChanged:
 					if (highlight != null)
 						highlight.SetControlVisible((bool)param);
-					RepaintChart(RepaintFlags.RepaintVisual);
+					RepaintChart(RepaintFlags.RepaintVisual | RepaintFlags.OptionCommands);
 					break;					
 
 				case BarEvent.ChangeDock:

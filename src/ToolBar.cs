@@ -257,7 +257,7 @@ namespace DravoTec.NetIEClient
 					ambient	=	Ambient as IAmbient;
 					if	(ambient != null)
 					{
-						ambient.Repaint	(RepaintFlags.AllChildren);
+						ambient.Repaint	(RepaintFlags.AllChildren | RepaintFlags.OptionCommands);
 					}
 					break;
 				}

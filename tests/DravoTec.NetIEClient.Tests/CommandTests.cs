@@ -132,6 +132,21 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// The toggle's check follows the legend hidden in code and shown by the button.
+		[Fact]
+		public void LegendButtonCheckFollowsTheLegend()
+		{
+			using (Form form = new Form())
+			{
+				Chart chart = ShowChart(form);
+				chart.LegendBox.Visible = false;
+				Assert.False(chart.Commands[CommandId.LegendBox].Checked);
+				ClickBar(chart.ToolBar, CommandId.LegendBox);
+				Assert.True(chart.LegendBox.Visible);
+				Assert.True(chart.Commands[CommandId.LegendBox].Checked);
+			}
+		}
+
 		// A bar's docking menu checks the side the bar sits on.
 		[Fact]
 		public void BarDockingMenuChecksTheBarsSide()
