@@ -60,7 +60,7 @@ namespace DravoTec.NetIEClient
 			// zDesp stays -1 until ComputeHeight has run.
 			zDesp = -1;
 			axes = new AxisYCollection(ambient, this);
-			color = new AmbientColor(ElementColor.Background);
+			color = new AmbientColor(ElementColor.PlotArea);
 			visible = true;
 		}
 		#region IRequiresAmbient Members

@@ -41,8 +41,8 @@ namespace DravoTec.NetIEClient.Internal
 
 		Back = Background,
 		Chart = Background,
-		ControlBackground = Background,
-		Inside = Background,
+		ControlBackground = PlotArea,
+		Inside = PlotArea,
 		GridLine = Grid,
 		Center = Grid,
 		AxisX = Axis,

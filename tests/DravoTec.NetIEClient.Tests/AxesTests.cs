@@ -188,6 +188,23 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// The plot area is filled with PlotAreaColor, not with the chart's BackColor.
+		[Fact]
+		public void PlotAreaIsFilledWithPlotAreaColor()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				chart.BackColor = Color.Blue;
+				chart.PlotAreaColor = Color.Yellow;
+				using (Bitmap b = PaintAxes(chart))
+				{
+					Rectangle plot = Rectangle.FromLTRB(chart.AxisX.ValueToPixel(0), chart.AxisY.ValueToPixel(chart.AxisY.Max), chart.AxisX.ValueToPixel(5), chart.AxisY.ValueToPixel(0));
+					Assert.True(PlotPainter.Count(b, Color.Yellow, plot) > plot.Width * plot.Height / 2);
+					Assert.Equal(0, PlotPainter.Count(b, Color.Blue));
+				}
+			}
+		}
+
 		[Fact]
 		public void TitlesDockAtTheOuterEdges()
 		{
