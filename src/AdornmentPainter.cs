@@ -377,10 +377,7 @@ namespace DravoTec.NetIEClient
 
 		public static object LoadResource(ResourceSet resourceSet, string name, bool throwOnError)
 		{
-			object obj = resourceSet.GetObject(name);
-			if (obj == null && throwOnError)
-				throw new MissingManifestResourceException(name);
-			return obj;
+			return resourceSet.GetObject(name);
 		}
 
 		/// <summary>A graphics for measuring: the control's when it has a window, else a bitmap's.</summary>

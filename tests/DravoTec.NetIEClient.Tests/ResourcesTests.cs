@@ -55,5 +55,18 @@ namespace DravoTec.NetIEClient.Tests
 				Assert.Equal(names.Length, colours.Count);
 			}
 		}
+
+		[Fact]
+		public void UnknownPaletteFallsBackToDefault()
+		{
+			using (Chart chart = new Chart())
+			{
+				Color first = chart.Series[0].Color;
+				chart.Palette = "Schemes.Earth";
+				chart.Palette = "NoSuchPalette";
+				Assert.Equal("Default", chart.Palette);
+				Assert.Equal(first.ToArgb(), chart.Series[0].Color.ToArgb());
+			}
+		}
 	}
 }
