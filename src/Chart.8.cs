@@ -294,7 +294,7 @@ namespace DravoTec.NetIEClient
         /// </summary>
         private Bitmap RenderBitmap(Stream stream, Size round, System.Drawing.Imaging.ImageFormat imf)
         {
-            PaintBar paintBar = PaintBar.External | PaintBar.Bitmap;
+            PaintBar paintBar = PaintBar.External | PaintBar.Bitmap | PaintBar.Border;
 
             // The background is painted unless ImageFlags.Option11 is set in internalFlags.
             if ((internalFlags & ImageFlags.Option11) == 0)
@@ -653,6 +653,11 @@ namespace DravoTec.NetIEClient
                 scaleInfo.UpdateScale();
                 scaleInfo.m_pendingUpdates &= ~RepaintFlags.Scale;
             }
+
+            // A pending layout is applied now too, as OnPaint does, so the paint below does not
+            // lay the frame out over the control's rectangle instead of r.
+            if ((scaleInfo.m_pendingUpdates & RepaintFlags.ResetPositions) != 0)
+                UpdateLayout(ixg, false);
 
             frame.PaintToGraphics(ixg, ref r, paintBar);
 

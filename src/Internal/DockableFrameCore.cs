@@ -363,6 +363,7 @@ namespace DravoTec.NetIEClient.Internal {
 			{
 				info.adornmentInfo.clrBack = clr;
 				info.adornmentInfo.bNoBack = bClientBorder;
+				info.adornmentInfo.bNoAdornment = 0 == ( paintBarBase & PaintBar.CF1_PAINT_BORDER );
 
 				if( bClientBorder )
 					info.adornmentInfo.adornmentBack = adornmentBack;
@@ -560,7 +561,7 @@ namespace DravoTec.NetIEClient.Internal {
 		public void DoPaint( IGraphicsEx gx, ref Rectangle r, PaintBar paintBar, LayoutFlag layoutPaint )
 		{
 			PaintBar paint = Paint( gx, ref r,
-				paintBar | PaintBar.CF1_PAINT_FOREGROUND | PaintBar.CF1_PAINT_BORDER );
+				paintBar | PaintBar.CF1_PAINT_FOREGROUND );
 
 			frameClient.PaintClient( paint, gx, ref insideRect );
 		}
@@ -714,6 +715,7 @@ namespace DravoTec.NetIEClient.Internal {
 
 			PaintToGraphics( gx, ref r,
 				PaintBar.CF1_PAINT_BACKGROUND |
+				PaintBar.CF1_PAINT_BORDER |
 				PaintBar.CF1_BUILTIN_BORDER |
 				PaintBar.CF1_PAINT_DATA_AREA |
 				PaintBar.CF1_PAINT_IMAGE1 );

@@ -5,7 +5,7 @@ namespace DravoTec.NetIEClient.Internal
 {
 	/// <summary>
 	/// A border of one line in Color around the frame. The frame leaves the background to its
-	/// border, so drawing it also paints the background inside.
+	/// border, so drawing it with the background flag also paints the background inside.
 	/// </summary>
 	public class SimpleBorder : IBorderAdornment, IPersistable
 	{
@@ -88,9 +88,9 @@ namespace DravoTec.NetIEClient.Internal
 
 		AdornmentFlags IAdornment.Draw(AdornmentItem item, IGraphicsEx gx, ref Rectangle rc, ref AdornmentInfo info, ref PaintInfo paint)
 		{
-			// The control's own border paints the frame background behind it; bar frames take
-			// only the bar's back colour.
-			if (!info.bNoBack)
+			// When the paint asks for the background, the control's own border paints the frame
+			// background behind it; bar frames take only the bar's back colour.
+			if (!info.bNoBack && (paint.paintBar & PaintBar.Background) != 0)
 			{
 				Rectangle back = rc;
 

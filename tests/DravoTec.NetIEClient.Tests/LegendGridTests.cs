@@ -28,7 +28,7 @@ namespace DravoTec.NetIEClient.Tests
 		{
 			Bitmap bitmap = new Bitmap(400, 300);
 			using (Graphics g = Graphics.FromImage(bitmap))
-				chart.Paint(g, new Rectangle(0, 0, 400, 300), PaintStyles.Background);
+				chart.Paint(g, new Rectangle(0, 0, 400, 300), PaintStyles.Background | PaintStyles.Border);
 			return bitmap;
 		}
 

@@ -170,5 +170,27 @@ namespace DravoTec.NetIEClient.Tests
 				Assert.Equal(0, GalleryTests.Hue(b, Color.Blue, All) + GalleryTests.Hue(b, Color.Red, All));
 			}
 		}
+
+		// Each PaintStyles flag draws its own part, inside the rectangle, from the first call on.
+		[Fact]
+		public void ChartPaintDrawsOnlyTheAskedParts()
+		{
+			using (Chart chart = GalleryTests.TwoSeries(Gallery.Bar))
+			{
+				chart.Size = new Size(400, 300);
+				chart.Background = null;
+				chart.BackColor = Color.Yellow;
+				chart.Border.Color = Color.Red;
+				foreach (PaintStyles flags in new[] { PaintStyles.Border, PaintStyles.Background })
+					using (Bitmap b = new Bitmap(400, 300))
+					{
+						using (Graphics g = Graphics.FromImage(b))
+							chart.Paint(g, new Rectangle(50, 50, 300, 200), flags);
+						Assert.Equal(flags == PaintStyles.Border ? 2 * (300 + 200) - 4 : 0, PlotPainter.Count(b, Color.Red));
+						Assert.Equal(flags == PaintStyles.Background, PlotPainter.Count(b, Color.Yellow) > 300 * 200 / 2);
+						Assert.Equal(PlotPainter.Count(b, Color.Yellow), PlotPainter.Count(b, Color.Yellow, new Rectangle(50, 50, 300, 200)));
+					}
+			}
+		}
 	}
 }
