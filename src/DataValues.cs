@@ -465,17 +465,17 @@ namespace DravoTec.NetIEClient
             {
                 nPoints = (m_Points > 0) ? m_Points : DefaultPointCount;
             }
-            if (string.IsNullOrEmpty(m_sRandomDataFile))
-            {
-                Provider = new DataProviders.RandomDataProvider(m_Ambient,
-                    nSeries, nPoints, m_Ambient.CurrentDataSourceColumns);
-            }
-            else
-            {
-                Provider = new DataProviders.TextProvider(m_sRandomDataFile);
-            }
             try
             {
+                if (string.IsNullOrEmpty(m_sRandomDataFile))
+                {
+                    Provider = new DataProviders.RandomDataProvider(m_Ambient,
+                        nSeries, nPoints, m_Ambient.CurrentDataSourceColumns);
+                }
+                else
+                {
+                    Provider = new DataProviders.TextProvider(m_sRandomDataFile);
+                }
                 m_Ambient.ReadFromDataProvider(Provider);
             }
             catch (DirectoryNotFoundException)

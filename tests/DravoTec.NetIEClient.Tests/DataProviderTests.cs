@@ -115,6 +115,21 @@ namespace DravoTec.NetIEClient.Tests
 		}
 
 		[Fact]
+		public void MissingRandomDataFileLeavesTheChartAsItWas()
+		{
+			using (Chart chart = new Chart())
+			{
+				chart.UpdateSizeNow();
+				double first = chart.Data[0, 0];
+				chart.RandomData.File = Path.Combine(Path.GetTempPath(), "no-such-dir", "none.csv");
+				chart.RandomData.Update();
+				chart.UpdateSizeNow();
+				Assert.Equal(10, chart.Data.Points);
+				Assert.Equal(first, chart.Data[0, 0]);
+			}
+		}
+
+		[Fact]
 		public void FieldsChooseColumnsAndTransposeSwapsRowsAndSeries()
 		{
 			using (Chart chart = new Chart())
