@@ -1101,9 +1101,11 @@ namespace DravoTec.NetIEClient
             int newPoints = 0;
             double position = start;
             int consumed = 0;
+            bool hasX = m_Source.m_X.HasData;
 
-            // Count the points resulting from the compacting
-            while (consumed < sourcePoints - 1)
+            // Count the points resulting from the compacting; slots with X values share their
+            // boundary points, so they span the gaps between the points, one fewer than the points
+            while (consumed < (hasX ? sourcePoints - 1 : sourcePoints))
             {
                 if (stepValue > 0.0)
                 {
@@ -1124,7 +1126,6 @@ namespace DravoTec.NetIEClient
             stepValue = calculator.ComputeStep(start, start, step, ref sticky);
             Series = m_Source.Series;
             Points = newPoints;
-            bool hasX = m_Source.m_X.HasData;
             if (hasX)
             {
                 axis.SetScaleOffset(step);

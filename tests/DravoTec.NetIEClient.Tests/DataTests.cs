@@ -70,6 +70,21 @@ namespace DravoTec.NetIEClient.Tests
 		}
 
 		[Fact]
+		public void CompactKeepsTheTrailingPoints()
+		{
+			using (Chart chart = new Chart())
+			{
+				for (int p = 0; p < 10; p++)
+					chart.Data[0, p] = p + 1;
+				chart.Data.Y.CompactFormula = CompactFormulas.Average;
+				chart.Data.Compact(3);
+				IDataEx shown = ((IDualData)chart).Data;
+				Assert.Equal(4, shown.Points);
+				Assert.Equal(10, shown.Y[0, 3]);
+			}
+		}
+
+		[Fact]
 		public void RealTimeBufferScrollsLoopsAndInserts()
 		{
 			using (Chart chart = new Chart())
