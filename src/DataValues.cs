@@ -767,6 +767,11 @@ namespace DravoTec.NetIEClient
             m_Y.ShiftData(seriesCount);
             m_X.ShiftData(seriesCount);
             m_YFrom.ShiftData(seriesCount);
+            // The labels move with their points; a chart without labels keeps none.
+            for (int i = 0; Labels.Count > 0 && i < seriesCount; i++)
+            {
+                Labels.Insert(0, string.Empty);
+            }
         }
 
         IDataEx IDataEx.CompactedData

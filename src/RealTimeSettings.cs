@@ -57,14 +57,12 @@ namespace DravoTec.NetIEClient
 
 		/// <summary>
 		/// Resets the buffer head and the offsets and clears the
-		/// buffer-full state. If points were being removed while the
+		/// buffer-full state, except for the resize made by a pending
+		/// BeginAddData. If points were being removed while the
 		/// buffer was not full, the data is shifted by the pending count.
 		/// </summary>
 		internal void ResetState()
 		{
-			bufferhead = 0;
-			labeloffset = dataoffset = 0;
-
 			// Flag2 marks a removal in progress and Flag3 a full buffer; only a removal into a
 			// buffer that is not full shifts the data by the pending count.
 			if ((flags & ExportOptions.Flag2) != 0 &&
@@ -72,6 +70,13 @@ namespace DravoTec.NetIEClient
 			{
 				data.ShiftData(addedpoints);
 			}
+
+			// The resize made by BeginAddData keeps the head and the full state it has set.
+			if (AddingValues)
+				return;
+
+			bufferhead = 0;
+			labeloffset = dataoffset = 0;
 
 			// Clearing Flag3 makes the buffer count as not full until the next BeginAddData
 			// overflows it again.
@@ -119,17 +124,17 @@ namespace DravoTec.NetIEClient
 			// as 2.
 			index %= buffersize;
 
-			// While adding into a buffer that is not full, indexes count back from the newest
-			// point: with 8 points, index 0 maps to 7.
+			// Added points follow the points there were at BeginAddData, in the order they are
+			// written: with 3 points, index 0 maps to 3; a full buffer wraps back to the head.
 			if ((flags & ExportOptions.Flag1) != 0)
 			{
 				// Adding points
-				pysIndex = buffull ? index : data.Points - index - 1;
+				pysIndex = xoffset + index;
 			}
 			else if ((flags & ExportOptions.Flag2) != 0 && buffull)
 			{
-				// Removing points from a full buffer
-				pysIndex = buffersize - index - 1;
+				// Removing points from a full buffer: they take the slots before the head, in order
+				pysIndex = buffersize - addedpoints + index;
 				// Guards a negative result before ResolveIndex, whose modulo would leave it
 				// negative.
 				if (pysIndex < 0)
@@ -380,10 +385,11 @@ namespace DravoTec.NetIEClient
 
 			if (buffull)
 			{
-				// On a full buffer the head moves forward for added points and back for removed
-				// ones: with size 10, head 8 and 4 added, the head becomes 2.
+				// On a full buffer the head moves forward past the added points and back for removed
+				// ones: with size 10, head 8 and 4 added, the head becomes 2; with size 5, 3 points
+				// and 3 added, it becomes 1.
 				if (add)
-					bufferhead = (pysBufferHead + addedpoints) % buffersize;
+					bufferhead = (pysBufferHead + xoffset + addedpoints) % buffersize;
 				else
 					bufferhead = (pysBufferHead + buffersize - addedpoints) % buffersize;
 			}

@@ -125,6 +125,36 @@ namespace DravoTec.NetIEClient.Tests
 		}
 
 		[Fact]
+		public void RealTimeBlocksKeepTheirOrderAndInsertsMoveLabels()
+		{
+			using (Chart chart = new Chart())
+			{
+				chart.Data.Series = 1;
+				chart.RealTime.BufferSize = 5;
+				for (int i = 1; i <= 2; i++)
+				{
+					chart.RealTime.BeginAddData(1, RealTimeAction.Insert);
+					chart.Data[0, 0] = i;
+					chart.AxisX.Labels[0] = "t" + i;
+					chart.RealTime.EndAddData(false, false);
+				}
+				// 2 1 take a block of four that overflows the buffer (2 drops out), then a block of two
+				// goes in front of the full buffer (5 and 6 drop out).
+				chart.RealTime.BeginAddData(4, RealTimeAction.Append);
+				for (int i = 0; i < 4; i++)
+					chart.Data[0, i] = i + 3;
+				chart.RealTime.EndAddData(false, false);
+				Assert.True(chart.RealTime.IsBufferFull);
+				Assert.Equal("t1", chart.AxisX.Labels[0]);
+				chart.RealTime.BeginAddData(2, RealTimeAction.Insert);
+				chart.Data[0, 0] = 7;
+				chart.Data[0, 1] = 8;
+				chart.RealTime.EndAddData(false, false);
+				Assert.Equal(new[] { 7.0, 8, 1, 3, 4 }, new[] { chart.Data[0, 0], chart.Data[0, 1], chart.Data[0, 2], chart.Data[0, 3], chart.Data[0, 4] });
+			}
+		}
+
+		[Fact]
 		public void WrongSourceTypeAndBadNumberEndInTheCodesErrors()
 		{
 			using (Chart chart = new Chart())
