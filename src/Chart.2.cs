@@ -160,7 +160,7 @@ namespace DravoTec.NetIEClient
       if( ( paintBar & PaintBar.Background ) != 0 )
       {
         if( extensions != null )
-          extensions.InvokeMatchingMethods( StepKind.Step1, IPaintXMethod.PaintBackground, new object[] { gx, scaleInfo.m_rcControl, scaleInfo.IsPrinting, scaleInfo.m_nLogX, scaleInfo.m_nLogY } );
+          extensions.InvokeMatchingMethods( StepKind.Step1, IPaintXMethod.PaintBackground, new object[] { gx, (Rectangle)scaleInfo.m_rcControl, scaleInfo.IsPrinting, scaleInfo.m_nLogX, scaleInfo.m_nLogY } );
 
         // FullBorder is added only when both the background and border bits are requested and the
         // frame draws a full border.

@@ -15,6 +15,20 @@ namespace DravoTec.NetIEClient.Tests
 			public IUIObject GetUIObjectFromString(string[] argList) { return null; }
 		}
 
+		// A painting extension that keeps the rectangle its background is painted in.
+		sealed class Background : IExtensionX, IPaintX
+		{
+			public Rectangle Painted;
+			public bool Attach(IContainerX container) { return true; }
+			public ExtensionInfo ExtensionInfo { get { return new ExtensionInfo(); } }
+			public bool InitializeCommands(CommandCollection commands) { return true; }
+			public IUIObject GetUIObjectFromString(string[] argList) { return null; }
+			public bool PaintBackground(IGraphicsEx gx, Rectangle r, bool printing, int logX, int logY) { Painted = r; return false; }
+			public bool PaintBefore(IGraphicsEx gx, Rectangle r, bool printing, int logX, int logY) { return false; }
+			public bool PaintAfter(IGraphicsEx gx, Rectangle r, bool printing, int logX, int logY) { return false; }
+			public bool PaintRecalc(IGraphicsEx gx, Rectangle r, bool printing) { return false; }
+		}
+
 		// An extension gallery with one type and its own picture: draws like Lines and counts its
 		// Paint calls.
 		sealed class CountingLine : IGalleryType
@@ -71,6 +85,21 @@ namespace DravoTec.NetIEClient.Tests
 				chart.Extensions.Remove(gallery);
 				Assert.False(chart.Commands[CommandId.Gallery].SubCommands.Contains(command.ID));
 				Assert.Null(chart.Extensions.Find(typeof(CountingLine)));
+			}
+		}
+
+		[Fact]
+		public void PaintExtensionGetsTheControlRectangle()
+		{
+			using (Chart chart = new Chart())
+			using (Bitmap bitmap = new Bitmap(400, 300))
+			using (Graphics g = Graphics.FromImage(bitmap))
+			{
+				Background extension = new Background();
+				chart.Extensions.Add(extension);
+				chart.Size = new Size(400, 300);
+				chart.Paint(g, new Rectangle(0, 0, 400, 300), PaintStyles.Background);
+				Assert.Equal((Rectangle)((IAmbient)chart).ScaleInfo.m_rcControl, extension.Painted);
 			}
 		}
 	}
