@@ -465,17 +465,17 @@ namespace DravoTec.NetIEClient
             {
                 nPoints = (m_Points > 0) ? m_Points : DefaultPointCount;
             }
-            if (string.IsNullOrEmpty(m_sRandomDataFile))
-            {
-                Provider = new DataProviders.RandomDataProvider(m_Ambient,
-                    nSeries, nPoints, m_Ambient.CurrentDataSourceColumns);
-            }
-            else
-            {
-                Provider = new DataProviders.TextProvider(m_sRandomDataFile);
-            }
             try
             {
+                if (string.IsNullOrEmpty(m_sRandomDataFile))
+                {
+                    Provider = new DataProviders.RandomDataProvider(m_Ambient,
+                        nSeries, nPoints, m_Ambient.CurrentDataSourceColumns);
+                }
+                else
+                {
+                    Provider = new DataProviders.TextProvider(m_sRandomDataFile);
+                }
                 m_Ambient.ReadFromDataProvider(Provider);
             }
             catch (DirectoryNotFoundException)
@@ -767,6 +767,11 @@ namespace DravoTec.NetIEClient
             m_Y.ShiftData(seriesCount);
             m_X.ShiftData(seriesCount);
             m_YFrom.ShiftData(seriesCount);
+            // The labels move with their points; a chart without labels keeps none.
+            for (int i = 0; Labels.Count > 0 && i < seriesCount; i++)
+            {
+                Labels.Insert(0, string.Empty);
+            }
         }
 
         IDataEx IDataEx.CompactedData
@@ -1101,9 +1106,11 @@ namespace DravoTec.NetIEClient
             int newPoints = 0;
             double position = start;
             int consumed = 0;
+            bool hasX = m_Source.m_X.HasData;
 
-            // Count the points resulting from the compacting
-            while (consumed < sourcePoints - 1)
+            // Count the points resulting from the compacting; slots with X values share their
+            // boundary points, so they span the gaps between the points, one fewer than the points
+            while (consumed < (hasX ? sourcePoints - 1 : sourcePoints))
             {
                 if (stepValue > 0.0)
                 {
@@ -1124,7 +1131,6 @@ namespace DravoTec.NetIEClient
             stepValue = calculator.ComputeStep(start, start, step, ref sticky);
             Series = m_Source.Series;
             Points = newPoints;
-            bool hasX = m_Source.m_X.HasData;
             if (hasX)
             {
                 axis.SetScaleOffset(step);

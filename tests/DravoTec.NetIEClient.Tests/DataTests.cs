@@ -70,6 +70,21 @@ namespace DravoTec.NetIEClient.Tests
 		}
 
 		[Fact]
+		public void CompactKeepsTheTrailingPoints()
+		{
+			using (Chart chart = new Chart())
+			{
+				for (int p = 0; p < 10; p++)
+					chart.Data[0, p] = p + 1;
+				chart.Data.Y.CompactFormula = CompactFormulas.Average;
+				chart.Data.Compact(3);
+				IDataEx shown = ((IDualData)chart).Data;
+				Assert.Equal(4, shown.Points);
+				Assert.Equal(10, shown.Y[0, 3]);
+			}
+		}
+
+		[Fact]
 		public void RealTimeBufferScrollsLoopsAndInserts()
 		{
 			using (Chart chart = new Chart())
@@ -106,6 +121,36 @@ namespace DravoTec.NetIEClient.Tests
 					chart.RealTime.EndAddData(false, false);
 				}
 				Assert.Equal(new[] { 4.0, 3, 2 }, new[] { chart.Data[0, 0], chart.Data[0, 1], chart.Data[0, 2] });
+			}
+		}
+
+		[Fact]
+		public void RealTimeBlocksKeepTheirOrderAndInsertsMoveLabels()
+		{
+			using (Chart chart = new Chart())
+			{
+				chart.Data.Series = 1;
+				chart.RealTime.BufferSize = 5;
+				for (int i = 1; i <= 2; i++)
+				{
+					chart.RealTime.BeginAddData(1, RealTimeAction.Insert);
+					chart.Data[0, 0] = i;
+					chart.AxisX.Labels[0] = "t" + i;
+					chart.RealTime.EndAddData(false, false);
+				}
+				// 2 1 take a block of four that overflows the buffer (2 drops out), then a block of two
+				// goes in front of the full buffer (5 and 6 drop out).
+				chart.RealTime.BeginAddData(4, RealTimeAction.Append);
+				for (int i = 0; i < 4; i++)
+					chart.Data[0, i] = i + 3;
+				chart.RealTime.EndAddData(false, false);
+				Assert.True(chart.RealTime.IsBufferFull);
+				Assert.Equal("t1", chart.AxisX.Labels[0]);
+				chart.RealTime.BeginAddData(2, RealTimeAction.Insert);
+				chart.Data[0, 0] = 7;
+				chart.Data[0, 1] = 8;
+				chart.RealTime.EndAddData(false, false);
+				Assert.Equal(new[] { 7.0, 8, 1, 3, 4 }, new[] { chart.Data[0, 0], chart.Data[0, 1], chart.Data[0, 2], chart.Data[0, 3], chart.Data[0, 4] });
 			}
 		}
 
