@@ -147,7 +147,7 @@ namespace DravoTec.NetIEClient
             stepSize += absStep - remainder;
         }
         value += stepSize;
-        int index = (int) (min + halfOffset);
+        int index = (int) (min - halfOffset);
         if (this.sections != null)
           this.sections.ResetSections(false);
         int pixel = 0;

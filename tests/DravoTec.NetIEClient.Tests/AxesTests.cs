@@ -89,6 +89,20 @@ namespace DravoTec.NetIEClient.Tests
 		}
 
 		[Fact]
+		public void XAxisLabelsStartAtTheFirstPoint()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				string[] months = { "Jan", "Feb", "Mar", "Apr", "May", "Jun" };
+				for (int p = 0; p < 6; p++)
+					chart.AxisX.Labels[p] = months[p];
+				List<string> labels = Labels(chart, chart.AxisX);
+				using (PaintAxes(chart))
+					Assert.Equal(months, labels);
+			}
+		}
+
+		[Fact]
 		public void LogScalePutsDecadesAtEqualDistances()
 		{
 			using (Chart chart = TwoSeries())
