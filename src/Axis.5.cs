@@ -71,6 +71,15 @@ namespace DravoTec.NetIEClient {
                 bool bShow3D = udt.IsFlag(AttributesFlags.Show3D);
                 AxisPaintInfo axisPaintInfo = BuildPaintInfo(scaleInfo, gx,
                     bShow3D, rects);
+                // The axis area (labels and title) is the strip of adjustedSize beside the plot
+                // area (rects[4]) on the axis side (rectangle 1 is the top, 2 the right), along
+                // the axis's own stretch of the plot.
+                Rectangle plot = rects[4];
+                int depth = axisPaintInfo.adjustedSize;
+                if (axisPaintInfo.bHorz)
+                    bounds = new Rectangle(plot.X + bottomPadding, axisPaintInfo.nRectangleIndex == 1 ? plot.Top - depth : plot.Bottom, plot.Width - bottomPadding - endMargin, depth);
+                else
+                    bounds = new Rectangle(axisPaintInfo.nRectangleIndex == 2 ? plot.Right : plot.Left - depth, plot.Y + endMargin, depth, plot.Height - bottomPadding - endMargin);
 
                 if (axisPaintInfo.scrollBarVisible) {
                     if (udt.m_bDetecting) {

@@ -223,5 +223,27 @@ namespace DravoTec.NetIEClient.Tests
 				}
 			}
 		}
+
+		[Fact]
+		public void AxisTitlesSitOutsideTheirLabels()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				Font font = new Font(FontFamily.GenericSansSerif, 16, FontStyle.Bold);
+				chart.AxisY.Title.Text = "Sales";
+				chart.AxisX.Title.Text = "Months";
+				chart.AxisY.Title.Font = chart.AxisX.Title.Font = font;
+				chart.AxisY.Title.TextColor = Color.Red;
+				chart.AxisX.Title.TextColor = Color.Blue;
+				using (Bitmap b = PaintAxes(chart))
+				{
+					int plotTop = chart.AxisY.ValueToPixel(chart.AxisY.Max), plotBottom = chart.AxisY.ValueToPixel(0);
+					int red = PlotPainter.Count(b, Color.Red), blue = PlotPainter.Count(b, Color.Blue);
+					Assert.True(red > 50 && blue > 50);
+					Assert.Equal(red, PlotPainter.Count(b, Color.Red, new Rectangle(0, plotTop, 30, plotBottom - plotTop)));
+					Assert.Equal(blue, PlotPainter.Count(b, Color.Blue, new Rectangle(0, plotBottom + 15, 400, 300)));
+				}
+			}
+		}
 	}
 }

@@ -167,7 +167,8 @@ namespace DravoTec.NetIEClient.Tests
 				View(chart, chart.AxisX);
 				Rectangle r = ((IAmbient)chart).ScaleInfo.m_rcChart;
 				int x = r.X + r.Width / 2, y = r.Bottom;
-				while (!(HitPlot(chart, x, y) is Axis))
+				// The axis area around the bar hits the axis too; the bar reports its own hit type.
+				while (!(HitPlot(chart, x, y) is IHitTestElement hit && hit.HitType == HitType.IsAxisScrollBar))
 					Assert.True(++y < r.Bottom + 20);
 				IUIObjectTrack bar = (IUIObjectTrack)HitPlot(chart, x, y);
 				Assert.True(bar.MouseTrack(x, y));
