@@ -581,7 +581,7 @@ namespace DravoTec.NetIEClient
 			if(title == null) 
 				return;
 
-			title.Dock = sai.m_bHorizontal? DockArea.Top: DockArea.Right;
+			title.Dock = sai.m_bHorizontal? DockArea.Right: DockArea.Top;
 		}
 
 		internal void UpdateOffsets(int zMax, double minp, double maxp, ref int hSpace, ref int vSpace)

@@ -398,9 +398,9 @@ namespace DravoTec.NetIEClient
 						break;
 				}
 
-				// Without Option1 the title spans the extent of aRect[4] instead of the whole
-				// side.
-				if ((m_flags & RenderFlags.Option1) == 0)
+				// With Option1 (PlotAreaOnly) the title spans the extent of aRect[4] instead of
+				// the whole side.
+				if ((m_flags & RenderFlags.Option1) != 0)
 				{
 					if (bVert)
 					{

@@ -245,5 +245,30 @@ namespace DravoTec.NetIEClient.Tests
 				}
 			}
 		}
+
+		[Fact]
+		public void TitlesKeepToThePlotAreaAndAboveTheirPane()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				Font font = new Font(FontFamily.GenericSansSerif, 16, FontStyle.Bold);
+				chart.Titles.Add(new TitleDockable("Sales") { TextColor = Color.Red, Font = font, Alignment = StringAlignment.Near });
+				Pane pane = new Pane();
+				chart.Panes.Add(pane);
+				chart.Series[1].Pane = pane;
+				pane.Title.Text = "Second pane";
+				pane.Title.TextColor = Color.Blue;
+				pane.Title.Font = font;
+				using (Bitmap b = PaintAxes(chart))
+				{
+					// PlotAreaOnly (the default) starts the title at the plot, right of the Y labels.
+					Assert.True(PlotPainter.Count(b, Color.Red) > 50);
+					Assert.Equal(0, PlotPainter.Count(b, Color.Red, new Rectangle(0, 0, 30, 300)));
+					// The pane title lies across the band between the panes.
+					int upperBottom = chart.AxisY.ValueToPixel(0), lowerTop = pane.AxisY.ValueToPixel(pane.AxisY.Max);
+					Assert.True(PlotPainter.Count(b, Color.Blue, new Rectangle(0, upperBottom, 400, lowerTop - upperBottom)) > 400);
+				}
+			}
+		}
 	}
 }
