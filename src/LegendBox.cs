@@ -1056,6 +1056,8 @@ namespace DravoTec.NetIEClient
 		/// Shrinks the size of the control to the minimum required to display the series labels.
 		/// </summary>
 		public void SizeToFit() { 
+			// The Dimmed bit asks the next layout for a best size, as AutoSize does.
+			State |= TextStyles.Dimmed;
 			ambient.Repaint(RepaintFlags.Layout); 
 		}
 

@@ -67,6 +67,25 @@ namespace DravoTec.NetIEClient.Tests
 		}
 
 		[Fact]
+		public void SizeToFitShrinksTheLegendToItsItems()
+		{
+			using (Form form = new Form { ClientSize = new Size(400, 300) })
+			using (Chart chart = TwoSeries())
+			{
+				chart.LegendBox.Visible = true;
+				chart.LegendBox.AutoSize = false;
+				chart.LegendBox.Width = 300;
+				chart.Dock = DockStyle.Fill;
+				form.Controls.Add(chart);
+				form.Show();
+				Application.DoEvents();
+				chart.LegendBox.SizeToFit();
+				Application.DoEvents();
+				Assert.InRange(chart.LegendBox.Width, 20, 120);
+			}
+		}
+
+		[Fact]
 		public void DataGridShowsTheValuesUnderTheChart()
 		{
 			using (Chart chart = TwoSeries())
