@@ -61,6 +61,20 @@ namespace DravoTec.NetIEClient.Tests
 		}
 
 		[Fact]
+		public void XAxisLabelsStartAtTheFirstPoint()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				string[] months = { "Jan", "Feb", "Mar", "Apr", "May", "Jun" };
+				for (int p = 0; p < 6; p++)
+					chart.AxisX.Labels[p] = months[p];
+				List<string> labels = Labels(chart, chart.AxisX);
+				using (PlotPainter.PaintAxes(chart))
+					Assert.Equal(months, labels);
+			}
+		}
+
+		[Fact]
 		public void LogScalePutsDecadesAtEqualDistances()
 		{
 			using (Chart chart = TwoSeries())
@@ -195,6 +209,53 @@ namespace DravoTec.NetIEClient.Tests
 					// The bottom title sits below the X axis labels, not over them.
 					Assert.True(PlotPainter.Count(b, Color.Blue, new Rectangle(0, 285, 400, 15)) > 50);
 					Assert.Equal(0, PlotPainter.Count(b, Color.Blue, new Rectangle(0, 0, 400, plotBottom + 15)));
+				}
+			}
+		}
+
+		[Fact]
+		public void AxisTitlesSitOutsideTheirLabels()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				Font font = new Font(FontFamily.GenericSansSerif, 16, FontStyle.Bold);
+				chart.AxisY.Title.Text = "Sales";
+				chart.AxisX.Title.Text = "Months";
+				chart.AxisY.Title.Font = chart.AxisX.Title.Font = font;
+				chart.AxisY.Title.TextColor = Color.Red;
+				chart.AxisX.Title.TextColor = Color.Blue;
+				using (Bitmap b = PlotPainter.PaintAxes(chart))
+				{
+					int plotTop = chart.AxisY.ValueToPixel(chart.AxisY.Max), plotBottom = chart.AxisY.ValueToPixel(0);
+					int red = PlotPainter.Count(b, Color.Red), blue = PlotPainter.Count(b, Color.Blue);
+					Assert.True(red > 50 && blue > 50);
+					Assert.Equal(red, PlotPainter.Count(b, Color.Red, new Rectangle(0, plotTop, 30, plotBottom - plotTop)));
+					Assert.Equal(blue, PlotPainter.Count(b, Color.Blue, new Rectangle(0, plotBottom + 15, 400, 300)));
+				}
+			}
+		}
+
+		[Fact]
+		public void TitlesKeepToThePlotAreaAndAboveTheirPane()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				Font font = new Font(FontFamily.GenericSansSerif, 16, FontStyle.Bold);
+				chart.Titles.Add(new TitleDockable("Sales") { TextColor = Color.Red, Font = font, Alignment = StringAlignment.Near });
+				Pane pane = new Pane();
+				chart.Panes.Add(pane);
+				chart.Series[1].Pane = pane;
+				pane.Title.Text = "Second pane";
+				pane.Title.TextColor = Color.Blue;
+				pane.Title.Font = font;
+				using (Bitmap b = PlotPainter.PaintAxes(chart))
+				{
+					// PlotAreaOnly (the default) starts the title at the plot, right of the Y labels.
+					Assert.True(PlotPainter.Count(b, Color.Red) > 50);
+					Assert.Equal(0, PlotPainter.Count(b, Color.Red, new Rectangle(0, 0, 30, 300)));
+					// The pane title lies across the band between the panes.
+					int upperBottom = chart.AxisY.ValueToPixel(0), lowerTop = pane.AxisY.ValueToPixel(pane.AxisY.Max);
+					Assert.True(PlotPainter.Count(b, Color.Blue, new Rectangle(0, upperBottom, 400, lowerTop - upperBottom)) > 400);
 				}
 			}
 		}
