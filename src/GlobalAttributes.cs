@@ -147,9 +147,6 @@ namespace DravoTec.NetIEClient
 				ss.stacked = (Stacked) aPB.Serialize("Stacked", ss.stacked, Stacked.No);
 				aPB.Serialize("MarkerStep", ref ss.markerStep, (short)1);
 				Gallery gallery = (Gallery) aPB.Serialize("Gallery", ss.gallery, Gallery.Lines);
-				// XML omits the default Lines, and a reader keeps the re-initialized None, which has no slot.
-				if ( gallery == Gallery.None )
-					gallery = Gallery.Lines;
 				g = (PointLabelOrganizer) aPB.Serialize("PointLabelOrganizer", g, "PointLabelOrganizer", ObjFlags.Empty);
 
 				IGalleryType galleryType = null;

@@ -36,7 +36,7 @@ namespace DravoTec.NetIEClient
 				defaultAssembly = currentAssembly;
 				assemblyStack = new Stack();
 			}
-			persFlags = PersFlags.Save | PersFlags.Load;
+			persFlags = PersFlags.Load;
 			persFlags |= PersFlags.NoDotNet;
 			openElements = new Stack();
 			objects = new ArrayList();
@@ -498,6 +498,7 @@ namespace DravoTec.NetIEClient
 						{
 							if (persister == null)
 								persister = new SerializingPersister(PersFlags.None);
+							persister.SetFlag(fileContents);
 							bs.Serialize(false, (IPersistBase)persister);
 						}
 					}
@@ -524,7 +525,7 @@ namespace DravoTec.NetIEClient
 			}
 
 			bool found = true;
-			if (value == null || (persFlags & PersFlags.Save) == 0)
+			if (value == null)
 			{
 				found = false;
 				if (topname != null || value != null)

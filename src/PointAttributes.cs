@@ -577,8 +577,9 @@ namespace DravoTec.NetIEClient
 
                 valueObject = persistence.Serialize(name, enumValue, (Enum)NoIndex.Unspecified);
                 // This is a reference comparison of boxed values. Success means the persistence
-                // returned a different object from the one passed in.
-                result = valueObject != null && (object)enumValue != valueObject;
+                // returned a different object from the one passed in, and not the NoIndex default
+                // it gives back for a missing entry.
+                result = valueObject != null && (object)enumValue != valueObject && !(valueObject is NoIndex);
             }
             else if (valueType == typeof(object))
             {

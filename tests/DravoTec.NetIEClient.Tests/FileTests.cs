@@ -60,6 +60,32 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// XML leaves default values out; a chart in use that loads the file gets the defaults back.
+		[Fact]
+		public void XmlImportResetsWhatTheFileLeavesOut()
+		{
+			MemoryStream stream = new MemoryStream();
+			using (Chart chart = TwoSeriesPie())
+			{
+				chart.LegendBox.Visible = true;
+				chart.Export(FileFormat.Xml, stream);
+			}
+			using (Chart chart = TwoSeriesPie())
+			{
+				chart.BackColor = Color.Red;
+				chart.AxisY.Grids.Major.Visible = false;
+				chart.AxisY.Title.Text = "Y";
+				chart.Series[0].Color = Color.Lime;
+				chart.LegendBox.Visible = false;
+				chart.Import(FileFormat.Xml, new MemoryStream(stream.ToArray()));
+				Assert.NotEqual(Color.Red.ToArgb(), chart.BackColor.ToArgb());
+				Assert.True(chart.AxisY.Grids.Major.Visible);
+				Assert.Null(chart.AxisY.Title.Text);
+				Assert.NotEqual(Color.Lime.ToArgb(), chart.Series[0].Color.ToArgb());
+				Assert.True(chart.LegendBox.Visible);
+			}
+		}
+
 		[Fact]
 		public void TemplateCarriesTemplateContentsOnly()
 		{
