@@ -295,7 +295,8 @@ namespace DravoTec.NetIEClient
 
 		public bool CanSerialize(System.String name)
 		{
-			return GetRawValue(name) != null;
+			// Only looks: the element is still there for the read that follows.
+			return FindElement(name) != null;
 		}
 		EventHandler IPersistBase.CreateObjectDelegate
 		{

@@ -56,6 +56,8 @@ namespace DravoTec.NetIEClient
 	{
 		private XmlDocument m_doc = null;
 		private XmlNode m_node;
+		// Elements already read; a name saved more than once is read back in order, each once.
+		private Hashtable m_read = new Hashtable();
 
 		public XmlPersistReader( Stream stream, object base_object, CultureInfo culture ) : 
 			base( base_object, culture )
@@ -97,7 +99,7 @@ namespace DravoTec.NetIEClient
 
 			foreach( XmlNode node in m_node )
 			{
-				if( String.Compare( item_name, node.Name, true, ((IPersistBase)this).Culture ) == 0 )
+				if( !m_read.Contains( node ) && String.Compare( item_name, node.Name, true, ((IPersistBase)this).Culture ) == 0 )
 					return node;
 			}
 
@@ -112,6 +114,7 @@ namespace DravoTec.NetIEClient
 				obj = (XmlNode) FindElement( name );
 				if( obj == null )
 					return null;
+				m_read[ obj ] = obj;
 			}
 			// A bare value is the node's own text; a node holding elements has none.
 			else if( obj.FirstChild is XmlElement )
@@ -126,6 +129,7 @@ namespace DravoTec.NetIEClient
 		{
 			XmlNode node = m_node;
 			m_node = (XmlNode) obj;
+			m_read[ obj ] = obj;
 			return node;
 		}
 

@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.IO;
+using System.Threading.Tasks;
 using DravoTec.NetIEClient.Internal;
 using Xunit;
 
@@ -54,6 +55,25 @@ namespace DravoTec.NetIEClient.Tests
 				Assert.Equal("Nothing yet", loaded.GetMessageText("NoData"));
 				chart.SetMessageText("NoData", null);
 				Assert.Equal("There is no data to display.", chart.GetMessageText("NoData"));
+			}
+		}
+
+		// Message texts saved in XML come back, each under its own key.
+		[Fact]
+		public void MessageTextsComeBackFromXml()
+		{
+			MemoryStream saved = new MemoryStream();
+			using (Chart chart = new Chart())
+			{
+				chart.SetMessageText("NoData", "Nothing yet");
+				chart.SetMessageText("Warning", "Careful");
+				chart.Export(FileFormat.Xml, saved);
+			}
+			using (Chart loaded = new Chart())
+			{
+				Assert.True(Task.Run(() => loaded.Import(FileFormat.Xml, new MemoryStream(saved.ToArray()))).Wait(20000));
+				Assert.Equal("Nothing yet", loaded.GetMessageText("NoData"));
+				Assert.Equal("Careful", loaded.GetMessageText("Warning"));
 			}
 		}
 
