@@ -21,8 +21,10 @@ namespace DravoTec.NetIEClient.Internal
 		ValueSerialization	= XML,
 		LightStorage		= XML,
 		ControlContext		= XML,
-		Recalc				= XML,
-		IncludeImpliedDefault	= XML,
+		/// <summary>A reader adds the bar margins to a stored fixed bar size.</summary>
+		Recalc				= 0x1000,
+		/// <summary>The command collection is left out.</summary>
+		IncludeImpliedDefault	= 0x2000,
 		/// <summary>A SerializingPersister keeps strings.</summary>
 		Load				= 0x4,
 		/// <summary>The binary format; assembly names carry their version.</summary>

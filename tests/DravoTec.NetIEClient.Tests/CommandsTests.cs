@@ -30,18 +30,20 @@ namespace DravoTec.NetIEClient.Tests
 		}
 
 		// Only commands changed from their resource definition are saved; they come back with the chart.
-		[Fact]
-		public void ChangedCommandIsSavedWithTheChart()
+		[Theory]
+		[InlineData(FileFormat.Binary)]
+		[InlineData(FileFormat.Xml)]
+		public void ChangedCommandIsSavedWithTheChart(FileFormat format)
 		{
 			MemoryStream ms = new MemoryStream();
 			using (Chart chart = new Chart())
 			{
 				chart.Commands[CommandId.Pie].Text = "Round";
-				chart.Export(FileFormat.Binary, ms);
+				chart.Export(format, ms);
 			}
 			using (Chart chart = new Chart())
 			{
-				chart.Import(FileFormat.Binary, new MemoryStream(ms.ToArray()));
+				chart.Import(format, new MemoryStream(ms.ToArray()));
 				Assert.Equal("Round", chart.Commands[CommandId.Pie].Text);
 				Assert.Equal("Bar", chart.Commands[CommandId.Bar].Text);
 			}
