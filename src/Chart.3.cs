@@ -84,6 +84,8 @@ namespace DravoTec.NetIEClient
                     SerializeStringTable(saving, persist);
                 }
                 cultureAmbient.Serialize("Culture", saving, persist);
+                // Values after this are read in the culture the file was written in.
+                persist.Culture = Culture;
                 highlightSettings = (HighlightAttributes)persist.Serialize("Highlight", highlightSettings, "HighlightAttributes", ObjFlags.CallbackNeeded);
             }
 

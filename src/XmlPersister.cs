@@ -256,9 +256,9 @@ namespace DravoTec.NetIEClient
 			FlushBuffer();
 
 			if( name == null )
-				WriteLine( "{0}", SecurityElement.Escape( obj.ToString() ) );
+				WriteLine( "{0}", SecurityElement.Escape( Convert.ToString( obj, i_Culture ) ) );
 			else
-				WriteLine( "<{2}{0}>{1}</{2}{0}>", name.ToUpper( i_Culture ), SecurityElement.Escape( obj.ToString() ), this.m_caption );
+				WriteLine( "<{2}{0}>{1}</{2}{0}>", name.ToUpper( i_Culture ), SecurityElement.Escape( Convert.ToString( obj, i_Culture ) ), this.m_caption );
 
 			return true;
 		}

@@ -77,6 +77,26 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// An XML file is read in the culture it was written in, whatever the loading chart's culture.
+		[Fact]
+		public void XmlFileOfAnotherCultureLoads()
+		{
+			MemoryStream saved = new MemoryStream();
+			using (Chart chart = SalesChart())
+			{
+				chart.Culture = new CultureInfo("de-DE");
+				chart.AxisY.Max = 2000.5;
+				chart.Export(FileFormat.Xml, saved);
+			}
+			using (Chart loaded = new Chart())
+			{
+				loaded.Culture = new CultureInfo("en-US");
+				loaded.Import(FileFormat.Xml, new MemoryStream(saved.ToArray()));
+				Assert.Equal(1234.5, loaded.Data[0, 1]);
+				Assert.Equal(2000.5, loaded.AxisY.Max);
+			}
+		}
+
 		[Fact]
 		public void ExpandMacrosFillsMasks()
 		{
