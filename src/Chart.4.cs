@@ -62,13 +62,18 @@ namespace DravoTec.NetIEClient
 			}
 			else
 			{
+				EventHandler previous = persist.CreateObjectDelegate;
 				if (!saving)
 				{
 					// Controls are updated before the frame is replaced by the one read from
 					// persist.
 					this.UpdateControls(false);
+					// XML keeps no object references: each docked bar of the frame is read into
+					// the chart's own bar of its type.
+					persist.CreateObjectDelegate = new EventHandler(this.OnCreateDockableBar);
 				}
 				this.frame = (DravoTec.NetIEClient.Internal.DockableFrame)persist.Serialize(null, this.frame, null, DravoTec.NetIEClient.Internal.ObjFlags.None);
+				persist.CreateObjectDelegate = previous;
 			}
 
 			// Toolbars are repopulated after loading, since the command set or bars may have been
@@ -78,6 +83,19 @@ namespace DravoTec.NetIEClient
 				this.EnsureCommands(false, false, false);
 				DravoTec.NetIEClient.Internal.GalleryCommandHelper.PopulateToolBar(this.commands, this.primaryToolBar, false, this.InteractiveImage);
 				DravoTec.NetIEClient.Internal.GalleryCommandHelper.PopulateToolBar(this.commands, this.secondaryToolBar, true, this.InteractiveImage);
+			}
+		}
+
+		private void OnCreateDockableBar(object sender, EventArgs e)
+		{
+			DravoTec.NetIEClient.Internal.CreateSerializedObjectEventArgs args = (DravoTec.NetIEClient.Internal.CreateSerializedObjectEventArgs)e;
+			foreach (DravoTec.NetIEClient.Internal.IDockableBar bar in new DravoTec.NetIEClient.Internal.IDockableBar[] { this.primaryToolBar, this.secondaryToolBar, this.legendBox, this.dataGrid })
+			{
+				if (bar != null && bar.GetType() == args.Type && !((System.Collections.IList)this.frame.Bars).Contains(bar))
+				{
+					args.Object = bar;
+					return;
+				}
 			}
 		}
 

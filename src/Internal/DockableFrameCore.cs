@@ -504,11 +504,7 @@ namespace DravoTec.NetIEClient.Internal {
 					if( pos == 0 )
 						break;
 
-					IDockableBar bar = ( IDockableBar )ar.Serialize( "_DockableBar", ( object )null, ( string )null, ObjFlags.Create | ObjFlags.NoEmptyObject );
-
-					// XML holds no readable bar list (its reader finds no "_DockableBar"), so the list ends there.
-					if( bar == null )
-						break;
+					IDockableBar bar = ( IDockableBar )ar.Serialize( "_Contents", ( object )null, ( string )null, ObjFlags.Create | ObjFlags.NoEmptyObject );
 
 					Add( bar, false );
 				}

@@ -105,6 +105,30 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// The frame's docked bars come back from XML as the chart's own bars, where they were docked.
+		[Fact]
+		public void DockedBarsComeBackFromXml()
+		{
+			MemoryStream stream = new MemoryStream();
+			using (Chart chart = TwoSeriesPie())
+			{
+				chart.LegendBox.Visible = true;
+				chart.LegendBox.Dock = DockArea.Bottom;
+				chart.Export(FileFormat.Xml, stream);
+			}
+			using (Chart chart = new Chart())
+			using (Bitmap b = new Bitmap(400, 300))
+			{
+				chart.Size = b.Size;
+				chart.Import(FileFormat.Xml, new MemoryStream(stream.ToArray()));
+				using (Graphics g = Graphics.FromImage(b))
+					chart.Paint(g, new Rectangle(0, 0, 400, 300), PaintStyles.Background);
+				Assert.Same(chart, chart.LegendBox.Ambient);
+				Assert.Equal(DockArea.Bottom, chart.LegendBox.Dock);
+				Assert.True(chart.LegendBox.Visible && chart.LegendBox.DisplayRectangleWithBorders.Top > 200, chart.LegendBox.DisplayRectangleWithBorders.ToString());
+			}
+		}
+
 		[Fact]
 		public void TemplateCarriesTemplateContentsOnly()
 		{
