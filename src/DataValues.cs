@@ -768,9 +768,10 @@ namespace DravoTec.NetIEClient
             m_X.ShiftData(seriesCount);
             m_YFrom.ShiftData(seriesCount);
             // The labels move with their points; a chart without labels keeps none.
-            for (int i = 0; Labels.Count > 0 && i < seriesCount; i++)
+            LabelCollection labels = Labels;
+            for (int i = 0; labels.Count > 0 && i < seriesCount; i++)
             {
-                Labels.Insert(0, string.Empty);
+                labels.Insert(0, string.Empty);
             }
         }
 
