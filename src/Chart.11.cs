@@ -118,6 +118,15 @@ namespace DravoTec.NetIEClient
 		}
 
 		/// <summary>
+		///		Overridden - <see cref="Control.IsInputKey"/>. The arrow keys reach
+		///		<see cref="OnKeyDown"/>, which scrolls the axes with them.
+		///	</summary>
+		protected override bool IsInputKey( Keys keyData )
+		{
+			return ( keyData >= Keys.Left && keyData <= Keys.Down ) || base.IsInputKey( keyData );
+		}
+
+		/// <summary>
 		///		Overridden - <see cref="Control.OnKeyDown"/>.
 		///	</summary>
 		protected override void OnKeyDown( KeyEventArgs e )

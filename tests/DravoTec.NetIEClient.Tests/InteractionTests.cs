@@ -91,6 +91,17 @@ namespace DravoTec.NetIEClient.Tests
 		}
 
 		[Fact]
+		public void ChartTakesTheArrowKeysAsInput()
+		{
+			Chart chart = Sample<Chart>();
+			using (Host(chart))
+			{
+				Message m = Message.Create(chart.Handle, 0x100, (IntPtr)Keys.Right, IntPtr.Zero);
+				Assert.Equal(PreProcessControlState.MessageNeeded, chart.PreProcessControlMessage(ref m));
+			}
+		}
+
+		[Fact]
 		public void DraggedZoomRectangleZoomsUnlessUserZoomingCancelsIt()
 		{
 			Chart chart = Sample<Chart>();
