@@ -339,7 +339,8 @@ RestoreState(	bool	skip,
 		internal bool DrawLoadingImage(IGraphicsEx graphics)
 		{
 			// While a download is pending (Value4 set) the loading image replaces the chart, and
-			// false tells the caller not to paint the chart itself.
+			// false tells the caller not to paint the chart itself; once none is pending, the
+			// animation stops.
 			if (0 != (licenseFlags & PaintFlags.Value4))
 			{
 				if (null == loadingImage)
@@ -366,6 +367,7 @@ RestoreState(	bool	skip,
 					loadingImage.Height)/2);
 				return false;
 			}
+			StopLoadingAnimation();
 			return true;
 		}
 

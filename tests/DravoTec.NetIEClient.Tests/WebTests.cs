@@ -110,6 +110,33 @@ namespace DravoTec.NetIEClient.Tests
 			File.Delete(file);
 		}
 
+		static void Pump(int ms)
+		{
+			for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; Thread.Sleep(10))
+				Application.DoEvents();
+		}
+
+		[Fact]
+		public void LoadingAnimationStopsOnceTheDownloadedDataArrives()
+		{
+			using (LoopServer server = new LoopServer(200, SavedChart()))
+			using (Form form = new Form())
+			{
+				Chart chart = new Chart { Dock = DockStyle.Fill, DataPath = server.Url };
+				form.Controls.Add(chart);
+				int paints = 0;
+				chart.PostPaint += (s, e) => paints++;
+				form.Show();
+				chart.Refresh();
+				string item;
+				Assert.Equal("LicMissing", WaitStatus(chart, out item));
+				Pump(300);
+				paints = 0;
+				Pump(600);
+				Assert.Equal(0, paints);
+			}
+		}
+
 		[Fact]
 		public void FailedDownloadShowsDataFailedCaptionWithTheError()
 		{
