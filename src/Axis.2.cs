@@ -67,9 +67,9 @@ namespace DravoTec.NetIEClient
 			if (hasEmptyLabels && Ambient.ScaleInfo.m_nNumMark != Ambient.ScaleInfo.m_pointCount) 
 			{
 				int nLegendCount = Ambient.ScaleInfo.m_nNumMark;
-				// The loop runs from zero through m_nNumMark inclusive, which is m_nNumMark + 1
-				// labels, one more than the starting count.
-				for(int nLegend = 0; nLegend <= Ambient.ScaleInfo.m_nNumMark; nLegend++)
+				// The loop runs from zero up to m_nNumMark exclusive, which is m_nNumMark
+				// labels, matching the starting count.
+				for(int nLegend = 0; nLegend < Ambient.ScaleInfo.m_nNumMark; nLegend++)
 				{
 					// Scroll position is added to the offset, so this reads the labels scrolled
 					// into view, not from the first label.
