@@ -81,20 +81,23 @@ namespace DravoTec.NetIEClient
 				return;
 
 			AxisLevel bestLevel = AxisLevel.Level0;
-			// Tries two-level labels, then 45 and 90 degree rotations, keeping the first level
-			// that gives a strictly smaller step than the one before it; ties keep the earlier
-			// level.
+			double bestStep = System.Math.Abs(step);
+			// Tries two-level labels, then 45 and 90 degree rotations, keeping the level that
+			// gives the smallest step so far; ties keep the earlier level.
 			for (AxisLevel level = AxisLevel.Level1; level <= AxisLevel.Level3; level++)
 			{
-				double previousStep = System.Math.Abs(step);
 				SetRotation(level);
 				CalculateLabelSteps(scaleInfo, range, pixelLength, labelSize, hasLabels);
-				if (System.Math.Abs(step) < previousStep)
+				if (System.Math.Abs(step) < bestStep)
+				{
 					bestLevel = level;
+					bestStep = System.Math.Abs(step);
+				}
 			}
 			// The loop leaves the last tried rotation applied, so the chosen one must be restored
 			// before comparing with the saved state.
 			SetRotation(bestLevel);
+			CalculateLabelSteps(scaleInfo, range, pixelLength, labelSize, hasLabels);
 			// Repaints only when the chosen layout differs from the one in effect on entry, so an
 			// unchanged layout costs no repaint.
 			if (styles != oldStyles || oldAngle != labelAngle)
