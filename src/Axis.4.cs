@@ -98,8 +98,8 @@ namespace DravoTec.NetIEClient
 						if(maxWidth<newWidth)
 							newWidth=maxWidth;
 					}
-					// The height term is halved here, unlike the horizontal branch.
-					size.Height=(int)(size.Width*sin+size.Height*cos/2d);
+					// Projected height of the rotated box: w*|sin| + h*|cos|.
+					size.Height=(int)(size.Width*sin+size.Height*cos);
 					size.Width=newWidth;
 				}
 				else
