@@ -179,7 +179,7 @@ namespace DravoTec.NetIEClient
 				// Both limits are put in ascending order before the range calculation, which
 				// expects min below max; the swap is undone afterwards so an inverted axis keeps
 				// its high-to-low order.
-				bool swapped = (minValue > maxValue) || (styles & AxisStyles.Inverted) != 0;
+				bool swapped = (minValue > maxValue);
 				if(swapped)
 					AdornmentPainter.Swap(ref minValue, ref maxValue);
 				UpdateSource(Ambient.ScaleInfo);
