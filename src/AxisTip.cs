@@ -12,7 +12,7 @@ namespace DravoTec.NetIEClient
   /// </summary>
   internal sealed class ResizeEndWatcher : Control
   {
-    private const int WM_EXITSIZEMOVE = 0x212;
+    private const int WM_EXITSIZEMOVE = 0x232;
 
     private ChartSurface surface;
 
