@@ -283,6 +283,8 @@ namespace DravoTec.NetIEClient
                 }
             }
             string ns = type.Namespace;
+            if (ns == null)
+                ns = String.Empty;
             writer.Write(ns);
             // The type name is the full name with the namespace prefix removed. For example,
             // "A.B.Chart" in namespace "A.B" becomes ".Chart".
