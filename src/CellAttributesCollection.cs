@@ -73,10 +73,11 @@ namespace DravoTec.NetIEClient {
 		}
 
 		/// <summary>
-		/// The new ambient is passed on to existing items only; the collection's own field keeps
-		/// the old one for items created later.
+		/// The new ambient is passed on to existing items, and the collection's own field keeps
+		/// it for items created later.
 		/// </summary>
 		void IRequiresAmbient.SetAmbient(IAmbient ambient) {
+			this.ambient = ambient;
 			foreach (DictionaryEntry entry in this.table) {
 				((IRequiresAmbient)entry.Value).SetAmbient(ambient);
 			}
