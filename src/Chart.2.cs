@@ -311,7 +311,7 @@ namespace DravoTec.NetIEClient
 
       SeriesAttributes sa = globalAttributes;
       if( seriesAttributes != null )
-        sa = seriesAttributes.GetItemAt( nSeries );
+        sa = seriesAttributes.GetItemAt( nSeries ) ?? globalAttributes;
 
       nCount = sa.GetPaintSeriesCount();
       // With uniform groups, the first series is rounded down to a multiple of the count. With
