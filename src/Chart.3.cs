@@ -33,6 +33,9 @@ namespace DravoTec.NetIEClient
                 persist.Serialize("_Build", ref version, version);
                 if (version > 8)
                 {
+                    frame.IgnoreLayout -= 1;
+                    EndUpdate2();
+                    ((IDisposable)persist).Dispose();
                     throw new System.FormatException(LookupString("InvalidFileVersion"));
                 }
                 persist.Serialize("CodePage", ref codePage, 0);
