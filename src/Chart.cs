@@ -609,7 +609,7 @@ RestoreState(	bool	skip,
 			{
 				// Before the window handle exists the path is only stored; OnHandleCreated starts
 				// the download later.
-				if (Handle != System.IntPtr.Zero)
+				if (IsHandleCreated)
 					SetDataPathWithFlags(value,PaintFlags.Value1,ChartSource.Horizontal);
 				else
 					pendingDataPath = value;
