@@ -1003,6 +1003,8 @@ namespace DravoTec.NetIEClient
                 this.popupMenu.Dispose();
                 this.popupMenu = null;
             }
+
+			base.OnHandleDestroyed(e);
 		}
 
 		internal void RefreshChartLayout()

@@ -279,6 +279,7 @@ namespace DravoTec.NetIEClient {
 		/// </summary>
 		protected override void OnHandleDestroyed(EventArgs e) {
 			m_toolTip.StopTimer();
+			base.OnHandleDestroyed(e);
 		}
 
 		public override Rectangle DisplayRectangle {
