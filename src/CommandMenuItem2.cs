@@ -117,7 +117,7 @@ namespace DravoTec.NetIEClient
 				int nPos = bLandscape ? cnt * cy + dx : nItemIndex;
 				// Grid cells beyond the command list become separators, so a 3x3 grid over 7
 				// commands ends in empty filler.
-				int nID = nPos <= scnt ? submenu[nPos] : -1;
+				int nID = nPos < scnt ? submenu[nPos] : -1;
 				Command command = null;
 				int nIDorIndex = nID;
 
