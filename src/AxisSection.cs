@@ -103,11 +103,12 @@ namespace DravoTec.NetIEClient
 		public string Text {
 			get { return m_sText; }
 			// The caption owner, if one was set through ITextSource, is told the new text under
-			// this section's index.
-			set { m_sText = value;
+			// this section's index before it is stored.
+			set {
 				if(m_textMarker != null) {
-					m_textMarker.SetCaption(this.m_nIndex, this.m_sText);
+					m_textMarker.SetCaption(this.m_nIndex, value);
 				}
+				m_sText = value;
 				this.Repaint();
 			}
 		}

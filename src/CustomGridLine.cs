@@ -598,10 +598,10 @@ namespace DravoTec.NetIEClient
 			}
 			set
 			{			
-				// The caption setter receives the text held before the change, not the new value.
+				// The caption setter receives the new text.
 				if(m_captionSetter != null)
 				{
-					m_captionSetter.SetCaption(m_index, m_text);
+					m_captionSetter.SetCaption(m_index, value);
 				}
 				m_text = value;
 				RepaintLayout();
