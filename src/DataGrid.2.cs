@@ -91,7 +91,7 @@ namespace DravoTec.NetIEClient
         // A highlighted cell already has its style, so the grid's own cell style must not override
         // it.
         if (state != HighlightState.Highlighted)
-          styled = grid.PaintCell(graphics, column, row, bounds, ref this.font, ref this.textColor);
+          styled |= grid.PaintCell(graphics, column, row, bounds, ref this.font, ref this.textColor);
 
         if (text != null) {
           // The inset and marker padding are temporary; the marker is drawn against the original
