@@ -920,12 +920,12 @@ namespace DravoTec.NetIEClient
 			return false;
 		}
 		/// <summary>
-		/// Leave notifications reach the highlight only while a scroll-bar drag is active and no
+		/// Leave notifications reach the highlight only while no scroll-bar drag is active and no
 		/// cell is being edited.
 		/// </summary>
 		void IDockableBarMouse.OnMouseLeave()
 		{
-			if (activeScrollBar == null)
+			if (activeScrollBar != null)
 				return;
 			if (rows.SelectedIndex == -1)
 				highlight.NotifyMouseLeave(this);
@@ -1372,7 +1372,7 @@ namespace DravoTec.NetIEClient
 				rect.X = rect.Right;
 			}
 
-			rows.Items.AfterLoop(mark);
+			columns.Items.AfterLoop(mark);
 		}
 		/// <summary>
 		/// Paints value text for the visible window. Rows and columns are computed with MulDiv,
