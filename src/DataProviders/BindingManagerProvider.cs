@@ -107,11 +107,15 @@ namespace DravoTec.NetIEClient.DataProviders
 
 		bool IDataProvider.MoveNext()
 		{
-			// The first MoveNext only leaves the before-first state without moving, so the cursor
-			// lands on row 0; on an empty list it stays before-first and returns false.
+			// The first MoveNext leaves the before-first state and moves the manager to row 0, so
+			// the cursor lands on row 0; on an empty list it stays before-first and returns false.
 			if (this.beforeFirst)
 			{
 				this.beforeFirst = (this.bindingManager.Count == 0);
+				if (!this.beforeFirst)
+				{
+					this.bindingManager.Position = 0;
+				}
 				return !this.beforeFirst;
 			}
 			// On the last row the position is left unchanged and false ends the iteration.
