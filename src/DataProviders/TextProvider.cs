@@ -143,7 +143,7 @@ namespace DravoTec.NetIEClient.DataProviders
             current = reader.ReadLine();
             // A first line starting with a separator has an empty top-left cell. This is taken to
             // mean both a header row and a leading label column.
-            c = current[0];
+            c = (current != null && current.Length > 0) ? current[0] : '\0';
             seps = separators;
             j = 0;
             while (j < seps.Length)
@@ -159,7 +159,7 @@ namespace DravoTec.NetIEClient.DataProviders
 
             list = new ArrayList();
             allStrings = true;
-            length = current.Length;
+            length = current != null ? current.Length : 0;
             pos = 0;
             ci = 0;
             if (legend)
@@ -196,7 +196,7 @@ namespace DravoTec.NetIEClient.DataProviders
             {
                 // the first row held the column names, the types come from the next one
                 current = reader.ReadLine();
-                length = current.Length;
+                length = current != null ? current.Length : 0;
                 pos = 0;
                 ci = 0;
                 if (legend)
@@ -206,7 +206,7 @@ namespace DravoTec.NetIEClient.DataProviders
                     ParseRow(current, length, ref pos, true);
                     ci++;
                 }
-                while (ci < count)
+                while (current != null && ci < count)
                 {
                     schema = ParseRow(current, length, ref pos, true);
                     dataType = GetColumnType(schema);
