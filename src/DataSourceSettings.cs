@@ -245,9 +245,13 @@ namespace DravoTec.NetIEClient {
       // Updating stays set for the whole reload so DataChanged skips repaint requests; EndUpdate
       // afterwards does the one repaint for the finished data.
       _flags |= DataSourceStates.Updating;
-      this._ReloadData();
-      _flags &= ~DataSourceStates.Updating;
-      _chart.EndUpdate();
+      try {
+        this._ReloadData();
+      }
+      finally {
+        _flags &= ~DataSourceStates.Updating;
+        _chart.EndUpdate();
+      }
     }
 
     void _ReloadData() {
@@ -275,13 +279,19 @@ namespace DravoTec.NetIEClient {
         }
 
         bool swapped;
-        this.DeduceOrientation(rawData, counts, out swapped);
-        this.ReadData(rawData, fields, propDescs, counts, swapped);
-        this.ReadHeaders(rawData, fields, propDescs, swapped);
-        rawData.CommitChanges();
+        try {
+          this.DeduceOrientation(rawData, counts, out swapped);
+          this.ReadData(rawData, fields, propDescs, counts, swapped);
+          this.ReadHeaders(rawData, fields, propDescs, swapped);
+          rawData.CommitChanges();
+        }
+        finally {
+          if (_chart.ShouldSerializeConditionalAttributes()) {
+            _chart.ConditionalAttributes.ResumeUpdate();
+          }
+        }
 
         if (_chart.ShouldSerializeConditionalAttributes()) {
-          _chart.ConditionalAttributes.ResumeUpdate();
           _chart.ConditionalAttributes.Recalculate();
         }
 
@@ -521,12 +531,18 @@ namespace DravoTec.NetIEClient {
           case FieldUsage.ColumnHeading:
             // A ColumnHeading field sets the series index from the row's data and truncates it to
             // int. It only places fields that come after it in the field order.
+            if (isDBNull) {
+              break;
+            }
             series = xSeries = (int)this.DataToDouble(valueType, val);
             break;
           case FieldUsage.RowHeading:
             // A RowHeading field moves the point and label index for the fields that follow it.
             // The index++ at the end of the row still runs, so the next row continues from this
             // value.
+            if (isDBNull) {
+              break;
+            }
             xPoint = point = index = (int)this.DataToDouble(valueType, val);
             break;
           } //switch
