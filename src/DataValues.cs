@@ -1090,7 +1090,7 @@ namespace DravoTec.NetIEClient
             // there are no X values.
             int sourcePoints = m_Source.Points;
             Axis axis = m_Ambient.GlobalAttributes.axisX;
-            double start = m_X.HasData ? X[0, 0] : axis.Min;
+            double start = m_Source.m_X.HasData ? m_Source.X[0, 0] : axis.Min;
             // An axis minimum still at double.MaxValue means no minimum has been set yet, so
             // compacting starts at 0 instead.
             if (start == double.MaxValue)
