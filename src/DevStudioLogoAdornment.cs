@@ -239,7 +239,7 @@ namespace DravoTec.NetIEClient
 			MoveControls(container, frame.Container);
 			container.Dispose ();
 
-			frame.Controls = frame.Controls;
+			frame.Controls = frame.Container.Controls;
 			frame.RecalcLayout (null, LayoutFlag.FullLayout);
 		}
 
@@ -577,7 +577,7 @@ namespace DravoTec.NetIEClient
 					{
 						frame.Background = this;
 						frame.Border = border;
-						UseOwnControls (frame);
+						UseContainerControls (frame);
 
 						if (!clrChartBack.IsEmpty)
 							chart.BackColor = clrChartBack;
