@@ -128,6 +128,8 @@ namespace DravoTec.NetIEClient
 					{
 						downloadError = new DownloadError(webException.Message + "\nWhen using the ASP.NET Web Server, the .NET Client Control requires Full Trust.");
 					}
+					if (webException.Response != null)
+						webException.Response.Close();
 				}
 				catch (Exception exception)
 				{
