@@ -158,13 +158,18 @@ namespace DravoTec.NetIEClient
 			// Only IGalleryType extensions own gallery keys. The slot entry and the chart's
 			// sub-command for that key are removed together.
 			IGalleryType gallery = extension as IGalleryType;
-			if (gallery != null)
+			if (gallery != null && gpinfo != null)
 			{
-				int nGalTypes;
-				int key = FindKeyOf(gallery, out nGalTypes);
-				gpinfo.Remove(key);
-				if (m_container != null)
-					GalleryCommandHelper.RemoveGallerySubCommand(m_container, key);
+				ArrayList keys = new ArrayList();
+				foreach (DictionaryEntry de in gpinfo)
+					if (((ExtensionSlot)de.Value).GalleryType == gallery)
+						keys.Add(de.Key);
+				foreach (int key in keys)
+				{
+					gpinfo.Remove(key);
+					if (m_container != null)
+						GalleryCommandHelper.RemoveGallerySubCommand(m_container, key);
+				}
 			}
 		}
 
@@ -538,13 +543,32 @@ namespace DravoTec.NetIEClient
 					if (existing.GetType() == obj.GetType())
 					{
 						if (obj != existing)
+						{
 							mainLists[0][i] = obj;
+							for (int k = 1; k < mainLists.Length; ++k)
+							{
+								if (mainLists[k] == null)
+									continue;
+								int idx = mainLists[k].IndexOf(existing);
+								if (idx >= 0)
+									mainLists[k][idx] = obj;
+							}
+							IExtensionX oldX = existing as IExtensionX;
+							if (oldX != null)
+								oldX.Attach(null);
+							if (x != null && container != null)
+							{
+								x.Attach(container);
+								MarkExtensionForCreation(x);
+							}
+						}
 
 						if (gpinfo == null)
 							return 0;
 
 						int n;
-						int key = FindKeyOf(existing as IGalleryType, out n);
+						// FindKeyOf may find any of the slots; taking off its index gives the first key.
+						int key = FindKeyOf(existing as IGalleryType, out n) - n;
 						int extN = (int)g.GetAttr(0, GalleryAttribute.NumTypes, 0, null);
 						// A gallery type owns NumTypes consecutive keys starting at key. For
 						// example, key 40 with NumTypes 3 repoints slots 40, 41 and 42.
@@ -694,7 +718,7 @@ namespace DravoTec.NetIEClient
 		private static bool RestoreDefaultGallery(object obj, Chart c)
 		{
 			IGalleryTypeEx x = obj as IGalleryTypeEx;
-			if (x == null)
+			if (x == null || c == null)
 				return false;
 
 			GlobalAttributes attrs = c.AllSeries;
