@@ -86,8 +86,9 @@ namespace DravoTec.NetIEClient.Galleries
         trailingFace = Face.Left | Face.LeftBorder;
       }
 
-      // The first point only records state. A segment needs two points, so nothing is painted for
-      // it.
+      // The first point only records state, as a segment needs two points; only a series of one
+      // point is painted at it.
+      bool paintRequested = paintMark.m_bPaint;
       if (paintMark.m_currentPoint == paintMark.m_firstPoint)
       {
         paintMark.m_bPaint = false;
@@ -113,7 +114,8 @@ namespace DravoTec.NetIEClient.Galleries
         }
       }
 
-      if (state.IsValid && paintMark.m_bPaint && ((x != state.X) || (y != state.Y) || paintMark.IsFlag(AttributesFlags.Show3D)))
+      if ((state.IsValid && paintMark.m_bPaint && ((x != state.X) || (y != state.Y) || paintMark.IsFlag(AttributesFlags.Show3D)))
+        || (paintRequested && (paintMark.m_currentPoint == paintMark.m_firstPoint) && (paintMark.m_firstPoint == paintMark.m_lastPoint)))
       {
         if (paintMark.m_currentPoint == paintMark.m_firstPoint)
         {
