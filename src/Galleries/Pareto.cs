@@ -74,6 +74,8 @@ namespace DravoTec.NetIEClient.Galleries {
                     Line.PaintPointMarker(A_1, m_xyPrev, yPix, xPix, yPixNew, !A_1.IsFlag(AttributesFlags.Show3D));
                 }
             }
+            else if (!A_1.IsFlag(AttributesFlags.Show3D))
+                xPix += A_1.m_xyWidth;
 
             // The sum and previous x are updated even when not painting, so later points stay
             // correct.
