@@ -715,7 +715,7 @@ namespace DravoTec.NetIEClient.Galleries {
 						paint.m_currentPoint = point;
 						return true;
 					}
-					if (paint.IsFlag(AttributesFlags.Show3D) && angle >= Math.PI) {
+					if (paint.IsFlag(AttributesFlags.Show3D) && angle >= 180d) {
 						paint.m_currentPoint = point;
 						return y + (edgeY - centerY) <= depth;
 					}
