@@ -335,7 +335,8 @@ namespace DravoTec.NetIEClient.Galleries
 			Font f = axis.Font;
 			Color textColor = bMono ? Color.Black : axis.TextColor;
 			double angle = ((m.m_flags & PaintMarkFlags.UseXData) != 0) ? 0d : 270d;
-			int labelStep = axis.IsAutoStep ? 1 : (int)axis.Step;
+			// A manual step is already applied as the sector angle, so every spoke is one step.
+			int labelStep = 1;
 
 			Color clr = rgb;
 			Brush sectorBrush = brush;
