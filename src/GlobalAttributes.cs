@@ -171,8 +171,9 @@ namespace DravoTec.NetIEClient
 					ApplyGalleryType(gallery, (int) gallery, galleryType, galleryType as IGalleryTypeEx, true);
 					AmbientUtils.SetAmbient(ss.galleryType, Ambient);
 					sw--;
-					// This loop requires sv to be non-null here, so GalleryArray must have been
-					// restored or filled beforehand.
+					// This loop runs only when GalleryArray has been restored or filled
+					// beforehand.
+					if ( sv != null )
 					foreach ( IGalleryType storedType in sv )
 					{
 						if ( storedType != ss.galleryType )
