@@ -84,12 +84,12 @@ namespace DravoTec.NetIEClient
 			//	Translated to the beginning of the reference system
 			rX -= cX; 
 			rY -= cY;
-            // On either axis the angle formula is skipped and the larger semi-axis is returned
-            // without subtracting the distance.
+            // On either axis the angle formula is skipped and the matching semi-axis minus the
+            // distance is returned.
             if (rX == 0)
-                return System.Math.Max(w, h);
+                return h - System.Math.Abs((double)rY);
             if (rY == 0)
-                return System.Math.Max(w, h);
+                return w - System.Math.Abs((double)rX);
 
 			//	After point translation its slope happens to be the same
 			angle = 0;
