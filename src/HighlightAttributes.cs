@@ -514,9 +514,9 @@ namespace DravoTec.NetIEClient
             {
                 ((IHighlightManager) this).Lock(-this.lockCount);
             }
-            // Nothing happens while no highlight is on or while the manager is disengaged. The
-            // resolver is then kept as it is.
-            if (!this.IsHighlighting || ((this.flags & DisplayFlags.Engaged) == 0))
+            // Nothing happens while no highlight is on, or while the manager is disengaged and
+            // unlock is false. The resolver is then kept as it is.
+            if (!this.IsHighlighting || (!unlock && ((this.flags & DisplayFlags.Engaged) == 0)))
             {
                 return;
             }
