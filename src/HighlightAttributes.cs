@@ -376,7 +376,10 @@ namespace DravoTec.NetIEClient
 
         IUIObject IHighlightManager.GetUIObject(HighlightEventArgs args)
         {
-            return null;
+            // The resolver's event arguments carry the object that was hit.
+            if (args.Resolver == null)
+                return null;
+            return args.Resolver.GetHighlightingEventArgs().Object as IUIObject;
         }
 
         /// <summary>

@@ -86,10 +86,10 @@ namespace DravoTec.NetIEClient
 		internal enum LegendFlags
 		{
 			/// <summary>
-			/// Link shares the low byte with the mode bits written by SetMode, so it is set only
-			/// when the manager's mode carries that bit.
+			/// Link is the Url bit of the mode written by SetMode, so it is set only when the
+			/// manager's mode carries that bit.
 			/// </summary>
-			Link=0x20,
+			Link=0x04,
 			Enabled2=(1<<8),
 			ShowHover=(1<<9),
 			ClickToNavigate=(1<<10),
@@ -211,7 +211,7 @@ namespace DravoTec.NetIEClient
 			hres.Mode = HighlightModes.Immediate;
 			// Hit-tests with Immediate mode, so the lookup does not wait on the manager's delayed
 			// timing.
-			if (source.IsHighlight(null, new Point(x, y), hres))
+			if (source.IsHighlight(ambient as Chart, new Point(x, y), hres))
 			{
 				IUIObject click = highlightManager.GetUIObject(hres);
 				if (click != null)
