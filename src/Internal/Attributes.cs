@@ -205,9 +205,8 @@ namespace DravoTec.NetIEClient.Internal
                 case AttributeCode.PointLabels_Angle         :  pointLabels.angle           = (short)thisValue;         break;
                 case AttributeCode.Line_Style                :  line.dashStyle              = (DashStyle)thisValue;     break;
                 case AttributeCode.SeparateSlice             :  sliceSeparation             = (short)thisValue;         break;
-                // Pattern is unboxed as short first, so a boxed HatchStyle fails here even though
-                // GetAttribute returns one.
-                case AttributeCode.Pattern                   :  pattern                     = (HatchStyle)((short)thisValue);break;
+                // Pattern accepts a boxed short or the boxed HatchStyle that GetAttribute returns.
+                case AttributeCode.Pattern                   :  pattern                     = thisValue is HatchStyle ? (HatchStyle)thisValue : (HatchStyle)((short)thisValue);break;
                 case AttributeCode.BarShape                  :  barShape                    = (BarShape)thisValue;      break;
                 case AttributeCode.AxisY                     :  axisY                       = (AxisY)thisValue;         break;
                 case AttributeCode.Stacked                   :  stacked                     = (Stacked)thisValue;       break;
