@@ -349,6 +349,9 @@ namespace DravoTec.NetIEClient.Internal
 					brush = new SolidBrush(value);
 				else if (brush.Color != value)
 				{
+					if (textFragments != null)
+						textFragments.ReleaseFonts();
+					textFragments = null;
 					brush.Dispose();
 					brush = new SolidBrush(value);
 				}
