@@ -20,6 +20,6 @@ namespace DravoTec.NetIEClient.Internal.Highlight
     ,Transition = 0x0100	// character flag: force highlight smooth transition
     ,GlobalChange = 0x0200	// character flag: even if element under mouse has no changes(the same) -> highlight it (to make overall charof resolver mode)    
     ,Immediate = 0x10000
-    ,UrlCheck = 0x10000		// on-fly request or registered first-time event
+    ,UrlCheck = 0x20000		// on-fly request or registered first-time event
   };
 }
