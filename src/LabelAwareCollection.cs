@@ -321,6 +321,15 @@ namespace DravoTec.NetIEClient
             // it can still be read at index.
             this.UpdateText(index, string.Empty);
             base.RemoveAt(index);
+            if (this.calculateExtents)
+            {
+                if ((index == this.indexLargestLabelWidth) || (index == this.indexLargestLabelHeight))
+                    this.calculateExtents = false;
+                if (index < this.indexLargestLabelWidth)
+                    this.indexLargestLabelWidth--;
+                if (index < this.indexLargestLabelHeight)
+                    this.indexLargestLabelHeight--;
+            }
         }
 
         public override void Clear()
