@@ -504,8 +504,13 @@ namespace DravoTec.NetIEClient
 			textRect.Height = Math.Min(cellHeight, bottom - textRect.Y);
 			// With HidePartial, a collection whose first row would overflow the bottom, not
 			// counting the spacing, is skipped entirely.
-			if ((this.style & LegendBoxStyles.HidePartial) != 0 && textRect.Y + cellHeight - itemSpace > bottom)
+			if ((this.style & LegendBoxStyles.HidePartial) != 0 && textRect.Y + cellHeight - itemSpace > bottom) {
+				legend.AfterLoop(pd);
+				pd.ReleaseResources();
+				if (fontCreated)
+					fontBase.Dispose();
 				return b;
+			}
 
 			DrawText drawTextX = new DrawText(legendColor, textAlignment, textVert, style),
 				drawText = new DrawText(legendColor, StringAlignment.Near, StringAlignment.Near);
