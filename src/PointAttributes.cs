@@ -304,7 +304,7 @@ namespace DravoTec.NetIEClient
                     // A negative shared pattern means "unset". The result is then a short,
                     // matching the type that Pattern's getter unboxes.
                     if ((int)patt >= 0)
-                        o = patt;
+                        o = (short)patt;
                     else
                         o = (short)(serie % ColorCycleLength);
                     break;
@@ -606,14 +606,14 @@ namespace DravoTec.NetIEClient
                     if (axisY != null)
                         paneIndex = axisY.Pane.Index;
                 }
-                persistence.Serialize(name, ref axisIndex, 0);
+                result = persistence.Serialize(name, ref axisIndex, 0);
                 // The pane index stays 0 for X axes. SetAmbient ignores the pane for AxisX.
-                persistence.Serialize("Pane", ref paneIndex, 0);
+                result |= persistence.Serialize("Pane", ref paneIndex, 0);
 
-                // Returns an index pair, not an Axis; SetAmbient resolves it later.
-                if (!saving)
+                // Returns an index pair, not an Axis; SetAmbient resolves it later. With neither
+                // an index nor a pane in the stream, the axis is left unset.
+                if (!saving && result)
                     valueObject = new SeriesPointIndex(paneIndex, axisIndex);
-                result = true;
             }
             else
             {
