@@ -90,6 +90,10 @@ namespace DravoTec.NetIEClient
 				// legend entry to them.
 				paint.m_gx.CurrentObject = item.Attributes;
 			}
+			else
+			{
+				paint.m_gx.CurrentObject = null;
+			}
 			// Pens and brushes are rebuilt after attributes and highlight are applied so they
 			// match this item.
 			paint.CreateGDIObjects (false);
