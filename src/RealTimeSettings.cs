@@ -426,6 +426,8 @@ namespace DravoTec.NetIEClient
 						ambient.InvalidatePoint(pt, ambient.GlobalAttributes.typeProp, true, 
 							scrollLabels, markerSize);
 						++pt;
+						if (buffersize != 0)
+							pt %= buffersize;
 					}
 				}
 				else if (buffull)
