@@ -1646,10 +1646,10 @@ namespace DravoTec.NetIEClient
 			{
 				n = BuildPoly(count, cx, p1.y, cz, hw2, hd2, bottomPts, out step, p1.x);
 
-				for (i = 0; i < count; i ++)
+				for (i = 0; i < n; i ++)
 					topPts[i] = bottomPts[i];
 
-				for (i = 0; i < count; i ++)
+				for (i = 0; i < n; i ++)
 					topPts[i].y = p0.y;
 			}
 
