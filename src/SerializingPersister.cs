@@ -109,9 +109,9 @@ internal sealed class SerializingPersister : IPersistBase
             return null;
         }
 
-        // Change objects to the ones that are already known.
-        object? obj = objectTable.GetObject(value.GetHashCode());
-        if (obj != null)
+        // An object that is already known is returned as it is, without walking it again.
+        object? obj = objectTable.GetObject(System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(value));
+        if (obj != null && ReferenceEquals(obj, value))
         {
             return obj;
         }
@@ -131,7 +131,7 @@ internal sealed class SerializingPersister : IPersistBase
 
         // The value is registered before its own Serialize runs, so a cycle back to it returns the
         // known object instead of recursing.
-        objectTable.SetObject(value, value.GetHashCode());
+        objectTable.SetObject(value, System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(value));
 
         if (value is IPersistable serializer)
         {
