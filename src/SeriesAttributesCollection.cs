@@ -289,11 +289,17 @@ namespace DravoTec.NetIEClient
 					return ( valuesCount );
 
 				int count = scale.m_visibleSeriesCount;
+				// With no visible series, first and last may hold -1, so there is nothing to walk.
+				if( count <= 0 )
+					return ( 0 );
 				int i = scale.m_firstSeries;
+				// The layout can ask before it has set the scan direction, so the walk takes its
+				// direction from first and last.
+				int sign = ( scale.m_firstSeries <= scale.m_lastSeries ) ? 1 : -1;
 
-				// The walk stops before m_lastSeries, so the last series in scan order is not
-				// checked for empty text.
-				for( ; i != scale.m_lastSeries; i += scale.m_seriesSign )
+				// The walk includes m_lastSeries, so every series in scan order is checked for
+				// empty text.
+				for( ; i != scale.m_lastSeries + sign; i += sign )
 				{
 					if( String.IsNullOrEmpty( this[ i ].Text ) )
 						count--;
