@@ -18,14 +18,17 @@ namespace DravoTec.NetIEClient
             if (fUseIniValues && m_clippedFlagsLast != 0) return;
             if (!fUseIniValues && m_clippedFlags != 0) return;
             if (m_bDetecting) return;
-            // m_currentPoint is changed temporarily, so it is restored at the end. The early
-            // return for a hidden value skips that restore.
+            // m_currentPoint is changed temporarily, so it is restored at the end and before the
+            // early return for a hidden value.
             int iIndexSaved = m_currentPoint;
             if (fUseIniValues)
                 m_currentPoint -= m_pointSign;
             double dValue = m_scaleInfo.m_data.Y[m_currentSeries, m_currentPoint];
             if (DataValues.IsHiddenValue(dValue))
+            {
+                m_currentPoint = iIndexSaved;
                 return;
+            }
             Point p = m_labelOffset;
             // The angle is stored in whole degrees and handed to DrawText in tenths. For example,
             // 45 becomes 450.
