@@ -337,6 +337,7 @@ namespace DravoTec.NetIEClient
                 if (m_labelBorderPen != null && m_labelOrganizer == null)
                 {
                     m_labelBorderPen.Dispose();
+                    m_labelBorderPen = null;
                 }
 
                 if (!m_attributesThis.pointLabels.borderColor.IsEmpty)
