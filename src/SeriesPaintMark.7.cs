@@ -87,6 +87,9 @@ namespace DravoTec.NetIEClient
 			UpdateMarkerPens();
 		}
 
+		// true while m_penBorder is the transparent pen used when there are no borders
+		private bool m_bBorderPenTransparent;
+
 		// detect for changes and updates pen.
 		void UpdateBorderPen()
 		{
@@ -98,7 +101,10 @@ namespace DravoTec.NetIEClient
 			{
 				// no pen, use a transparent one
 				if(m_penBorder==null || m_penBorder.Color.A!=0)
+				{
 					penNew=new Pen(Color.Transparent);
+					m_bBorderPenTransparent=true;
+				}
 			}
 			else
 			{
@@ -107,9 +113,10 @@ namespace DravoTec.NetIEClient
 				// border effect also yields a new pen even when the stored line settings are
 				// equal.
 				li.color=ResolveBorderColor(bNeedsPen && !IsFlag(AttributesFlags.UseBorderForLines));
-				if(!li.Equals(ref m_lastBorderLine) || m_penBorder==null)
+				if(!li.Equals(ref m_lastBorderLine) || m_penBorder==null || m_bBorderPenTransparent)
 				{
 					penNew=li.CreatePen();
+					m_bBorderPenTransparent=false;
 					// Right alignment keeps the border from spreading evenly across both sides of
 					// the shape edge.
 					penNew.Alignment=PenAlignment.Right;
