@@ -108,7 +108,7 @@ namespace DravoTec.NetIEClient
 
 		private void UpdateCommand(int commandId) 
 		{
-			if (commandId == -1) return;
+			if (commandId == -1 || commands_ == null) return;
 
 			Command command = commands_[parentId];
 			// Children of a selector get the parent's index and are styled as grouped selector
