@@ -101,9 +101,9 @@ namespace DravoTec.NetIEClient
 			{
 				this.items	=	(ToolBarItem[])persist.Serialize
 					("Items", this.items, null, ObjFlags.NoNewObjects);
-				// Despite the name, this branch assigns the owning toolbar to every item; it needs
-				// a non-null item array and would throw on an empty toolbar that is marked dirty.
-				if	(!bLoad)
+				// Despite the name, this branch assigns the owning toolbar to every item; it is
+				// skipped when the toolbar has no item array.
+				if	(!bLoad && this.items != null)
 				{
 					ToolBarItem[]	items;
 					items	=	this.items;
@@ -120,8 +120,10 @@ namespace DravoTec.NetIEClient
 				// Clears the in-progress flag (Flag6) so that a command interrupted during a
 				// previous push cannot block the mouse-up handling after this call.
 				this.flags	&=	~DisplayFlags.Flag6;
-				// Subscribes again on every pass through this branch; each call adds one more
-				// handler, so OnCommandChange can run more than once per change.
+				// Any earlier subscription is removed first, so OnCommandChange runs once per
+				// change.
+				commands.CommandChange	-=	new CommandEventHandler
+					(this.OnCommandChange);
 				commands.CommandChange	+=	new CommandEventHandler
 					(this.OnCommandChange);
 				UpdateLayout	();
@@ -411,7 +413,7 @@ namespace DravoTec.NetIEClient
 			color	=	this.BackColor;
 			AdornmentPainter.Blend	(color, out colorTop, out colorBottom);
 			paint.painterBack		=	this;
-			paint.brushBack			=	new SolidBrush (Color.Red);
+			paint.brushBack			=	new SolidBrush (color);
 			paint.penSeparatorDark	=	null;
 			paint.penSeparatorLight	=	null;
 			paint.fontText			=	Font;
