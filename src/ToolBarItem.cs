@@ -63,8 +63,8 @@ namespace DravoTec.NetIEClient
         if (m_toolBar != value) {
           m_toolBar = value;
           // Re-resolves the pending id against the new toolbar's commands. If the id was already
-          // resolved, m_commandIndex now holds an index, and it is fed back as an id.
-          CommandId = m_commandIndex;
+          // resolved, m_commandIndex now holds an index, so the resolved command's id is used.
+          CommandId = (m_command != null) ? m_command.ID : m_commandIndex;
         }
       }
     }
