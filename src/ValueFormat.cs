@@ -60,6 +60,7 @@ namespace DravoTec.NetIEClient
 					// value leaves no stale custom pattern.
 					this.formatString = null;
 					this.separatorIndex = -1;
+					this.flags &= ~FormatFlags.HasCustomFormat;
 				}
 				persist.Serialize("CustomFormat", ref this.formatString);
 				if (!saving && !string.IsNullOrEmpty(this.formatString))
@@ -236,6 +237,7 @@ namespace DravoTec.NetIEClient
 			// Formats with the standard pattern for the current Format and Decimals, ignoring any
 			// custom pattern, then restores both fields so the custom pattern stays in force.
 			this.formatString = this.GetStandardFormat();
+			this.separatorIndex = -1;
 			string result = this.FormatNumber(value);
 			this.formatString = text;
 			this.separatorIndex = num;
