@@ -47,8 +47,9 @@ namespace DravoTec.NetIEClient {
       /// <param name="height">Height, in pixels, of the area that should be painted.</param>
       /// <returns>A <see cref="Graphics"/>-object to be used for all drawing operations.</returns>
       public override Graphics RequestBuffer(Graphics dest, int width, int height) {
-         // Each request creates a new bitmap and graphics without freeing the previous pair; dest
+         // Each request frees the previous bitmap and graphics before it creates a new pair; dest
          // is not used.
+         Dispose();
          m_bitmap = new Bitmap(width, height);
          m_graphics = Graphics.FromImage(m_bitmap);
          return m_graphics;
