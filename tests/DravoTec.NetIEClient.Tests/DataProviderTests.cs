@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Data;
 using System.IO;
@@ -201,6 +202,80 @@ namespace DravoTec.NetIEClient.Tests
 				// Four series are two value/size pairs; the second pair's sizes come from the design.
 				Assert.Equal(4, chart.Data.Series);
 				Assert.True(chart.Data[3, 0] >= 50);
+			}
+		}
+
+		// A text with no rows, or only the header row, leaves the chart without points.
+		[Fact]
+		public void EmptyTextOrHeaderOnlyGivesNoPoints()
+		{
+			foreach (string text in new[] { "", "Month,Sales\n" })
+				using (Chart chart = new Chart())
+				{
+					chart.DataSource = new TextProvider(new StringReader(text));
+					Assert.Equal(0, chart.Data.Points);
+				}
+		}
+
+		// A reload that fails on a bad cell leaves the chart following later changes of the source.
+		[Fact]
+		public void ChartFollowsChangesAfterAFailedReload()
+		{
+			DataTable t = new DataTable("T");
+			t.Columns.Add("Month", typeof(string));
+			t.Columns.Add("Sales", typeof(string));
+			t.Rows.Add("Jan", "10");
+			t.Rows.Add("Feb", "abc");
+			using (Chart chart = new Chart())
+			{
+				chart.DataSourceSettings.Fields.Add(new FieldMap("Sales", FieldUsage.Value));
+				chart.DataSourceSettings.Fields.Add(new FieldMap("Month", FieldUsage.Label));
+				Assert.Throws<FormatException>(() => chart.DataSource = t);
+				t.Rows[1]["Sales"] = "70";
+				chart.UpdateSizeNow();
+				Assert.Equal(70, chart.Data[0, 1]);
+				Assert.Equal(70, chart.AxisY.Max);
+			}
+		}
+
+		// An empty heading cell leaves the series and point where the row order puts them.
+		[Fact]
+		public void NullHeadingCellsKeepTheCurrentSlot()
+		{
+			DataTable t = new DataTable("T");
+			t.Columns.Add("Series", typeof(int));
+			t.Columns.Add("Point", typeof(int));
+			t.Columns.Add("Value", typeof(double));
+			t.Rows.Add(1, 2, 5.0);
+			t.Rows.Add(DBNull.Value, DBNull.Value, 7.0);
+			using (Chart chart = new Chart())
+			{
+				chart.DataSourceSettings.Fields.Add(new FieldMap("Series", FieldUsage.ColumnHeading));
+				chart.DataSourceSettings.Fields.Add(new FieldMap("Point", FieldUsage.RowHeading));
+				chart.DataSourceSettings.Fields.Add(new FieldMap("Value", FieldUsage.Value));
+				chart.DataSource = t;
+				Assert.Equal(5, chart.Data[1, 2]);
+				Assert.Equal(7, chart.Data[0, 3]);
+			}
+		}
+
+		// Without RewindBeforeReading the chart still reads the list from its first row, wherever
+		// the form's currency manager stands.
+		[Fact]
+		public void BoundTableIsReadFromItsFirstRowWithoutRewind()
+		{
+			DataTable t = Table();
+			using (Form form = new Form())
+			{
+				Chart chart = new Chart();
+				form.Controls.Add(chart);
+				form.BindingContext[t].Position = 2;
+				chart.DataSourceSettings.Style = DataSourceStyles.None;
+				chart.DataSource = t;
+				Assert.Equal("BindingManagerProvider", chart.DataSourceSettings.DataProvider.GetType().Name);
+				Assert.Equal(10, chart.Data[0, 0]);
+				Assert.Equal("Jan", chart.AxisX.Labels[0]);
+				AssertSalesAndCost(chart, 3);
 			}
 		}
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Xml;
 using DravoTec.NetIEClient.Internal;
 using Xunit;
 
@@ -178,5 +179,104 @@ namespace DravoTec.NetIEClient.Tests
 				Assert.Equal(chart.GetMessageText("InvalidFileFormat"), e.Message);
 			}
 		}
+
+		// An emptied toolbar is saved without an item list; loading such a file must not fail.
+		[Fact]
+		public void ChartWithClearedToolBarSavesAndLoads()
+		{
+			foreach (FileFormat format in new[] { FileFormat.Xml, FileFormat.Binary })
+			{
+				MemoryStream stream = new MemoryStream();
+				using (Chart chart = TwoSeriesPie())
+				{
+					chart.ToolBar.Visible = true;
+					chart.ToolBar.Clear();
+					chart.Export(format, stream);
+				}
+				using (Chart chart = new Chart())
+				{
+					chart.Import(format, new MemoryStream(stream.ToArray()));
+					Assert.Equal(12.5, chart.Data[1, 2]);
+					Assert.True(chart.ToolBar.Visible);
+				}
+			}
+		}
+
+		// Only a series that had its own axis or pane in the file gets one back from XML.
+		[Fact]
+		public void XmlGivesAxesOnlyToSeriesThatHadThem()
+		{
+			MemoryStream stream = new MemoryStream();
+			using (Chart chart = new Chart())
+			{
+				chart.Data.Series = 3;
+				chart.Data.Points = 4;
+				Pane pane = new Pane();
+				chart.Panes.Add(pane);
+				chart.Series[1].Pane = pane;
+				chart.Export(FileFormat.Xml, stream);
+			}
+			using (Chart chart = new Chart())
+			{
+				chart.Import(FileFormat.Xml, new MemoryStream(stream.ToArray()));
+				Assert.Same(chart.Panes[1], chart.Series[1].Pane);
+				foreach (int s in new[] { 0, 2 })
+				{
+					Assert.Null(chart.Series[s].GetAttribute(AttributeCode.AxisY, false));
+					Assert.Null(chart.Series[s].GetAttribute(AttributeCode.AxisX, false));
+				}
+			}
+		}
+
+		// A file from a newer version is refused, and the chart goes on laying itself out.
+		[Fact]
+		public void ChartStillLaysOutAfterRefusingANewerFile()
+		{
+			MemoryStream stream = new MemoryStream();
+			using (Chart chart = new Chart())
+				chart.Export(FileFormat.Xml, stream);
+			XmlDocument doc = new XmlDocument();
+			doc.Load(new MemoryStream(stream.ToArray()));
+			XmlElement build = doc.CreateElement("_BUILD");
+			build.InnerText = "9";
+			doc.DocumentElement.PrependChild(build);
+			MemoryStream newer = new MemoryStream();
+			doc.Save(newer);
+			newer.Position = 0;
+			using (Chart chart = new Chart())
+			using (Bitmap b = new Bitmap(400, 300))
+			{
+				Exception e = Assert.Throws<FormatException>(() => chart.Import(FileFormat.Xml, newer));
+				Assert.Equal(chart.GetMessageText("InvalidFileVersion"), e.Message);
+				chart.Size = b.Size;
+				chart.LegendBox.Visible = true;
+				chart.LegendBox.Dock = DockArea.Bottom;
+				using (Graphics g = Graphics.FromImage(b))
+					chart.Paint(g, new Rectangle(0, 0, 400, 300), PaintStyles.Background);
+				Assert.True(chart.LegendBox.DisplayRectangleWithBorders.Top > 200, chart.LegendBox.DisplayRectangleWithBorders.ToString());
+			}
+		}
+
+		// A background of a class outside any namespace is written with an empty namespace.
+		[Fact]
+		public void BackgroundOfGlobalClassSavesToBinary()
+		{
+			MemoryStream stream = new MemoryStream();
+			using (Chart chart = TwoSeriesPie())
+			{
+				chart.Background = new PlainBackground();
+				chart.Export(FileFormat.Binary, stream);
+			}
+			stream.Position = 0;
+			using (Chart chart = new Chart())
+			{
+				chart.Import(FileFormat.Binary, stream);
+				Assert.IsType<PlainBackground>(chart.Background);
+			}
+		}
 	}
+}
+
+public class PlainBackground : DravoTec.NetIEClient.Adornments.GradientBackground
+{
 }
