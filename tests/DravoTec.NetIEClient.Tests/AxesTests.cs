@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using DravoTec.NetIEClient.Internal;
 using Xunit;
 
@@ -57,6 +59,48 @@ namespace DravoTec.NetIEClient.Tests
 					for (int i = 1; i < 5; i++)
 						Assert.InRange(rows[i] - rows[i - 1], (rows[4] - rows[0]) / 4 - 1, (rows[4] - rows[0]) / 4 + 1);
 				}
+			}
+		}
+
+		// The data grid edits a value in the standard pattern of Format, without the custom
+		// pattern, even when that one has a second section after ';'.
+		[Fact]
+		public void StandardFormatIgnoresTheCustomDatePattern()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				ValueFormat format = chart.AxisY.LabelsFormat;
+				format.Format = AxisFormat.Date;
+				format.CustomFormat = "dd.MM.yyyy;x";
+				format.Culture = CultureInfo.InvariantCulture;
+				double value = new DateTime(2024, 3, 15).ToOADate();
+				Assert.Equal("15.03.2024", format.FormatNumber(value));
+				Assert.Equal("03/15/2024", format.FormatNumberWithFormat(value));
+			}
+		}
+
+		// AdjustScale of an inverted axis rounds its limits outwards as on a normal axis; an
+		// inverted X axis mirrors the points, the first one drawn where the last one was.
+		[Fact]
+		public void InvertedAxesKeepTheirRangeAndMirrorThePoints()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				chart.AxisY.Inverted = true;
+				chart.AxisY.Min = 0;
+				chart.AxisY.Max = 95;
+				chart.AxisY.AdjustScale();
+				Assert.Equal(0, chart.AxisY.Min);
+				Assert.InRange(chart.AxisY.Max, 95, 150);
+
+				chart.Size = new Size(400, 300);
+				int[] x = new int[6];
+				for (int p = 0; p < 6; p++)
+					x[p] = chart.MarkerToPixel(0, p).X;
+				chart.AxisX.Inverted = true;
+				for (int p = 0; p < 6; p++)
+					Assert.InRange(chart.MarkerToPixel(0, p).X, x[5 - p] - 1, x[5 - p] + 1);
+				Assert.True(x[0] < x[5]);
 			}
 		}
 

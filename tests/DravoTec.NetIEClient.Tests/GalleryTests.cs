@@ -77,6 +77,18 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// An area of a single point is still painted, as a thin area from its value down to 0.
+		[Fact]
+		public void AreaOfOnePointIsPainted()
+		{
+			using (Chart chart = TwoSeries(Gallery.Area, 1))
+			{
+				chart.Data.Points = 1;
+				using (Bitmap b = PlotPainter.Paint(chart))
+					Assert.True(Ink(b, new Rectangle(0, 0, 400, 300)) >= chart.AxisY.ValueToPixel(0) - chart.AxisY.ValueToPixel(10));
+			}
+		}
+
 		// Gantt is a bar turned on its side: the values run along X.
 		[Fact]
 		public void GanttDrawsHorizontalBars()
@@ -171,6 +183,25 @@ namespace DravoTec.NetIEClient.Tests
 				Assert.True(Top(b, Color.Blue, 300, 400) < 60 && Top(b, Color.Blue, 0, 100) > 150);
 		}
 
+		// A bar that a PrePaintMarker handler skips leaves its slot empty: the percentage line
+		// goes on from the right edge of that slot, and the next bars are painted.
+		[Fact]
+		public void ParetoLineGoesOnAfterASkippedBar()
+		{
+			using (Chart chart = TwoSeries(Gallery.Pareto, 1))
+			{
+				chart.ExtraStyle |= ChartStyles.PaintMarker;
+				chart.PrePaintMarker += (s, e) => e.Handled = e.Point == 2;
+				using (Bitmap b = PlotPainter.Paint(chart))
+				{
+					// The X axis counts the points from 1.
+					int x = chart.AxisX.ValueToPixel(3), next = chart.AxisX.ValueToPixel(4);
+					Assert.Equal(0, Ink(b, new Rectangle(x - 10, 0, 20, 300)));
+					Assert.True(Hue(b, Color.Blue, Column(next)) > 50);
+				}
+			}
+		}
+
 		// Point 0 sits on the top spoke of the radar.
 		[Fact]
 		public void RadarPutsTheValuesOnSpokes()
@@ -181,6 +212,26 @@ namespace DravoTec.NetIEClient.Tests
 					chart.Data[0, p] = p == 0 ? 40 : 10;
 				using (Bitmap b = PlotPainter.Paint(chart))
 					Assert.True(Hue(b, Color.Blue, new Rectangle(0, 0, 400, 120)) > 2 * Hue(b, Color.Blue, new Rectangle(0, 180, 400, 120)));
+			}
+		}
+
+		// A manual step of 60 degrees gives six spokes, each with its label; the first spoke is
+		// drawn with the value axis line.
+		[Fact]
+		public void RadarStepGivesTheSpokesAndTheirLabels()
+		{
+			using (Chart chart = TwoSeries(Gallery.Radar, 1))
+			{
+				chart.AxisX.Step = 60;
+				chart.AxisX.Style |= AxisStyles.Notify;
+				chart.AxisY.Line.Color = Color.Lime;
+				int labels = 0;
+				chart.GetAxisLabel += (s, e) => { if (e.Axis == chart.AxisX) labels++; };
+				using (Bitmap b = PlotPainter.Paint(chart))
+				{
+					Assert.Equal(6, labels);
+					Assert.True(PlotPainter.Count(b, Color.Lime) > 20);
+				}
 			}
 		}
 

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Drawing2D;
+using DravoTec.NetIEClient.Internal;
 using Xunit;
 
 namespace DravoTec.NetIEClient.Tests
@@ -56,6 +58,20 @@ namespace DravoTec.NetIEClient.Tests
 				chart.AllSeries.Border.Visible = false;
 				using (Bitmap b = PlotPainter.Paint(chart))
 					Assert.InRange(Colours(b), min, max);
+			}
+		}
+
+		// A pattern set on all series reads back through each series, and the value read from
+		// the shared attributes can be set on them again.
+		[Fact]
+		public void SharedPatternReadsBackThroughEachSeries()
+		{
+			using (Chart chart = GalleryTests.TwoSeries(Gallery.Bar))
+			{
+				chart.AllSeries.Pattern = HatchStyle.Cross;
+				Assert.Equal(HatchStyle.Cross, chart.Series[0].Pattern);
+				chart.AllSeries.SetAttribute(AttributeCode.Pattern, chart.AllSeries.GetAttribute(AttributeCode.Pattern, false));
+				Assert.Equal(HatchStyle.Cross, chart.Series[1].Pattern);
 			}
 		}
 
@@ -144,6 +160,46 @@ namespace DravoTec.NetIEClient.Tests
 				{
 					Assert.Equal(calls, n);
 					Assert.Equal(!handled, GalleryTests.Hue(b, Color.Red, All) > 20);
+				}
+			}
+		}
+
+		// A label border set on one point is drawn around that point's label only; the labels of
+		// the points after it are painted without one.
+		[Fact]
+		public void LabelBorderOfOnePointFramesOnlyItsLabel()
+		{
+			using (Chart chart = GalleryTests.TwoSeries(Gallery.Bar, 1))
+			{
+				chart.AllSeries.PointLabels.Visible = true;
+				chart.Points[0, 2].PointLabels.BorderColor = Color.Lime;
+				using (Bitmap b = PlotPainter.Paint(chart))
+				{
+					// The X axis counts the points from 1.
+					int x = chart.AxisX.ValueToPixel(3), lime = PlotPainter.Count(b, Color.Lime);
+					Assert.True(lime > 20);
+					Assert.Equal(lime, PlotPainter.Count(b, Color.Lime, new Rectangle(x - 40, 0, 80, 300)));
+				}
+			}
+		}
+
+		// Series 1 has its borders turned off, series 2 and 0 the same borders. The series are
+		// painted from the last one, so series 0 comes after the series without borders and still
+		// gets them (its bars are the leftmost of each point).
+		[Fact]
+		public void BordersTurnedOffInOneSeriesStayOnInTheNext()
+		{
+			using (Chart chart = GalleryTests.TwoSeries(Gallery.Bar, 3))
+			{
+				chart.AllSeries.Border.Effect = BorderEffect.None;
+				chart.AllSeries.Border.Color = Color.Lime;
+				chart.Series[1].Border.Visible = false;
+				using (Bitmap b = PlotPainter.Paint(chart))
+				{
+					int red = 0;
+					while (PlotPainter.Count(b, Color.Red, new Rectangle(red, 0, 1, 300)) == 0)
+						red++;
+					Assert.True(PlotPainter.Count(b, Color.Lime, new Rectangle(0, 0, red, 300)) > 50);
 				}
 			}
 		}
