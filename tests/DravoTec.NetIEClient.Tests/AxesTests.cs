@@ -198,6 +198,26 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// Text given to a line or a section after it was added gives it a legend entry.
+		[Fact]
+		public void TextGivenAfterAddingALineOrSectionGetsALegendEntry()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				CustomGridLine line = new CustomGridLine(20, "");
+				AxisSection section = new AxisSection();
+				chart.AxisY.CustomGridLines.Add(line);
+				chart.AxisY.Sections.Add(section);
+				ILegendItemCollection lines = chart.AxisY.CustomGridLines, sections = chart.AxisY.Sections;
+				Assert.Equal(0, lines.CountVisible());
+				Assert.Equal(0, sections.CountVisible());
+				line.Text = "Goal";
+				section.Text = "Target";
+				Assert.Equal(1, lines.CountVisible());
+				Assert.Equal(1, sections.CountVisible());
+			}
+		}
+
 		[Fact]
 		public void EachPaneHasItsOwnAxisAndArea()
 		{

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using DravoTec.NetIEClient.Internal;
 using Xunit;
 
@@ -26,6 +27,35 @@ namespace DravoTec.NetIEClient.Tests
 				Assert.False(line.Checked);
 				SubCommandCollection selector = chart.Commands[CommandId.Gallery].SubCommands;
 				Assert.Equal(selector.IndexOf(pie.ID), selector.SelectedIndex);
+			}
+		}
+
+		// A button taken from one chart's toolbar onto another's keeps its command there.
+		[Fact]
+		public void ToolBarItemsMovedToAnotherToolBarKeepTheirCommands()
+		{
+			using (Chart a = new Chart())
+			using (Chart b = new Chart())
+			{
+				ToolBarItem legend = a.ToolBar[a.ToolBar.FindCommand(CommandId.LegendBox)];
+				ToolBarItem grid = a.ToolBar[a.ToolBar.FindCommand(CommandId.DataGrid)];
+				b.ToolBar.Insert(0, legend);
+				b.ToolBar[1] = grid;
+				Assert.Equal((int)CommandId.LegendBox, b.ToolBar[0].CommandId);
+				Assert.Equal((int)CommandId.DataGrid, b.ToolBar[1].CommandId);
+			}
+		}
+
+		// A new command may list its sub-commands before it is added to the chart.
+		[Fact]
+		public void SubCommandsListedBeforeTheCommandIsAddedAreKept()
+		{
+			using (Chart chart = new Chart())
+			{
+				Command menu = new Command(100) { Text = "Mine" };
+				menu.SubCommands.AddRange(new[] { (int)CommandId.Pie, (int)CommandId.Bar });
+				chart.Commands.Add(menu);
+				Assert.Equal(new[] { (int)CommandId.Pie, (int)CommandId.Bar }, chart.Commands[100].SubCommands.Cast<int>());
 			}
 		}
 

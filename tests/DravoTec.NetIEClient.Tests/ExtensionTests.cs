@@ -51,6 +51,34 @@ namespace DravoTec.NetIEClient.Tests
 			public void Reset() { line.Reset(); }
 		}
 
+		// An extension gallery with one type per name that is also an extension: keeps the
+		// container it is attached to.
+		sealed class AttachedLines : IGalleryType, IExtensionX
+		{
+			readonly IGalleryType line = new Galleries.Line();
+			readonly string[] names;
+			public IContainerX Host;
+			public AttachedLines(params string[] names) { this.names = names; }
+			public bool Attach(IContainerX container) { Host = container; return true; }
+			public ExtensionInfo ExtensionInfo { get { return new ExtensionInfo(); } }
+			public bool InitializeCommands(CommandCollection commands) { return true; }
+			public IUIObject GetUIObjectFromString(string[] argList) { return null; }
+			public int GetNumSeries(int n) { return line.GetNumSeries(n); }
+			public GalleryProp GetProperties(int n) { return line.GetProperties(n); }
+			public object GetAttr(int n, GalleryAttribute a, object p, PaintMarkBase pms)
+			{
+				switch (a)
+				{
+					case GalleryAttribute.GalleryBitmap: return new Bitmap(16 * names.Length, 16);
+					case GalleryAttribute.GalleryStrings: return names;
+					case GalleryAttribute.NumTypes: return names.Length;
+				}
+				return line.GetAttr(n, a, p, pms);
+			}
+			public void Paint(int n, PaintMarkBase pms, out int s, out int p) { line.Paint(n, pms, out s, out p); }
+			public void Reset() { line.Reset(); }
+		}
+
 		[Fact]
 		public void ExtensionsAreAddedFoundAndRemoved()
 		{
@@ -85,6 +113,36 @@ namespace DravoTec.NetIEClient.Tests
 				chart.Extensions.Remove(gallery);
 				Assert.False(chart.Commands[CommandId.Gallery].SubCommands.Contains(command.ID));
 				Assert.Null(chart.Extensions.Find(typeof(CountingLine)));
+			}
+		}
+
+		[Fact]
+		public void GalleryExtensionsAreRemovedWholeAndReplacedByANewInstance()
+		{
+			// A collection of its own, with no chart.
+			ExtensionCollection own = new ExtensionCollection();
+			CountingLine counting = new CountingLine();
+			own.Add(counting);
+			own.Remove(counting);
+			Assert.Equal(0, own.Count);
+
+			using (Chart chart = new Chart())
+			{
+				SubCommandCollection galleries = chart.Commands[CommandId.Gallery].SubCommands;
+				int before = galleries.Count;
+				AttachedLines two = new AttachedLines("First", "Second");
+				chart.Extensions.Add(two);
+				Assert.Equal(before + 2, galleries.Count);
+				chart.Extensions.Remove(two);
+				Assert.Equal(before, galleries.Count);
+
+				// A second instance of the same type takes the place of the first.
+				AttachedLines first = new AttachedLines("Mine"), second = new AttachedLines("Mine");
+				chart.Extensions.Add(first);
+				chart.Extensions.Add(second);
+				Assert.Same(second, chart.Extensions.Find(typeof(AttachedLines)));
+				Assert.Null(first.Host);
+				Assert.Same(chart, second.Host);
 			}
 		}
 

@@ -223,6 +223,41 @@ namespace DravoTec.NetIEClient.Tests
 		}
 
 		[Fact]
+		public void LeavingTheDataGridClearsItsHoverHighlight()
+		{
+			Chart chart = Sample<Chart>();
+			chart.DataGrid.Visible = true;
+			using (Host(chart))
+			{
+				Point p = FindInBar(chart, chart.DataGrid.Control, HitType.DataGrid, 1, 2);
+				Cursor.Position = chart.PointToScreen(p);
+				IDockableBarMouse grid = chart.DataGrid;
+				for (int i = 0; i < (int)chart.Highlight.Speed; i++)
+					grid.OnMouseHover();
+				IHighlightManager manager = chart.Highlight;
+				Assert.NotNull(manager.Resolver);
+				grid.OnMouseLeave();
+				Assert.Null(manager.Resolver);
+			}
+		}
+
+		// Highlighting is turned off for the mouse, but code may still highlight and clear.
+		[Fact]
+		public void ClearHighlightClearsACodeHighlightWhileHighlightingIsDisabled()
+		{
+			using (Chart chart = Sample<Chart>())
+			{
+				chart.Highlight.Enabled = false;
+				chart.Highlight.HighlightItem(chart.Series[1]);
+				IHighlightManager manager = chart.Highlight;
+				Assert.Equal(HighlightState.Dimmed, manager.GetState(HighlightType.Series, new SeriesPointInfo { Series = 0, Point = -1 }));
+				chart.Highlight.ClearHighlight(null);
+				Assert.Null(manager.Resolver);
+				Assert.Equal(HighlightState.Normal, manager.GetState(HighlightType.Series, new SeriesPointInfo { Series = 0, Point = -1 }));
+			}
+		}
+
+		[Fact]
 		public void TipsShowToolTipFormatAndGetTipMayReplaceThem()
 		{
 			Chart chart = Sample<Chart>();

@@ -66,6 +66,30 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// Series with no text have no legend entry, whichever end of the series they are at. The
+		// chart is laid out once before the legend is shown.
+		[Fact]
+		public void LegendCountsTheVisibleSeriesThatHaveText()
+		{
+			using (Chart chart = TwoSeries())
+			{
+				chart.Data.Series = 4;
+				string[] texts = { "", "South", "", "West" };
+				for (int s = 0; s < 4; s++)
+					chart.Series[s].Text = texts[s];
+				chart.Series[3].Visible = false;
+				Paint(chart).Dispose();
+				chart.LegendBox.Visible = true;
+				ILegendItemCollection items = chart.Series;
+				Paint(chart).Dispose();
+				Assert.Equal(1, items.CountVisible());
+				for (int s = 0; s < 3; s++)
+					chart.Series[s].Visible = false;
+				Paint(chart).Dispose();
+				Assert.Equal(0, items.CountVisible());
+			}
+		}
+
 		[Fact]
 		public void SizeToFitShrinksTheLegendToItsItems()
 		{

@@ -110,6 +110,24 @@ namespace DravoTec.NetIEClient.Tests
 			File.Delete(file);
 		}
 
+		// Set before the control has a window, the path waits; the download starts with the window.
+		[Fact]
+		public void DataPathSetBeforeTheHandleIsKeptUntilTheHandleIsCreated()
+		{
+			using (LoopServer server = new LoopServer(200, SavedChart()))
+			using (Chart chart = new Chart())
+			{
+				chart.DataPath = server.Url;
+				Assert.False(chart.IsHandleCreated);
+				Assert.Equal(server.Url, chart.DataPath);
+				chart.CreateControl();
+				string item;
+				Assert.Equal("DataDownloading", chart.GetLicenseStatus(out item));
+				Assert.Equal("LicMissing", WaitStatus(chart, out item));
+				Assert.Equal(42.5, chart.Data[0, 2]);
+			}
+		}
+
 		static void Pump(int ms)
 		{
 			for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; Thread.Sleep(10))
