@@ -223,6 +223,26 @@ namespace DravoTec.NetIEClient.Tests
 		}
 
 		[Fact]
+		public void ClickingALegendEntryWithALinkRaisesProcessUrl()
+		{
+			Chart chart = Sample<Chart>();
+			chart.LegendBox.Visible = true;
+			chart.Series[1].Link.Url = "s.htm";
+			string url = null;
+			chart.ProcessUrl += (s, e) => url = e.Url;
+			using (Host(chart))
+			{
+				Control bar = chart.LegendBox.Control;
+				Point p = bar.PointToClient(chart.PointToScreen(FindInBar(chart, bar, HitType.LegendBox, 1, 0)));
+				IDockableBarMouse legend = chart.LegendBox;
+				legend.OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, 0));
+				Assert.Same(Cursors.Hand, bar.Cursor);
+				legend.OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
+				Assert.Equal("s.htm", url);
+			}
+		}
+
+		[Fact]
 		public void LeavingTheDataGridClearsItsHoverHighlight()
 		{
 			Chart chart = Sample<Chart>();
