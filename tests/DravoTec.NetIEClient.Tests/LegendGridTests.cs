@@ -78,7 +78,6 @@ namespace DravoTec.NetIEClient.Tests
 				for (int s = 0; s < 4; s++)
 					chart.Series[s].Text = texts[s];
 				chart.Series[3].Visible = false;
-				Paint(chart).Dispose();
 				chart.LegendBox.Visible = true;
 				ILegendItemCollection items = chart.Series;
 				Paint(chart).Dispose();
