@@ -553,11 +553,11 @@ RestoreState(	bool	skip,
 		/// IContainerX, then the call is ignored
 		/// </summary>
 		/// <param name="link">The link object to navigate to</param>
-		/// <param name="redirect">true to load the link in the containing
-		/// browser</param>
-		void IContainerX.NavigateToHyperlink(ILink link,bool redirect)
+		/// <param name="displayOnly">true to only show the link in the
+		/// browser's status bar, false to load it in the containing browser</param>
+		void IContainerX.NavigateToHyperlink(ILink link,bool displayOnly)
 		{
-			if (redirect)
+			if (displayOnly)
 				SendLinkToHost(link);
 			else
 				NavigateToLink(link);

@@ -69,11 +69,11 @@ namespace DravoTec.NetIEClient
 			AdornmentPainter.DisposeObject(customItems);
 		}
 
-		void IPersistable.Serialize(bool read, IPersistBase p) {
+		void IPersistable.Serialize(bool saving, IPersistBase p) {
 			// variables
 			bool bTemp;
 
-			Serialize(read, p);
+			Serialize(saving, p);
 			ambientFont.Serialize("Font", p);
 
 
@@ -94,12 +94,12 @@ namespace DravoTec.NetIEClient
 			if (p.FileVersion >= 4) {
 				bTemp = PlotAreaOnly;
 				p.Serialize("PlotAreaOnly", ref bTemp, true);
-				if (!read)
+				if (!saving)
 					PlotAreaOnly = bTemp;
 			}
-			// On write, Compact is derived from the layout again, the same way the ContentLayout
+			// On load, Compact is derived from the layout again, the same way the ContentLayout
 			// setter does it.
-			if (!read)
+			if (!saving)
 				Compact = (contentLayout != ContentLayout.Spread);
 		}
 

@@ -155,8 +155,8 @@ namespace DravoTec.NetIEClient
                 GlobalAttributes xFallBack = (GlobalAttributes) FallBackAttributes.source;
 				xFallBack.ResolveGalleryType(xGallery, out xGalleryType, out xGalleryTypeEx);
 			}
-			// Cached type and index change only when SetAttribute reports a change, so setting the
-			// same gallery again keeps the old cache.
+			// Cached type and index change only when SetAttribute stores the gallery; only the
+			// chart-wide attributes refuse, when their designer prompt is declined.
 			if(SetAttribute(AttributeCode.Gallery, xGallery)) {
 				this.aGalleryTypeEx = xGalleryTypeEx;
 				aGalleryType = xGalleryType;

@@ -436,7 +436,8 @@ namespace DravoTec.NetIEClient
 		{
 			hitType = HitType.Chart;
 
-			// With no gallery error flagged, no hit object is returned and the hit type stays
+			// HasGalleryError is true when the chart can be drawn. Otherwise (a licence error, no
+			// data or an inconsistent gallery) no hit object is returned and the hit type stays
 			// Chart.
 			if (!this.HasGalleryError())
 			{

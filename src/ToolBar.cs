@@ -81,9 +81,9 @@ namespace DravoTec.NetIEClient
 				Visible	=	false;
 			}
 		}
-		void	IPersistable.Serialize	(bool bLoad, IPersistBase persist)
+		void	IPersistable.Serialize	(bool bSaving, IPersistBase persist)
 		{
-			Serialize (bLoad, persist);
+			Serialize (bSaving, persist);
 			// When persist flag bit 2 is set, only the base bar state is serialized and the
 			// toolbar's own flags, commands and items are skipped.
 			if	(((int)persist.Flags & 2) != 0)
@@ -101,9 +101,9 @@ namespace DravoTec.NetIEClient
 			{
 				this.items	=	(ToolBarItem[])persist.Serialize
 					("Items", this.items, null, ObjFlags.NoNewObjects);
-				// Despite the name, this branch assigns the owning toolbar to every item; it is
-				// skipped when the toolbar has no item array.
-				if	(!bLoad && this.items != null)
+				// On load, every item is given the owning toolbar; this is skipped when the toolbar
+				// has no item array.
+				if	(!bSaving && this.items != null)
 				{
 					ToolBarItem[]	items;
 					items	=	this.items;
@@ -115,7 +115,7 @@ namespace DravoTec.NetIEClient
 					}
 				}
 			}
-			if	(!bLoad)
+			if	(!bSaving)
 			{
 				// Clears the in-progress flag (Flag6) so that a command interrupted during a
 				// previous push cannot block the mouse-up handling after this call.
