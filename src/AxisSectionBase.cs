@@ -19,10 +19,10 @@ namespace DravoTec.NetIEClient
 		internal AxisSectionBase() : this(null)
 		{}
 
-		internal AxisSectionBase(IAmbient A_0)
+		internal AxisSectionBase(IAmbient ambient)
 		{
-			Amb					= A_0;
-			grids				= new Grids( A_0 );
+			Amb					= ambient;
+			grids				= new Grids( ambient );
 			amb_color_text		= new AmbientColor( ElementColor.Text );
 		}
 		
@@ -36,8 +36,8 @@ namespace DravoTec.NetIEClient
 				link.Init( this, (ILinkHost) Amb );
 		}		
 
-		void IRequiresAmbient.SetAmbient(IAmbient A_0)
-		{ SetAmbient( A_0 ); }
+		void IRequiresAmbient.SetAmbient(IAmbient ambient)
+		{ SetAmbient( ambient ); }
 		
 		protected int RepaintDisable
 		{

@@ -21,10 +21,10 @@ namespace DravoTec.NetIEClient
 				m_owner = owner;
 			}
 
-			public int Compare(object A_0, object A_1)
+			public int Compare(object x, object y)
 			{
-				LegendItemAttributes la0 = m_owner.GetItem(A_0 as ILegendBoxItemCollection);
-				LegendItemAttributes la1 = m_owner.GetItem(A_1 as ILegendBoxItemCollection);
+				LegendItemAttributes la0 = m_owner.GetItem(x as ILegendBoxItemCollection);
+				LegendItemAttributes la1 = m_owner.GetItem(y as ILegendBoxItemCollection);
 
 				// Items with no attributes sort as order -1, so they come before any item given an
 				// order of zero or more.
@@ -42,15 +42,15 @@ namespace DravoTec.NetIEClient
 		class ListItemKey
 		{
 //	constructors
-			public ListItemKey(ILegendBoxItemCollection A_0, int A_1)
+			public ListItemKey(ILegendBoxItemCollection list, int index)
 			{
-				m_legendListItemCollection = A_0;
-				m_index = A_1;
+				m_legendListItemCollection = list;
+				m_index = index;
 			}
 //	methods: fields
-			public override bool Equals(Object A_0)
+			public override bool Equals(Object obj)
 			{
-				ListItemKey that = A_0 as ListItemKey;
+				ListItemKey that = obj as ListItemKey;
 				return that == null? false: 
 					(that.m_legendListItemCollection.Equals(m_legendListItemCollection) == true &&
 					that.m_index == m_index);
@@ -83,9 +83,9 @@ namespace DravoTec.NetIEClient
 			m_items		= new Hashtable();
 		}
 
-		void IRequiresAmbient.SetAmbient(IAmbient A_0)
+		void IRequiresAmbient.SetAmbient(IAmbient ambient)
 		{
-			m_ambient = A_0;
+			m_ambient = ambient;
 
 			// Keys stored while there was no ambient are still raw int pairs; they are rebuilt
 			// into list-based keys now that the list lookup is possible.
@@ -108,7 +108,7 @@ namespace DravoTec.NetIEClient
 			foreach (System.Collections.DictionaryEntry de in m_items)
 			{
 				DravoTec.NetIEClient.Internal.IRequiresAmbient ira = (DravoTec.NetIEClient.Internal.IRequiresAmbient)de.Value;
-				ira.SetAmbient(A_0);
+				ira.SetAmbient(ambient);
 			}
 		}
 
@@ -135,9 +135,9 @@ namespace DravoTec.NetIEClient
 ////////////////////////////////////////////////////////////////////////////////
 
 		int System.Collections.ICollection.Count {get{return m_items.Count;}}
-		void System.Collections.ICollection.CopyTo(System.Array A_0, int A_1)
+		void System.Collections.ICollection.CopyTo(System.Array array, int index)
 		{
-			m_items.CopyTo(A_0, A_1);	
+			m_items.CopyTo(array, index);	
 		}
 
 		object System.Collections.ICollection.SyncRoot {get{return m_items.SyncRoot;}}
@@ -160,56 +160,56 @@ namespace DravoTec.NetIEClient
 			return 2;
 		}
 
-		void IListPersist.SetItem(int[] A_0, object A_1)
+		void IListPersist.SetItem(int[] indexes, object item)
 		{
-			object key = MakeKey(A_0); // throws an exception if A_0 is invalid !
-			m_items[key] = A_1;
+			object key = MakeKey(indexes); // throws an exception if indexes is invalid !
+			m_items[key] = item;
 		}
 
-		void IListPersist.EnumeratedItemToIndex(object A_0, out int[] A_1, out object A_2)
+		void IListPersist.EnumeratedItemToIndex(object item, out int[] indexes, out object subItem)
 		{
 			// A null entry still gets a two-slot index so callers can rely on its length.
-			if (A_0 == null)
+			if (item == null)
 			{
-				A_2 = null;
-				A_1 = new int[2];
+				subItem = null;
+				indexes = new int[2];
 
 				return;
 			}
 
-			DictionaryEntry de = (DictionaryEntry)A_0;
+			DictionaryEntry de = (DictionaryEntry)item;
 
-			A_2 = de.Value;
-			A_1 = MakeKey((ListItemKey)de.Key);
+			subItem = de.Value;
+			indexes = MakeKey((ListItemKey)de.Key);
 		}
 
-		object IListPersist.ItemFromIndex(int[] A_0)
+		object IListPersist.ItemFromIndex(int[] indexes)
 		{
-			return this[MakeKey(A_0)];
+			return this[MakeKey(indexes)];
 		}
 #endregion
 
 // helpers offering persistence
-		object MakeKey(int [] A_0)
+		object MakeKey(int [] indexes)
 		{
 			if (m_ambient != null)
 			{
-				ILegendItemCollection lic = m_ambient.LegendBoxItems[A_0[0]];	// throws an exception if the index is invalid !
+				ILegendItemCollection lic = m_ambient.LegendBoxItems[indexes[0]];	// throws an exception if the index is invalid !
 
-				return new ListItemKey(lic, A_0[1]);
+				return new ListItemKey(lic, indexes[1]);
 			}
 
 			// no ambient, this item cannot be resolved:
 			// store it to be resolved later (when the ambient is set)
 
 			m_pending = true;
-			return A_0;
+			return indexes;
 		}
 
-		int[] MakeKey(ListItemKey A_0)
+		int[] MakeKey(ListItemKey key)
 		{
 			ILegendItemCollection[] legendListItemCollectionList = m_ambient.LegendBoxItems;
-			ILegendBoxItemCollection legendListItemCollection = A_0.GetList();
+			ILegendBoxItemCollection legendListItemCollection = key.GetList();
 
 			int ofs0 = -1;
 
@@ -222,13 +222,13 @@ namespace DravoTec.NetIEClient
 			}
 
 			return ofs0 < 0? null:
-				new int[]{ofs0, A_0.GetIndex()};
+				new int[]{ofs0, key.GetIndex()};
 		}
 // setters
-		void AddItem(object A_0, LegendItemAttributes A_1)
+		void AddItem(object key, LegendItemAttributes attributes)
 		{
-			DravoTec.NetIEClient.Internal.AmbientUtils.SetAmbient(A_1, m_ambient);
-			m_items[A_0] = A_1;
+			DravoTec.NetIEClient.Internal.AmbientUtils.SetAmbient(attributes, m_ambient);
+			m_items[key] = attributes;
 		}
 
 		public LegendItemAttributes this[ILegendBoxItemCollection list, int index]
@@ -256,30 +256,30 @@ namespace DravoTec.NetIEClient
 		}
 
 // getters
-		internal LegendItemAttributes GetItem(ILegendBoxItemCollection A_0, int A_1)
+		internal LegendItemAttributes GetItem(ILegendBoxItemCollection list, int index)
 		{
-			ListItemKey listItemKey = new ListItemKey(A_0, A_1);
+			ListItemKey listItemKey = new ListItemKey(list, index);
 			return (LegendItemAttributes)m_items[listItemKey];
 		}
 
-		internal LegendItemAttributes GetItem(ILegendBoxItemCollection A_0)
+		internal LegendItemAttributes GetItem(ILegendBoxItemCollection list)
 		{
-			return GetItem(A_0, -1);
+			return GetItem(list, -1);
 		}
 
 		/// <summary>
 		/// Reading an unknown key creates and stores an empty attribute set, so this getter never
 		/// returns null.
 		/// </summary>
-		LegendItemAttributes this[object A_0]
+		LegendItemAttributes this[object key]
 		{
 			get
 			{
-				LegendItemAttributes result = (LegendItemAttributes)m_items[A_0];
+				LegendItemAttributes result = (LegendItemAttributes)m_items[key];
 				if (result == null)
 				{
 					result = new LegendItemAttributes();
-					AddItem(A_0, result);
+					AddItem(key, result);
 				}
 				return result;
 			}
@@ -351,26 +351,26 @@ namespace DravoTec.NetIEClient
 			m_show		= true;
 		}
 
-		void IRequiresAmbient.SetAmbient(IAmbient A_0)
+		void IRequiresAmbient.SetAmbient(IAmbient ambient)
 		{
-			m_ambient = A_0;
+			m_ambient = ambient;
 		}
 
-		void IPersistable.Serialize(bool A_0, IPersistBase A_1)
+		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
-			A_1.Serialize("Visible"		, ref m_show			, true);
-			A_1.Serialize("Inverted"	, ref m_inverted		, false);
-			A_1.Serialize("OrderIndex"	, ref m_orderIndex		, -1);
-			A_1.Serialize("TextColor"	, ref m_textColor);
+			persist.Serialize("Visible"		, ref m_show			, true);
+			persist.Serialize("Inverted"	, ref m_inverted		, false);
+			persist.Serialize("OrderIndex"	, ref m_orderIndex		, -1);
+			persist.Serialize("TextColor"	, ref m_textColor);
 
 			// The style is written only when it differs from the unset marker.
-			m_fontStyle = (FontStyle)A_1.Serialize("FontStyle", m_fontStyle, c_no_style);
+			m_fontStyle = (FontStyle)persist.Serialize("FontStyle", m_fontStyle, c_no_style);
 		}
 
-		void Repaint(DravoTec.NetIEClient.Internal.RepaintFlags A_0)
+		void Repaint(DravoTec.NetIEClient.Internal.RepaintFlags flags)
 		{
 			if (m_ambient != null)
-				m_ambient.Repaint(A_0);
+				m_ambient.Repaint(flags);
 		}
 
 		public bool Visible
@@ -465,18 +465,18 @@ namespace DravoTec.NetIEClient
 			m_attributes	= new PointAttributes(ambient);
 		}
 
-		void IRequiresAmbient.SetAmbient(IAmbient A_0)
+		void IRequiresAmbient.SetAmbient(IAmbient ambient)
 		{
-			AmbientUtils.SetAmbient(m_attributes, A_0);
+			AmbientUtils.SetAmbient(m_attributes, ambient);
 		}
-		void IPersistable.Serialize(bool A_0, IPersistBase A_1)
+		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
-			((IPersistable)m_attributes).Serialize(A_0, A_1);
+			((IPersistable)m_attributes).Serialize(saving, persist);
 			// Files older than version 7 have no ShowLine entry, so it keeps its default of false
 			// when loading them.
-			if (A_1.FileVersion >= 7)
+			if (persist.FileVersion >= 7)
 			{
-				A_1.Serialize("ShowLine", ref m_showLine, false);
+				persist.Serialize("ShowLine", ref m_showLine, false);
 			}
 		}
 		void IDisposable.Dispose()
@@ -488,9 +488,9 @@ namespace DravoTec.NetIEClient
 			m_index = index;
 		}
 
-		void ITextSource.SetSource(ICaptionSetter A_0)
+		void ITextSource.SetSource(ICaptionSetter source)
 		{
-			m_captionSetter = A_0;
+			m_captionSetter = source;
 		}
 
 		PointAttributes ILegendItem.Attributes {get{return m_attributes;}}

@@ -6,16 +6,16 @@ namespace DravoTec.NetIEClient
 	internal sealed partial class SeriesPaintMark:PaintMarkBase
 	{
 		/// <summary>
-		/// Advances the cursor after one point is painted. A nonzero A_0 steps to the next series
-		/// at the same point, wrapping to the next point after the last series. A nonzero A_1 steps
+		/// Advances the cursor after one point is painted. A nonzero nChangeSeries steps to the next series
+		/// at the same point, wrapping to the next point after the last series. A nonzero nChangePoint steps
 		/// to the next point of the same series, moving to the next series after the last point.
 		/// </summary>
-		public override void EndLoop( int A_0 , int A_1 )
+		public override void EndLoop( int nChangeSeries , int nChangePoint )
 		{
 			m_previousSeries = m_currentSeries;
 			m_previousPoint = m_currentPoint;
 
-			if ( A_0 != 0 )
+			if ( nChangeSeries != 0 )
 			{
 				bool l_bWrapped = false;
 				int l_startCluster = m_nCluster;
@@ -83,7 +83,7 @@ namespace DravoTec.NetIEClient
 				}
 			}
 
-			if ( A_1 != 0 )
+			if ( nChangePoint != 0 )
 			{
 				if ( m_currentPoint != m_lastPoint )
 				{
@@ -120,14 +120,14 @@ namespace DravoTec.NetIEClient
 		/// does it decide whether the next series starts a new stacking group, which resets the
 		/// accumulated totals and advances the cluster or side slot with wraparound.
 		/// </summary>
-		private void UpdateClusterLayout(int A_0)
+		private void UpdateClusterLayout(int previousSeries)
 		{
 			m_nThisCluster--;
 
 			if ( m_nThisCluster != 0 )
 				return;
 
-			SeriesAttributes l_sThis = m_chart.GetSeriesAttributes2 ( A_0 );
+			SeriesAttributes l_sThis = m_chart.GetSeriesAttributes2 ( previousSeries );
 			Gallery l_currentGallery = l_sThis.Gallery;
 			GalleryProp l_seriesTypeTemp = l_sThis.TypeProp;
 			SeriesAttributes l_sNext = m_chart.GetSeriesAttributes2 ( m_currentSeries );
@@ -147,7 +147,7 @@ namespace DravoTec.NetIEClient
 			}
 			else
 			{
-				bool l_bThisStacked = m_chart.GetSeriesAttributes2 ( A_0 ).Stacked && ( l_seriesTypeTemp & GalleryProp.Stacked ) != 0;
+				bool l_bThisStacked = m_chart.GetSeriesAttributes2 ( previousSeries ).Stacked && ( l_seriesTypeTemp & GalleryProp.Stacked ) != 0;
 				l_bNewGroup = !( l_bThisStacked && ( l_seriesType & GalleryProp.Stacked ) != 0 && l_currentGallery == l_seriesGallery );
 			}
 
@@ -183,22 +183,22 @@ namespace DravoTec.NetIEClient
 		/// <summary>
 		/// Swaps Near and Far and leaves Center unchanged.
 		/// </summary>
-		private static StringAlignment InvertAlignment(StringAlignment A_0)
+		private static StringAlignment InvertAlignment(StringAlignment alignment)
 		{
-			return A_0 == StringAlignment.Near
+			return alignment == StringAlignment.Near
 				? StringAlignment.Far
-				: A_0 == StringAlignment.Far
+				: alignment == StringAlignment.Far
 				? StringAlignment.Near
-				: A_0;
+				: alignment;
 		}
 
-		private void SetClipRegion(Rectangle A_0)
+		private void SetClipRegion(Rectangle clipRect)
 		{
 			// The clip grows upward and rightward by the 3D depth offset so the extruded part of
 			// markers is not cut off.
-			A_0.Width += m_scaleInfo.m_zDesp;
-			A_0.Height += m_scaleInfo.m_zDesp;
-			A_0.Y -= m_scaleInfo.m_zDesp;
+			clipRect.Width += m_scaleInfo.m_zDesp;
+			clipRect.Height += m_scaleInfo.m_zDesp;
+			clipRect.Y -= m_scaleInfo.m_zDesp;
 
 			if ( m_regionClip != null )
 			{
@@ -206,7 +206,7 @@ namespace DravoTec.NetIEClient
 				m_regionClip = null;
 			}
 
-			m_regionClip = new Region ( A_0 );
+			m_regionClip = new Region ( clipRect );
 		}
 
 		public void RenderMarkers()
@@ -256,7 +256,7 @@ namespace DravoTec.NetIEClient
 		/// from the previous point, and paints the parts that were clipped. It then paints the
 		/// marker unless a PrePaintMarker handler marks the event handled.
 		/// </summary>
-		public void ScanPoints ( out int A_0, out int A_1 )
+		public void ScanPoints ( out int changeSeries, out int changePoint )
 		{
 			Outside l_isOutside = Outside.None;
 
@@ -408,7 +408,7 @@ namespace DravoTec.NetIEClient
 				}
 			}
 
-			this.PaintGallery ( out A_0, out A_1 );
+			this.PaintGallery ( out changeSeries, out changePoint );
 
 			// Restores the state that the sub-segment painting changed, so the next segment starts
 			// from the unclipped positions.
@@ -430,9 +430,9 @@ namespace DravoTec.NetIEClient
 			}
 		}
 
-	private void PaintGallery ( out int A_0 , out int A_1 )
+	private void PaintGallery ( out int changeSeries , out int changePoint )
 	{
-		m_attributesThis.galleryType.Paint ( m_attributesThis.galleryIndex , this , out A_0 , out A_1 );
+		m_attributesThis.galleryType.Paint ( m_attributesThis.galleryIndex , this , out changeSeries , out changePoint );
 		m_bFirst = false;
 	}
 	}

@@ -31,36 +31,36 @@ namespace DravoTec.NetIEClient
 		}
 		#endregion Fields
 
-		public SeriesPaintMark(IGraphicsEx A_0)
+		public SeriesPaintMark(IGraphicsEx gx)
 		{
-			this.m_gx = A_0;
+			this.m_gx = gx;
 			this.m_wPaintBar = PaintBar.All;
 			this.m_highlightState = HighlightState.Normal;
 		}
 
-		public SeriesPaintMark(Chart A_0, IGraphicsEx A_1) : this(A_0, false, true)
+		public SeriesPaintMark(Chart chart, IGraphicsEx gx) : this(chart, false, true)
 		{
-			this.m_gx = A_1;
+			this.m_gx = gx;
 		}
 
-		public SeriesPaintMark(Chart A_0, bool A_1, bool A_2)
+		public SeriesPaintMark(Chart chart, bool detecting, bool adjustFor3D)
 		{
-			this.m_chart = A_0;
-			this.m_ambient = A_0;
+			this.m_chart = chart;
+			this.m_ambient = chart;
 			this.m_culture = this.m_ambient.Culture;
 			this.m_scaleInfo = this.m_ambient.ScaleInfo;
 			this.m_engine3D = this.m_scaleInfo.m_engine3D;
 			this.m_wPaintBar = PaintBar.All;
-			this.m_bDetecting = A_1;
+			this.m_bDetecting = detecting;
 			if (this.m_scaleInfo.m_bUseXData)
 			{
 				this.m_flags |= PaintMarkFlags.UseXData;
 			}
 			this.m_nDepth = this.m_scaleInfo.m_nDepth;
 			this.m_nSideBySide = this.m_scaleInfo.m_nSideBySide;
-			this.m_highlightManager = A_0.Highlight;
+			this.m_highlightManager = chart.Highlight;
 			this.m_highlightState = HighlightState.Normal;
-			if (A_1)
+			if (detecting)
 			{
 				this.m_modeHighlight = DravoTec.NetIEClient.Internal.Highlight.HighlightModes.None;
 			}
@@ -190,7 +190,7 @@ namespace DravoTec.NetIEClient
 			}
 			// In detection mode, shadows are taken out of both the renderer and the multi mask,
 			// and the chart is set to monochrome.
-			if (A_1)
+			if (detecting)
 			{
 				if (this.m_engine3D.Shadow != Shadow.None)
 				{
@@ -202,12 +202,12 @@ namespace DravoTec.NetIEClient
 				this.m_dwMultiMask &= ~MultiFlag.Shadow;
 				this.m_dwTypeExVal |= ChartStyles.Monochrome;
 			}
-			// A_2 lets the caller leave out the 3D resizing of the control and chart rectangles.
-			if (A_2)
+			// adjustFor3D lets the caller leave out the 3D resizing of the control and chart rectangles.
+			if (adjustFor3D)
 			{
 				this.AdjustFor3DView();
 			}
-			this.m_axesStyle = A_0.AxesStyle;
+			this.m_axesStyle = chart.AxesStyle;
 			this.m_axisX = this.m_attributesOrg.axisX;
 			this.m_axisY = this.m_attributesOrg.axisY;
 			this.m_fixedSpacing = ((this.m_axisX.Flags & AxisFlags.NonLinear) == 0);
@@ -362,11 +362,11 @@ namespace DravoTec.NetIEClient
 		/// layers, Z labels, the back grid, titles and PaintBefore extensions. It returns the axis
 		/// layers that pane and X axes still want painted afterwards.
 		/// </summary>
-		private AxisPaint ComputeAxisPaint(bool A_0, bool A_1)
+		private AxisPaint ComputeAxisPaint(bool show3D, bool hasAxes)
 		{
 			AxisPaint axisPaint;
 			Rectangle[] marginsArray = this.m_scaleInfo.GetMarginsArray();
-			if (!A_1 || this.IsStyle(ChartStyles.OnlyChart))
+			if (!hasAxes || this.IsStyle(ChartStyles.OnlyChart))
 			{
 				axisPaint = AxisPaint.None;
 			}
@@ -379,11 +379,11 @@ namespace DravoTec.NetIEClient
 				AxisPaint paneAxisPaint = this.m_contour ? AxisPaint.Before : (AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid | AxisPaint.Before);
 				axisPaint = this.m_chart.Panes.CollectAxisPaint(this, marginsArray, paneAxisPaint);
 				axisPaint |= this.m_chart.AxesX.ComputeAxisPaint(this, marginsArray, AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid | AxisPaint.Before);
-				if (A_0 && this.IsFlag(AttributesFlags.Cluster))
+				if (show3D && this.IsFlag(AttributesFlags.Cluster))
 				{
 					this.DrawZLabels();
 				}
-				this.DrawGridFront(A_0, true);
+				this.DrawGridFront(show3D, true);
 			}
 			if (this.m_chart.ShouldSerializeTitles())
 			{
@@ -407,16 +407,16 @@ namespace DravoTec.NetIEClient
 		/// Paints the front grid, any "After" axis layers and the markers, then the PaintAfter
 		/// extensions, which run even for galleries without axes.
 		/// </summary>
-		private void PaintAxes(bool A_0, bool A_1, AxisPaint A_2)
+		private void PaintAxes(bool show3D, bool hasAxes, AxisPaint axisPaint)
 		{
-			if (A_1)
+			if (hasAxes)
 			{
-				this.DrawGridFront(A_0, false);
-				if ((A_2 & AxisPaint.After) != AxisPaint.None)
+				this.DrawGridFront(show3D, false);
+				if ((axisPaint & AxisPaint.After) != AxisPaint.None)
 				{
 					Rectangle[] marginsArray = this.m_scaleInfo.GetMarginsArray();
-					this.m_chart.AxesX.ComputeAxisPaint(this, marginsArray, A_2);
-					this.m_chart.Panes.CollectAxisPaint(this, marginsArray, this.m_contour ? AxisPaint.None : A_2);
+					this.m_chart.AxesX.ComputeAxisPaint(this, marginsArray, axisPaint);
+					this.m_chart.Panes.CollectAxisPaint(this, marginsArray, this.m_contour ? AxisPaint.None : axisPaint);
 				}
 				this.DrawMarkers();
 			}
@@ -433,14 +433,14 @@ namespace DravoTec.NetIEClient
 			}
 		}
 
-		internal Color ResolveColor(ElementColor A_0, Color A_1)
+		internal Color ResolveColor(ElementColor element, Color color)
 		{
 			// An empty colour means no override, so the ambient element colour is used instead.
-			if (A_1.IsEmpty)
+			if (color.IsEmpty)
 			{
-				return ((IAmbientDisplay)this.m_ambient).GetElementColor(A_0);
+				return ((IAmbientDisplay)this.m_ambient).GetElementColor(element);
 			}
-			return A_1;
+			return color;
 		}
 
 		public void AdjustFor3DView()

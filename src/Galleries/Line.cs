@@ -15,14 +15,14 @@ namespace DravoTec.NetIEClient.Galleries {
         {
         }
 
-        int IGalleryType.GetNumSeries(int A_0) 
+        int IGalleryType.GetNumSeries(int nGallery) 
         {
             return 1;
         }
 
-        GalleryProp IGalleryType.GetProperties(int A_0)
+        GalleryProp IGalleryType.GetProperties(int nGallery)
         {
-            switch (A_0)
+            switch (nGallery)
             {
                 case 8:
                     return GalleryProp.NeedPen | 
@@ -51,14 +51,14 @@ namespace DravoTec.NetIEClient.Galleries {
                 GalleryProp.Axis;
         }
 
-        object IGalleryType.GetAttr(int A_0, GalleryAttribute A_1, object A_2, PaintMarkBase A_3)
+        object IGalleryType.GetAttr(int nGallery, GalleryAttribute nAttr, object objParam, PaintMarkBase pms)
         {
-            switch(A_1)
+            switch(nAttr)
             {
                 case GalleryAttribute.Highlight:
-                    return Chart.GetPointAttributes(Gallery.Lines, A_2);
+                    return Chart.GetPointAttributes(Gallery.Lines, objParam);
                 case GalleryAttribute.DesignString:
-                    m_strDesign = A_2 as string;
+                    m_strDesign = objParam as string;
                     break;
                 case GalleryAttribute.NumSeriesPaint:
                     break;
@@ -72,32 +72,32 @@ namespace DravoTec.NetIEClient.Galleries {
         /// point, then stores this point for the next call. Hidden points are never stored, so the
         /// line bridges straight over them to the next visible point.
         /// </summary>
-        void IGalleryType.Paint(int A_0, PaintMarkBase A_1, out int A_2, out int A_3) 
+        void IGalleryType.Paint(int nGallery, PaintMarkBase pms, out int pnChangeSeries, out int pnChangePoint) 
         {
-            int xPixNew = A_1.m_p3DMarker.x;
-            int yPixNew = A_1.m_p3DMarker.y;
+            int xPixNew = pms.m_p3DMarker.x;
+            int yPixNew = pms.m_p3DMarker.y;
 
             // The first point of a series starts fresh, so no segment is drawn back to the last
             // point of an earlier series.
-            if (A_1.m_currentPoint == A_1.m_firstPoint)
+            if (pms.m_currentPoint == pms.m_firstPoint)
                 m_bHasPrevious = false;
 
-            if (A_1.m_bPaint)
+            if (pms.m_bPaint)
             {
                 // Clipped points still draw their segment when the gallery is not plain Lines, for
                 // example Step.
-                if (A_1.m_clippedFlags == 0 || A_1.m_attributesThis.gallery != Gallery.Lines)
+                if (pms.m_clippedFlags == 0 || pms.m_attributesThis.gallery != Gallery.Lines)
                 {
                     // draw line
-                    Paint(A_1, xPixNew, yPixNew, m_xPix, m_yPix);
+                    Paint(pms, xPixNew, yPixNew, m_xPix, m_yPix);
                 }
             }
 
             // Markers lag one point behind the line, so each marker is painted after the segment
             // that ends on it and stays on top.
-            PaintPointMarker(A_1, m_xPix, m_yPix, xPixNew, yPixNew, !A_1.IsFlag(AttributesFlags.Show3D));
+            PaintPointMarker(pms, m_xPix, m_yPix, xPixNew, yPixNew, !pms.IsFlag(AttributesFlags.Show3D));
 
-            if (!A_1.m_hidden)
+            if (!pms.m_hidden)
             {
                 m_xPix = xPixNew;
                 m_yPix = yPixNew;
@@ -105,67 +105,67 @@ namespace DravoTec.NetIEClient.Galleries {
             }
 
             // Each call consumes exactly one point and paints one series.
-            A_2 = 0;
-            A_3 = 1;
+            pnChangeSeries = 0;
+            pnChangePoint = 1;
         }
 
         /// <summary>
-        /// The current point is (A_3, A_4) and the previous point is (A_5, A_6). With no previous
+        /// The current point is (x, y) and the previous point is (previousX, previousY). With no previous
         /// point there is no segment to draw.
         /// </summary>
-        void Paint(PaintMarkBase A_1, int A_3, int A_4, int A_5, int A_6)
+        void Paint(PaintMarkBase paintMark, int x, int y, int previousX, int previousY)
         {
             if (!m_bHasPrevious)
                 return;
 
-            if (A_1.m_attributesThis.gallery != Gallery.Step)
+            if (paintMark.m_attributesThis.gallery != Gallery.Step)
             {
                 // draw the shaded line
-                PaintFace(A_1, A_3, A_4, A_5, A_6);
+                PaintFace(paintMark, x, y, previousX, previousY);
                 return;
             }
 
             // A step is drawn as one horizontal and one vertical face. The corner sits at the
             // previous x when moving right and at the current x otherwise. Each face is skipped
             // when it has zero length or when the point it touches is clipped on that side.
-            if (A_3 < A_5)
+            if (x < previousX)
             {
                 // vertical part of the step
-                if (A_6 != A_4 && (A_1.m_clippedFlagsLast & Outside.Right) == 0)
-                    PaintFace(A_1, A_5, A_4, A_5, A_6);
+                if (previousY != y && (paintMark.m_clippedFlagsLast & Outside.Right) == 0)
+                    PaintFace(paintMark, previousX, y, previousX, previousY);
 
                 // horizontal part of the step
-                if (A_5 != A_3 && (A_1.m_clippedFlags & Outside.Vertical) == 0)
-                    PaintFace(A_1, A_3, A_4, A_5, A_4);
+                if (previousX != x && (paintMark.m_clippedFlags & Outside.Vertical) == 0)
+                    PaintFace(paintMark, x, y, previousX, y);
             }
             else
             {
                 // horizontal part of the step
-                if (A_5 != A_3 && (A_1.m_clippedFlagsLast & Outside.Vertical) == 0)
-                    PaintFace(A_1, A_3, A_6, A_5, A_6);
+                if (previousX != x && (paintMark.m_clippedFlagsLast & Outside.Vertical) == 0)
+                    PaintFace(paintMark, x, previousY, previousX, previousY);
 
                 // vertical part of the step
-                if (A_6 != A_4 && (A_1.m_clippedFlags & Outside.Left) == 0)
-                    PaintFace(A_1, A_3, A_4, A_3, A_6);
+                if (previousY != y && (paintMark.m_clippedFlags & Outside.Left) == 0)
+                    PaintFace(paintMark, x, y, x, previousY);
             }
         }
 
         /// <summary>
         /// Draw a line.
         /// </summary>
-        /// <param name="A_1">The current paint mark context.</param>
+        /// <param name="paintMark">The current paint mark context.</param>
         /// <param name="x0">The start x coordinate.</param>
         /// <param name="y0">The start y coordinate.</param>
         /// <param name="x1">The end x coordinate.</param>
         /// <param name="y1">The end y coordinate.</param>
-        internal static void PaintFace(PaintMarkBase A_1, int x0, int y0, int x1, int y1)
+        internal static void PaintFace(PaintMarkBase paintMark, int x0, int y0, int x1, int y1)
         {
             // A segment of zero length is not drawn in 2D.
-            if (!A_1.IsFlag(AttributesFlags.Show3D))
+            if (!paintMark.IsFlag(AttributesFlags.Show3D))
             {
                 // paint the border of the line
                 if (x0 != x1 || y0 != y1)
-                    A_1.m_gx.DrawLine(A_1.m_penBorder, x1, y1, x0, y0);
+                    paintMark.m_gx.DrawLine(paintMark.m_penBorder, x1, y1, x0, y0);
             }
             else
             {
@@ -189,68 +189,68 @@ namespace DravoTec.NetIEClient.Galleries {
                 Point3D[] p3DPoly = new Point3D[4];
                 // The front edge lies at the marker depth and the back edge at depth plus
                 // m_zWidth, which makes a strip m_zWidth deep.
-                p3DPoly[3].z = p3DPoly[0].z = A_1.m_p3DMarker.z;
-                p3DPoly[2].z = p3DPoly[1].z = A_1.m_p3DMarker.z + A_1.m_zWidth;
+                p3DPoly[3].z = p3DPoly[0].z = paintMark.m_p3DMarker.z;
+                p3DPoly[2].z = p3DPoly[1].z = paintMark.m_p3DMarker.z + paintMark.m_zWidth;
                 p3DPoly[3].x = p3DPoly[2].x = x0;
                 p3DPoly[3].y = p3DPoly[2].y = y0;
                 p3DPoly[1].x = p3DPoly[0].x = x1;
                 p3DPoly[1].y = p3DPoly[0].y = y1;
 
                 // A null pen means the plane gets no outline.
-                Pen penToUse = A_1.m_bBorders ? A_1.m_penMarker : null;
-                A_1.m_engine3D.Plane(A_1.m_gx, p3DPoly, 4, A_1.m_brushFill, penToUse);
+                Pen penToUse = paintMark.m_bBorders ? paintMark.m_penMarker : null;
+                paintMark.m_engine3D.Plane(paintMark.m_gx, p3DPoly, 4, paintMark.m_brushFill, penToUse);
             }
         }
 
         /// <summary>
         /// Draws the point markers and labels.
         /// </summary>
-        internal static void PaintPointMarker(PaintMarkBase A_1, int A_3, int A_4, int A_5, int A_6, bool A_7)
+        internal static void PaintPointMarker(PaintMarkBase paintMark, int previousX, int previousY, int x, int y, bool drawMarker)
         {
             // During hit detection nothing is drawn.
-            if (A_1.m_bDetecting)
+            if (paintMark.m_bDetecting)
                 return;
 
             // The marker and label for the previous point are drawn now that its outgoing segment
             // has been painted. The first point has no previous point to handle here.
-            if (A_1.m_currentPoint != A_1.m_firstPoint)
+            if (paintMark.m_currentPoint != paintMark.m_firstPoint)
             {
-                if (((A_1.m_flags & (PaintMarkFlags.HighlightPoint | PaintMarkFlags.HighlightMarker)) != 0) &&
-                    A_1.SelectPoint(A_1.m_currentSeries, A_1.m_previousPoint, false))
+                if (((paintMark.m_flags & (PaintMarkFlags.HighlightPoint | PaintMarkFlags.HighlightMarker)) != 0) &&
+                    paintMark.SelectPoint(paintMark.m_currentSeries, paintMark.m_previousPoint, false))
                 {
                     // GDI objects are rebuilt when the previous point needs highlight attributes.
-                    A_1.CreateGDIObjects(false);
+                    paintMark.CreateGDIObjects(false);
                 }
 
-                if (!A_1.m_hiddenLast && A_1.m_clippedFlagsLast == 0)
+                if (!paintMark.m_hiddenLast && paintMark.m_clippedFlagsLast == 0)
                 {
-                    if (A_7 && A_1.m_nOriginalMarkerShape != MarkerShape.None)
-                        A_1.DrawMarker(A_3, A_4, A_1.m_p3DMarker.z);
+                    if (drawMarker && paintMark.m_nOriginalMarkerShape != MarkerShape.None)
+                        paintMark.DrawMarker(previousX, previousY, paintMark.m_p3DMarker.z);
 
                     Point3D prevPos = new Point3D();
-                    prevPos.x = A_3;
-                    prevPos.y = A_4;
-                    prevPos.z = A_1.m_p3DMarker.z;
-                    Point m_point = A_1.m_engine3D.Project(ref prevPos);
-                    A_1.PaintCurrentPointLabel(m_point, true);
+                    prevPos.x = previousX;
+                    prevPos.y = previousY;
+                    prevPos.z = paintMark.m_p3DMarker.z;
+                    Point m_point = paintMark.m_engine3D.Project(ref prevPos);
+                    paintMark.PaintCurrentPointLabel(m_point, true);
                 }
             }
 
             // The last point has no following call, so its own marker and label are drawn here.
             // Its marker shape is restored first.
-            if (A_1.m_currentPoint == A_1.m_lastPoint)
+            if (paintMark.m_currentPoint == paintMark.m_lastPoint)
             {
-                A_1.m_attributesThis.markerShape = A_1.m_nOriginalMarkerShape;
-                if (A_1.SelectPoint(A_1.m_currentSeries, A_1.m_currentPoint, false))
-                    A_1.CreateGDIObjects(true);
+                paintMark.m_attributesThis.markerShape = paintMark.m_nOriginalMarkerShape;
+                if (paintMark.SelectPoint(paintMark.m_currentSeries, paintMark.m_currentPoint, false))
+                    paintMark.CreateGDIObjects(true);
 
-                if (!A_1.m_hidden && A_1.m_clippedFlags == 0)
+                if (!paintMark.m_hidden && paintMark.m_clippedFlags == 0)
                 {
-                    if (A_7 && A_1.m_attributesThis.markerShape != MarkerShape.None)
-                        A_1.DrawMarker(A_5, A_6, A_1.m_p3DMarker.z);
+                    if (drawMarker && paintMark.m_attributesThis.markerShape != MarkerShape.None)
+                        paintMark.DrawMarker(x, y, paintMark.m_p3DMarker.z);
 
-                    Point m_point = A_1.m_engine3D.Project(ref A_1.m_p3DMarker);
-                    A_1.PaintCurrentPointLabel(m_point, false);
+                    Point m_point = paintMark.m_engine3D.Project(ref paintMark.m_p3DMarker);
+                    paintMark.PaintCurrentPointLabel(m_point, false);
                 }
             }
         }

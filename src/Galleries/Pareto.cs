@@ -13,12 +13,12 @@ namespace DravoTec.NetIEClient.Galleries {
         {
         }
 
-        int IGalleryType.GetNumSeries(int A_0) 
+        int IGalleryType.GetNumSeries(int nGallery) 
         {
             return 1;
         }
 
-        GalleryProp IGalleryType.GetProperties(int A_0)
+        GalleryProp IGalleryType.GetProperties(int nGallery)
         {
             return GalleryProp.NeedPen | 
                 GalleryProp.MustCluster | 
@@ -31,7 +31,7 @@ namespace DravoTec.NetIEClient.Galleries {
                 GalleryProp.NoCrossTab;
         }
 
-        object IGalleryType.GetAttr(int A_0, GalleryAttribute A_1, object A_2, PaintMarkBase A_3)
+        object IGalleryType.GetAttr(int nGallery, GalleryAttribute nAttr, object objParam, PaintMarkBase pms)
         {
             return null;
         }
@@ -40,55 +40,55 @@ namespace DravoTec.NetIEClient.Galleries {
         /// Each bar is drawn first. From the second point on, the line segment for the running
         /// percentage joins the previous bar's right edge to this one's.
         /// </summary>
-        void IGalleryType.Paint(int A_0, PaintMarkBase A_1, out int A_2, out int A_3) 
+        void IGalleryType.Paint(int nGallery, PaintMarkBase pms, out int pnChangeSeries, out int pnChangePoint) 
         {
-            int yBar = A_1.m_xyValue;
+            int yBar = pms.m_xyValue;
             // The bar is centred in its slot. For example, with m_xyDist 40 and m_xyWidth 30, it
             // starts 5 pixels in.
-            int xPix = A_1.m_xyIndex + (A_1.m_xyDist - A_1.m_xyWidth) / 2;
+            int xPix = pms.m_xyIndex + (pms.m_xyDist - pms.m_xyWidth) / 2;
 
             // The running sum restarts with each series.
-            if (A_1.m_currentPoint == A_1.m_firstPoint)
+            if (pms.m_currentPoint == pms.m_firstPoint)
                 m_accPercentage = 0;
 
-            if (A_1.m_bPaint)
+            if (pms.m_bPaint)
             {
                 // draw the bar
-                Bar.DrawBar(A_1, xPix, yBar, A_1.m_xyWidth, A_1.m_minYPix, A_1.m_p3DMarker.z, A_1.m_zWidth, Face.All);
+                Bar.DrawBar(pms, xPix, yBar, pms.m_xyWidth, pms.m_minYPix, pms.m_p3DMarker.z, pms.m_zWidth, Face.All);
 
                 // In 2D the line vertex sits on the bar's right edge. In 3D it stays at the bar's
                 // left edge.
-                if (!A_1.IsFlag(AttributesFlags.Show3D))
-                    xPix += A_1.m_xyWidth;
+                if (!pms.IsFlag(AttributesFlags.Show3D))
+                    xPix += pms.m_xyWidth;
 
                 // A zero total would divide by zero, so in that case no percentage line is drawn.
-                if (!A_1.m_bDetecting && A_1.m_currentPoint != A_1.m_firstPoint && A_1.m_dTotalSeries > 0)
+                if (!pms.m_bDetecting && pms.m_currentPoint != pms.m_firstPoint && pms.m_dTotalSeries > 0)
                 {
                     // draw the accumulated percentage line
-                    int yPix = A_1.m_minYPix - (int)(m_accPercentage * (A_1.m_minYPix - A_1.m_maxYPix) / A_1.m_dTotalSeries);
+                    int yPix = pms.m_minYPix - (int)(m_accPercentage * (pms.m_minYPix - pms.m_maxYPix) / pms.m_dTotalSeries);
                     // Running sums map linearly from m_minYPix to m_maxYPix at the series total.
                     // For example, with a total of 200, a sum of 100, and pixels 400 to 0, y is
                     // 200.
-                    int yPixNew = A_1.m_minYPix - (int)((m_accPercentage + A_1.m_dMarkerValue) * (A_1.m_minYPix - A_1.m_maxYPix) / A_1.m_dTotalSeries);
-                    Line.PaintFace(A_1, xPix, yPixNew, m_xyPrev, yPix);
-                    Line.PaintPointMarker(A_1, m_xyPrev, yPix, xPix, yPixNew, !A_1.IsFlag(AttributesFlags.Show3D));
+                    int yPixNew = pms.m_minYPix - (int)((m_accPercentage + pms.m_dMarkerValue) * (pms.m_minYPix - pms.m_maxYPix) / pms.m_dTotalSeries);
+                    Line.PaintFace(pms, xPix, yPixNew, m_xyPrev, yPix);
+                    Line.PaintPointMarker(pms, m_xyPrev, yPix, xPix, yPixNew, !pms.IsFlag(AttributesFlags.Show3D));
                 }
             }
-            else if (!A_1.IsFlag(AttributesFlags.Show3D))
-                xPix += A_1.m_xyWidth;
+            else if (!pms.IsFlag(AttributesFlags.Show3D))
+                xPix += pms.m_xyWidth;
 
             // The sum and previous x are updated even when not painting, so later points stay
             // correct.
-            m_accPercentage += A_1.m_dMarkerValue;
+            m_accPercentage += pms.m_dMarkerValue;
             m_xyPrev = xPix;
             // The index moves by half a slot in the direction of the scale before GetPointPos
             // recomputes the point position.
-            A_1.m_xyIndex += A_1.m_scaleInfo.m_xSign * A_1.m_xyDist / 2;
+            pms.m_xyIndex += pms.m_scaleInfo.m_xSign * pms.m_xyDist / 2;
 
-            A_1.GetPointPos();
+            pms.GetPointPos();
 
-            A_2 = 0;
-            A_3 = 1;
+            pnChangeSeries = 0;
+            pnChangePoint = 1;
         }
 
         /// <summary>
