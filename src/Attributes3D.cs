@@ -87,7 +87,7 @@ namespace DravoTec.NetIEClient
 				/// The same call order serves both saving and loading, so entries must stay in this
 				/// order and keep their names and defaults for saved data to round-trip.
 				/// </summary>
-				void IPersistable.Serialize(bool loading, IPersistBase stream)
+				void IPersistable.Serialize(bool saving, IPersistBase stream)
 				{
 					stream.Serialize("Enabled",ref m_bEnabled,false);
 					stream.Serialize("Rotated",ref m_bRotated,false);

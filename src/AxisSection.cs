@@ -32,7 +32,7 @@ namespace DravoTec.NetIEClient
 		/// matching FileContents flag is set. The defaults given here match the constructor
 		/// defaults.
 		/// </summary>
-		void DravoTec.NetIEClient.Internal.IPersistable.Serialize(bool bLoading, IPersistBase pb) {
+		void DravoTec.NetIEClient.Internal.IPersistable.Serialize(bool saving, IPersistBase pb) {
 			FileContents content = (FileContents)pb.FileContents;
 			this.SerializeSectionBase(pb);
 			pb.Serialize("Visible", ref m_bVisible, true);

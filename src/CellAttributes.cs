@@ -32,7 +32,7 @@ namespace DravoTec.NetIEClient {
 			this.ambient = ambient;
 		}
 
-		void IPersistable.Serialize(bool isLoading, IPersistBase store) {
+		void IPersistable.Serialize(bool saving, IPersistBase store) {
 			store.Serialize("BackColor", ref this.backColor);
 			store.Serialize("TextColor", ref this.textColor);
 			store.Serialize("BorderColor", ref this.borderColor);

@@ -423,7 +423,7 @@ RestoreState(	bool	skip,
 			}
 		}
 
-		private void PersistProperties(IPersistBase persist,bool loading)
+		private void PersistProperties(IPersistBase persist,bool saving)
 		{
 			persist.Serialize("ID",ref chartId);
 			persist.Serialize("PostBackURL",ref postBackUrlFormat);

@@ -98,47 +98,47 @@ namespace DravoTec.NetIEClient
 
 		#region IPersistable Members
 
-		void IPersistable.Serialize(bool read, IPersistBase msh)
+		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
-			bool bScale = (msh.FileContents & FileContents.Scale) != 0;
+			bool bScale = (persist.FileContents & FileContents.Scale) != 0;
 			if(bScale)
-				msh.Serialize("Value", ref m_value, 0d);
+				persist.Serialize("Value", ref m_value, 0d);
 
-			if((msh.FileContents & FileContents.Text) != 0)
-				msh.Serialize("Text", ref m_text);
+			if((persist.FileContents & FileContents.Text) != 0)
+				persist.Serialize("Text", ref m_text);
 
-			if((msh.FileContents & FileContents.General) != 0)
+			if((persist.FileContents & FileContents.General) != 0)
 			{
-				m_styles = (CustomGridLineStyles) msh.Serialize("Flags", m_styles, CustomGridLineStyles.None);
+				m_styles = (CustomGridLineStyles) persist.Serialize("Flags", m_styles, CustomGridLineStyles.None);
 				// In XML, the visibility flags are also written as separate booleans. ShowText and
 				// ShowLine are stored inverted from their Hide bits. The results are folded back
 				// into m_styles after the packed Flags value.
-				if((msh.Flags & PersFlags.XML) != 0)
+				if((persist.Flags & PersFlags.XML) != 0)
 				{
 					uint nFlags = (uint) m_styles;
-					nFlags = AdornmentPainter.SerializeFlag(msh, "ShowText", nFlags, (uint) CustomGridLineStyles.HideText, true, false);
-					nFlags = AdornmentPainter.SerializeFlag(msh, "ShowLine", nFlags, (uint) CustomGridLineStyles.HideLine, true, false);
-					nFlags = AdornmentPainter.SerializeFlag(msh, "OutsideText", nFlags, (uint) CustomGridLineStyles.OutsideText, false, true);
+					nFlags = AdornmentPainter.SerializeFlag(persist, "ShowText", nFlags, (uint) CustomGridLineStyles.HideText, true, false);
+					nFlags = AdornmentPainter.SerializeFlag(persist, "ShowLine", nFlags, (uint) CustomGridLineStyles.HideLine, true, false);
+					nFlags = AdornmentPainter.SerializeFlag(persist, "OutsideText", nFlags, (uint) CustomGridLineStyles.OutsideText, false, true);
 					m_styles = (CustomGridLineStyles) nFlags;
 				}
 
-				m_alignment = (StringAlignment) msh.Serialize("Alignment", m_alignment, StringAlignment.Near);
-				m_lineAlignment = (StringAlignment) msh.Serialize("LineAlignment", m_lineAlignment, StringAlignment.Near);
+				m_alignment = (StringAlignment) persist.Serialize("Alignment", m_alignment, StringAlignment.Near);
+				m_lineAlignment = (StringAlignment) persist.Serialize("LineAlignment", m_lineAlignment, StringAlignment.Near);
 				// Link returns the existing link, or a newly read one, so m_link may stay null.
-				m_link = Link.DeserializeLink(msh, m_link);
+				m_link = Link.DeserializeLink(persist, m_link);
 				
-				m_highlight = (ConditionalHighlightAttributes) msh.Serialize("Highlight", m_highlight, "ConditionalHighlightAttributes", 0);				
+				m_highlight = (ConditionalHighlightAttributes) persist.Serialize("Highlight", m_highlight, "ConditionalHighlightAttributes", 0);				
 			}
 
-			if((msh.FileContents & FileContents.Fonts) != 0)
-				m_font.Serialize("Font", msh);
+			if((persist.FileContents & FileContents.Fonts) != 0)
+				m_font.Serialize("Font", persist);
 
-			if((msh.FileContents & FileContents.ColorsAndStyles) != 0)
+			if((persist.FileContents & FileContents.ColorsAndStyles) != 0)
 			{
-				m_textColor.Serialize("TextColor", msh);
+				m_textColor.Serialize("TextColor", persist);
 				// Base line settings (color, style) are persisted only with ColorsAndStyles, after
 				// the text color.
-				Serialize(msh);
+				Serialize(persist);
 			}
 		}
 

@@ -131,9 +131,9 @@ namespace DravoTec.NetIEClient
 		/// Loads or saves the grid's settings. Compact mode and orientation are refreshed
 		/// afterwards, because the loaded content layout drives them.
 		/// </summary>
-		void IPersistable.Serialize(bool bLoad, IPersistBase ps)
+		void IPersistable.Serialize(bool saving, IPersistBase ps)
 		{
-			this.Serialize(bLoad, ps);
+			this.Serialize(saving, ps);
 
 			this.fontValue.Serialize("Font", ps);
 

@@ -180,7 +180,7 @@ namespace DravoTec.NetIEClient
 			m_Usage = usage;
 		}
 
-        void IPersistable.Serialize(bool readFromPersistable, IPersistBase persistBase)
+        void IPersistable.Serialize(bool saving, IPersistBase persistBase)
         {
             persistBase.Serialize("Name", ref m_Name);
             persistBase.Serialize("DisplayName", ref m_DisplayName);

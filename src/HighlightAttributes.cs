@@ -169,7 +169,7 @@ namespace DravoTec.NetIEClient
             this.ResetGalleryAttributes();
         }
 
-        void IPersistable.Serialize(bool loading, IPersistBase persist)
+        void IPersistable.Serialize(bool saving, IPersistBase persist)
         {
             // Only the Persisted bits are written: Dimmed2, Engaged, EnabledState and IgnorePoint.
             // Transient bits such as Ignored, Hovered and Transitioning are never saved. On load,

@@ -100,7 +100,7 @@ namespace DravoTec.NetIEClient
 			UpdateHasUrls();
 		}
 
-		void IPersistable.Serialize(bool loading, IPersistBase persist)
+		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
 			persist.Serialize("Url", ref url);
 			persist.Serialize("Target", ref target);

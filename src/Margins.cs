@@ -34,10 +34,10 @@ namespace DravoTec.NetIEClient {
 
 		#region IPersistable Members
 		/// <summary>
-		/// The same calls both load and save, so bLoading is not needed here. The key names and the
+		/// The same calls both load and save, so saving is not needed here. The key names and the
 		/// default of 0 must stay stable, or values persisted earlier will no longer load.
 		/// </summary>
-		void IPersistable.Serialize( bool bLoading, IPersistBase sid ) {
+		void IPersistable.Serialize( bool saving, IPersistBase sid ) {
 			sid.Serialize("Left",  ref m_left,  0);
 			sid.Serialize("Top",   ref m_top,   0);
 			sid.Serialize("Right", ref m_right, 0);

@@ -89,7 +89,7 @@ namespace DravoTec.NetIEClient
 		// | API |
 		// -------
 		#region IPersistable Members
-		void IPersistable.Serialize(bool bLoad, IPersistBase persist)
+		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
 			FileContents iFlags = (FileContents)persist.FileContents;
 			persist.Serialize("Index", ref index, 0);

@@ -187,7 +187,7 @@ namespace DravoTec.NetIEClient
 			Update(3, 10, RandomFlags.Invalidate);
 		}
 
-        void IPersistable.Serialize(bool read, IPersistBase p)
+        void IPersistable.Serialize(bool saving, IPersistBase p)
         {
             // Only the style is persisted; file, sizes and CompactedBy are not written here.
             style = (RandomDataStyles) p.Serialize("RandomDataStyles", (Enum) style, (Enum) RandomDataStyles.None);

@@ -40,7 +40,7 @@ namespace DravoTec.NetIEClient
 			this.ambient = data.Ambient;
 		}
 
-		void IPersistable.Serialize(bool read, IPersistBase p)
+		void IPersistable.Serialize(bool saving, IPersistBase p)
 		{
 			// The order of these keys is the same for reading and writing, so the saved buffer
 			// state comes back in one piece.

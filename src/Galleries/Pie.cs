@@ -43,7 +43,7 @@ namespace DravoTec.NetIEClient.Galleries {
 			labelLineBreak = 10;
 			startAngle = 90;
 		}
-		void IPersistable.Serialize(bool loading, IPersistBase persist) {
+		void IPersistable.Serialize(bool saving, IPersistBase persist) {
 			// Older persisted data stores each option separately. Otherwise the whole flag set is
 			// stored as a single value.
 			if ((PersFlags.NotCompatible & persist.Flags) != 0) {

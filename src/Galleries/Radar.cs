@@ -33,7 +33,7 @@ namespace DravoTec.NetIEClient.Galleries
 		}
 		#endregion
 		#region IPersistable
-		void IPersistable.Serialize(bool bUseBinarySerialization, IPersistBase store)
+		void IPersistable.Serialize(bool saving, IPersistBase store)
 		{
 			if ((store.Flags & PersFlags.Binary) != 0)
 			{	// binary serialization

@@ -41,7 +41,7 @@ namespace DravoTec.NetIEClient.Galleries
 			m_ambient = ambient;
 		}
 
-		void IPersistable.Serialize( bool read, IPersistBase p )
+		void IPersistable.Serialize( bool saving, IPersistBase p )
 		{
 			p.Serialize( "ShowContourLines", ref m_showContour, false );
 			p.Serialize( "ShowGridLines", ref m_showGrid, false );
