@@ -362,8 +362,8 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 	{
 		int cmdID = newRoot.ID;
 		bool changed = false;
-		int untouch = -1;
-		int message = -1;
+		int releasedPosition = -1;
+		int releasedId = -1;
 		int result;
 		rep = 0;
 		// A virtual list keeps the chosen item as the negated position in SelectedIndex and
@@ -391,8 +391,8 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 						ICommand command = commands[index];
 						if ((command.State & CommandStates.Checked) != 0)
 						{
-							untouch = index;
-							message = id;
+							releasedPosition = index;
+							releasedId = id;
 							command.State &= ~CommandStates.Checked;
 							break;
 						}
@@ -418,8 +418,8 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 							if ((command.State & CommandStates.Checked) != 0)
 							{
 								command.State &= ~CommandStates.Checked;
-								untouch = index;
-								message = command.ID;
+								releasedPosition = index;
+								releasedId = command.ID;
 							}
 							if ((command.Style & CommandStyles.GroupHead) == CommandStyles.GroupHead)
 							{
@@ -429,7 +429,7 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 						}
 						// If nothing before the item was pressed, members after it are checked up
 						// to the next head or the first command outside the group.
-						if (untouch == -1)
+						if (releasedPosition == -1)
 						{
 							for (int i = position + 1; i<instCount; i++)
 							{
@@ -439,8 +439,8 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 								if ((nested.State & CommandStates.Checked) != 0)
 								{
 									nested.State &= ~CommandStates.Checked;
-									untouch = i;
-									message = nested.ID;
+									releasedPosition = i;
+									releasedId = nested.ID;
 									break;
 								}
 							}
@@ -464,7 +464,7 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 
 		// Change events are raised only on the client side.
 		if (changed && isClient && commandChange != null)
-			OnCommandChange(context, newRoot.Position, cmdID, untouch, message);
+			OnCommandChange(context, newRoot.Position, cmdID, releasedPosition, releasedId);
 
 		return result;
 	}
@@ -552,15 +552,15 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 		}
 	}
 
-	void ICommandCollection.OnCommandChange(object context, int cmdId, int rep, int message, int post)
+	void ICommandCollection.OnCommandChange(object source, int position, int id, int releasedPosition, int releasedId)
 	{
-		OnCommandChange(context, cmdId, rep, message, post);
+		OnCommandChange(source, position, id, releasedPosition, releasedId);
 	}
 	
-	private void OnCommandChange(object context, int cmdId, int rep, int message, int post)
+	private void OnCommandChange(object source, int position, int id, int releasedPosition, int releasedId)
 	{
 		if (commandChange != null)
-			commandChange(this, new CommandsEventArgs(context, cmdId, rep, message, post));
+			commandChange(this, new CommandsEventArgs(source, position, id, releasedPosition, releasedId));
 	}
 
 	void ICommandCollection.OnDrawItem(Graphics graphics, Font font, int cmdType, int cmdState, int x, int y, int wdt, int hgt, DrawItemCmdState state, int selInd)
