@@ -481,19 +481,19 @@ namespace DravoTec.NetIEClient
 				minPixel=dataMin;
 			}
 
-			private AxisPaint DetectPaintArea(SeriesPaintMark rtd,ref AxisPaintInfo bai,ref AxisSection pas)
+			private AxisPaint DetectPaintArea(SeriesPaintMark paint,ref AxisPaintInfo bai,ref AxisSection pas)
 			{
-				if(!bounds.Contains(rtd.m_xDetect,rtd.m_yDetect))
+				if(!bounds.Contains(paint.m_xDetect,paint.m_yDetect))
 					return AxisPaint.None;
 
 				if(title!=null)
 				{
-					Rectangle rectTitle=GetTitleRect(rtd,bounds,ref bai);
-					if(rectTitle.Contains(rtd.m_xDetect,rtd.m_yDetect))
+					Rectangle rectTitle=GetTitleRect(paint,bounds,ref bai);
+					if(rectTitle.Contains(paint.m_xDetect,paint.m_yDetect))
 						return AxisPaint.After;
 				}
 
-				pas=FindSection(rtd,rtd.m_xDetect,rtd.m_yDetect);
+				pas=FindSection(paint,paint.m_xDetect,paint.m_yDetect);
 				// The section under the pointer is marked so its highlight is not drawn during
 				// detection.
 				if(pas!=null)

@@ -15,9 +15,9 @@ namespace DravoTec.NetIEClient {
         /// <summary>
         ///  Finds the axis section at the given pixel position
         /// </summary>
-        private AxisSection FindSection(SeriesPaintMark udt, int xW, int yW) {
+        private AxisSection FindSection(SeriesPaintMark paint, int xW, int yW) {
             if (sections != null) {
-                if (udt.IsFlag(AttributesFlags.Show3D)) {
+                if (paint.IsFlag(AttributesFlags.Show3D)) {
                     // Sections are walked from last to first, so where ranges overlap the section
                     // added last wins the hit test.
                     for (int nItem = sections.Count - 1; nItem >= 0; nItem--) {
@@ -26,15 +26,15 @@ namespace DravoTec.NetIEClient {
                         // In 3D view a pixel cannot be mapped back to a single value, so each
                         // section band is filled in detect mode and the detector reports whether
                         // the pointer fell inside it.
-                        udt.FillAxisRange(udt.m_brushFill, udt.m_attributesThis.color, section.From, section.To, this);
-                        if (udt.DetectCheck() == true) {
+                        paint.FillAxisRange(paint.m_brushFill, paint.m_attributesThis.color, section.From, section.To, this);
+                        if (paint.DetectCheck() == true) {
                             return section;
                         }
                     }
                 } else {
                     // In 2D the pointer coordinate along the axis direction is turned into an axis
                     // value; X is used for a horizontal axis and Y otherwise.
-                    double dValue = IsHorizontal(udt.m_scaleInfo) == true ? PixelToValue(xW) : PixelToValue(yW);
+                    double dValue = IsHorizontal(paint.m_scaleInfo) == true ? PixelToValue(xW) : PixelToValue(yW);
                     for (int nItem = sections.Count - 1; nItem >= 0; nItem--) {
                         AxisSection section = sections[nItem];
 
@@ -50,11 +50,11 @@ namespace DravoTec.NetIEClient {
         }
 
         /// <summary>
-        /// Paints the axis, or hit-tests it when udt is detecting. Returns AxisPaint.None when the
+        /// Paints the axis, or hit-tests it when paint is detecting. Returns AxisPaint.None when the
         /// range is invalid or the step is zero, which also keeps isDirty unchanged.
         /// </summary>
         internal AxisPaint PaintAxis(
-            SeriesPaintMark udt,
+            SeriesPaintMark paint,
             Rectangle[] rects,
             ref RepaintFlags repaintFlags,
             AxisPaint whatToRepaint,
@@ -66,9 +66,9 @@ namespace DravoTec.NetIEClient {
             if (HasValidRange() && step != 0.0) {
                 isDirty = false;
 
-                ScaleInfoBase scaleInfo = udt.m_scaleInfo;
-                IGraphicsEx gx = udt.m_gx;
-                bool bShow3D = udt.IsFlag(AttributesFlags.Show3D);
+                ScaleInfoBase scaleInfo = paint.m_scaleInfo;
+                IGraphicsEx gx = paint.m_gx;
+                bool bShow3D = paint.IsFlag(AttributesFlags.Show3D);
                 AxisPaintInfo axisPaintInfo = BuildPaintInfo(scaleInfo, gx,
                     bShow3D, rects);
                 // The axis area (labels and title) is the strip of adjustedSize beside the plot
@@ -82,14 +82,14 @@ namespace DravoTec.NetIEClient {
                     bounds = new Rectangle(axisPaintInfo.nRectangleIndex == 2 ? plot.Right : plot.Left - depth, plot.Y + endMargin, depth, plot.Height - bottomPadding - endMargin);
 
                 if (axisPaintInfo.scrollBarVisible) {
-                    if (udt.m_bDetecting) {
+                    if (paint.m_bDetecting) {
                         // A hit on the embedded scroll bar ends detection at once, before sections
                         // or the axis area are tested.
-                        if (embeddedScrollBar.IsHit(udt.m_xDetect, udt.m_yDetect)) {
+                        if (embeddedScrollBar.IsHit(paint.m_xDetect, paint.m_yDetect)) {
                             return AxisPaint.Before;
                         }
                     } else {
-                        PaintAxis(udt, rects[5], ref axisPaintInfo);
+                        PaintAxis(paint, rects[5], ref axisPaintInfo);
                     }
                 } else if (!isHitTarget) {
                     // The scroll bar is released only while it is not the current hit target, so
@@ -100,12 +100,12 @@ namespace DravoTec.NetIEClient {
                 HighlightState highlightState = HighlightState.Normal;
                 bool bDetectArea = false;
 
-                if (udt.m_bDetecting) {
+                if (paint.m_bDetecting) {
                     if (sections != null) {
                         // Sections are hit-tested only inside the chart rectangle. Pointers over
                         // labels or the title fall through to area detection.
-                        if (udt.m_rcChart.Contains(udt.m_xDetect, udt.m_yDetect)) {
-                            axisSection = FindSection(udt, udt.m_xDetect, udt.m_yDetect);
+                        if (paint.m_rcChart.Contains(paint.m_xDetect, paint.m_yDetect)) {
+                            axisSection = FindSection(paint, paint.m_xDetect, paint.m_yDetect);
 
                             if (axisSection != null) {
                                 // A section found by detection has its highlight suppression
@@ -115,8 +115,8 @@ namespace DravoTec.NetIEClient {
                             }
                         }
                     }
-                    if (!udt.m_rotatedView && (styles & AxisStyles.DetectArea) != 0) {
-                        axisPaintInfo.axisPaintRet = DetectPaintArea(udt, ref axisPaintInfo, ref axisSection);
+                    if (!paint.m_rotatedView && (styles & AxisStyles.DetectArea) != 0) {
+                        axisPaintInfo.axisPaintRet = DetectPaintArea(paint, ref axisPaintInfo, ref axisSection);
                         bDetectArea = true;
                     }
                 }
@@ -132,17 +132,17 @@ namespace DravoTec.NetIEClient {
                         axisPaintInfo.bFirstInGroup = ((repaintFlags & RepaintFlags.Right) == 0 && axisPaintInfo.bAxis2) || ((repaintFlags & RepaintFlags.Left) == 0 && !axisPaintInfo.bAxis2);
                     }
                     if (!axisPaintInfo.scrollBarVisible && !axisPaintInfo.bFirstInGroup) {
-                        DrawAxisLine(udt, rects, ref axisPaintInfo);
+                        DrawAxisLine(paint, rects, ref axisPaintInfo);
                     }
 
                     DrawTextStyles lStyle;
                     int offset;
 
-                    Color col = udt.IsStyle(ChartStyles.Monochrome) ? Color.Black : TextColor;
+                    Color col = paint.IsStyle(ChartStyles.Monochrome) ? Color.Black : TextColor;
                     Color rtLabelColor = col;
                     Color interlacedColor = Grids.InterlacedColor;
 
-                    highlightState = GetHighlightState(udt, ref col, ref interlacedColor);
+                    highlightState = GetHighlightState(paint, ref col, ref interlacedColor);
                     axisPaintInfo.highlightGridState = highlightState;
                     // The Highlighted state applies to the labels only. The grid is drawn in its
                     // normal state.
@@ -150,7 +150,7 @@ namespace DravoTec.NetIEClient {
                         axisPaintInfo.highlightGridState = HighlightState.Normal;
                     }
 
-                    offset = ResolveLabelLayout(udt, rects, ref axisPaintInfo, out lStyle);
+                    offset = ResolveLabelLayout(paint, rects, ref axisPaintInfo, out lStyle);
                     Size overLabelSz = CalculateAxisSize(step, axisPaintInfo.clipped, axisPaintInfo.bHorz, axisPaintInfo.useTwoLevels, axisPaintInfo.szLabel);
                     axisPaintInfo.rcLabel = CalculateAlignedBounds(axisPaintInfo.alignment, axisPaintInfo.lineAlignment, overLabelSz);
 
@@ -184,35 +184,35 @@ namespace DravoTec.NetIEClient {
                     sa.colorInterlaced = interlacedColor;
                     sa.interlaced = Grids.Interlaced;
 
-                    PaintAxis(udt, rects, repaintFlags, whatToRepaint, ref sa,
+                    PaintAxis(paint, rects, repaintFlags, whatToRepaint, ref sa,
                         ref axisPaintInfo, xA, yA);
                     axisSection = axisPaintInfo.axisSection;
                     // The value marker label uses the unhighlighted text color, so highlighting
                     // does not recolor it.
                     sa.udt.Color = rtLabelColor;
-                    this.PaintValueLabel(udt, ref axisPaintInfo, ref sa, axisPaintInfo.xAct, axisPaintInfo.yAct);
+                    this.PaintValueLabel(paint, ref axisPaintInfo, ref sa, axisPaintInfo.xAct, axisPaintInfo.yAct);
 
                     sa.udt.Dispose();
                 }
 
                 // When detection found a hit, the scroll bar, title and custom grid are not
                 // processed.
-                if (udt.m_bDetecting && (axisPaintInfo.axisPaintRet & AxisPaint.Detected) != 0) {
+                if (paint.m_bDetecting && (axisPaintInfo.axisPaintRet & AxisPaint.Detected) != 0) {
                     return axisPaintInfo.axisPaintRet;
                 }
 
-                PaintMapAreas(udt, rects, ref axisPaintInfo);
+                PaintMapAreas(paint, rects, ref axisPaintInfo);
 
                 // This axis's own repaint sides are merged in, so axes painted later on the same
                 // side are not marked as first in their group.
                 repaintFlags |= this.repaintFlags;
 
                 if ((whatToRepaint & AxisPaint.Title) != 0) {
-                    PaintTitle(udt, this.bounds, ref axisPaintInfo, highlightState);
+                    PaintTitle(paint, this.bounds, ref axisPaintInfo, highlightState);
                 }
 
                 gx.CurrentObject = null;
-                PaintCustomGrid(udt, whatToRepaint, ref axisPaintInfo);
+                PaintCustomGrid(paint, whatToRepaint, ref axisPaintInfo);
                 return axisPaintInfo.axisPaintRet;
             }
 
@@ -223,15 +223,15 @@ namespace DravoTec.NetIEClient {
         /// Draws the line of an axis that shares its side with another axis, along the plot area
         /// (rects[4]); the first axis of a side has its line drawn by the pane frame.
         /// </summary>
-        private void DrawAxisLine(SeriesPaintMark udt, Rectangle[] rects, ref AxisPaintInfo info) {
-            if (udt.m_bDetecting || axisLine == null)
+        private void DrawAxisLine(SeriesPaintMark paint, Rectangle[] rects, ref AxisPaintInfo info) {
+            if (paint.m_bDetecting || axisLine == null)
                 return;
             Rectangle plot = rects[4];
-            Pen pen = udt.CreatePen(axisLine, ElementColor.Axis);
+            Pen pen = paint.CreatePen(axisLine, ElementColor.Axis);
             if (info.bHorz)
-                udt.m_engine3D.DrawLine(udt.m_gx, pen, plot.Left, info.xyAxis, info.zAxis, plot.Right, info.xyAxis, info.zAxis);
+                paint.m_engine3D.DrawLine(paint.m_gx, pen, plot.Left, info.xyAxis, info.zAxis, plot.Right, info.xyAxis, info.zAxis);
             else
-                udt.m_engine3D.DrawLine(udt.m_gx, pen, info.xyAxis, plot.Top, info.zAxis, info.xyAxis, plot.Bottom, info.zAxis);
+                paint.m_engine3D.DrawLine(paint.m_gx, pen, info.xyAxis, plot.Top, info.zAxis, info.xyAxis, plot.Bottom, info.zAxis);
             pen.Dispose();
         }
 
@@ -239,12 +239,12 @@ namespace DravoTec.NetIEClient {
         /// Returns the highlight state of the whole axis and dims the text and interlaced colors
         /// to match. Without an active highlight the state is Normal and the colors are kept.
         /// </summary>
-        private HighlightState GetHighlightState(SeriesPaintMark udt, ref Color textColor, ref Color interlacedColor) {
-            if (!udt.IsHighlightActive())
+        private HighlightState GetHighlightState(SeriesPaintMark paint, ref Color textColor, ref Color interlacedColor) {
+            if (!paint.IsHighlightActive())
                 return HighlightState.Normal;
-            HighlightState state = udt.m_highlightManager.GetState(HighlightType.Axis, new AxisValue(this));
-            textColor = udt.GetHighlightColor(textColor, state);
-            interlacedColor = udt.GetHighlightColor(interlacedColor, state);
+            HighlightState state = paint.m_highlightManager.GetState(HighlightType.Axis, new AxisValue(this));
+            textColor = paint.GetHighlightColor(textColor, state);
+            interlacedColor = paint.GetHighlightColor(interlacedColor, state);
             return state;
         }
 
@@ -253,7 +253,7 @@ namespace DravoTec.NetIEClient {
         /// Horizontal labels are centred under (or over) their tick, or start there with
         /// LeftAligned; rotated ones end at the tick. Vertical labels face the axis line.
         /// </summary>
-        private int ResolveLabelLayout(SeriesPaintMark udt, Rectangle[] rects, ref AxisPaintInfo info, out DrawTextStyles style) {
+        private int ResolveLabelLayout(SeriesPaintMark paint, Rectangle[] rects, ref AxisPaintInfo info, out DrawTextStyles style) {
             style = DrawTextStyles.None;
             if (info.bHorz && labelAngle == 0) {
                 info.alignment = (styles & AxisStyles.LeftAligned) != 0 ? StringAlignment.Near : StringAlignment.Center;
@@ -269,13 +269,13 @@ namespace DravoTec.NetIEClient {
         /// Draws the label of the highlighted axis value (HighlightValues style) over the regular
         /// labels, at the axis row or column given by x and y.
         /// </summary>
-        private void PaintValueLabel(SeriesPaintMark udt, ref AxisPaintInfo info, ref SectionAttributes sa, int x, int y) {
-            if (udt.m_bDetecting || (styles & AxisStyles.HighlightValues) == 0 || !udt.IsHighlightActive())
+        private void PaintValueLabel(SeriesPaintMark paint, ref AxisPaintInfo info, ref SectionAttributes sa, int x, int y) {
+            if (paint.m_bDetecting || (styles & AxisStyles.HighlightValues) == 0 || !paint.IsHighlightActive())
                 return;
-            if (udt.m_highlightManager.GetState(HighlightType.AxisValue, new AxisValue(this, hitContext)) != HighlightState.Highlighted)
+            if (paint.m_highlightManager.GetState(HighlightType.AxisValue, new AxisValue(this, hitContext)) != HighlightState.Highlighted)
                 return;
-            int pixel = ValueToPixel(udt.m_scaleInfo, hitContext);
-            string text = udt.GetAxisLabelFromEvent(this, axisScale.FormatValue(hitContext * labelInterval / axisOffset, GetActiveValueFormat()));
+            int pixel = ValueToPixel(paint.m_scaleInfo, hitContext);
+            string text = paint.GetAxisLabelFromEvent(this, axisScale.FormatValue(hitContext * labelInterval / axisOffset, GetActiveValueFormat()));
             if (string.IsNullOrEmpty(text))
                 return;
             Rectangle rect = info.rcLabel;
@@ -284,9 +284,9 @@ namespace DravoTec.NetIEClient {
             else
                 rect.Offset(x - info.xGap, pixel);
             Brush brush = new SolidBrush(((IAmbientDisplay)Ambient).GetElementColor(ElementColor.Background));
-            udt.m_gx.FillRectangle(brush, rect);
+            paint.m_gx.FillRectangle(brush, rect);
             brush.Dispose();
-            sa.udt.DrawString(udt.m_gx, sa.font, text, ref rect);
+            sa.udt.DrawString(paint.m_gx, sa.font, text, ref rect);
         }
     }
 }

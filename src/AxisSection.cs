@@ -250,18 +250,18 @@ namespace DravoTec.NetIEClient
 		/// <summary>
 		/// Both states are Normal and the result is false when no highlight is active.
 		/// </summary>
-		internal bool GetHighlightStates(SeriesPaintMark r, out HighlightState stateBar, out HighlightState stateText) {
-			if(r.IsHighlightActive()) {
+		internal bool GetHighlightStates(SeriesPaintMark paint, out HighlightState stateBar, out HighlightState stateText) {
+			if(paint.IsHighlightActive()) {
 				AxisSectionTest test = new AxisSectionTest(this.m_axis, this);
-				stateBar = r.m_highlightManager.GetState(HighlightType.AxisSection, test);
-				stateText = r.m_highlightManager.GetState(HighlightType.AxisSectionText, test);
+				stateBar = paint.m_highlightManager.GetState(HighlightType.AxisSection, test);
+				stateText = paint.m_highlightManager.GetState(HighlightType.AxisSectionText, test);
 				return true;
 			}
 			stateBar = stateText = HighlightState.Normal;
 			return false;
 		}
 
-		internal void PaintSection(SeriesPaintMark r, Axis axis, HighlightState state) {
+		internal void PaintSection(SeriesPaintMark paint, Axis axis, HighlightState state) {
 			Color clrBack = this.BackColor;
 			// The colour is read before the visibility check, so an invisible section still reads
 			// its colour.
@@ -270,7 +270,7 @@ namespace DravoTec.NetIEClient
 			}
 			if(clrBack != Color.Transparent) {
 				object r2 = null;
-				r.m_gx.CurrentObject = this;
+				paint.m_gx.CurrentObject = this;
 
 				// The axis being painted becomes the fallback for menus, strings and commands of
 				// this section.
@@ -278,16 +278,16 @@ namespace DravoTec.NetIEClient
 
 				// Monochrome style replaces any colour with light gray before the highlight state
 				// is applied.
-				if(r.IsStyle(ChartStyles.Monochrome)) {
+				if(paint.IsStyle(ChartStyles.Monochrome)) {
 						clrBack = Color.LightGray;
 				}
-				clrBack = r.GetHighlightColor(clrBack, state);
+				clrBack = paint.GetHighlightColor(clrBack, state);
 				Brush brush = new SolidBrush(clrBack);
-				r.FillAxisRange(brush, clrBack, m_dFrom, m_dTo, axis);
+				paint.FillAxisRange(brush, clrBack, m_dFrom, m_dTo, axis);
 				brush.Dispose();
 				// The current object is reset to null so later drawing is not attributed to this
 				// section.
-				r.m_gx.CurrentObject = r2;
+				paint.m_gx.CurrentObject = r2;
 			}
 		}
 

@@ -391,8 +391,8 @@ namespace DravoTec.NetIEClient
 
 			r.Inflate(-marginXEx, -marginYEx);
 			rectangleContents = r;
-			SeriesPaintMark pd = new SeriesPaintMark(ambient as Chart, gx);
-			pd.AttributesGlobal.markerSize = (short)markerSize;
+			SeriesPaintMark paint = new SeriesPaintMark(ambient as Chart, gx);
+			paint.AttributesGlobal.markerSize = (short)markerSize;
 
 			Rectangle textRect = Rectangle.Empty;
 			Rectangle keyRect = textRect;
@@ -427,7 +427,7 @@ namespace DravoTec.NetIEClient
 				// row and column are passed by reference so that the items of all collections
 				// continue in one shared grid.
 				DisplayLegendRows(
-					pd,
+					paint,
 					legend,
 					r,
 					ref textRect,
@@ -440,13 +440,13 @@ namespace DravoTec.NetIEClient
 					ref rItems);
 			}
 
-			pd.ReleaseResources();
+			paint.ReleaseResources();
 			return false;
 		}
 
 
 		bool DisplayLegendRows(
-			SeriesPaintMark pd,
+			SeriesPaintMark paint,
 			ILegendItemCollection legend,
 			Rectangle r,
 			ref Rectangle textRect,
@@ -474,7 +474,7 @@ namespace DravoTec.NetIEClient
 			ILegendBoxItem legendBoxItem;
 			int index;
 
-			if (pd.IsStyle(ChartStyles.Monochrome))
+			if (paint.IsStyle(ChartStyles.Monochrome))
 				legendColor = Color.Black;
 			else
 				legendColor = TextColor;
@@ -494,8 +494,8 @@ namespace DravoTec.NetIEClient
 			// Initialize DrawText
 			textAlignment = IsRightToLeft ? StringAlignment.Far : StringAlignment.Near;
 			textVert = StringAlignment.Near;
-			pd.PrepareDrawing(false);
-			legend.BeforeLoop(pd, inverted, true, ref drawLines);
+			paint.PrepareDrawing(false);
+			legend.BeforeLoop(paint, inverted, true, ref drawLines);
 			if (drawLines)
 				lineHeight = cellHeight;
 
@@ -505,8 +505,8 @@ namespace DravoTec.NetIEClient
 			// With HidePartial, a collection whose first row would overflow the bottom, not
 			// counting the spacing, is skipped entirely.
 			if ((this.style & LegendBoxStyles.HidePartial) != 0 && textRect.Y + cellHeight - itemSpace > bottom) {
-				legend.AfterLoop(pd);
-				pd.ReleaseResources();
+				legend.AfterLoop(paint);
+				paint.ReleaseResources();
 				if (fontCreated)
 					fontBase.Dispose();
 				return b;
@@ -515,10 +515,10 @@ namespace DravoTec.NetIEClient
 			DrawText drawTextX = new DrawText(legendColor, textAlignment, textVert, style),
 				drawText = new DrawText(legendColor, StringAlignment.Near, StringAlignment.Near);
 
-			pd.m_flags |= PaintMarkFlags.NoHighlightAttr;
+			paint.m_flags |= PaintMarkFlags.NoHighlightAttr;
 
-			IGraphicsEx gx = pd.m_gx;
-			while (legend.NextItem(pd, false, out key, out s, out legendBoxItem, out index)) {
+			IGraphicsEx gx = paint.m_gx;
+			while (legend.NextItem(paint, false, out key, out s, out legendBoxItem, out index)) {
 				if (string.IsNullOrEmpty(s))
 					continue;
 
@@ -545,11 +545,11 @@ namespace DravoTec.NetIEClient
 				else
 					textRect.Width = Math.Min(cellWidth, r.Right - textRect.X) - markerSpace + 1;
 
-				if (pd.m_highlightState == HighlightState.Dimmed)
-					color = pd.DimmedColor(color);
+				if (paint.m_highlightState == HighlightState.Dimmed)
+					color = paint.DimmedColor(color);
 
 				// Draw Text
-				if (!pd.m_bDetecting)
+				if (!paint.m_bDetecting)
 					drawTextX.DrawString(gx, font, s, ref textRect, color);
 				else {
 					size = gx.MeasureString(s, font).ToSize();
@@ -560,7 +560,7 @@ namespace DravoTec.NetIEClient
 						textVert,
 						false,
 						(textAlignment == StringAlignment.Far));
-					gx.FillRectangle(pd.m_brushFill, rectFill);
+					gx.FillRectangle(paint.m_brushFill, rectFill);
 				}
 
 				if (legend.HasKeyLegends) {
@@ -580,7 +580,7 @@ namespace DravoTec.NetIEClient
 						keyRect.Width = Math.Min(markerSpace, r.Right - keyRect.X) - 1 - charWidth / 4;
 					}
 
-					if (!pd.m_bDetecting)
+					if (!paint.m_bDetecting)
 						drawText.DrawString(gx, font, key, ref keyRect, color);
 					else {
 						size = gx.MeasureString(key, font).ToSize();
@@ -591,7 +591,7 @@ namespace DravoTec.NetIEClient
 							StringAlignment.Near,
 							false,
 							(textAlignment == StringAlignment.Far));
-						gx.FillRectangle(pd.m_brushFill, rectFill);
+						gx.FillRectangle(paint.m_brushFill, rectFill);
 					}
 				}
 				else if ((this.style & LegendBoxStyles.NoColor) == 0) {
@@ -601,7 +601,7 @@ namespace DravoTec.NetIEClient
 					else
 						markerX = Math.Max(textRect.Right + charWidth, r.X) + markerSize - charWidth / 4;
 					int markerY = textRect.Y + markerSize;
-					pd.DrawSeriesMarker(markerX, markerY, markerSize, lineHeight, legend.DrawLine(pd));
+					paint.DrawSeriesMarker(markerX, markerY, markerSize, lineHeight, legend.DrawLine(paint));
 				}
 
 				// A font created from per-item attributes is freed after each item, so the next
@@ -613,7 +613,7 @@ namespace DravoTec.NetIEClient
 
 				// In detection mode the loop stops at the first item whose drawing hits, and the
 				// method reports true.
-				if (pd.m_bDetecting && pd.DetectCheck()) {
+				if (paint.m_bDetecting && paint.DetectCheck()) {
 					b = true;
 					break;
 				}
@@ -645,8 +645,8 @@ namespace DravoTec.NetIEClient
 				if (row >= lastItemsPerColumn)
 					break;
 			}
-			legend.AfterLoop(pd);
-			pd.ReleaseResources();
+			legend.AfterLoop(paint);
+			paint.ReleaseResources();
 			drawTextX.Dispose();
 			drawText.Dispose();
 			// The collection-level attribute font was created here, so it is freed here; the
@@ -986,13 +986,13 @@ namespace DravoTec.NetIEClient
 			}
 
 			//Emulate the way the code lays out the legend
-			SeriesPaintMark pd = new SeriesPaintMark(ambient as Chart, new GraphicsEx((Graphics)null));
-			pd.m_bDetecting = true;
-			pd.PrepareDrawing(false);
+			SeriesPaintMark paint = new SeriesPaintMark(ambient as Chart, new GraphicsEx((Graphics)null));
+			paint.m_bDetecting = true;
+			paint.PrepareDrawing(false);
 			bool drawLines = false;
-			legendItems.BeforeLoop(pd, reverseCheck, true, ref drawLines);
+			legendItems.BeforeLoop(paint, reverseCheck, true, ref drawLines);
 
-			while (legendItems.NextItem(pd, false, out key, out s, out legendBoxItem, out index)) {
+			while (legendItems.NextItem(paint, false, out key, out s, out legendBoxItem, out index)) {
 				if (string.IsNullOrEmpty(s))
 					continue;
 
@@ -1009,8 +1009,8 @@ namespace DravoTec.NetIEClient
 					break;
 				itemIndex--;
 			}
-			legendItems.AfterLoop(pd);
-			pd.ReleaseResources();
+			legendItems.AfterLoop(paint);
+			paint.ReleaseResources();
 			return true;
 		}
 

@@ -187,30 +187,30 @@ namespace DravoTec.NetIEClient
 				ax.ApplyLayout(sai, gx, zPos, zSpace, offsetFromMin, offsetFromMax);
 		}
 
-		internal AxisPaint GetAxisPaint(SeriesPaintMark dr, Rectangle[] arcAxisTotal, AxisPaint iWhat)
+		internal AxisPaint GetAxisPaint(SeriesPaintMark paint, Rectangle[] arcAxisTotal, AxisPaint iWhat)
 		{
 			if(!visible)
 				return AxisPaint.None;
 
 			if ((iWhat&AxisPaint.Before)!=0)
-				PaintTitle(dr);
+				PaintTitle(paint);
 
-			return axes.ComputeAxisPaint(dr, arcAxisTotal, iWhat);
+			return axes.ComputeAxisPaint(paint, arcAxisTotal, iWhat);
 		}
 
-		internal void PaintPane(SeriesPaintMark dr, IAdornment Insideadorn, bool paintAxes)
+		internal void PaintPane(SeriesPaintMark paint, IAdornment Insideadorn, bool paintAxes)
 		{
 			if(!visible)
 				return;
 
 			// Draw the pane background and frame
-			if(dr.IsFlag(AttributesFlags.Show3D))
-				paintMono3D(dr);
+			if(paint.IsFlag(AttributesFlags.Show3D))
+				paintMono3D(paint);
 			else
-				paintMono(dr, Insideadorn);
+				paintMono(paint, Insideadorn);
 
 			if(paintAxes)
-				((AxisCollection)axes).LayoutAxes(dr);
+				((AxisCollection)axes).LayoutAxes(paint);
 		}
 
 		// Paints the pane background and frame (2D)
@@ -488,20 +488,20 @@ namespace DravoTec.NetIEClient
 		}
 
 		// Paints the pane title
-		private void PaintTitle(SeriesPaintMark dr)
+		private void PaintTitle(SeriesPaintMark paint)
 		{
-			ScaleInfoBase sai = dr.m_scaleInfo;
-			if(!HasTitle(dr))
+			ScaleInfoBase sai = paint.m_scaleInfo;
+			if(!HasTitle(paint))
 				return;
 
 			Rectangle rc = GetTitleBounds(sai);
 			HighlightState state = HighlightState.Never;
 			// Highlight state is looked up only when highlighting is active. Otherwise it stays
 			// Never.
-			if(dr.m_modeHighlight != 0)
-				state = dr.m_highlightManager.Resolver.GetState(HighlightType.Pane, this);
+			if(paint.m_modeHighlight != 0)
+				state = paint.m_highlightManager.Resolver.GetState(HighlightType.Pane, this);
 
-			title.DrawTitle(dr, null, ref rc, true, state);
+			title.DrawTitle(paint, null, ref rc, true, state);
 		}
 
 		private bool HasTitle(PaintMarkBase dr)
@@ -510,20 +510,20 @@ namespace DravoTec.NetIEClient
 			return title != null && !dr.m_rotatedView;
 		}
 
-		internal IUIObject HitTest(SeriesPaintMark dr, Rectangle[] arcAxisTotal, int x, int y, bool borderOnly)
+		internal IUIObject HitTest(SeriesPaintMark paint, Rectangle[] arcAxisTotal, int x, int y, bool borderOnly)
 		{
 			IUIObject E;
 
 			// Axes are tested first, then the pane interior, then the title, so an axis drawn over
 			// the pane wins the hit. When borderOnly is set, the interior is skipped.
-			E = axes.HitTestAxes(dr, arcAxisTotal, x, y, borderOnly);
+			E = axes.HitTestAxes(paint, arcAxisTotal, x, y, borderOnly);
 			if(E != null)
 				return E;
 
-			if(!borderOnly && GetInnerBounds(dr.m_scaleInfo).Contains(x, y))
+			if(!borderOnly && GetInnerBounds(paint.m_scaleInfo).Contains(x, y))
 				return this;
 
-			if(HasTitle(dr) && GetTitleBounds(dr.m_scaleInfo).Contains(x, y))
+			if(HasTitle(paint) && GetTitleBounds(paint.m_scaleInfo).Contains(x, y))
 				return title;
 
 			return null;

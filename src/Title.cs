@@ -357,11 +357,11 @@ namespace DravoTec.NetIEClient
 			set { m_owner = value; }
 		}
 
-		internal void DrawTitle(SeriesPaintMark ao, Rectangle[] aRect, ref Rectangle rcElement, bool bDesignMode, HighlightState hls)
+		internal void DrawTitle(SeriesPaintMark paint, Rectangle[] aRect, ref Rectangle rcElement, bool bDesignMode, HighlightState hls)
 		{
 			// Option2 hides the title always; Option6 hides it only outside design mode.
 			RenderFlags f = bDesignMode ? RenderFlags.Option2 : (RenderFlags.Option2 | RenderFlags.Option6);
-			IGraphicsEx gx = ao.m_gx;
+			IGraphicsEx gx = paint.m_gx;
 			if ((m_flags & f) != 0)
 				return;
 
@@ -429,9 +429,9 @@ namespace DravoTec.NetIEClient
 
 			// During hit detection only the area is filled with the detection brush, so clicks
 			// anywhere in the title find it.
-			if (ao.m_bDetecting)
+			if (paint.m_bDetecting)
 			{
-				ao.m_gx.FillRectangle(ao.m_brushFill, rect);
+				paint.m_gx.FillRectangle(paint.m_brushFill, rect);
 			}
 			else
 			{
@@ -441,13 +441,13 @@ namespace DravoTec.NetIEClient
 
 				if (hls == HighlightState.Dimmed)
 				{
-					cb = ao.DimmedColor(cb);
-					c = ao.DimmedColor(c);
+					cb = paint.DimmedColor(cb);
+					c = paint.DimmedColor(c);
 				}
 
 				// Monochrome: a filled background becomes black with white text; a transparent one
 				// keeps black text.
-				if (ao.IsStyle(ChartStyles.Monochrome))
+				if (paint.IsStyle(ChartStyles.Monochrome))
 				{
 					if (cb != Color.Transparent)
 					{
@@ -469,12 +469,12 @@ namespace DravoTec.NetIEClient
 
 				// The drawn rectangle is kept so the in-place editor can cover it.
 				m_rect = rect;
-				DrawText(ao, rect, bVert, c);
+				DrawText(paint, rect, bVert, c);
 			}
 			gx.CurrentObject = null;
 		}
 
-		private void DrawText(SeriesPaintMark ao, Rectangle rect, bool fVert, Color clrText)
+		private void DrawText(SeriesPaintMark paint, Rectangle rect, bool fVert, Color clrText)
 		{
 			if (string.IsNullOrEmpty(m_strText))
 				return;
@@ -482,8 +482,8 @@ namespace DravoTec.NetIEClient
 			int iBase;
 
 			// Indentation is logical; the paint scale, when present, wins over the frame's scale.
-			if (ao.m_scaleInfo != null)
-				sep = ao.m_scaleInfo.LogicalToPhysical(sep);
+			if (paint.m_scaleInfo != null)
+				sep = paint.m_scaleInfo.LogicalToPhysical(sep);
 			else if (m_frameAmbient != null)
 				sep = m_frameAmbient.LogicalToPhysical(sep);
 
@@ -528,7 +528,7 @@ namespace DravoTec.NetIEClient
 				RichText ? DrawTextStyles.RichText : DrawTextStyles.None,
 				iBase, true);
 
-			dt.DrawString(ao.m_gx, Font, m_strText, ref rect);
+			dt.DrawString(paint.m_gx, Font, m_strText, ref rect);
 			dt.Dispose();
 		}
 
