@@ -15,13 +15,13 @@ namespace DravoTec.NetIEClient
         {
         }
 
-        public void SetElementValue(string bk, string bl)
+        public void SetElementValue(string id, string value)
         {
-            HtmlElement be = m_Document.GetElementById(bk);
-            if (be == null)
+            HtmlElement element = m_Document.GetElementById(id);
+            if (element == null)
                 return;
 
-            be.SetAttribute("value", bl);
+            element.SetAttribute("value", value);
         }
 
         private HtmlDocument m_Document;
@@ -31,9 +31,9 @@ namespace DravoTec.NetIEClient
             m_Document.Window.StatusBarText = value;
         }
 
-        public void RunScript(string bj)
+        public void RunScript(string functionName)
         {
-            m_Document.InvokeScript(bj);
+            m_Document.InvokeScript(functionName);
         }
 
         public void Navigate(string value, string target)
