@@ -292,7 +292,7 @@ namespace DravoTec.NetIEClient
         /// disposed, and null is returned. Without one, the caller gets the bitmap and must dispose
         /// it.
         /// </summary>
-        private Bitmap RenderBitmap(Stream stream, Size round, System.Drawing.Imaging.ImageFormat imf)
+        private Bitmap RenderBitmap(Stream stream, Size size, System.Drawing.Imaging.ImageFormat format)
         {
             PaintBar paintBar = PaintBar.External | PaintBar.Bitmap | PaintBar.Border;
 
@@ -303,11 +303,11 @@ namespace DravoTec.NetIEClient
             }
 
             // the bitmap is generated in memory
-            Bitmap result = frame.PaintToBitmap(round, paintBar);
+            Bitmap result = frame.PaintToBitmap(size, paintBar);
 
             if (stream != null)
             {
-                result.Save(stream, imf);
+                result.Save(stream, format);
                 result.Dispose();
                 result = null;
             }
@@ -328,14 +328,14 @@ namespace DravoTec.NetIEClient
         }
 
         /// <summary>Returns the chart as an metafile.</summary>
-        private Metafile RenderMetafile(Stream stream, Size round, Graphics irg)
+        private Metafile RenderMetafile(Stream stream, Size size, Graphics reference)
         {
             Metafile result;
 
             // The HDC only serves as the reference device for the metafile. It is released before
             // painting, since a Graphics cannot be used while its HDC is held.
-            IntPtr hdc = irg.GetHdc();
-            Rectangle frameRect = new Rectangle(new Point(0, 0), round);
+            IntPtr hdc = reference.GetHdc();
+            Rectangle frameRect = new Rectangle(new Point(0, 0), size);
 
             result = (stream == null) ?
           // memory method
@@ -348,13 +348,13 @@ namespace DravoTec.NetIEClient
 
             // Release must come before PaintToMetafile, which draws through GDI+ rather than
             // through this handle.
-            irg.ReleaseHdc(hdc);
+            reference.ReleaseHdc(hdc);
 
             // in any case - paint to metafile
-            frame.PaintToMetafile(result, round);
+            frame.PaintToMetafile(result, size);
 
             // release temporary graphics handle
-            irg.Dispose();
+            reference.Dispose();
 
             if (stream != null)
             {
@@ -370,17 +370,17 @@ namespace DravoTec.NetIEClient
         {
             // The Graphics from CreateGraphicsEx is handed over to RenderMetafile, which disposes
             // it.
-            IGraphicsEx ixg = CreateGraphicsEx();
-            return RenderMetafile(stream, GetExportSize(), ixg.Graphics);
+            IGraphicsEx graphics = CreateGraphicsEx();
+            return RenderMetafile(stream, GetExportSize(), graphics.Graphics);
         }
 
         /// <summary>Exports the chart data as tab-delimited text.</summary>
         /// <param name="stream">The output stream.</param>
-        private void WriteValues(Stream stream, Encoding sw)
+        private void WriteValues(Stream stream, Encoding encoding)
         {
             if (ActiveData != null)
             {
-                ActiveData.ExportTabDelimited(stream, sw, HasChartStyle(ChartStyles.ExportXValues));
+                ActiveData.ExportTabDelimited(stream, encoding, HasChartStyle(ChartStyles.ExportXValues));
             }
         }
 
