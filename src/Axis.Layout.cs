@@ -344,14 +344,14 @@ namespace DravoTec.NetIEClient
 
 			private bool IsFarSide(ScaleInfoBase sc)
 			{
-				bool flag=axisPosition == AxisPosition.Far;
+				bool farSide=axisPosition == AxisPosition.Far;
 				if(!IsHorizontal(sc))
 				{
 					// A vertical axis is mirrored when the 3D depth sign is negative.
 					if(sc.m_zSig<0)
-						return !flag;
+						return !farSide;
 				}
-				return flag;
+				return farSide;
 			}
 			
 			/// <summary>

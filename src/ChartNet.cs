@@ -438,10 +438,10 @@ DravoTec.NetIEClient.Internal.ContainerFlags IContainerX.Flags
 {
 	get
 	{
-		DravoTec.NetIEClient.Internal.ContainerFlags v1	= (DravoTec.NetIEClient.Internal.ContainerFlags)0;
+		DravoTec.NetIEClient.Internal.ContainerFlags flags	= 0;
 		if(IsDesignMode)
-			v1					|= DravoTec.NetIEClient.Internal.ContainerFlags.Designer;
-		return v1;
+			flags					|= DravoTec.NetIEClient.Internal.ContainerFlags.Designer;
+		return flags;
 	}
 }
 DravoTec.NetIEClient.Internal.IPersistBase IContainerX.CreateBinaryReader(System.IO.Stream stream)
@@ -464,10 +464,10 @@ DravoTec.NetIEClient.Internal.ILicense IContainerX.License
 /// </summary>
 DravoTec.NetIEClient.Internal.IGalleryType IContainerX.GetGalleryObj(Gallery gallery)
 {
-	DravoTec.NetIEClient.Internal.IGalleryType		r1;
-	DravoTec.NetIEClient.Internal.IGalleryTypeEx	r2;
-	globalAttributes.ResolveGalleryType(gallery,out r1,out r2);
-	return r1;
+	DravoTec.NetIEClient.Internal.IGalleryType		galleryType;
+	DravoTec.NetIEClient.Internal.IGalleryTypeEx	galleryTypeEx;
+	globalAttributes.ResolveGalleryType(gallery,out galleryType,out galleryTypeEx);
+	return galleryType;
 }
 System.Drawing.Rectangle DravoTec.NetIEClient.Internal.IContainerX.PlotArea
 {

@@ -1063,11 +1063,11 @@ namespace DravoTec.NetIEClient
 			//Begin Titles Painting
 			if(this.titles != null)
 			{
-				Rectangle r0 = r9;
-				this.titleMargins.DeflateRectangle(ref r0);
-				Rectangle[] rects = AdornmentPainter.GetMarginsArray(r9, r0, 0);
+				Rectangle titlesInner = r9;
+				this.titleMargins.DeflateRectangle(ref titlesInner);
+				Rectangle[] rects = AdornmentPainter.GetMarginsArray(r9, titlesInner, 0);
 				this.titles.PaintItems(new SeriesPaintMark(paintInfo.gx), rects);
-				r9 = r0;
+				r9 = titlesInner;
 			}
 			//End Titles Painting
 

@@ -128,13 +128,13 @@ namespace DravoTec.NetIEClient
             }
             // The Transitioning bit records whether the current resolver can highlight a whole
             // series. A change in that answer invalidates the cached gallery attributes.
-            bool flag = (this.flags & DisplayFlags.Transitioning) != 0;
-            bool flag2 = args.Resolver.CanHighlight(HighlightType.Series, new SeriesPointInfo()) != Highlightable.No;
-            if (flag2 != flag)
+            bool couldHighlightSeries = (this.flags & DisplayFlags.Transitioning) != 0;
+            bool canHighlightSeries = args.Resolver.CanHighlight(HighlightType.Series, new SeriesPointInfo()) != Highlightable.No;
+            if (canHighlightSeries != couldHighlightSeries)
             {
                 this.ResetGalleryAttributes();
             }
-            if (flag2)
+            if (canHighlightSeries)
             {
                 this.flags |= DisplayFlags.Transitioning;
             }
@@ -196,13 +196,13 @@ namespace DravoTec.NetIEClient
             {
                 return;
             }
-            bool flag = false;
+            bool resetMouse = false;
             // Moving after a hover that was swallowed by Ignore resets the mouse, so a fresh hover
             // can be detected.
             if ((this.flags & DisplayFlags.Hovered) != 0)
             {
                 this.flags &= ~DisplayFlags.Hovered;
-                flag = true;
+                resetMouse = true;
             }
             // Any movement restarts the hover countdown that Speed controls.
             this.hoverCount = 0;
@@ -223,17 +223,17 @@ namespace DravoTec.NetIEClient
                         else
                         {
                             this.ResetHighlight(source, false);
-                            flag = true;
+                            resetMouse = true;
                         }
                     }
                 }
                 else
                 {
                     this.ResetHighlight(source, false);
-                    flag = true;
+                    resetMouse = true;
                 }
             }
-            if (flag)
+            if (resetMouse)
             {
                 source.ResetMouse();
             }

@@ -362,7 +362,7 @@ namespace DravoTec.NetIEClient
         [EditorBrowsable(EditorBrowsableState.Never)]
         public virtual bool Apply(AttributesBase attributes)
         {
-            bool flag = false;
+            bool applied = false;
             if (this._attributes != null)
             {
                 // The target is told where the overrides came from before any values are copied.
@@ -373,10 +373,10 @@ namespace DravoTec.NetIEClient
                     object val = entry.Value;
                     attributes.SetAttribute(key, val);
                     attributes.multiMask |= AttributesBase.AttributeCodeToMultiFlag(key);
-                    flag = true;
+                    applied = true;
                 }                
             }
-            return flag;
+            return applied;
         }
 
         void IPersistable.Serialize(bool saving, IPersistBase persistence)

@@ -68,20 +68,20 @@ namespace DravoTec.NetIEClient {
         internal bool ApplyAttributes(int series, int point, AttributesBase ab)
         {
             SeriesPointIndex spi = new SeriesPointIndex(-1, point);
-            bool flag = false;
+            bool applied = false;
             PointAttributes pointAttributes = (PointAttributes)_hash[spi];
             if (pointAttributes != null)
             {
-                flag = pointAttributes.Apply(ab);
+                applied = pointAttributes.Apply(ab);
             }
             spi.series = series;
             pointAttributes = (PointAttributes)_hash[spi];
             if (pointAttributes != null)
             {
                 // Keeps a true result from the all-series pass even when this pass returns false.
-                flag = pointAttributes.Apply(ab) ? true : flag;
+                applied = pointAttributes.Apply(ab) ? true : applied;
             }
-            return flag;
+            return applied;
         }
 
         internal PointAttributes GetAttributes(int series, int point)

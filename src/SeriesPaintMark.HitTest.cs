@@ -70,30 +70,30 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
     this.ConfigurePointLabels(true);
     int galleryIndex = this.m_attributesBase.galleryIndex;
     IGalleryType galleryType = this.m_attributesBase.galleryType;
-    bool flag = false;
+    bool hit = false;
     IGalleryTypeHitTest galleryTypeHitTest = galleryType as IGalleryTypeHitTest;
     IUIObject pointObject = null;
     if (galleryTypeHitTest != null) {
       if (galleryTypeHitTest.HitTest(galleryIndex,this,x,y,out pointObject)) {
-        flag = true;
+        hit = true;
       }
     }
     else {
       // Without a dedicated hit-test interface, the gallery is painted in detect mode; both
       // outputs coming back as zero is treated as a hit.
-      int num2;
-      int num3;
+      int changeSeries;
+      int changePoint;
       this.m_bAxis = false;
       this.Setup3DEngine();
-      galleryType.Paint(galleryIndex,this,out num2,out num3);
+      galleryType.Paint(galleryIndex,this,out changeSeries,out changePoint);
       this.RestoreEngine3D();
-      if (num2 == 0 && num3 == 0) {
-        flag = true;
+      if (changeSeries == 0 && changePoint == 0) {
+        hit = true;
       }
     }
     // A gallery that reports a hit without supplying an object gets a generic point object for the
     // current series and point.
-    if (flag && pointObject == null) {
+    if (hit && pointObject == null) {
       pointObject = new PointInteraction(this.m_chart,this.m_currentSeries,this.m_currentPoint,(this.m_flags & PaintMarkFlags.InBetween) == 0,this.m_connectedMarkers);
     }
     return pointObject;
