@@ -178,14 +178,14 @@ namespace DravoTec.NetIEClient
         graphics.FillEllipse(brush, this.bounds);
       }
 
-      SolidBrush brush2 = new SolidBrush(this.textColor);
+      SolidBrush textBrush = new SolidBrush(this.textColor);
       Font font = new Font("Arial", (float) this.fontSize, FontStyle.Bold);
       StringFormat format = new StringFormat();
       format.LineAlignment = StringAlignment.Center;
       format.Alignment = StringAlignment.Center;
-      ex.DrawStringAngle(this.text, font, brush2, new Point((this.bounds.X + this.bounds.Right) / 2, (this.bounds.Y + this.bounds.Bottom) / 2), format, (float) this.angle);
+      ex.DrawStringAngle(this.text, font, textBrush, new Point((this.bounds.X + this.bounds.Right) / 2, (this.bounds.Y + this.bounds.Bottom) / 2), format, (float) this.angle);
       format.Dispose();
-      brush2.Dispose();
+      textBrush.Dispose();
       font.Dispose();
       // Each bubble paints its successor, so the whole chain is drawn in order from oldest to
       // newest.

@@ -84,18 +84,18 @@ namespace DravoTec.NetIEClient
 			double seriesTotal = Hidden, seriesMin = Hidden, seriesMax = Hidden;
 			double pointTotal = Hidden, pointMin = Hidden, pointMax = Hidden;
 			int yIndex = 0, xIndex = 0, iniIndex = 0, legendIndex = 0, valuesLegendIndex = 0;
-			int iostr = 0;
-			int lenstr = mask.Length;
+			int pos = 0;
+			int length = mask.Length;
 			bool multiGallery = globalAttributes.HasMultiFlag(MultiFlag.Gallery);
 			int seriesPointCount = data.Points;
 			int firstSeries = -1;
 			int baseSeries = series;
 			StringBuilder builder = new StringBuilder(128);
 
-			while (iostr < lenstr)
+			while (pos < length)
 			{
 				bSkipSeparators = false;
-				c = mask[iostr];
+				c = mask[pos];
 				if (c != '%')
 				{
 					// When userText is given, each newline in the mask is replaced by it.
@@ -106,8 +106,8 @@ namespace DravoTec.NetIEClient
 				}
 				else
 				{
-					iostr++;
-					c = (iostr < lenstr) ? mask[iostr] : '\0';
+					pos++;
+					c = (pos < length) ? mask[pos] : '\0';
 					// Hex-digit characters after '%' are not tokens; the default case writes the
 					// '%' back and steps back so the character is copied literally.
 					bool bDigit = (c >= '0' && c <= '9') || (c >= 'a' && c <= 'f');
@@ -115,9 +115,9 @@ namespace DravoTec.NetIEClient
 
 					// A token letter followed by a digit: the digit picks a series relative to the
 					// first series of the group, 1-based, so "%v1" is the group's first series.
-					if (!bDigit && iostr + 1 < lenstr && Char.IsDigit(mask[iostr + 1]))
+					if (!bDigit && pos + 1 < length && Char.IsDigit(mask[pos + 1]))
 					{
-						char next = mask[iostr + 1];
+						char next = mask[pos + 1];
 						if (firstSeries == -1)
 						{
 							if (!multiGallery)
@@ -137,7 +137,7 @@ namespace DravoTec.NetIEClient
 						}
 
 						int offset = next - '1';
-						iostr++;
+						pos++;
 						// A digit past the group size ends the text here, dropping the rest of the
 						// mask.
 						if (offset >= req)
@@ -263,7 +263,7 @@ namespace DravoTec.NetIEClient
 							if (bDigit)
 							{
 								builder.Append('%');
-								iostr--;
+								pos--;
 							}
 							break;
 					}
@@ -281,18 +281,18 @@ namespace DravoTec.NetIEClient
 					}
 				}
 
-				iostr++;
+				pos++;
 
 				// After an empty text token, skip newlines, spaces and dashes so no dangling
 				// separator is left.
 				if (bSkipSeparators)
 				{
-					while (iostr < lenstr)
+					while (pos < length)
 					{
-						c = mask[iostr];
+						c = mask[pos];
 						if (c != '\n' && c != ' ' && c != '-')
 							break;
-						iostr++;
+						pos++;
 					}
 				}
 			}

@@ -116,7 +116,7 @@ namespace DravoTec.NetIEClient
 		/// unmoved, if any corner lies outside the ellipse. Otherwise it shifts the rectangle by
 		/// half the smallest corner margin along rotationAngle, which is in radians.
 		/// </summary>
-		internal static bool AdjustRectangleOverlap(ref Rectangle rectangle1, ref Rectangle ellipse, double rotationAngle)
+		internal static bool AdjustRectangleOverlap(ref Rectangle rectangle, ref Rectangle ellipse, double rotationAngle)
 		{
             // Integer division: odd sizes lose half a pixel.
             int w = ellipse.Width / 2;
@@ -125,31 +125,31 @@ namespace DravoTec.NetIEClient
             int cX = (ellipse.X + ellipse.Right)/ 2;
             int cY = (ellipse.Y + ellipse.Bottom) / 2;
 
-            double r1 = EllipseRadiusAt(rectangle1.Right, rectangle1.Y, cX, cY, w, h);
-            if (r1 < 0)
+            double margin = EllipseRadiusAt(rectangle.Right, rectangle.Y, cX, cY, w, h);
+            if (margin < 0)
                 return false;
-            double r2 = r1;
+            double minMargin = margin;
 
-            r1 = EllipseRadiusAt(rectangle1.Right, rectangle1.Bottom, cX, cY, w, h);
-            if (r1 < 0)
+            margin = EllipseRadiusAt(rectangle.Right, rectangle.Bottom, cX, cY, w, h);
+            if (margin < 0)
                 return false;
-            if (r1 < r2)
-                r2 = r1;
+            if (margin < minMargin)
+                minMargin = margin;
 
-            r1 = EllipseRadiusAt(rectangle1.X, rectangle1.Bottom, cX, cY, w, h);
-            if (r1 < 0)
+            margin = EllipseRadiusAt(rectangle.X, rectangle.Bottom, cX, cY, w, h);
+            if (margin < 0)
                 return false;
-            if (r1 < r2)
-                r2 = r1;
+            if (margin < minMargin)
+                minMargin = margin;
 
-            r1 = EllipseRadiusAt(rectangle1.X, rectangle1.Y, cX, cY, w, h);
-            if (r1 < 0)
+            margin = EllipseRadiusAt(rectangle.X, rectangle.Y, cX, cY, w, h);
+            if (margin < 0)
                 return false;
-            if (r1 < r2)
-                r2 = r1;
+            if (margin < minMargin)
+                minMargin = margin;
 
-            rectangle1.X += (int)(r2 * Math.Cos(rotationAngle) / 2);
-            rectangle1.Y += (int)(r2 * Math.Sin(rotationAngle) / 2);
+            rectangle.X += (int)(minMargin * Math.Cos(rotationAngle) / 2);
+            rectangle.Y += (int)(minMargin * Math.Sin(rotationAngle) / 2);
             return true;
 		}
 

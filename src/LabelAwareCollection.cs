@@ -149,15 +149,15 @@ namespace DravoTec.NetIEClient
             {
                 // Only a strictly larger size moves an index, so on ties the first label wins. For
                 // example, widths 40, 55, 55 give width 55 at index 1.
-                Size size2 = g.MeasureString(labels[i], font).ToSize();
-                if (size2.Width > this.calculateExtentsMaxSZ.Width)
+                Size size = g.MeasureString(labels[i], font).ToSize();
+                if (size.Width > this.calculateExtentsMaxSZ.Width)
                 {
-                    this.calculateExtentsMaxSZ.Width = size2.Width;
+                    this.calculateExtentsMaxSZ.Width = size.Width;
                     this.indexLargestLabelWidth = i;
                 }
-                if (size2.Height > this.calculateExtentsMaxSZ.Height)
+                if (size.Height > this.calculateExtentsMaxSZ.Height)
                 {
-                    this.calculateExtentsMaxSZ.Height = size2.Height;
+                    this.calculateExtentsMaxSZ.Height = size.Height;
                     this.indexLargestLabelHeight = i;
                 }
             }

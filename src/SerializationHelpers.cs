@@ -243,13 +243,13 @@ internal static class SerializationHelpers
     /// </summary>
     internal static string ReplaceDravoTecNamespace(string typeName)
     {
-        string text = "DravoTec.";
-        int num2;
-        int num = typeName.IndexOf(text);
-        if (num >= 0 && (num2 = typeName.IndexOf('.', (num += text.Length))) >= 0)
+        string prefix = "DravoTec.";
+        int end;
+        int start = typeName.IndexOf(prefix);
+        if (start >= 0 && (end = typeName.IndexOf('.', (start += prefix.Length))) >= 0)
         {
-            typeName = typeName.Remove(num, num2 - num);
-            typeName = typeName.Insert(num, GetNamespaceSuffix());
+            typeName = typeName.Remove(start, end - start);
+            typeName = typeName.Insert(start, GetNamespaceSuffix());
         }
 
         return typeName;
@@ -313,8 +313,7 @@ internal static class SerializationHelpers
     // </summary>
     internal static string GetNamespaceSuffix()
     {
-        string result = "NetIEClient";
-        return result;
+        return "NetIEClient";
     }
 
     // <summary>
