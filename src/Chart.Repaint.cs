@@ -47,25 +47,24 @@ namespace DravoTec.NetIEClient
 			if ((internalFlags & ImageFlags.Option12) != 0)
 				return;
 
-			bool invalidate = ((int)flags & 32) != 0;
+			bool invalidate = (flags & RepaintFlags.Invalidate) != 0;
 
-			// With bit 16 set, only size-change notifications go out. The else branch does the
+			// With Calculate set, only size-change notifications go out. The else branch does the
 			// ordinary repaint work, and the two are never combined in one call.
-			if (((int)flags & 16) != 0)
+			if ((flags & RepaintFlags.Calculate) != 0)
 			{
 				int sizeChange = invalidate ? 1 : 0;
 
 				if (dataSource != null && invalidate)
 					dataSource.Invalidate(true);
 
-				// 1049120 is 1048576 | 512 | 32, so the legend is notified when any of those bits
-				// is set. The argument is 1 only when bit 32 asked for invalidation.
-				if (((int)flags & 1049120) != 0 && legendBox != null)
+				// The legend is notified when any of Bars, Legend or Invalidate is set. The
+				// argument is 1 only when Invalidate asked for invalidation.
+				if ((flags & (RepaintFlags.Bars | RepaintFlags.Legend | RepaintFlags.Invalidate)) != 0 && legendBox != null)
 					((IDockableBar)legendBox).BarEvent(BarEvent.SizeChanged, sizeChange);
 
-				// 1048864 is 1048576 | 256 | 32. This mirrors the legend test, with bit 256 in
-				// place of 512.
-				if (((int)flags & 1048864) != 0 && dataGrid != null)
+				// This mirrors the legend test, with DataGrid in place of Legend.
+				if ((flags & (RepaintFlags.Bars | RepaintFlags.DataGrid | RepaintFlags.Invalidate)) != 0 && dataGrid != null)
 					((IDockableBar)dataGrid).BarEvent(BarEvent.SizeChanged, sizeChange);
 			}
 			else
@@ -73,37 +72,37 @@ namespace DravoTec.NetIEClient
 				if (invalidate && dataSource != null && (scaleInfo.m_flags & ScaleFlags.IgnoreInvalDraw) == 0)
 					dataSource.Invalidate();
 
-				// Bits 32 and 1048576 together send one Repaint event through the frame. In that
+				// Invalidate and Bars together send one Repaint event through the frame. In that
 				// case the per-bar repaints below are skipped.
-				if (invalidate && ((int)flags & 1048576) != 0)
+				if (invalidate && (flags & RepaintFlags.Bars) != 0)
 				{
 					if (frame != null)
 						frame.SendBarEvent(BarEvent.Repaint, null);
 				}
 				else
 				{
-					if (((int)flags & 512) != 0 && legendBox != null)
+					if ((flags & RepaintFlags.Legend) != 0 && legendBox != null)
 						legendBox.Repaint();
 
-					if (((int)flags & 256) != 0 && dataGrid != null)
+					if ((flags & RepaintFlags.DataGrid) != 0 && dataGrid != null)
 						dataGrid.Repaint();
 
-					if (((int)flags & 1024) != 0 && primaryToolBar != null)
+					if ((flags & RepaintFlags.ToolBar) != 0 && primaryToolBar != null)
 						primaryToolBar.Repaint();
 
-					if (((int)flags & 2048) != 0 && secondaryToolBar != null)
+					if ((flags & RepaintFlags.MenuBar) != 0 && secondaryToolBar != null)
 						secondaryToolBar.Repaint();
 				}
 
-				if (((int)flags & 8192) != 0)
+				if ((flags & RepaintFlags.RepaintControl) != 0)
 					Invalidate();
 			}
 
-			if (((int)flags & 4096) != 0)
+			if ((flags & RepaintFlags.Layout) != 0)
 				Invalidate(true);
 
-			// 983040 is 0xF0000, so any of bits 16 to 19 routes the request on to Repaint2.
-			if (((int)flags & 983040) != 0)
+			// Any of the four command-state bits routes the request on to Repaint2.
+			if ((flags & (RepaintFlags.OptionCommands | RepaintFlags.GalleryCommands | RepaintFlags.View3D | RepaintFlags.AxesCommands)) != 0)
 				Repaint2(flags);
 		}
 
@@ -157,9 +156,9 @@ namespace DravoTec.NetIEClient
 
 			scaleInfo.UpdateScale();
 
-			// 67112960 is 67108864 | 4096, the same value IAdornmentHost.RecalcLayout sends for a
-			// full layout. Both bits are cleared here because this layout satisfies them.
-			scaleInfo.m_pendingUpdates = (RepaintFlags)((int)scaleInfo.m_pendingUpdates & ~67112960);
+			// FullLayout | Layout is the same value IAdornmentHost.RecalcLayout sends for a full
+			// layout. Both bits are cleared here because this layout satisfies them.
+			scaleInfo.m_pendingUpdates = scaleInfo.m_pendingUpdates & ~(RepaintFlags.FullLayout | RepaintFlags.Layout);
 
 			layout = LayoutFlag.Interactive;
 
@@ -179,21 +178,21 @@ namespace DravoTec.NetIEClient
 
 		void IAdornmentHost.RecalcLayout(bool fullLayout)
 		{
-			// A full layout requests 67108864 | 4096. A partial one requests only 4096, which
+			// A full layout requests FullLayout | Layout. A partial one requests only Layout, which
 			// invalidates the control and its children.
-			RequestRepaint(fullLayout ? (RepaintFlags)(67112960) : (RepaintFlags)4096);
+			RequestRepaint(fullLayout ? (RepaintFlags.FullLayout | RepaintFlags.Layout) : RepaintFlags.Layout);
 		}
 		void IAdornmentHost.OnAdornmentDirty(bool layout, bool fullLayout)
 		{
 			if (!layout)
 			{
-				// 1056800 is 1048576 | 8192 | 32. That value repaints the surface, the bars and
-				// the control without a new layout.
-				RequestRepaint((RepaintFlags)1056800);
+				// Bars | RepaintControl | Invalidate repaints the surface, the bars and the control
+				// without a new layout.
+				RequestRepaint(RepaintFlags.Bars | RepaintFlags.RepaintControl | RepaintFlags.Invalidate);
 				return;
 			}
 
-			RequestRepaint(fullLayout ? (RepaintFlags)67112960 : (RepaintFlags)4096);
+			RequestRepaint(fullLayout ? (RepaintFlags.FullLayout | RepaintFlags.Layout) : RepaintFlags.Layout);
 		}
 
 		void IContainerX.Invalidate(System.Drawing.Rectangle rect)
@@ -206,9 +205,9 @@ namespace DravoTec.NetIEClient
 			else
 				dataSource.Invalidate(rect);
 
-			// Bit 32 is recorded as pending even though the surface was invalidated directly. An
+			// Invalidate is recorded as pending even though the surface was invalidated directly. An
 			// empty rectangle invalidates the whole surface.
-			scaleInfo.m_pendingUpdates |= (RepaintFlags)32;
+			scaleInfo.m_pendingUpdates |= RepaintFlags.Invalidate;
 		}
 
 		void IDataAmbient.InvalidatePoint(int point, GalleryProp galleryProp, bool selected, bool highlight, int series)
@@ -464,28 +463,27 @@ namespace DravoTec.NetIEClient
 			{
 				case LayoutClientState.Layout:
 					dataSource.SetBounds(args.m_rect.X, args.m_rect.Y, args.m_rect.Width, args.m_rect.Height);
-					// 8208 is 8192 | 16. This sends size-change notifications and invalidates the
+					// RepaintControl | Calculate sends size-change notifications and invalidates the
 					// control after the surface is moved.
-					RequestRepaint((RepaintFlags)8208);
+					RequestRepaint(RepaintFlags.RepaintControl | RepaintFlags.Calculate);
 
 					break;
 
 				case LayoutClientState.PreLayout:
-					// 31 sets bits 1, 2, 4, 8 and 16.
-					RequestRepaint((RepaintFlags)31);
+					RequestRepaint(RepaintFlags.Margins | RepaintFlags.Calculate);
 
 					break;
 
 				case LayoutClientState.PreLayoutPaint:
-					RequestRepaint((RepaintFlags)16);
-					// Bit 16 is requested before RefreshLayout, which may adjust args.m_rect by
+					RequestRepaint(RepaintFlags.Calculate);
+					// Calculate is requested before RefreshLayout, which may adjust args.m_rect by
 					// reference.
 					this.RefreshLayout(args.m_gx, (args.m_flags & LayoutFlag.Print) != 0, ref args.m_rect);
 
 					break;
 
 				case LayoutClientState.LayoutPaint:
-					RequestRepaint((RepaintFlags)16);
+					RequestRepaint(RepaintFlags.Calculate);
 
 					break;
 			}

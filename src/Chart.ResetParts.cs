@@ -284,7 +284,7 @@ namespace DravoTec.NetIEClient
 			{
 				background.Host = this;
 			}
-			this.RequestRepaint((RepaintFlags)1056800);
+			this.RequestRepaint(RepaintFlags.Bars | RepaintFlags.RepaintControl | RepaintFlags.Invalidate);
 		}
 
 		internal void SetBorder(IAdornment border)
@@ -309,23 +309,24 @@ namespace DravoTec.NetIEClient
 
 		private void MergeRepaintFlags(ref RepaintFlags flags)
 		{
-			// Repaint flags cascade: 2113536 implies 4096, 4096 implies 47, and anything in 207
-			// implies 16. The order of these checks matters because each step feeds the next.
-			if (((int)flags & 33554432) != 0)
+			// Repaint flags cascade: Scale or DataOrder imply Layout, Layout implies the margins and
+			// Invalidate, and the margins, Data or DataSource imply Calculate. The order of these
+			// checks matters because each step feeds the next.
+			if ((flags & RepaintFlags.AttributesChanged) != 0)
 			{
 				OnAttributesChanged(EventArgs.Empty);
 			}
-			if (((int)flags & 2113536) != 0)
+			if ((flags & (RepaintFlags.Scale | RepaintFlags.DataOrder)) != 0)
 			{
-				flags |= (RepaintFlags)4096;
+				flags |= RepaintFlags.Layout;
 			}
-			if (((int)flags & 4096) != 0)
+			if ((flags & RepaintFlags.Layout) != 0)
 			{
-				flags |= (RepaintFlags)47;
+				flags |= RepaintFlags.Margins | RepaintFlags.Invalidate;
 			}
-			if (((int)flags & 207) != 0)
+			if ((flags & (RepaintFlags.Margins | RepaintFlags.Data | RepaintFlags.DataSource)) != 0)
 			{
-				flags |= (RepaintFlags)16;
+				flags |= RepaintFlags.Calculate;
 			}
 			// Flags accumulate in m_pendingUpdates and are never cleared here.
 			this.scaleInfo.m_pendingUpdates |= flags;
@@ -391,7 +392,7 @@ namespace DravoTec.NetIEClient
 			set
 			{
 				ChartStyles extraStyle = this.styleFlags;
-				RepaintFlags repaintFlags = (RepaintFlags)48;
+				RepaintFlags repaintFlags = RepaintFlags.Calculate | RepaintFlags.Invalidate;
 				this.SetChartStyles(value);
 				// Style bits 2 and 1024 affect double buffering, so only a change in either of
 				// them rebuilds the buffer.
@@ -480,7 +481,7 @@ namespace DravoTec.NetIEClient
 					this.globalAttributes.ApplyGalleryType((Gallery)galleryId, style, galleryAttributesType, value as IGalleryTypeEx, false);
 					this.globalAttributes.WarnOfGalleryChange = true;
 					this.Repaint2((RepaintFlags)983040);
-					this.RequestRepaint((RepaintFlags)2031679);
+					this.RequestRepaint(RepaintFlags.RepaintAll);
 					if (this.IsDesignMode)
 					{
 						this.RandomData.Update();

@@ -333,7 +333,7 @@ RestoreState(	bool	skip,
 				return;
 			}
 			// Runs only on the UI thread, after the marshalling branch above has returned.
-			RequestRepaint((RepaintFlags)0x2020);
+			RequestRepaint(RepaintFlags.RepaintControl | RepaintFlags.Invalidate);
 		}
 
 		internal bool DrawLoadingImage(IGraphicsEx graphics)
@@ -390,7 +390,7 @@ RestoreState(	bool	skip,
 		{
 			// Gallery values above 20 get an extra repaint flag after loading.
 			if ((int)globalAttributes.Attributes.gallery > 20)
-				Repaint2((RepaintFlags)0x20000);
+				Repaint2(RepaintFlags.GalleryCommands);
 
 			SyncBackgroundAdornment();
 			PerformLayout();
