@@ -115,10 +115,11 @@ namespace DravoTec.NetIEClient {
         }
 
         /// <summary>
-        /// Refreshes checked and enabled states for the command groups selected by flags. 0x20000
-        /// covers the gallery, 0x10000 general options, 0x80000 axes and compaction, and 0x40000
-        /// the 3D view. The zoom test uses 0x50000, so either the general or the 3D bit refreshes
-        /// zoom. Nothing is done when the chart has no command collection to serialize.
+        /// Refreshes checked and enabled states for the command groups selected by flags.
+        /// GalleryCommands covers the gallery, OptionCommands general options, AxesCommands axes
+        /// and compaction, and View3D the 3D view. The zoom test uses OptionCommands | View3D, so
+        /// either the general or the 3D bit refreshes zoom. Nothing is done when the chart has no
+        /// command collection to serialize.
         /// </summary>
         internal void UpdateCommandStates(DravoTec.NetIEClient.Internal.RepaintFlags flags) {
             if (!this.chart.ShouldSerializeCommands()) {
@@ -127,7 +128,7 @@ namespace DravoTec.NetIEClient {
 
             DravoTec.NetIEClient.Internal.ICommandCollection commands = this.chart.Commands;
             Command command = null;
-            if (((int)flags & 131072) != 0) {
+            if ((flags & DravoTec.NetIEClient.Internal.RepaintFlags.GalleryCommands) != 0) {
                 Gallery gallery = this.ambient.GlobalAttributes.gallery;
                 // Galleries up to 20 have fixed commands found by the helper. Later ones are
                 // looked up by id, and -1 means no such command, so nothing is checked.
@@ -145,7 +146,7 @@ namespace DravoTec.NetIEClient {
             }
 
             bool hasAxes = (this.ambient.GlobalAttributes.typeProp & DravoTec.NetIEClient.Internal.GalleryProp.Axis) != 0L;
-            if (((int)flags & 65536) != 0) {
+            if ((flags & DravoTec.NetIEClient.Internal.RepaintFlags.OptionCommands) != 0) {
                 command = commands.GetCommandFromIndex(25);
                 command.Enabled = this.chart.IsChangeAllowed(AllowChanges.Fonts);
                 bool allowed = this.chart.IsChangeAllowed(AllowChanges.Clipboard);
@@ -210,7 +211,7 @@ namespace DravoTec.NetIEClient {
                     | DravoTec.NetIEClient.Internal.CommandStates.Hidden;
             }
 
-            if (((int)flags & 524288) != 0) {
+            if ((flags & DravoTec.NetIEClient.Internal.RepaintFlags.AxesCommands) != 0) {
                 this.UpdateAxisCommands(commands, true);
                 this.UpdateAxisCommands(commands, false);
                 if (this.chart.AxisX.LabelsFormat.IsDate) {
@@ -231,7 +232,7 @@ namespace DravoTec.NetIEClient {
                 }
             }
 
-            if (((int)flags & 262144) != 0) {
+            if ((flags & DravoTec.NetIEClient.Internal.RepaintFlags.View3D) != 0) {
                 bool view3D = this.chart.View3D.Enabled;
                 command = commands.GetCommandFromIndex(5);
                 command.Checked = view3D;
@@ -259,7 +260,7 @@ namespace DravoTec.NetIEClient {
                         GalleryProp.NoCluster)) == 0L;
             }
 
-            if (((int)flags & 327680) != 0) {
+            if ((flags & (DravoTec.NetIEClient.Internal.RepaintFlags.OptionCommands | DravoTec.NetIEClient.Internal.RepaintFlags.View3D)) != 0) {
                 command = commands.GetCommandFromIndex(8);
                 // Zoom is allowed for axis galleries or galleries that force it, but never while
                 // the 3D view is rotated.
