@@ -707,11 +707,11 @@ namespace DravoTec.NetIEClient
 		}
 
 		/// <summary>
-		/// Ids below 29440 are user commands, as in ChartCommandHandler.RouteCommand.
+		/// Ids below CommandId.FirstPredefined are user commands, as in ChartCommandHandler.RouteCommand.
 		/// </summary>
 		void IAmbient.OnCommand(CommandUIEventArgs e)
 		{
-			if (e.CommandId < 29440)
+			if (e.CommandId < (int)CommandId.FirstPredefined)
 				OnUserCommand(e);
 			else
 				OnInternalCommand(e);

@@ -103,10 +103,11 @@ namespace DravoTec.NetIEClient
     {
       // change of the gallery type
       Gallery glr;
-      // Values 29481 through 29500 are a second numbering of gallery types, mapped onto 1 through
-      // 20 (29481 becomes 1, 29500 becomes 20). Every other value is cast to Gallery as it is.
-      if( nValue >= 29481 && nValue <= 29500 )
-        glr = (Gallery) (nValue - 29481 + 1);
+      // The command ids Line through Gantt are a second numbering of gallery types, mapped onto
+      // 1 through 20 (Line becomes 1, Gantt becomes 20). Every other value is cast to Gallery as
+      // it is.
+      if( nValue >= (int)CommandId.Line && nValue <= (int)CommandId.Gantt )
+        glr = (Gallery) (nValue - (int)CommandId.Line + 1);
       else
         glr = (Gallery) nValue;
       

@@ -2,7 +2,8 @@ namespace DravoTec.NetIEClient {
     internal class ChartCommandHandler {
         /// <summary>
         /// Identifiers of the two commands this handler exposes to other code. Their values sit
-        /// inside the range that RouteCommand treats as internal (29440 to 30207).
+        /// inside the range that RouteCommand treats as internal (FirstPredefined to
+        /// LastPredefined).
         /// </summary>
         internal const CommandId PrimaryCommandId = (CommandId)29951;
 
@@ -58,7 +59,7 @@ namespace DravoTec.NetIEClient {
         /// Syncs the six grid and axis commands for one axis. Their ids are consecutive, starting
         /// at AxisGrid for Y or AxisXGrid for X. The order of the blocks below must match that id
         /// order: grid, interlaced, visible, labels, vertical labels, two levels. A collection
-        /// index is always the command id minus 29440.
+        /// index is always the command id minus FirstPredefined.
         /// </summary>
         internal void UpdateAxisCommands(DravoTec.NetIEClient.Internal.ICommandCollection commands, bool yAxis) {
             Axis axis;
@@ -75,28 +76,28 @@ namespace DravoTec.NetIEClient {
             // Axis commands are only enabled when the current gallery type has axes. Otherwise
             // they stay visible but greyed.
             bool enabled = (this.ambient.GlobalAttributes.typeProp & DravoTec.NetIEClient.Internal.GalleryProp.Axis) != 0L;
-            Command command = commands.GetCommandFromIndex((int)id - 29440);
+            Command command = commands.GetCommandFromIndex((int)id - (int)CommandId.FirstPredefined);
             command.Checked = axis.Grids.Major.Visible;
             command.Enabled = enabled;
             id++;
-            command = commands.GetCommandFromIndex((int)id - 29440);
+            command = commands.GetCommandFromIndex((int)id - (int)CommandId.FirstPredefined);
             command.Checked = axis.Grids.Interlaced;
             command.Enabled = enabled;
             id++;
-            command = commands.GetCommandFromIndex((int)id - 29440);
+            command = commands.GetCommandFromIndex((int)id - (int)CommandId.FirstPredefined);
             command.Checked = axis.Visible;
             command.Enabled = enabled;
             id++;
-            command = commands.GetCommandFromIndex((int)id - 29440);
+            command = commands.GetCommandFromIndex((int)id - (int)CommandId.FirstPredefined);
             command.Checked = (axis.Style & AxisStyles.HideText) == 0;
             command.Enabled = enabled;
             id++;
-            command = commands.GetCommandFromIndex((int)id - 29440);
+            command = commands.GetCommandFromIndex((int)id - (int)CommandId.FirstPredefined);
             // Any non-zero label angle counts as vertical, not just 90.
             command.Checked = axis.LabelAngle != 0;
             command.Enabled = enabled;
             id++;
-            command = commands.GetCommandFromIndex((int)id - 29440);
+            command = commands.GetCommandFromIndex((int)id - (int)CommandId.FirstPredefined);
             command.Checked = (axis.Style & AxisStyles.Show2Levels) != 0;
             command.Enabled = enabled;
         }
@@ -108,7 +109,7 @@ namespace DravoTec.NetIEClient {
         /// </summary>
         internal static bool UpdateDockableCommand(DravoTec.NetIEClient.Internal.ICommandCollection commands,
                                DravoTec.NetIEClient.Internal.IDockableBar bar, CommandId id) {
-            Command command = commands.GetCommandFromIndex((int)id - 29440);
+            Command command = commands.GetCommandFromIndex((int)id - (int)CommandId.FirstPredefined);
             bool result = DravoTec.NetIEClient.Internal.GalleryCommandHelper.IsBarVisible(bar);
             command.Checked = result;
             return result;
@@ -273,8 +274,9 @@ namespace DravoTec.NetIEClient {
 
         /// <summary>
         /// Returns true when the command was fully handled and must not be dispatched. changed
-        /// starts true and is cleared only for non-execute notifications. Ids below 29440 are user
-        /// commands and always go to OnUserCommand. Ids from 29440 to 30207 go to OnInternalCommand
+        /// starts true and is cleared only for non-execute notifications. Ids below FirstPredefined
+        /// are user commands and always go to OnUserCommand. Ids from FirstPredefined to
+        /// LastPredefined go to OnInternalCommand
         /// first, so a handler there can mark them handled. Personalization is applied only for
         /// commands that go on to be dispatched here.
         /// </summary>
@@ -290,10 +292,10 @@ namespace DravoTec.NetIEClient {
                 this.PendingRefresh = false;
             }
 
-            if (args.nID <= 30207) {
+            if (args.nID <= (int)CommandId.LastPredefined) {
                 CommandUIEventArgs commandUIEventArgs = new CommandUIEventArgs(args.nID, args.nID2,
                     (DravoTec.NetIEClient.Internal.IHitTestElement)args.uiObject);
-                if (args.nID < 29440) {
+                if (args.nID < (int)CommandId.FirstPredefined) {
                     this.chart.OnUserCommand(commandUIEventArgs);
                     return true;
                 }
@@ -411,8 +413,8 @@ namespace DravoTec.NetIEClient {
 
                     break;
                 case CommandId.Line:
-                    // Line variants are gallery ids offset from 29481 by the sub-item.
-                    this.chart.ApplyGalleryValue(-1, 29481 + subId);
+                    // Line variants are gallery ids offset from CommandId.Line by the sub-item.
+                    this.chart.ApplyGalleryValue(-1, (int)CommandId.Line + subId);
                     break;
                 case CommandId.Color:
                     if (args.nNotify == DravoTec.NetIEClient.Internal.CommandEventNotify.Execute) {
@@ -493,7 +495,7 @@ namespace DravoTec.NetIEClient {
                     // Shifts the id down by 6, from the X-axis command to the matching Y-axis
                     // command. This works because both groups are consecutive and in the same
                     // order. The axis object then sees the same ids for either axis.
-                    args.nID = (int)id - 29529 + 29523;
+                    args.nID = (int)id - (int)CommandId.AxisXGrid + (int)CommandId.AxisGrid;
                     ((DravoTec.NetIEClient.Internal.IUIObject)this.chart.AxisX).OnCommandEvent(sender, args, ref changed);
                     break;
                 case CommandId.PointLabels:

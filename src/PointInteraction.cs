@@ -177,7 +177,7 @@ namespace DravoTec.NetIEClient {
 					return;
 
 				case (int)CommandId.Line:
-					this.chart.ApplyGalleryValue(this.series, 29481 + e.nID2);
+					this.chart.ApplyGalleryValue(this.series, (int)CommandId.Line + e.nID2);
 					return;
 
 				case (int)CommandId.PointLabels:

@@ -33,14 +33,14 @@ namespace DravoTec.NetIEClient.Internal
             System.Resources.ResourceSet resources = chart.LoadResourceSet("Tools.CommandsIE",null);
             chart.UpdateRepaintState(repaintState);
             CommandCollection commands = chart.Commands;
-            ((ICommandCollection) commands).Init(resources,16,29440,30207,29952,chart);
+            ((ICommandCollection) commands).Init(resources,16,(int)CommandId.FirstPredefined,(int)CommandId.LastPredefined,29952,chart);
             chart.Repaint2((RepaintFlags) 983040);
-			commands[29442].Script = "SFX_Print";
-			commands[29443].Script = "SFX_PrintDialog";
-			commands[29461].Script = "SFX_CopyBitmap";
-			commands[29462].Script = "SFX_CopyMetafile";
-			commands[29463].Script = "SFX_CopyData";
-			commands[29465].Script = "SFX_ShowFontDialog";
+			commands[CommandId.Print].Script = "SFX_Print";
+			commands[CommandId.PrintDialog].Script = "SFX_PrintDialog";
+			commands[CommandId.ExportBitmap].Script = "SFX_CopyBitmap";
+			commands[CommandId.ExportMetafile].Script = "SFX_CopyMetafile";
+			commands[CommandId.ExportData].Script = "SFX_CopyData";
+			commands[CommandId.Font].Script = "SFX_ShowFontDialog";
 			if (chart.ShouldSerializeExtensions() && !skipExtensions)
 				chart.Extensions.InitializeAllCommands(commands);
         }

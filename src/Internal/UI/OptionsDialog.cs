@@ -712,7 +712,7 @@ namespace DravoTec.NetIEClient.Internal.UI
                 // The command is raised on the chart before the user-change notification. If a
                 // handler marks it Handled, false is returned, NotifyUserChanged is skipped, and
                 // OK keeps the dialog open.
-                up = new CommandUIEventArgs(29696, (IHitTestElement)uiobj);
+                up = new CommandUIEventArgs((int)CommandId.Apply, (IHitTestElement)uiobj);
                 chart.OnInternalCommand(up);
                 if (up.Handled) {
                     return false;
