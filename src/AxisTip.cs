@@ -40,8 +40,8 @@ namespace DravoTec.NetIEClient
     private const int Step = 2;
     private const int MaxDistance = 10000;
     private const int FrameInterval = 40;
-    private const ElementColor TextElementColor = (ElementColor) 11;
-    private const SmoothFlags TextSmoothing = (SmoothFlags) 6;
+    private const ElementColor TextElementColor = ElementColor.Foreground;
+    private const SmoothFlags TextSmoothing = SmoothFlags.Text | SmoothFlags.InhibitDithering;
     private Internal.IAmbient ambient;
     private Color fillColor;
     private Color textColor;

@@ -540,7 +540,7 @@ namespace DravoTec.NetIEClient
 
             try
             {
-                bo.SetFlag(1048575);
+                bo.SetFlag((int)FileContents.All);
                 Import((IPersistBase)bo);
             }
             finally

@@ -299,12 +299,12 @@ namespace DravoTec.NetIEClient
 
 		private void ApplyDefaultBackground()
 		{
-			this.SetBackground(new GradientBackground((GradientType)1));
+			this.SetBackground(new GradientBackground(GradientType.Horizontal));
 		}
 
 		private void ApplyDefaultBorder()
 		{
-			this.SetBorder(new ImageBorder((ImageBorderType)18));
+			this.SetBorder(new ImageBorder(ImageBorderType.Frame));
 		}
 
 		private void MergeRepaintFlags(ref RepaintFlags flags)

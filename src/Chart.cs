@@ -501,7 +501,7 @@ RestoreState(	bool	skip,
 
 		private void ApplyUiLink(IUIObject uiObject)
 		{
-			ILink link = uiObject.GetValue((UIValue)2) as ILink;
+			ILink link = uiObject.GetValue(UIValue.Link) as ILink;
 			if (link == null)
 				return;
 			if (htmlBridge == null)
@@ -924,9 +924,9 @@ RestoreState(	bool	skip,
 			highlightSettings = new HighlightAttributes(this);
 			personalization = new PersonalizeAttributes(this);
 			Initialize();
-			ambientColor = new AmbientColor((ElementColor)0);
-			plotAreaColorAmbient = new AmbientColor((ElementColor)2);
-			foreColorAmbient = new AmbientColor((ElementColor)11);
+			ambientColor = new AmbientColor(ElementColor.Background);
+			plotAreaColorAmbient = new AmbientColor(ElementColor.PlotArea);
+			foreColorAmbient = new AmbientColor(ElementColor.Foreground);
 			cultureAmbient = default(AmbientCulture);
 			ApplyDefaultBorder();
 			ApplyDefaultBackground();

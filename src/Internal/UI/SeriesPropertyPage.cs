@@ -11,8 +11,8 @@ namespace DravoTec.NetIEClient.Internal.UI
 	internal sealed class SeriesPropertyPage : CommandTabPage
 	{
 		private const int LastBaseGallery = 20;
-		private const AllowChanges ChangeAllSeries = (AllowChanges)4;
-		private const AllowChanges ChangeSingleSeries = (AllowChanges)8;
+		private const AllowChanges ChangeAllSeries = AllowChanges.GlobalGallery;
+		private const AllowChanges ChangeSingleSeries = AllowChanges.SeriesGallery;
 		private const RepaintFlags RepaintAllLayers = (RepaintFlags)0x1F0020;
 
 		private GroupBox groupBorder;
