@@ -354,24 +354,15 @@ namespace DravoTec.NetIEClient
 					if(this.m_alignment != StringAlignment.Near)
 					{
 						// The bits returned here follow the margin chosen in Draw: Far picks
-						// margin 2 (vertical axis) or 1 (horizontal axis) and returns 4 or 2. Near
-						// picks margin 0 or 3 and returns 1 or 8. Change both places together, or
-						// the layout will reserve the wrong margin.
-						int n2 = 4;
-						if(bHorz)
-						{
-							n2 = 2;
-						}
-						rf = (RepaintFlags)n2;
+						// margin 2 (vertical axis) or 1 (horizontal axis) and returns MarginRight
+						// or MarginTop. Near picks margin 0 or 3 and returns MarginLeft or
+						// MarginBottom. Change both places together, or the layout will reserve
+						// the wrong margin.
+						rf = bHorz ? RepaintFlags.MarginTop : RepaintFlags.MarginRight;
 					}
 					else
 					{
-						int bits = 1;
-						if(bHorz)
-						{
-							bits = 8;
-						}
-						rf = (RepaintFlags) bits;
+						rf = bHorz ? RepaintFlags.MarginBottom : RepaintFlags.MarginLeft;
 					}
 				}
 			}
