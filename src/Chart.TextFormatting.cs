@@ -71,7 +71,7 @@ namespace DravoTec.NetIEClient
 					else if (hitType == HitType.Between)
 						key = "Mask.Between";
 					else
-						key = "Mask.Default";
+						key = DefaultMaskName;
 					mask = LookupString(key);
 				}
 			}

@@ -77,7 +77,7 @@ namespace DravoTec.NetIEClient.Internal
 			{
 	    	    // Loaded once and cached; not synchronized between threads.
 	    	    if ( designerAssembly == null )
-	    	        designerAssembly = Assembly.Load( "DravoTec.Designer, Version=7.0.3306.26549" );
+	    	        designerAssembly = Assembly.Load( Chart.DesignerAssemblyName );
 	    	    string s = "DravoTec.Designer." + name;
 				Type t = designerAssembly.GetType( s );
 	    	    return t;
