@@ -114,11 +114,11 @@ namespace DravoTec.NetIEClient
 			if((persist.Flags & PersFlags.ControlContext) != 0)
 			{
 				uint bits = (uint)flags;
-				bits = AdornmentPainter.SerializeFlag(persist, "Reload", bits, 4u, false, true);
+				bits = AdornmentPainter.SerializeFlag(persist, "Reload", bits, (uint)LinkFlags.Reload2, false, true);
 				// The PostBack default written here is the construction-time value held in
 				// PostBackSerialized, so loading with no stored value restores whatever the
 				// creating owner chose.
-				bits = AdornmentPainter.SerializeFlag(persist, "PostBack", bits, 1u, (flags & LinkFlags.PostBackSerialized) != 0, true);
+				bits = AdornmentPainter.SerializeFlag(persist, "PostBack", bits, (uint)LinkFlags.PostBack2, (flags & LinkFlags.PostBackSerialized) != 0, true);
 				flags = (LinkFlags)bits;
 				// Loaded text fields bypass the property setters, so the macro flag must be
 				// recomputed here or loaded handlers would never be expanded.
