@@ -48,19 +48,19 @@ namespace DravoTec.NetIEClient
                 }
                 if (saving)
                 {
-                    // This clear-and-set must run before the write below, or stale 0xE0 bits would
-                    // be stored.
-                    internalFlags &= ~(ImageFlags)0xE0;
+                    // This clear-and-set must run before the write below, or stale Option5 bits
+                    // would be stored.
+                    internalFlags &= ~ImageFlags.Option5;
                     internalFlags |= ImageFlags.Option4;
                 }
-                // Before saving, the bits in 0xE0 are cleared and Option4 is set. After loading,
-                // the stored 0xE0 bits are copied into persist.Flags. Only the low 16 bits come
+                // Before saving, the bits in Option5 are cleared and Option4 is set. After loading,
+                // the stored Option5 bits are copied into persist.Flags. Only the low 16 bits come
                 // from the stream; bits 16–30 of the current flags are kept. For example, a stored
                 // 0x00AB with a current 0x00030000 gives 0x000300AB.
                 flags = (ImageFlags)persist.Serialize("InternalFlags", internalFlags, internalFlags);
                 if (!saving)
                 {
-                    persist.Flags |= (PersFlags)(flags & (ImageFlags)0xE0);
+                    persist.Flags |= (PersFlags)(flags & ImageFlags.Option5);
                     internalFlags = flags & (ImageFlags)0xffff | internalFlags & (ImageFlags)0x7fff0000;
                 }
             }

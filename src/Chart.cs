@@ -399,7 +399,7 @@ RestoreState(	bool	skip,
 			// Without a host page the flag that depends on the page is cleared; with one, Option7
 			// turns Option1 on.
 			if (htmlBridge == null)
-				internalFlags &= ~(ImageFlags)1;
+				internalFlags &= ~ImageFlags.Option1;
 			else if ((internalFlags & ImageFlags.Option7) != 0)
 				internalFlags |= ImageFlags.Option1;
 
