@@ -769,7 +769,7 @@ namespace DravoTec.NetIEClient
         /// The values are Low 0, Open 1, Close 2, High 3. Low is 0 here and in HighLowClose, but
         /// Close and High sit one place higher than there.
         /// </summary>
-        Low = (int) 0, Open = (int) 1, Close = (int) 2, High = (int) 3
+        Low = 0, Open = 1, Close = 2, High = 3
     }
     #endregion enum OpenHighLowClose
 
@@ -846,9 +846,9 @@ namespace DravoTec.NetIEClient
         /// <summary>
         /// None is 0, so an unset Shadow is None.
         /// </summary>
-        None = (int) 0,
-        Fixed = (int) 1,
-        Realistic = (int) 2
+        None = 0,
+        Fixed = 1,
+        Realistic = 2
     }
     #endregion enum Shadow
 
@@ -886,19 +886,19 @@ namespace DravoTec.NetIEClient
         /// <summary>
         /// No tick marks.
         /// </summary>
-        None = (int) 0,
+        None = 0,
         /// <summary>
         /// Outside tick marks.
         /// </summary>
-        Outside = (int) 1,
+        Outside = 1,
         /// <summary>
         /// Inside tick marks.
         /// </summary>
-        Inside = (int) 2,
+        Inside = 2,
         /// <summary>
         /// Tick that cross the axis.
         /// </summary>
-        Cross = (int) 3
+        Cross = 3
     }
     #endregion enum TickMark
 

@@ -44,11 +44,11 @@ namespace DravoTec.NetIEClient
 		{
 			// The order of these keys is the same for reading and writing, so the saved buffer
 			// state comes back in one piece.
-			p.Serialize("BufferSize", ref buffersize, (int)0);
-			p.Serialize("BufferHead", ref bufferhead, (int)0);
-			p.Serialize("AddedPoints", ref addedpoints, (int)0);
-			p.Serialize("DataOffset", ref dataoffset, (int)0);
-			p.Serialize("LabelOffset", ref labeloffset, (int)0);
+			p.Serialize("BufferSize", ref buffersize, 0);
+			p.Serialize("BufferHead", ref bufferhead, 0);
+			p.Serialize("AddedPoints", ref addedpoints, 0);
+			p.Serialize("DataOffset", ref dataoffset, 0);
+			p.Serialize("LabelOffset", ref labeloffset, 0);
 			mode = (RealTimeMode)p.Serialize("Mode", (Enum)mode, (Enum)RealTimeMode.Scroll);
 			this.flags = (ExportOptions)p.Serialize("Flags", (Enum)this.flags, (Enum)ExportOptions.Flag0);
 			loopmarker = (Line)p.Serialize("LoopMarker", loopmarker,	
