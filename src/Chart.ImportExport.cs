@@ -535,7 +535,7 @@ namespace DravoTec.NetIEClient
         public void Reset()
         {
             // reset all properties
-            ApplyChartFlags(LayoutFlags.Option18);
+            ApplyChartFlags(LayoutFlags.All);
             SerializingPersister bo = new SerializingPersister(0);
 
             try

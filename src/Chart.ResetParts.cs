@@ -23,11 +23,11 @@ namespace DravoTec.NetIEClient
 				// laid out; the matching decrement at the end must stay paired with this one.
 				this.frame.IgnoreLayout += 1;
 			}
-			if ((flags & LayoutFlags.Option1) != 0)
+			if ((flags & LayoutFlags.Data) != 0)
 			{
 				this.dataValues = this.ActiveData = new DataValues(this);
 			}
-			if ((flags & LayoutFlags.Option7) != 0)
+			if ((flags & LayoutFlags.SeriesAttributes) != 0)
 			{
 				if (this.seriesAttributes != null)
 				{
@@ -37,52 +37,52 @@ namespace DravoTec.NetIEClient
 				}
 				// Dropping series attributes also drops point attributes, so per-point settings
 				// never outlive the series they belong to.
-				flags |= LayoutFlags.Option15;
+				flags |= LayoutFlags.PointAttributes;
 				if (this.globalAttributes != null)
 				{
 					this.globalAttributes.MultiMask = 0;
 				}
 			}
-			if ((flags & LayoutFlags.Option15) != 0 && this.pointAttributes != null)
+			if ((flags & LayoutFlags.PointAttributes) != 0 && this.pointAttributes != null)
 			{
 				((IDisposable)this.pointAttributes).Dispose();
 				this.pointAttributes.Clear();
 				this.pointAttributes = null;
 			}
-			if ((flags & LayoutFlags.Option4) != 0 && this.conditionalAttributes != null)
+			if ((flags & LayoutFlags.ConditionalAttributes) != 0 && this.conditionalAttributes != null)
 			{
 				((IDisposable)this.conditionalAttributes).Dispose();
 				this.conditionalAttributes.Clear();
 				this.conditionalAttributes = null;
 			}
-			if ((flags & LayoutFlags.Option5) != 0)
+			if ((flags & LayoutFlags.Panes) != 0)
 			{
 				this.panes.Clear();
 				this.xAxes.Clear();
 			}
-			if ((flags & (LayoutFlags.Option2 | LayoutFlags.Option3)) != 0)
+			if ((flags & (LayoutFlags.AxisSections | LayoutFlags.GridLines)) != 0)
 			{
 				Axis[] axes = this.GetAxes(true);
 				for (int i = 0; i < axes.Length; i++)
 				{
 					Axis axis = axes[i];
-					if ((flags & LayoutFlags.Option2) != 0)
+					if ((flags & LayoutFlags.AxisSections) != 0)
 					{
 						axis.DisposeSections();
 					}
-					if ((flags & LayoutFlags.Option3) != 0)
+					if ((flags & LayoutFlags.GridLines) != 0)
 					{
 						axis.DisposeGridLines();
 					}
 				}
 			}
-			if ((flags & LayoutFlags.Option9) != 0 && this.titles != null)
+			if ((flags & LayoutFlags.Titles) != 0 && this.titles != null)
 			{
 				((IDisposable)this.titles).Dispose();
 				this.titles.Clear();
 				this.titles = null;
 			}
-			if ((flags & LayoutFlags.Option8) != 0)
+			if ((flags & LayoutFlags.Texts) != 0)
 			{
 				if (this.seriesAttributes != null)
 				{
@@ -94,7 +94,7 @@ namespace DravoTec.NetIEClient
 					axes[i].ClearLabels();
 				}
 			}
-			if ((flags & LayoutFlags.Option11) != 0)
+			if ((flags & LayoutFlags.Bars) != 0)
 			{
 				this.primaryToolBar = null;
 				this.secondaryToolBar = null;
@@ -109,7 +109,7 @@ namespace DravoTec.NetIEClient
 				this.bindingState = null;
 				this.UpdateControls(disposing);
 			}
-			if ((flags & LayoutFlags.Option16) != 0)
+			if ((flags & LayoutFlags.Adornments) != 0)
 			{
 				if (disposing)
 				{
@@ -126,7 +126,7 @@ namespace DravoTec.NetIEClient
 					this.ApplyDefaultBackground();
 				}
 			}
-			if ((flags & LayoutFlags.Option13) != 0)
+			if ((flags & LayoutFlags.Commands) != 0)
 			{
 				if (this.commands != null)
 				{
@@ -148,7 +148,7 @@ namespace DravoTec.NetIEClient
 					}
 				}
 			}
-			if (this.extensions != null && (flags & LayoutFlags.Option12) != 0)
+			if (this.extensions != null && (flags & LayoutFlags.Extensions) != 0)
 			{
 				if (disposing)
 				{
@@ -172,7 +172,7 @@ namespace DravoTec.NetIEClient
 				}
 				this.extensions = null;
 			}
-			if ((flags & LayoutFlags.Option17) != 0)
+			if ((flags & LayoutFlags.DataSourceSettings) != 0)
 			{
 				if (disposing)
 				{

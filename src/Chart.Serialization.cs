@@ -404,7 +404,7 @@ namespace DravoTec.NetIEClient
             else
             {
                 // Without reuse, the extensions read from the stream build fresh objects.
-                ApplyChartFlags(LayoutFlags.Option12);
+                ApplyChartFlags(LayoutFlags.Extensions);
             }
 
             extensions = (ExtensionCollection)persist.Serialize("Extensions", extensions, "ExtensionCollection");

@@ -960,7 +960,7 @@ RestoreState(	bool	skip,
 				adornment = null;
 			}
 
-			ApplyChartFlags(LayoutFlags.Option18);
+			ApplyChartFlags(LayoutFlags.All);
 
 			// The 3D engine may not exist, so it is disposed only when present.
 			if (scaleInfo.m_engine3D != null)

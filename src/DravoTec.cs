@@ -153,20 +153,24 @@ namespace DravoTec.NetIEClient
         Value6 = 0x400, Value7 = 0x800, Value8 = 0x1000, Value9 = 0x2000
     }
 
+    /// <summary>
+    /// Chart parts that Chart.ApplyChartFlags releases, or rebuilds with defaults when the chart
+    /// is not being disposed.
+    /// </summary>
     [Flags]
     internal enum LayoutFlags
     {
-        Option1 = 0x1, Option2 = 0x2, Option3 = 0x4, Option4 = 0x8, Option5 = 0x10, Option6 = 0x20,
+        Data = 0x1, AxisSections = 0x2, GridLines = 0x4, ConditionalAttributes = 0x8, Panes = 0x10, Option6 = 0x20,
         /// <summary>
-        /// Option10 (0x180) is Option8 | Option9.
+        /// Option10 (0x180) is Texts | Titles.
         /// </summary>
-        Option7 = 0x40, Option8 = 0x80, Option9 = 0x100, Option10 = Option8 | Option9, Option11 = 0x200,
-        Option12 = 0x400, Option13 = 0x800, Option14 = 0x1000, Option15 = 0x2000, Option16 = 0x4000,
+        SeriesAttributes = 0x40, Texts = 0x80, Titles = 0x100, Option10 = Texts | Titles, Bars = 0x200,
+        Extensions = 0x400, Commands = 0x800, Option14 = 0x1000, PointAttributes = 0x2000, Adornments = 0x4000,
         /// <summary>
-        /// Option18 (0x0FFFFFFF) covers every bit of Option1 to Option17 and more, so it acts as a
+        /// All (0x0FFFFFFF) covers every bit of Data to DataSourceSettings and more, so it acts as a
         /// mask.
         /// </summary>
-        Option17 = 0x8000, Option18 = 0x0FFFFFFF
+        DataSourceSettings = 0x8000, All = 0x0FFFFFFF
     }
 
     /// <summary>
