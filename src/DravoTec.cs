@@ -174,11 +174,12 @@ namespace DravoTec.NetIEClient
     }
 
     /// <summary>
-    /// There is no zero member, so default(TrackMode) is 0 and matches neither option.
+    /// The legend box's relayout state. There is no zero member, so default(TrackMode) is 0 and
+    /// matches neither member.
     /// </summary>
     internal enum TrackMode
     {
-        Option1 = 1, Option2 = 2
+        LayoutPending = 1, DockChanged = 2
     }
 
     /// <summary>

@@ -30,7 +30,7 @@ namespace DravoTec.NetIEClient
 			contentLayout = ContentLayout.Center;
 			ambientColorTextColor = new AmbientColor(ElementColor.LegendBoxText);
 			ambientFont = new AmbientFont();
-			flagsReset = TrackMode.Option1;
+			flagsReset = TrackMode.LayoutPending;
 			if (this.ambient != null)
 				EnableAmbient();
 
@@ -55,7 +55,7 @@ namespace DravoTec.NetIEClient
 			// colours and fonts are read from it.
 			AmbientUtils.SetAmbient(itemAttributes, ambient);
 			AmbientUtils.SetAmbient(customItems, ambient);
-			flagsReset |= TrackMode.Option1;
+			flagsReset |= TrackMode.LayoutPending;
 		}
 
 		/// <summary>
@@ -157,15 +157,15 @@ namespace DravoTec.NetIEClient
 					break;					
 
 				case BarEvent.ChangeDock:
-					flagsReset |= TrackMode.Option1 | TrackMode.Option2;
+					flagsReset |= TrackMode.LayoutPending | TrackMode.DockChanged;
 					break;
 
 				case BarEvent.ChangeClient:
 					// A client change re-lays out when forced, or once after a dock change that
-					// set Option2; Option2 is then cleared.
-					if ((bool)param || (flagsReset & TrackMode.Option2) != 0) {
-						flagsReset |= TrackMode.Option1;
-						flagsReset &= ~TrackMode.Option2;
+					// set DockChanged; DockChanged is then cleared.
+					if ((bool)param || (flagsReset & TrackMode.DockChanged) != 0) {
+						flagsReset |= TrackMode.LayoutPending;
+						flagsReset &= ~TrackMode.DockChanged;
 					}
 					break;
 
@@ -174,7 +174,7 @@ namespace DravoTec.NetIEClient
 					// redone on the next paint either way.
 					if ((int)param != 0)
 						Repaint();
-					flagsReset |= TrackMode.Option1;
+					flagsReset |= TrackMode.LayoutPending;
 					break;				
 				
 				case BarEvent.BestSize:
@@ -204,7 +204,7 @@ namespace DravoTec.NetIEClient
 					// A best-size answer whose grid differs from the last painted grid forces a
 					// fresh layout on the next paint.
 					if (cRowsAvail != lastItemsPerColumn || cColsAvail != lastItemsPerRow)
-						flagsReset |= TrackMode.Option1;
+						flagsReset |= TrackMode.LayoutPending;
 					break;
 				}
 
@@ -234,9 +234,9 @@ namespace DravoTec.NetIEClient
 			print = (paint & PaintBar.Printing) != 0;
 			rectangle = paintInfo.rClient;
 
-			// Layout is redone only when Option1 is set and this is a real paint, so hit-test and
-			// measure passes reuse the cached grid.
-			if (((flagsReset & TrackMode.Option1) != 0) && ((paint & PaintBar.Paint) != 0))
+			// Layout is redone only when LayoutPending is set and this is a real paint, so
+			// hit-test and measure passes reuse the cached grid.
+			if (((flagsReset & TrackMode.LayoutPending) != 0) && ((paint & PaintBar.Paint) != 0))
 				DoContentsLayout(gx, ref rectangle, print, ref paintInfo.rMain);
 
 			return DrawContents(gx, rectangle);
@@ -252,7 +252,7 @@ namespace DravoTec.NetIEClient
 		/// <returns></returns>
 		protected override Size GetCompactDisplaySizeAndLayout(IGraphicsEx gx, 
 			Rectangle r, out ContentLayout layout) {
-			if ((flagsReset & TrackMode.Option1) != 0) {
+			if ((flagsReset & TrackMode.LayoutPending) != 0) {
 				DoContentsLayout(gx, ref r, false);
 			}
 
@@ -672,7 +672,7 @@ namespace DravoTec.NetIEClient
 			ScaleInfoBase scaleInfo = ambient.ScaleInfo;
 			// The flag is cleared before measuring; another layout is requested only by later
 			// dock, size or property changes.
-			flagsReset &= ~TrackMode.Option1;
+			flagsReset &= ~TrackMode.LayoutPending;
 
 			bool ownGraphics = false;
 			// When no graphics object is supplied, one is created for measuring and freed at the
@@ -1035,7 +1035,7 @@ namespace DravoTec.NetIEClient
 				// dock.
 				Compact = (contentLayout != ContentLayout.Spread);
 				// Set paint flags
-				flagsReset |= TrackMode.Option1;
+				flagsReset |= TrackMode.LayoutPending;
 				Repaint();
 			}
 		}
