@@ -347,11 +347,11 @@ namespace DravoTec.NetIEClient
 
 		/// <summary>
 		/// Scrolls the contents of rect by dx, dy. The area is repainted instead of copied, which
-		/// gives the same picture (EditFlags.Option2 asks for the invalidation).
+		/// gives the same picture (EditFlags.Invalidate asks for the invalidation).
 		/// </summary>
 		public static void ScrollRectangle(Control control, int dx, int dy, Rectangle rect, EditFlags flags)
 		{
-			if ((flags & EditFlags.Option2) != 0)
+			if ((flags & EditFlags.Invalidate) != 0)
 				control.Invalidate(rect);
 		}
 

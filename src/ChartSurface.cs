@@ -834,14 +834,14 @@ namespace DravoTec.NetIEClient
 					chartRect.Width += axisSize;
 					chartRect.Height -= scrollAmount;
 					chartRect.Y = chartRect.Bottom - wideArea + 1;
-					AdornmentPainter.ScrollRectangle(this, 0, -value, chartRect, EditFlags.Option2 | EditFlags.Option3);
+					AdornmentPainter.ScrollRectangle(this, 0, -value, chartRect, EditFlags.Invalidate | EditFlags.Erase);
 				}
 				else
 				{
 					chartRect.Height += axisSize;
 					chartRect.X += scrollAmount + 1;
 					chartRect.Width = wideArea - 1;
-					AdornmentPainter.ScrollRectangle(this, value, 0, chartRect, EditFlags.Option2 | EditFlags.Option3);
+					AdornmentPainter.ScrollRectangle(this, value, 0, chartRect, EditFlags.Invalidate | EditFlags.Erase);
 
 					Rectangle rect = chartRect;
 

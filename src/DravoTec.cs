@@ -183,12 +183,14 @@ namespace DravoTec.NetIEClient
     }
 
     /// <summary>
-    /// This enum is not [Flags] even though its values are single bits; Option4 is 0x10, skipping
-    /// 0x8.
+    /// The flags of the Win32 ScrollWindowEx call (SW_SCROLLCHILDREN, SW_INVALIDATE, SW_ERASE,
+    /// SW_SMOOTHSCROLL), taken by AdornmentPainter.ScrollRectangle, which acts only on Invalidate.
+    /// This enum is not [Flags] even though its values are single bits; SmoothScroll is 0x10,
+    /// skipping 0x8.
     /// </summary>
     internal enum EditFlags
     {
-        Option1 = 0x1, Option2 = 0x2, Option3 = 0x4, Option4 = 0x10
+        ScrollChildren = 0x1, Invalidate = 0x2, Erase = 0x4, SmoothScroll = 0x10
     }
 }
 
