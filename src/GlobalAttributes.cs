@@ -15,51 +15,51 @@ namespace DravoTec.NetIEClient
 	/// </summary>
 	public sealed class GlobalAttributes : SeriesAttributes, IDisposable, DravoTec.NetIEClient.Internal.IPersistable
 	{
-		AttributesBase ss;
-		SeriesAttributes st;
-		Chart su;
-		IGalleryType[] sv = null;
-		int sw = 0;
-		bool sx;
-		PointLabelOrganizer g;
+		AttributesBase attributes;
+		SeriesAttributes seriesView;
+		Chart chart;
+		IGalleryType[] galleryTypes = null;
+		int galleryApplyDepth = 0;
+		bool warnOfGalleryChange;
+		PointLabelOrganizer pointLabelOrganizer;
 
-		internal GlobalAttributes(Chart aCha) : base(aCha, -1)
+		internal GlobalAttributes(Chart owner) : base(owner, -1)
 		{
-			InitializeAttributes(aCha);
-			BindChart(aCha);
+			InitializeAttributes(owner);
+			BindChart(owner);
 		}
 		/// <summary>
-		/// A global attributes object uses series -1; st is the reusable series view handed out by
+		/// A global attributes object uses series -1; seriesView is the reusable series view handed out by
 		/// SelectSeries.
 		/// </summary>
 		internal void InitializeAttributes(IAmbient ambient)
 		{
-			ss = new AttributesBase();
-			ss.source = this;
+			attributes = new AttributesBase();
+			attributes.source = this;
 
-			st = new SeriesAttributes(ambient, -1);
-			ss.markerFont = new Font("Wingdings", 8);
-			ss.pointLabels.borderWidth = 1;
-			ss.link = new Link(this, (ILinkHost)Ambient, Ambient.HasEvent);
-			ss.gallery = Gallery.None;
+			seriesView = new SeriesAttributes(ambient, -1);
+			attributes.markerFont = new Font("Wingdings", 8);
+			attributes.pointLabels.borderWidth = 1;
+			attributes.link = new Link(this, (ILinkHost)Ambient, Ambient.HasEvent);
+			attributes.gallery = Gallery.None;
 
-			sx = true;
+			warnOfGalleryChange = true;
 		}
-		internal void BindChart(Chart aCha)
+		internal void BindChart(Chart owner)
 		{
-			su = aCha;
-			ss.axisX = su.AxisX;
-			ss.axisY = su.AxisY;
-			// g is still null at construction, so the organizer gets its ambient when the property
+			chart = owner;
+			attributes.axisX = chart.AxisX;
+			attributes.axisY = chart.AxisY;
+			// pointLabelOrganizer is still null at construction, so the organizer gets its ambient when the property
 			// creates it or when deserialization runs.
-			AmbientUtils.SetAmbient(g, aCha);
+			AmbientUtils.SetAmbient(pointLabelOrganizer, owner);
 		}
 
 		internal AttributesBase Attributes
 		{
 			get
 			{
-				return ss;
+				return attributes;
 			}
 		}
 
@@ -70,84 +70,84 @@ namespace DravoTec.NetIEClient
         void IDisposable.Dispose()
         {
             base.Dispose();
-            if (st != null)
-                ((IDisposable)st).Dispose();
-			AdornmentPainter.DisposeFont(ref ss.pointLabels.font, false);
-			AdornmentPainter.DisposeFont(ref ss.markerFont, true);
-			sv = null;
+            if (seriesView != null)
+                ((IDisposable)seriesView).Dispose();
+			AdornmentPainter.DisposeFont(ref attributes.pointLabels.font, false);
+			AdornmentPainter.DisposeFont(ref attributes.markerFont, true);
+			galleryTypes = null;
         }
 
-		void IPersistable.Serialize( bool storeData , IPersistBase aPB )
+		void IPersistable.Serialize( bool storeData , IPersistBase persist )
 		{
-			FileContents fileContents = (FileContents)aPB.FileContents;
+			FileContents fileContents = (FileContents)persist.FileContents;
 			if ( (fileContents & FileContents.ColorsAndStyles) != 0 )
 			{
-				if ( (((int)aPB.Flags) & (int) PersFlags.XML ) != 0 )
+				if ( (((int)persist.Flags) & (int) PersFlags.XML ) != 0 )
 				{
 					// In XML, each flag bit is stored as a separate named boolean, and the merged
-					// bits are written back into ss.flags only after Border and Line have been
+					// bits are written back into attributes.flags only after Border and Line have been
 					// processed.
-					uint attrFlags = (uint)(int)ss.flags;
-					attrFlags = AdornmentPainter.SerializeFlag(aPB, "Horizontal", attrFlags, 0x200u, false, true);
-					attrFlags = AdornmentPainter.SerializeFlag(aPB, "MultipleColors", attrFlags, 0x10000u, false, true);
-					if ( aPB.OpenElement( "Border" ) )
+					uint attrFlags = (uint)(int)attributes.flags;
+					attrFlags = AdornmentPainter.SerializeFlag(persist, "Horizontal", attrFlags, 0x200u, false, true);
+					attrFlags = AdornmentPainter.SerializeFlag(persist, "MultipleColors", attrFlags, 0x10000u, false, true);
+					if ( persist.OpenElement( "Border" ) )
 					{
-						aPB.Serialize("Width", ref ss.border.width, (short) 1);
-						aPB.Serialize("Color", ref ss.border.color);
-						ss.border.dashStyle = (DashStyle) aPB.Serialize("Style", ss.border.dashStyle, DashStyle.Solid);
-						ss.borderEffect = (BorderEffect) aPB.Serialize("Effect", ss.borderEffect, BorderEffect.Dark);
-						attrFlags = AdornmentPainter.SerializeFlag(aPB, "Visible", attrFlags, 0x4000000u, true, false);
-						attrFlags = AdornmentPainter.SerializeFlag(aPB, "UseForLines", attrFlags, 0x1u, false, true);
-						attrFlags = AdornmentPainter.SerializeFlag(aPB, "BetweenSegments", attrFlags, 0x2000000u, false, true);
-						aPB.CloseElement();
+						persist.Serialize("Width", ref attributes.border.width, (short) 1);
+						persist.Serialize("Color", ref attributes.border.color);
+						attributes.border.dashStyle = (DashStyle) persist.Serialize("Style", attributes.border.dashStyle, DashStyle.Solid);
+						attributes.borderEffect = (BorderEffect) persist.Serialize("Effect", attributes.borderEffect, BorderEffect.Dark);
+						attrFlags = AdornmentPainter.SerializeFlag(persist, "Visible", attrFlags, 0x4000000u, true, false);
+						attrFlags = AdornmentPainter.SerializeFlag(persist, "UseForLines", attrFlags, 0x1u, false, true);
+						attrFlags = AdornmentPainter.SerializeFlag(persist, "BetweenSegments", attrFlags, 0x2000000u, false, true);
+						persist.CloseElement();
 					}
-					if ( aPB.OpenElement( "Line" ) )
+					if ( persist.OpenElement( "Line" ) )
 					{
-						aPB.Serialize("Width", ref ss.line.width, (short) 2);
-						ss.line.dashStyle = (DashStyle) aPB.Serialize("Style", ss.line.dashStyle, DashStyle.Solid);
-						ss.line.startCap = (LineCap) aPB.Serialize("StartCap", ss.line.startCap, LineCap.Flat);
-						ss.line.endCap = (LineCap) aPB.Serialize("EndCap", ss.line.endCap, LineCap.Flat);
-						aPB.CloseElement();
+						persist.Serialize("Width", ref attributes.line.width, (short) 2);
+						attributes.line.dashStyle = (DashStyle) persist.Serialize("Style", attributes.line.dashStyle, DashStyle.Solid);
+						attributes.line.startCap = (LineCap) persist.Serialize("StartCap", attributes.line.startCap, LineCap.Flat);
+						attributes.line.endCap = (LineCap) persist.Serialize("EndCap", attributes.line.endCap, LineCap.Flat);
+						persist.CloseElement();
 					}
-					ss.flags = (AttributesFlags)(int)attrFlags;
+					attributes.flags = (AttributesFlags)(int)attrFlags;
 				}
 				else
 				{
 					// The binary format stores the whole flag word, with the multi mask written
 					// only when series or per-point attributes are included.
-					ss.flags = (AttributesFlags) aPB.Serialize(null, ss.flags, AttributesFlags.None);
+					attributes.flags = (AttributesFlags) persist.Serialize(null, attributes.flags, AttributesFlags.None);
 					if ( (fileContents & (FileContents.SeriesAttributes | FileContents.PerPointAttributes)) != 0 )
 					{
-						ss.multiMask = (MultiFlag) aPB.Serialize(null, ss.multiMask, (MultiFlag)0);
+						attributes.multiMask = (MultiFlag) persist.Serialize(null, attributes.multiMask, (MultiFlag)0);
 					}
-					ss.border.Serialize(storeData, aPB);
-					ss.borderEffect = (BorderEffect) aPB.Serialize(null, ss.borderEffect, BorderEffect.Dark);
-					ss.line.Serialize(storeData, aPB);
+					attributes.border.Serialize(storeData, persist);
+					attributes.borderEffect = (BorderEffect) persist.Serialize(null, attributes.borderEffect, BorderEffect.Dark);
+					attributes.line.Serialize(storeData, persist);
 				}
-				aPB.Serialize("Color", ref ss.color);
-				ss.fillMode = (FillMode) aPB.Serialize("FillMode", ss.fillMode, FillMode.Solid);
+				persist.Serialize("Color", ref attributes.color);
+				attributes.fillMode = (FillMode) persist.Serialize("FillMode", attributes.fillMode, FillMode.Solid);
 			}
-			if ( aPB.OpenElement( "PointLabels" ) )
+			if ( persist.OpenElement( "PointLabels" ) )
 			{
-				ss.pointLabels.Serialize(storeData, aPB);
-				aPB.CloseElement();
+				attributes.pointLabels.Serialize(storeData, persist);
+				persist.CloseElement();
 			}
 			if ( (fileContents & FileContents.General) != 0 )
 			{
-				sv = (IGalleryType[]) aPB.Serialize("GalleryArray", sv, null, ObjFlags.XML|ObjFlags.Copy);
+				galleryTypes = (IGalleryType[]) persist.Serialize("GalleryArray", galleryTypes, null, ObjFlags.XML|ObjFlags.Copy);
 				// XML stores no length: its array ends at the last stored gallery, and the cache needs a slot for each.
-				if ( sv != null && sv.Length < (int)Gallery.Gantt )
-					Array.Resize( ref sv, (int)Gallery.Gantt );
-				aPB.Serialize("Volume", ref ss.volume, (short)75);
-				aPB.Serialize("MarkerSize", ref ss.markerSize, (short)3);
-				ss.markerShape = (MarkerShape) aPB.Serialize("MarkerShape", ss.markerShape, MarkerShape.Marble);
-				ss.barShape = (BarShape) aPB.Serialize("BarShape", ss.barShape, BarShape.Rectangle);
-				aPB.Serialize("Picture", ref ss.image);
-				ss.link = Link.DeserializeLink(aPB, ss.link);
-				ss.stacked = (Stacked) aPB.Serialize("Stacked", ss.stacked, Stacked.No);
-				aPB.Serialize("MarkerStep", ref ss.markerStep, (short)1);
-				Gallery gallery = (Gallery) aPB.Serialize("Gallery", ss.gallery, Gallery.Lines);
-				g = (PointLabelOrganizer) aPB.Serialize("PointLabelOrganizer", g, "PointLabelOrganizer", ObjFlags.Empty);
+				if ( galleryTypes != null && galleryTypes.Length < (int)Gallery.Gantt )
+					Array.Resize( ref galleryTypes, (int)Gallery.Gantt );
+				persist.Serialize("Volume", ref attributes.volume, (short)75);
+				persist.Serialize("MarkerSize", ref attributes.markerSize, (short)3);
+				attributes.markerShape = (MarkerShape) persist.Serialize("MarkerShape", attributes.markerShape, MarkerShape.Marble);
+				attributes.barShape = (BarShape) persist.Serialize("BarShape", attributes.barShape, BarShape.Rectangle);
+				persist.Serialize("Picture", ref attributes.image);
+				attributes.link = Link.DeserializeLink(persist, attributes.link);
+				attributes.stacked = (Stacked) persist.Serialize("Stacked", attributes.stacked, Stacked.No);
+				persist.Serialize("MarkerStep", ref attributes.markerStep, (short)1);
+				Gallery gallery = (Gallery) persist.Serialize("Gallery", attributes.gallery, Gallery.Lines);
+				pointLabelOrganizer = (PointLabelOrganizer) persist.Serialize("PointLabelOrganizer", pointLabelOrganizer, "PointLabelOrganizer", ObjFlags.Empty);
 
 				IGalleryType galleryType = null;
 				// Only galleries above Gantt carry a stored index and attribute object; these are
@@ -155,28 +155,28 @@ namespace DravoTec.NetIEClient
 				// reused.
 				if ( gallery > Gallery.Gantt )
 				{
-					if ( (((int)aPB.Flags) & (int) PersFlags.XML ) == 0 )
+					if ( (((int)persist.Flags) & (int) PersFlags.XML ) == 0 )
 					{
-						aPB.Serialize("GalleryIndex", ref ss.galleryIndex, 0);
-						ss.galleryType = (IGalleryType) aPB.Serialize("GalleryAttributes", ss.galleryType, null, ObjFlags.Dynamic);
+						persist.Serialize("GalleryIndex", ref attributes.galleryIndex, 0);
+						attributes.galleryType = (IGalleryType) persist.Serialize("GalleryAttributes", attributes.galleryType, null, ObjFlags.Dynamic);
 					}
-					galleryType = ss.galleryType;
+					galleryType = attributes.galleryType;
 				}
-				// On load, sw is raised so that ApplyGalleryType's attribute writes skip the
+				// On load, galleryApplyDepth is raised so that ApplyGalleryType's attribute writes skip the
 				// designer prompt and the reset; then every cached gallery type is bound to the
 				// ambient.
 				if ( !storeData )
 				{
-					sw++;
+					galleryApplyDepth++;
 					ApplyGalleryType(gallery, (int) gallery, galleryType, galleryType as IGalleryTypeEx, true);
-					AmbientUtils.SetAmbient(ss.galleryType, Ambient);
-					sw--;
+					AmbientUtils.SetAmbient(attributes.galleryType, Ambient);
+					galleryApplyDepth--;
 					// This loop runs only when GalleryArray has been restored or filled
 					// beforehand.
-					if ( sv != null )
-					foreach ( IGalleryType storedType in sv )
+					if ( galleryTypes != null )
+					foreach ( IGalleryType storedType in galleryTypes )
 					{
-						if ( storedType != ss.galleryType )
+						if ( storedType != attributes.galleryType )
 							AmbientUtils.SetAmbient(storedType, Ambient);
 					}
 				}
@@ -185,41 +185,41 @@ namespace DravoTec.NetIEClient
 
 		internal MultiFlag MultiMask
 		{
-			get { return ss.multiMask; }
-			set { ss.multiMask = value; }
+			get { return attributes.multiMask; }
+			set { attributes.multiMask = value; }
 		}
 		internal protected override object GetAttribute(AttributeCode attributeCode, bool fallback)
 		{
-			return fallback ? ResolveAttributeValue(attributeCode, -1, -1, this) : ss.GetAttribute( attributeCode );
+			return fallback ? ResolveAttributeValue(attributeCode, -1, -1, this) : attributes.GetAttribute( attributeCode );
 		}
 		internal protected override bool SetAttribute(AttributeCode attributeCode, object attributeValue)
 		{
-			// Designer prompts and attribute resets apply only outside gallery application (sw is
+			// Designer prompts and attribute resets apply only outside gallery application (galleryApplyDepth is
 			// zero) and outside designer-output loading; internal calls write the value straight
 			// through.
-			if ( sw == 0 && !su.IsInitializingFromDesignerOutput )
+			if ( galleryApplyDepth == 0 && !chart.IsInitializingFromDesignerOutput )
 			{
 				// The prompt appears only when the warning is enabled and some series already
 				// overrides this attribute; declining leaves every value unchanged and returns
 				// false.
-				if ( Ambient.DesignMode && sx && HasMultiFlag(AttributesBase.AttributeCodeToMultiFlag(attributeCode)) )
+				if ( Ambient.DesignMode && warnOfGalleryChange && HasMultiFlag(AttributesBase.AttributeCodeToMultiFlag(attributeCode)) )
 				{
 					string text = Ambient.GetStringFromTable("ChangeGlobalProp");
-					string text3 = string.Format(Ambient.Culture, text, attributeCode);
-					string text4 = Ambient.GetStringFromTable("Warning");
-					if (MessageBox.Show(text3, text4, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, su.GetMessageBoxOptions()) != DialogResult.Yes)
+					string message = string.Format(Ambient.Culture, text, attributeCode);
+					string caption = Ambient.GetStringFromTable("Warning");
+					if (MessageBox.Show(message, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, chart.GetMessageBoxOptions()) != DialogResult.Yes)
 					{
 						return false;
 					}
 				}
 				// When the chart reports that it reset the attribute, per-series overrides are
 				// gone, so the multi mask is cleared and later changes stop warning.
-				if ( su.ResetAttribute( attributeCode ) )
+				if ( chart.ResetAttribute( attributeCode ) )
 				{
 					MultiMask = 0;
 				}
 			}
-			ss.SetAttribute(attributeCode, attributeValue);
+			attributes.SetAttribute(attributeCode, attributeValue);
 			return true;
 		}
 
@@ -230,13 +230,13 @@ namespace DravoTec.NetIEClient
 		internal void ApplyGalleryType(Gallery gallery, int galleryIndex,IGalleryType aGT, IGalleryTypeEx aGTEx, bool fNoActivate)
 		{
 			if ( !fNoActivate && GalleryTypeEx != null )
-				GalleryTypeEx.Activate( galleryIndex, false, -1, su );
+				GalleryTypeEx.Activate( galleryIndex, false, -1, chart );
 
 			SetGalleryState(gallery, galleryIndex, aGT, aGTEx);
 			SetAttributes();
 
 			if ( !fNoActivate && GalleryTypeEx != null )
-				GalleryTypeEx.Activate( galleryIndex, true, -1, su );
+				GalleryTypeEx.Activate( galleryIndex, true, -1, chart );
 		}
 		/// <summary>
 		/// The cache holds one slot per gallery up to Gantt, and gallery values start at 1, so Bar
@@ -244,14 +244,14 @@ namespace DravoTec.NetIEClient
 		/// </summary>
 		internal void StoreGalleryType( Gallery gallery, IGalleryType aGT, bool fActivate )
 		{
-			if ( sv == null )
+			if ( galleryTypes == null )
 			{
-				sv = new IGalleryType[(int)Gallery.Gantt];
+				galleryTypes = new IGalleryType[(int)Gallery.Gantt];
 			}
 			AmbientUtils.SetAmbient(aGT, Ambient);
 			// Storing a type replaces any earlier instance for that gallery; it becomes the
 			// current gallery only when fActivate is true.
-			sv[(int)gallery-1] = aGT;
+			galleryTypes[(int)gallery-1] = aGT;
 			if ( fActivate )
 			{
 				SetGalleryState(gallery, (int) gallery, aGT, aGT as IGalleryTypeEx );
@@ -264,10 +264,10 @@ namespace DravoTec.NetIEClient
 		/// </summary>
 		private void SetAttributes()
 		{
-			ss.galleryType = GalleryType;
-			ss.galleryTypeEx =  GalleryTypeEx;
-			ss.galleryIndex = (int) Gallery;
-			ss.typeProp = TypeProp;
+			attributes.galleryType = GalleryType;
+			attributes.galleryTypeEx =  GalleryTypeEx;
+			attributes.galleryIndex = (int) Gallery;
+			attributes.typeProp = TypeProp;
 		}
 
 		/// <summary>
@@ -277,13 +277,13 @@ namespace DravoTec.NetIEClient
 		internal void ResolveGalleryType( Gallery gallery, out IGalleryType aGT, out IGalleryTypeEx aGTEx )
 		{
 			aGTEx = null;
-			if ( gallery == ss.gallery && GalleryType != null )
+			if ( gallery == attributes.gallery && GalleryType != null )
 			{
 				aGT = GalleryType;
 				aGTEx = GalleryTypeEx;
 				return;
 			}
-			if ( sv != null )
+			if ( galleryTypes != null )
 			{
 				aGT = GetGalleryType(gallery);
 				if ( aGT != null )
@@ -381,13 +381,13 @@ namespace DravoTec.NetIEClient
 
 			// While loading designer output, a gallery change never activates per series and
 			// always goes through the global path.
-			if ( su.IsInitializingFromDesignerOutput )
+			if ( chart.IsInitializingFromDesignerOutput )
 			{
 				fActivate = false;
 			}
 			if ( gallery > Gallery.Gantt )
 			{
-				aGTNew = su.Extensions.FindGalleryType((int)gallery, out galleryIndex);
+				aGTNew = chart.Extensions.FindGalleryType((int)gallery, out galleryIndex);
 			}
 			else
 			{
@@ -410,9 +410,9 @@ namespace DravoTec.NetIEClient
 				if ( aGTEx != null && !aGTEx.CanActivate((int)c.Gallery, series) )
 					return false;
 				if ( series != -1 )
-					count = ((IDualData)su).Data.Series;
+					count = ((IDualData)chart).Data.Series;
 				else
-					count = ((IDualData)su).RawData.Series;
+					count = ((IDualData)chart).RawData.Series;
 				// A gallery needing more series than exist is rejected, and for a global change
 				// the series count must be an exact multiple of n; for example, 6 series with n =
 				// 4 is refused.
@@ -451,7 +451,7 @@ namespace DravoTec.NetIEClient
 				int first = series;
 				// This walks back to the first series of the run that shares the old gallery,
 				// looking at most oldCount - 1 series back.
-				for ( int a = 1; a < oldCount && a <= series && su.GetSeriesAttributes2(series - a).Gallery == oldGallery; ++a )
+				for ( int a = 1; a < oldCount && a <= series && chart.GetSeriesAttributes2(series - a).Gallery == oldGallery; ++a )
 				{
 					--first;
 				}
@@ -472,18 +472,18 @@ namespace DravoTec.NetIEClient
 					// gallery.
 					for ( int a = 0, b = first; a < n; ++a, ++b )
 					{
-						if ( su.GetSeriesAttributes2(b).Gallery != oldGallery )
+						if ( chart.GetSeriesAttributes2(b).Gallery != oldGallery )
 							return false;
 					}
 				}
 				int i = 0;
 				for ( ; i < n; ++i, ++first )
 				{
-					su.GetSeriesAttributes2(first).SetGalleryState(gallery, galleryIndex, aGTNew, aGTEx);
+					chart.GetSeriesAttributes2(first).SetGalleryState(gallery, galleryIndex, aGTNew, aGTEx);
 				}
 				for ( ; i < oldCount; ++i, ++first )
 				{
-					su.GetSeriesAttributes2(first).SetGalleryState( Gallery.Lines, 1, null, null );
+					chart.GetSeriesAttributes2(first).SetGalleryState( Gallery.Lines, 1, null, null );
 				}
 			}
 			else if ( series != -1 )
@@ -493,11 +493,11 @@ namespace DravoTec.NetIEClient
 
 			// Moving from an XY gallery to a non-XY one while X data exists also reapplies the
 			// gallery globally, with the prompt suppressed.
-			if ( fActivate && su.Data.X.HasData && (gp & GalleryProp.XY) == 0 && (TypeProp & GalleryProp.XY) != 0 )
+			if ( fActivate && chart.Data.X.HasData && (gp & GalleryProp.XY) == 0 && (TypeProp & GalleryProp.XY) != 0 )
 			{
-				sw++;
+				galleryApplyDepth++;
 				ApplyGalleryType(gallery, galleryIndex, aGTNew, aGTEx, false);
-				sw--;
+				galleryApplyDepth--;
 			}
 
 			// Horizontal layout is recomputed because the new gallery's AlwaysHorz property or the
@@ -514,7 +514,7 @@ namespace DravoTec.NetIEClient
 			}
 			// With stacking on, any change in Stackable between the old and new gallery needs an
 			// extra repaint.
-			if ( series == -1 && ss.stacked != Stacked.No
+			if ( series == -1 && attributes.stacked != Stacked.No
 				&& (oldGp & GalleryProp.Stacked) != (GalleryType.GetProperties((int)gallery) & GalleryProp.Stacked) )
 			{
 				extraRepaint |= (RepaintFlags)(2097152);
@@ -525,11 +525,11 @@ namespace DravoTec.NetIEClient
 		}
 
 		/// <summary>
-		/// This requires sv to be non-null and gallery to be between 1 and Gantt.
+		/// This requires galleryTypes to be non-null and gallery to be between 1 and Gantt.
 		/// </summary>
 		internal IGalleryType GetGalleryType( Gallery gallery )
 		{
-			return sv[(int)gallery-1];
+			return galleryTypes[(int)gallery-1];
 		}
 		/// <summary>
 		/// An explicit Horizontal flag always wins. Otherwise the chart is horizontal only when the
@@ -537,9 +537,9 @@ namespace DravoTec.NetIEClient
 		/// </summary>
 		internal bool ComputeHorizontal()
 		{
-			if ( ss.IsFlag( AttributesFlags.Horizontal ) )
+			if ( attributes.IsFlag( AttributesFlags.Horizontal ) )
 				return true;
-			if ( (ss.typeProp & GalleryProp.AlwaysHorz) == 0 )
+			if ( (attributes.typeProp & GalleryProp.AlwaysHorz) == 0 )
 				return false;
 			return !HasMultiFlag(MultiFlag.Gallery);
 		}
@@ -555,24 +555,24 @@ namespace DravoTec.NetIEClient
 		/// </summary>
 		internal SeriesAttributes SelectSeries(int aSeries)
 		{
-			st.Series = aSeries;
-			return st;
+			seriesView.Series = aSeries;
+			return seriesView;
 		}
 
 		internal void ActivateGalleryType(bool fSet)
 		{
 			if ( GalleryTypeEx != null )
-				GalleryTypeEx.Activate(GalleryIndex, fSet, -1, su);
+				GalleryTypeEx.Activate(GalleryIndex, fSet, -1, chart);
 		}
 		internal bool WarnOfGalleryChange
 		{
 			get
 			{
-				return sx;
+				return warnOfGalleryChange;
 			}
 			set
 			{
-				sx = value;
+				warnOfGalleryChange = value;
 			}
 		}
 
@@ -595,7 +595,7 @@ namespace DravoTec.NetIEClient
 		{
 			get
 			{
-				return ss.IsFlag(AttributesFlags.Horizontal);
+				return attributes.IsFlag(AttributesFlags.Horizontal);
 			}
 			set
 			{
@@ -603,7 +603,7 @@ namespace DravoTec.NetIEClient
 				// also depends on the gallery.
 				if (Horizontal != value)
 				{
-					ss.SetFlag(AttributesFlags.Horizontal, value);
+					attributes.SetFlag(AttributesFlags.Horizontal, value);
 					Ambient.ScaleInfo.m_bHorizontal = ComputeHorizontal();
 					base.Repaint((RepaintFlags)(2031679));
 				}
@@ -617,10 +617,10 @@ namespace DravoTec.NetIEClient
 		[NotifyParentProperty(true)]
 		public Stacked Stacked
 		{
-			get { return ss.stacked; }
+			get { return attributes.stacked; }
 			set 
 			{ 
-				if (ss.stacked != value)
+				if (attributes.stacked != value)
 				{
 					SetAttribute(AttributeCode.Stacked, value);
 					Repaint((RepaintFlags)(2097184));
@@ -638,21 +638,21 @@ namespace DravoTec.NetIEClient
 		[RefreshPropertiesAttribute(System.ComponentModel.RefreshProperties.All)]
 		public Gallery Gallery
 		{
-			get { return ss.gallery; }
+			get { return attributes.gallery; }
 			set 
 			{ 
 				// SetAttribute stores the new gallery, but ApplyGallery compares against the old
 				// one, so the previous value is put back before ApplyGallery runs.
-				Gallery aGallery = ss.gallery;
+				Gallery aGallery = attributes.gallery;
 				if ( SetAttribute(AttributeCode.Gallery, value) )
 				{
 					// ApplyGallery runs with fActivate false, so the change always applies to all
 					// series at once.
-					ss.gallery = aGallery;
+					attributes.gallery = aGallery;
 					ApplyGallery(this, value, false);
 					if ( Ambient.DesignMode )
 					{
-						su.RandomData.Update();
+						chart.RandomData.Update();
 					}
 				}
 			}
@@ -666,10 +666,10 @@ namespace DravoTec.NetIEClient
 		[DefaultValue(false)]
 		public bool MultipleColors
 		{
-			get { return ss.IsFlag(AttributesFlags.EachBar); }
+			get { return attributes.IsFlag(AttributesFlags.EachBar); }
 			set 
 			{
-				ss.SetFlag(AttributesFlags.EachBar, value);
+				attributes.SetFlag(AttributesFlags.EachBar, value);
 				Ambient.ReloadLegendBox();
 				Repaint((RepaintFlags)4912);;
 			}
@@ -685,12 +685,12 @@ namespace DravoTec.NetIEClient
 			// The organizer is created on first access and bound to the chart.
 			get
 			{
-				if (null == g)
+				if (null == pointLabelOrganizer)
 				{
-					g = new PointLabelOrganizer();
-					AmbientUtils.SetAmbient(g, su);
+					pointLabelOrganizer = new PointLabelOrganizer();
+					AmbientUtils.SetAmbient(pointLabelOrganizer, chart);
 				}
-				return g;
+				return pointLabelOrganizer;
 			}
 		}
 
@@ -798,58 +798,58 @@ namespace DravoTec.NetIEClient
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		override public bool ShouldSerializeGallery()
 		{
-			Gallery g = ss.gallery;
+			Gallery g = attributes.gallery;
 			return g != Gallery.Lines && g <= Gallery.Gantt;
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		override public bool ShouldSerializeMarkerStep()
 		{
-			return ss.markerStep != 1;
+			return attributes.markerStep != 1;
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		override public bool ShouldSerializeBarShape()
 		{
-			return ss.barShape != BarShape.Rectangle;
+			return attributes.barShape != BarShape.Rectangle;
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		override public bool ShouldSerializeMarkerShape()
 		{
-			return ss.markerShape != MarkerShape.Marble;
+			return attributes.markerShape != MarkerShape.Marble;
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		override public bool ShouldSerializeMarkerSize()
 		{
-			return ss.markerSize != 3;
+			return attributes.markerSize != 3;
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		override public bool ShouldSerializePattern()
 		{
 			// A pattern value of -1 means no pattern is set.
-			return ss.pattern != (HatchStyle)(-1);
+			return attributes.pattern != (HatchStyle)(-1);
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		override public bool ShouldSerializeFillMode()
 		{
-			return ss.fillMode != FillMode.Solid;
+			return attributes.fillMode != FillMode.Solid;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		override public bool ShouldSerializeVolume()
 		{
-			return ss.volume != 75;
+			return attributes.volume != 75;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		override public bool ShouldSerializeAlternateColor()
 		{
-			return !ss.alternateColor.IsEmpty;
+			return !attributes.alternateColor.IsEmpty;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		override public bool ShouldSerializeColor()
 		{
-			return !ss.color.IsEmpty;
+			return !attributes.color.IsEmpty;
 		}
 		#endregion
 	}
