@@ -82,23 +82,23 @@ namespace DravoTec.NetIEClient
 			FileContents fileContents = (FileContents)persist.FileContents;
 			if ( (fileContents & FileContents.ColorsAndStyles) != 0 )
 			{
-				if ( (((int)persist.Flags) & (int) PersFlags.XML ) != 0 )
+				if ( (persist.Flags & PersFlags.XML) != 0 )
 				{
 					// In XML, each flag bit is stored as a separate named boolean, and the merged
 					// bits are written back into attributes.flags only after Border and Line have been
 					// processed.
 					uint attrFlags = (uint)(int)attributes.flags;
-					attrFlags = AdornmentPainter.SerializeFlag(persist, "Horizontal", attrFlags, 0x200u, false, true);
-					attrFlags = AdornmentPainter.SerializeFlag(persist, "MultipleColors", attrFlags, 0x10000u, false, true);
+					attrFlags = AdornmentPainter.SerializeFlag(persist, "Horizontal", attrFlags, (uint)AttributesFlags.Horizontal, false, true);
+					attrFlags = AdornmentPainter.SerializeFlag(persist, "MultipleColors", attrFlags, (uint)AttributesFlags.EachBar, false, true);
 					if ( persist.OpenElement( "Border" ) )
 					{
 						persist.Serialize("Width", ref attributes.border.width, (short) 1);
 						persist.Serialize("Color", ref attributes.border.color);
 						attributes.border.dashStyle = (DashStyle) persist.Serialize("Style", attributes.border.dashStyle, DashStyle.Solid);
 						attributes.borderEffect = (BorderEffect) persist.Serialize("Effect", attributes.borderEffect, BorderEffect.Dark);
-						attrFlags = AdornmentPainter.SerializeFlag(persist, "Visible", attrFlags, 0x4000000u, true, false);
-						attrFlags = AdornmentPainter.SerializeFlag(persist, "UseForLines", attrFlags, 0x1u, false, true);
-						attrFlags = AdornmentPainter.SerializeFlag(persist, "BetweenSegments", attrFlags, 0x2000000u, false, true);
+						attrFlags = AdornmentPainter.SerializeFlag(persist, "Visible", attrFlags, (uint)AttributesFlags.NoBorders, true, false);
+						attrFlags = AdornmentPainter.SerializeFlag(persist, "UseForLines", attrFlags, (uint)AttributesFlags.UseBorderForLines, false, true);
+						attrFlags = AdornmentPainter.SerializeFlag(persist, "BetweenSegments", attrFlags, (uint)AttributesFlags.InternalBorder, false, true);
 						persist.CloseElement();
 					}
 					if ( persist.OpenElement( "Line" ) )
@@ -155,7 +155,7 @@ namespace DravoTec.NetIEClient
 				// reused.
 				if ( gallery > Gallery.Gantt )
 				{
-					if ( (((int)persist.Flags) & (int) PersFlags.XML ) == 0 )
+					if ( (persist.Flags & PersFlags.XML) == 0 )
 					{
 						persist.Serialize("GalleryIndex", ref attributes.galleryIndex, 0);
 						attributes.galleryType = (IGalleryType) persist.Serialize("GalleryAttributes", attributes.galleryType, null, ObjFlags.Dynamic);
