@@ -87,7 +87,7 @@ namespace DravoTec.NetIEClient
 					// In XML, each flag bit is stored as a separate named boolean, and the merged
 					// bits are written back into attributes.flags only after Border and Line have been
 					// processed.
-					uint attrFlags = (uint)(int)attributes.flags;
+					uint attrFlags = (uint)attributes.flags;
 					attrFlags = AdornmentPainter.SerializeFlag(persist, "Horizontal", attrFlags, (uint)AttributesFlags.Horizontal, false, true);
 					attrFlags = AdornmentPainter.SerializeFlag(persist, "MultipleColors", attrFlags, (uint)AttributesFlags.EachBar, false, true);
 					if ( persist.OpenElement( "Border" ) )
