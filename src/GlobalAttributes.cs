@@ -506,18 +506,18 @@ namespace DravoTec.NetIEClient
 			Ambient.ScaleInfo.m_bHorizontal = ComputeHorizontal();
 			if (fHorz != Ambient.ScaleInfo.m_bHorizontal)
 			{
-				extraRepaint |= (RepaintFlags)(524288);
+				extraRepaint |= RepaintFlags.AxesCommands;
 			}
 			if ( !fActivate )
 			{
-				extraRepaint |= (RepaintFlags)(32768);
+				extraRepaint |= RepaintFlags.Gallery;
 			}
 			// With stacking on, any change in Stackable between the old and new gallery needs an
 			// extra repaint.
 			if ( series == -1 && attributes.stacked != Stacked.No
 				&& (oldGp & GalleryProp.Stacked) != (GalleryType.GetProperties((int)gallery) & GalleryProp.Stacked) )
 			{
-				extraRepaint |= (RepaintFlags)(2097152);
+				extraRepaint |= RepaintFlags.Scale;
 			}
 			Ambient.Repaint(extraRepaint);
 			Ambient.ReloadLegendBox();
@@ -605,7 +605,7 @@ namespace DravoTec.NetIEClient
 				{
 					attributes.SetFlag(AttributesFlags.Horizontal, value);
 					Ambient.ScaleInfo.m_bHorizontal = ComputeHorizontal();
-					base.Repaint((RepaintFlags)(2031679));
+					base.Repaint(RepaintFlags.RepaintAll);
 				}
 			}
 		}
