@@ -51,50 +51,50 @@ namespace DravoTec.NetIEClient
       this.RequestRepaint( RepaintFlags.Bounds | RepaintFlags.PrepareAxes | RepaintFlags.RecalculateBounds | RepaintFlags.RecalculateBoundaries | RepaintFlags.PrepareAxes | RepaintFlags.AxisAppearance | RepaintFlags.Legend );
     }
     
-    internal void UpdateRepaintState(System.Boolean bAdd)
+    internal void EnsureCommandHandler(System.Boolean attach)
     {
       // Creating the handler forces an attach, so a new handler is always attached to this chart.
-      if( bindingState == null )
+      if( commandHandler == null )
       {
-        bindingState = new ChartCommandHandler();
-        bAdd = true;
+        commandHandler = new ChartCommandHandler();
+        attach = true;
       }
       
-      if ( bAdd )
+      if ( attach )
       {
-        bindingState.Attach(this);
+        commandHandler.Attach(this);
       }
     }
     
-    internal void EnsureCommands( System.Boolean bAdd_, System.Boolean bExclusive_, System.Boolean bFinishEditsOnHide_ )
+    internal void EnsureCommands( System.Boolean initialize, System.Boolean attachHandler, System.Boolean skipExtensions )
     {
-      // On first creation the commands are always initialized, and in exclusive mode, whatever the
+      // On first creation the commands are always initialized, with the handler attached, whatever the
       // callers asked for.
       if( commands == null )
       {
         commands = new CommandCollection();
-        bAdd_ = true;
-        bExclusive_ = true;
+        initialize = true;
+        attachHandler = true;
       }
       
-      if( bAdd_ )
+      if( initialize )
       {
-        GalleryCommandHelper.InitializeIECommands( this, bExclusive_, bFinishEditsOnHide_ );
+        GalleryCommandHelper.InitializeIECommands( this, attachHandler, skipExtensions );
       }
     }
     
     internal void Repaint2( RepaintFlags flags )
     {
-      if( bindingState != null )
-        bindingState.UpdateCommandStates( flags );
+      if( commandHandler != null )
+        commandHandler.UpdateCommandStates( flags );
     }
 
     internal  void OnCommand(System.Object sender, CommandsEventArgs ce)
     {
-      // This makes sure bindingState exists before it is used on the next line.
-      UpdateRepaintState( false );
+      // This makes sure commandHandler exists before it is used on the next line.
+      EnsureCommandHandler( false );
       
-      bindingState.OnCommandEvent2( sender, ce );
+      commandHandler.OnCommandEvent2( sender, ce );
     }
 #endregion
 

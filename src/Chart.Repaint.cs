@@ -367,7 +367,7 @@ namespace DravoTec.NetIEClient
 
 			highlight.Lock(1);
 
-			bindingState.PendingRefresh = true;
+			commandHandler.PendingRefresh = true;
 		}
 
 		internal void ReleaseHighlight(bool clear)

@@ -106,7 +106,7 @@ namespace DravoTec.NetIEClient
 				{
 					this.personalization.Dispose();
 				}
-				this.bindingState = null;
+				this.commandHandler = null;
 				this.UpdateControls(disposing);
 			}
 			if ((flags & LayoutFlags.Adornments) != 0)

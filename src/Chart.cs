@@ -142,7 +142,7 @@ namespace DravoTec.NetIEClient
 		private IFrame frame;
 		private CommandCollection commands;
 		private ToolBar primaryToolBar, secondaryToolBar;
-		private ChartCommandHandler bindingState;
+		private ChartCommandHandler commandHandler;
 		private string[] customNames;
 		private Hashtable messageTexts;
 		private int codePage;

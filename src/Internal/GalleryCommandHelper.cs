@@ -27,11 +27,11 @@ namespace DravoTec.NetIEClient.Internal
                 CommandCollection.CmdUI = new ContextMenuBuilder();
         }
 
-        internal static void InitializeIECommands(Chart chart, bool repaintState, bool skipExtensions)
+        internal static void InitializeIECommands(Chart chart, bool attachHandler, bool skipExtensions)
         {
             EnsureCommandUI();
             System.Resources.ResourceSet resources = chart.LoadResourceSet("Tools.CommandsIE",null);
-            chart.UpdateRepaintState(repaintState);
+            chart.EnsureCommandHandler(attachHandler);
             CommandCollection commands = chart.Commands;
             ((ICommandCollection) commands).Init(resources,16,(int)CommandId.FirstPredefined,(int)CommandId.LastPredefined,29952,chart);
             chart.Repaint2((RepaintFlags) 983040);
