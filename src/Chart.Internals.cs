@@ -83,7 +83,7 @@ namespace DravoTec.NetIEClient
       }
     }
     
-    internal void Repaint2( RepaintFlags flags )
+    internal void UpdateCommandStates( RepaintFlags flags )
     {
       if( commandHandler != null )
         commandHandler.UpdateCommandStates( flags );
@@ -128,7 +128,7 @@ namespace DravoTec.NetIEClient
       if( globalAttributes.ApplyGallery( sa, glr, true ) )
         return;
 
-      this.Repaint2( RepaintFlags.ResetAxes );
+      this.UpdateCommandStates( RepaintFlags.ResetAxes );
 
       // Playing the sound can throw SecurityException under restricted permissions, so that
       // exception is swallowed to keep the gallery change.

@@ -101,9 +101,9 @@ namespace DravoTec.NetIEClient
 			if ((flags & RepaintFlags.Layout) != 0)
 				Invalidate(true);
 
-			// Any of the four command-state bits routes the request on to Repaint2.
+			// Any of the four command-state bits routes the request on to UpdateCommandStates.
 			if ((flags & (RepaintFlags.OptionCommands | RepaintFlags.GalleryCommands | RepaintFlags.View3D | RepaintFlags.AxesCommands)) != 0)
-				Repaint2(flags);
+				UpdateCommandStates(flags);
 		}
 
 		private void ApplyDoubleBufferStyle()

@@ -480,7 +480,7 @@ namespace DravoTec.NetIEClient
 					this.globalAttributes.WarnOfGalleryChange = false;
 					this.globalAttributes.ApplyGalleryType((Gallery)galleryId, style, galleryAttributesType, value as IGalleryTypeEx, false);
 					this.globalAttributes.WarnOfGalleryChange = true;
-					this.Repaint2((RepaintFlags)983040);
+					this.UpdateCommandStates(RepaintFlags.OptionCommands | RepaintFlags.GalleryCommands | RepaintFlags.View3D | RepaintFlags.AxesCommands);
 					this.RequestRepaint(RepaintFlags.RepaintAll);
 					if (this.IsDesignMode)
 					{

@@ -390,7 +390,7 @@ RestoreState(	bool	skip,
 		{
 			// Gallery values above 20 get an extra repaint flag after loading.
 			if ((int)globalAttributes.Attributes.gallery > 20)
-				Repaint2(RepaintFlags.GalleryCommands);
+				UpdateCommandStates(RepaintFlags.GalleryCommands);
 
 			SyncBackgroundAdornment();
 			PerformLayout();

@@ -1042,7 +1042,7 @@ namespace DravoTec.NetIEClient
 				this.chart.ShowHighlight(this.currentUIObject);
 
 			((ICommandCollection)this.chart.Commands).ShowCommandMenu(null, contextMenu, this.menuHost, pt, null, CommandMenuFlags.ExternalHandler, selectedObject);
-			this.chart.Repaint2(RepaintFlags.Invalidate);
+			this.chart.UpdateCommandStates(RepaintFlags.Invalidate);
 		}
 
 		private void CreateMenuHost()

@@ -182,7 +182,7 @@ namespace DravoTec.NetIEClient {
 
 				case (int)CommandId.PointLabels:
 					this.WriteAttribute(AttributeCode.PointLabels_Visible, !(bool)this.ReadAttribute(AttributeCode.PointLabels_Visible));
-					this.chart.Repaint2(RepaintFlags.Layout);
+					this.chart.UpdateCommandStates(RepaintFlags.Layout);
 					return;
 
 				case (int)CommandId.Options:

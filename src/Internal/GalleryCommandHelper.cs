@@ -34,7 +34,7 @@ namespace DravoTec.NetIEClient.Internal
             chart.EnsureCommandHandler(attachHandler);
             CommandCollection commands = chart.Commands;
             ((ICommandCollection) commands).Init(resources,16,(int)CommandId.FirstPredefined,(int)CommandId.LastPredefined,29952,chart);
-            chart.Repaint2((RepaintFlags) 983040);
+            chart.UpdateCommandStates(RepaintFlags.OptionCommands | RepaintFlags.GalleryCommands | RepaintFlags.View3D | RepaintFlags.AxesCommands);
 			commands[CommandId.Print].Script = "SFX_Print";
 			commands[CommandId.PrintDialog].Script = "SFX_PrintDialog";
 			commands[CommandId.ExportBitmap].Script = "SFX_CopyBitmap";

@@ -38,7 +38,7 @@ namespace DravoTec.NetIEClient.Internal
 		/// <summary>Check that the series fit the gallery's series groups.</summary>
 		Gallery = 0x8000,
 		/// <summary>Command states: general options, gallery, 3D view (also syncs the 3D
-		/// attributes), axes. Any of them routes the request to Chart.Repaint2.</summary>
+		/// attributes), axes. Any of them routes the request to Chart.UpdateCommandStates.</summary>
 		OptionCommands = 0x10000,
 		GalleryCommands = 0x20000,
 		View3D = 0x40000,
