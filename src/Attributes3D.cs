@@ -27,8 +27,8 @@ namespace DravoTec.NetIEClient
 				private int m_Perspective;
 				private Shadow m_Shadow;
 				private int m_Dent;
-				private int m_MZ;
-				private int m_MY;
+				private int m_AngleXStep;
+				private int m_AngleYStep;
 				private double m_AngleZ3D;
 				private int m_Depth;
 				private bool m_Cluster;
@@ -43,7 +43,7 @@ namespace DravoTec.NetIEClient
 
 					// The stored indices hold degrees divided by AXIS_STEP: 30 / 5 = 6, so the
 					// default rotation is index 6 on both axes.
-					m_MY=m_MZ=DEFAULT_ROTATION/AXIS_STEP;
+					m_AngleYStep=m_AngleXStep=DEFAULT_ROTATION/AXIS_STEP;
 					m_Shadow = Shadow.Fixed;
 					m_Depth = 100;
 
@@ -93,8 +93,8 @@ namespace DravoTec.NetIEClient
 					stream.Serialize("Rotated",ref m_bRotated,false);
 					// The persisted AngleX and AngleY hold step indices rather than degrees; the
 					// default of 6 means 30 degrees.
-					stream.Serialize("AngleX",ref m_MZ,DEFAULT_ROTATION/AXIS_STEP);
-					stream.Serialize("AngleY",ref m_MY,DEFAULT_ROTATION/AXIS_STEP);
+					stream.Serialize("AngleX",ref m_AngleXStep,DEFAULT_ROTATION/AXIS_STEP);
+					stream.Serialize("AngleY",ref m_AngleYStep,DEFAULT_ROTATION/AXIS_STEP);
 					stream.Serialize("Perspective",ref m_Perspective,0);
 					stream.Serialize("Depth",ref m_Depth,100);
 					stream.Serialize("Cluster",ref m_Cluster,false);
@@ -122,7 +122,7 @@ namespace DravoTec.NetIEClient
 				/// </summary>
 				private void UpdateAngleZ3D()
 				{
-					double sa = 90+ GeometryMath.ToDegrees(System.Math.Atan2(sin3d[m_MZ]/cos3d[m_MZ],cos3d[m_MY]) );
+					double sa = 90+ GeometryMath.ToDegrees(System.Math.Atan2(sin3d[m_AngleXStep]/cos3d[m_AngleXStep],cos3d[m_AngleYStep]) );
 					m_AngleZ3D =  sa;
 				}
 				/// <summary>
@@ -132,19 +132,19 @@ namespace DravoTec.NetIEClient
 				internal void RotatePoint(ref Point3D point)
 				{
 					int x = point.x, y=point.y, z=point.z;
-					if (m_MY!=0)
+					if (m_AngleYStep!=0)
 					{	// Rotate around Y (spin Horizontally)
-						point.z =  (int)( z*cos3d[m_MY] - x*sin3d[m_MY]);
-						point.x =  (int)( x*cos3d[m_MY] + z*sin3d[m_MY]);
+						point.z =  (int)( z*cos3d[m_AngleYStep] - x*sin3d[m_AngleYStep]);
+						point.x =  (int)( x*cos3d[m_AngleYStep] + z*sin3d[m_AngleYStep]);
 						// The X rotation has to start from the coordinates already rotated about
 						// Y.
 						x=point.x;
 						z=point.z;
 					}
-					if (m_MZ!=0)
+					if (m_AngleXStep!=0)
 					{	// Rotate around X (tilt Vertically)
-						point.y  = (int)(y*cos3d[m_MZ] +  z*sin3d[m_MZ]);
-						point.z =  (int)(z*cos3d[m_MZ] - y*sin3d[m_MZ]);
+						point.y  = (int)(y*cos3d[m_AngleXStep] +  z*sin3d[m_AngleXStep]);
+						point.z =  (int)(z*cos3d[m_AngleXStep] - y*sin3d[m_AngleXStep]);
 						y = point.y;
 						z = point.z;
 					}
@@ -292,14 +292,14 @@ namespace DravoTec.NetIEClient
 				{
 					get
 					{
-						return m_MZ * AXIS_STEP;
+						return m_AngleXStep * AXIS_STEP;
 					}
 					set
 					{
 						// AngleX is clamped to 0..90 or 270..360 after normalizing: 120 is stored
 						// as 90, 200 as 270, and 47 as index 9 (45 degrees).
 						GeometryMath.NormalizeAngle(ref value);
-						m_MZ=((value<=180)?System.Math.Min(90,value):System.Math.Max(270,value))/AXIS_STEP;
+						m_AngleXStep=((value<=180)?System.Math.Min(90,value):System.Math.Max(270,value))/AXIS_STEP;
 						UpdateAngleZ3D();
 						// Changing an angle marks the chart as rotated, and through Rotated it
 						// also enables 3D.
@@ -318,7 +318,7 @@ namespace DravoTec.NetIEClient
 				{
 					get
 					{
-						return m_MY * AXIS_STEP;
+						return m_AngleYStep * AXIS_STEP;
 					}
 					set
 					{
@@ -326,7 +326,7 @@ namespace DravoTec.NetIEClient
 						GeometryMath.NormalizeAngle(ref value);
 						// AngleY is not clamped, only truncated to a step: 47 is stored as index 9
 						// and read back as 45.
-						m_MY=value/AXIS_STEP;	
+						m_AngleYStep=value/AXIS_STEP;	
 						UpdateAngleZ3D();
 						SetRotation();
 						Repaint(RepaintFlags.Visual3D|RepaintFlags.Axes|RepaintFlags.AxesRange);
