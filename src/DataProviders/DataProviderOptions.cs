@@ -8,9 +8,9 @@ namespace DravoTec.NetIEClient.DataProviders
 	[Flags]
 	internal enum DataProviderOptions
 	{
-		Option1				=0x0001,
-		Option2		=0x0002,
+		Numeric				=0x0001,
+		Text		=0x0002,
 		Option3			=0x0004,
-		Option4			=0x0008
+		LastField			=0x0008
 	}
 }

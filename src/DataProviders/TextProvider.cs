@@ -15,10 +15,10 @@ namespace DravoTec.NetIEClient.DataProviders
 	{
         private TextReader reader;
         private char[] separators;
-        private string current;
-        private string dynamic;
+        private string nextRow;
+        private string currentRow;
         private StringBuilder buf;
-        private string ies;
+        private string fieldText;
         private int count;
         private bool header;
         private char decimalSeparator;
@@ -88,7 +88,7 @@ namespace DravoTec.NetIEClient.DataProviders
             get
             {
                 DataProviderOptions schema;
-                int len = dynamic.Length;
+                int len = currentRow.Length;
                 int pos = 0;
                 int col = 0;
                 while (col < count)
@@ -96,9 +96,9 @@ namespace DravoTec.NetIEClient.DataProviders
                     // Each call returns the next field starting at pos. Once the line's last field
                     // has been read, the remaining columns are set to null, so short rows give
                     // null values.
-                    schema = ParseRow(dynamic, len, ref pos, false);
-                    values[col] = ies;
-                    if ((schema & DataProviderOptions.Option4) != 0)
+                    schema = ParseField(currentRow, len, ref pos, false);
+                    values[col] = fieldText;
+                    if ((schema & DataProviderOptions.LastField) != 0)
                     {
                         col++;
                         while (col < count)
@@ -140,10 +140,10 @@ namespace DravoTec.NetIEClient.DataProviders
             // not change it unless DateFormat is set as well.
             if (dateFormat == null)
                 dateFormat = culture.DateTimeFormat.ShortDatePattern;
-            current = reader.ReadLine();
+            nextRow = reader.ReadLine();
             // A first line starting with a separator has an empty top-left cell. This is taken to
             // mean both a header row and a leading label column.
-            c = (current != null && current.Length > 0) ? current[0] : '\0';
+            c = (nextRow != null && nextRow.Length > 0) ? nextRow[0] : '\0';
             seps = separators;
             j = 0;
             while (j < seps.Length)
@@ -159,7 +159,7 @@ namespace DravoTec.NetIEClient.DataProviders
 
             list = new ArrayList();
             allStrings = true;
-            length = current != null ? current.Length : 0;
+            length = nextRow != null ? nextRow.Length : 0;
             pos = 0;
             ci = 0;
             if (legend)
@@ -171,18 +171,18 @@ namespace DravoTec.NetIEClient.DataProviders
             }
             while (true)
             {
-                schema = ParseRow(current, length, ref pos, true);
+                schema = ParseField(nextRow, length, ref pos, true);
                 columnType = GetColumnType(schema);
-                itemName = ies.Trim();
+                itemName = fieldText.Trim();
                 // An empty or blank header cell is named by its column index, e.g. "3".
                 if (itemName.Length == 0)
                     itemName = ci.ToString(culture);
                 list.Add(new TextPropertyDescriptor(ci, itemName, columnType));
                 if (columnType != typeof(string))
                     allStrings = false;
-                // Option4 marks the field that reached the end of the line. Columns are counted
+                // LastField marks the field that reached the end of the line. Columns are counted
                 // from the first line only, so longer later rows are cut off.
-                if ((schema & DataProviderOptions.Option4) != 0)
+                if ((schema & DataProviderOptions.LastField) != 0)
                     break;
                 ci++;
             }
@@ -195,20 +195,20 @@ namespace DravoTec.NetIEClient.DataProviders
             if (allStrings || header)
             {
                 // the first row held the column names, the types come from the next one
-                current = reader.ReadLine();
-                length = current != null ? current.Length : 0;
+                nextRow = reader.ReadLine();
+                length = nextRow != null ? nextRow.Length : 0;
                 pos = 0;
                 ci = 0;
                 if (legend)
                 {
                     // The label cell is parsed only to move past it. Its column keeps the string
                     // type.
-                    ParseRow(current, length, ref pos, true);
+                    ParseField(nextRow, length, ref pos, true);
                     ci++;
                 }
-                while (current != null && ci < count)
+                while (nextRow != null && ci < count)
                 {
-                    schema = ParseRow(current, length, ref pos, true);
+                    schema = ParseField(nextRow, length, ref pos, true);
                     dataType = GetColumnType(schema);
                     col = (TextPropertyDescriptor)list[ci];
                     newCol = new TextPropertyDescriptor(ci, col.Name, dataType);
@@ -239,18 +239,18 @@ namespace DravoTec.NetIEClient.DataProviders
         bool IDataProvider.MoveNext()
         {
             // Reading the schema consumes the header line(s) and leaves the first data line in
-            // current.
+            // nextRow.
             if (itemProperties == null)
             {
                 // lazy init
                 ((IDataProvider)this).GetItemProperties();
             }
-            // This is a one-line lookahead. dynamic becomes the row exposed through Current, while
-            // current already holds the next unread line.
-            dynamic = current;
-            if (dynamic != null)
+            // This is a one-line lookahead. currentRow becomes the row exposed through Current, while
+            // nextRow already holds the next unread line.
+            currentRow = nextRow;
+            if (currentRow != null)
             {
-                current = reader.ReadLine();
+                nextRow = reader.ReadLine();
                 return true;
             }
             // Only a reader opened from a file name is closed here. A reader passed in by the
@@ -303,7 +303,7 @@ namespace DravoTec.NetIEClient.DataProviders
             set { culture = value; decimalSeparator = culture.NumberFormat.NumberDecimalSeparator[0]; }
         }
 
-        private DataProviderOptions ParseRow(string text, int len, ref int pos, bool detectType)
+        private DataProviderOptions ParseField(string text, int len, ref int pos, bool detectType)
         {
             int length = 0;
             bool quoted = false;
@@ -312,8 +312,8 @@ namespace DravoTec.NetIEClient.DataProviders
             bool endOfField = false;
             DataProviderOptions schema = 0;
             char c;
-            // buf and ies are shared per instance, so the result of a call is valid only until the
-            // next ParseRow.
+            // buf and fieldText are shared per instance, so the result of a call is valid only until the
+            // next ParseField.
             buf.Length = 0;
 
             while (!endOfField && pos < len)
@@ -431,32 +431,32 @@ namespace DravoTec.NetIEClient.DataProviders
                 pos++;
             }
 
-            ies = buf.ToString();
+            fieldText = buf.ToString();
             if (detectType)
             {
                 // A field with no characters stays numeric, so an empty cell types its column as
                 // double.
                 if (numeric)
-                    schema |= DataProviderOptions.Option1;
+                    schema |= DataProviderOptions.Numeric;
                 else
-                    schema |= DataProviderOptions.Option2;
+                    schema |= DataProviderOptions.Text;
             }
-            // The field that ran to the end of the text is flagged with Option4. This is how
+            // The field that ran to the end of the text is flagged with LastField. This is how
             // callers know the line has no more fields.
             if (pos == len)
-                schema |= DataProviderOptions.Option4;
+                schema |= DataProviderOptions.LastField;
             return schema;
         }
         private Type GetColumnType(DataProviderOptions schema)
         {
             DateTime date;
-            if ((schema & DataProviderOptions.Option1) != 0)
+            if ((schema & DataProviderOptions.Numeric) != 0)
                 return typeof(double);
             // A non-numeric field is tried as a date with the current format and culture before
             // falling back to string.
-            if (ies == null)
+            if (fieldText == null)
                 return typeof(string);
-            if (DateConverter.TryParse(ies, dateFormat, culture, out date))
+            if (DateConverter.TryParse(fieldText, dateFormat, culture, out date))
                 return typeof(DateTime);
             return typeof(string);
         }
