@@ -170,7 +170,7 @@ namespace DravoTec.NetIEClient
 
         bool IAmbient.IsSeriesVisible(int series)
         {
-            return GetSeriesAttributes2(series).Visible;
+            return GetSeriesAttributes(series).Visible;
         }
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace DravoTec.NetIEClient
         /// </summary>
         bool IAmbient.IsSeriesStacked(int series)
         {
-            SeriesAttributes sa = GetSeriesAttributes2(series);
+            SeriesAttributes sa = GetSeriesAttributes(series);
             if ((sa.TypeProp & GalleryProp.Stacked) != 0)
             {
                 return sa.Stacked;
@@ -192,7 +192,7 @@ namespace DravoTec.NetIEClient
 
         void IAmbient.GetSeriesAxes(int series, out AxisX axisX, out AxisY axisY)
         {
-            SeriesAttributes sa = GetSeriesAttributes2(series);
+            SeriesAttributes sa = GetSeriesAttributes(series);
             axisX = sa.AxisX;
             axisY = sa.AxisY;
         }

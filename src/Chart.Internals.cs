@@ -94,7 +94,7 @@ namespace DravoTec.NetIEClient
       // This makes sure commandHandler exists before it is used on the next line.
       EnsureCommandHandler( false );
       
-      commandHandler.OnCommandEvent2( sender, ce );
+      commandHandler.OnCommandEvent( sender, ce );
     }
 #endregion
 
@@ -255,7 +255,7 @@ namespace DravoTec.NetIEClient
       return ( allowChanges & change ) != 0;
     }
 
-    internal SeriesAttributes GetSeriesAttributes2(int nSeries)
+    internal SeriesAttributes GetSeriesAttributes(int nSeries)
     {
       if( nSeries == -1 )
         return globalAttributes;
@@ -552,9 +552,9 @@ namespace DravoTec.NetIEClient
       if( personalization != null )
         personalization.AttachChart( this );
 
-      // EndUpdate2 runs only after all links are rebuilt, so the state sync and the full repaint
+      // EndSerialization runs only after all links are rebuilt, so the state sync and the full repaint
       // see a fully attached chart.
-      EndUpdate2();
+      EndSerialization();
       UpdateDoubleBuffer();
       SynchronizeState();
 

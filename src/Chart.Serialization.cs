@@ -25,7 +25,7 @@ namespace DravoTec.NetIEClient
             SetEventsEnabled(saving);
             // This counter is decremented near the end. Both steps must stay paired.
             frame.IgnoreLayout += 1;
-            BeginUpdate2();
+            BeginSerialization();
             contents = (FileContents)persist.FileContents;
 
             if (!reduced)
@@ -34,7 +34,7 @@ namespace DravoTec.NetIEClient
                 if (version > 8)
                 {
                     frame.IgnoreLayout -= 1;
-                    EndUpdate2();
+                    EndSerialization();
                     ((IDisposable)persist).Dispose();
                     throw new System.FormatException(LookupString("InvalidFileVersion"));
                 }
@@ -218,7 +218,7 @@ namespace DravoTec.NetIEClient
 
             if (saving)
             {
-                EndUpdate2();
+                EndSerialization();
                 return;
             }
 
@@ -233,9 +233,9 @@ namespace DravoTec.NetIEClient
 
         /// <summary>
         /// This flags serialization, deactivates the gallery type and detaches extensions from the
-        /// chart. EndUpdate2 undoes the same steps in reverse order.
+        /// chart. EndSerialization undoes the same steps in reverse order.
         /// </summary>
-        void BeginUpdate2()
+        void BeginSerialization()
         {
             internalFlags |= ImageFlags.Serializing;
             globalAttributes.ActivateGalleryType(false);
@@ -245,7 +245,7 @@ namespace DravoTec.NetIEClient
             }
         }
 
-        void EndUpdate2()
+        void EndSerialization()
         {
             internalFlags &= ~ImageFlags.Serializing;
             if (extensions != null)

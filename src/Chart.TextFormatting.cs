@@ -33,7 +33,7 @@ namespace DravoTec.NetIEClient
 			point = Math.Max(point, 0);
 
 			IData data = this.ActiveData;
-			SeriesAttributes sattrs = GetSeriesAttributes2(series);
+			SeriesAttributes sattrs = GetSeriesAttributes(series);
 			Axis axx = sattrs.AxisX;
 			Axis axy = sattrs.AxisY;
 			Gallery gallery = sattrs.Gallery;
@@ -131,7 +131,7 @@ namespace DravoTec.NetIEClient
 								firstSeries = series;
 								// With several galleries, the group is the run of adjacent series
 								// that share this gallery, so walk back to its start.
-								while (firstSeries > 0 && GetSeriesAttributes2(firstSeries - 1).Gallery == gallery)
+								while (firstSeries > 0 && GetSeriesAttributes(firstSeries - 1).Gallery == gallery)
 									firstSeries--;
 							}
 						}

@@ -50,7 +50,7 @@ namespace DravoTec.NetIEClient {
             this.chart = owner;
             this.ambient = owner;
             DravoTec.NetIEClient.Internal.ICommandCollection commands = this.chart.Commands;
-            commands.CommandEvent += new DravoTec.NetIEClient.Internal.CommandEventHandler(this.OnCommandEvent2);
+            commands.CommandEvent += new DravoTec.NetIEClient.Internal.CommandEventHandler(this.OnCommandEvent);
             commands.MeasureItem += new DravoTec.NetIEClient.Internal.MeasureItemCmdEventHandler(this.OnMeasureItem);
             this.HookDrawItem(commands);
         }
@@ -315,7 +315,7 @@ namespace DravoTec.NetIEClient {
         /// dispatch only runs if the object sets bContinue. NotifyUserChanged fires unless some
         /// handler cleared changed.
         /// </summary>
-        internal void OnCommandEvent2(object sender, DravoTec.NetIEClient.Internal.CommandsEventArgs args) {
+        internal void OnCommandEvent(object sender, DravoTec.NetIEClient.Internal.CommandsEventArgs args) {
             bool changed;
             DravoTec.NetIEClient.Internal.IUIObject uiObject = args.uiObject;
             if (this.RouteCommand(args, out changed)) {

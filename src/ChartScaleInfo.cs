@@ -246,7 +246,7 @@ namespace DravoTec.NetIEClient {
 				// gallery are handled as a single group.
 				for (int series = 0; series < m_seriesCount; series += requiredSeries)
 				{
-					SeriesAttributes seriesAttributes = paint.GetSeriesAttributes2(series);
+					SeriesAttributes seriesAttributes = paint.GetSeriesAttributes(series);
 					Gallery gallery = seriesAttributes.Gallery;
 					GalleryProp type = seriesAttributes.TypeProp;
 					requiredSeries = seriesAttributes.RequiredSeries;
@@ -263,7 +263,7 @@ namespace DravoTec.NetIEClient {
 						}
 						for (int i = series + 1; i < end; i++)
 						{
-							if (paint.GetSeriesAttributes2(i).Gallery != gallery)
+							if (paint.GetSeriesAttributes(i).Gallery != gallery)
 							{
 								validGallery = false;
 								break;
@@ -282,7 +282,7 @@ namespace DravoTec.NetIEClient {
 						firstSeries = series;
 					lastSeries = series + requiredSeries - 1;
 
-					bool stacked = paint.GetSeriesAttributes2(series).Stacked && (type & GalleryProp.Stacked) != 0;
+					bool stacked = paint.GetSeriesAttributes(series).Stacked && (type & GalleryProp.Stacked) != 0;
 					// A stacked series of the same gallery as the one before shares its slot, so
 					// only a new slot adds to the depth or side-by-side counts.
 					if (!stacked || gallery != previousGallery)
@@ -297,7 +297,7 @@ namespace DravoTec.NetIEClient {
 
 					if (this.m_paneInfo != null)
 					{
-						int paneIndex = paint.GetSeriesAttributes2(series).AxisY.Pane.Index;
+						int paneIndex = paint.GetSeriesAttributes(series).AxisY.Pane.Index;
 						// With panes, counts are kept per pane and reset, so the chart depth
 						// becomes the largest pane depth and not the sum over panes.
 						++this.m_paneInfo[paneIndex].seriesCount;

@@ -451,7 +451,7 @@ namespace DravoTec.NetIEClient
 				int first = series;
 				// This walks back to the first series of the run that shares the old gallery,
 				// looking at most oldCount - 1 series back.
-				for ( int a = 1; a < oldCount && a <= series && chart.GetSeriesAttributes2(series - a).Gallery == oldGallery; ++a )
+				for ( int a = 1; a < oldCount && a <= series && chart.GetSeriesAttributes(series - a).Gallery == oldGallery; ++a )
 				{
 					--first;
 				}
@@ -472,18 +472,18 @@ namespace DravoTec.NetIEClient
 					// gallery.
 					for ( int a = 0, b = first; a < n; ++a, ++b )
 					{
-						if ( chart.GetSeriesAttributes2(b).Gallery != oldGallery )
+						if ( chart.GetSeriesAttributes(b).Gallery != oldGallery )
 							return false;
 					}
 				}
 				int i = 0;
 				for ( ; i < n; ++i, ++first )
 				{
-					chart.GetSeriesAttributes2(first).SetGalleryState(gallery, galleryIndex, aGTNew, aGTEx);
+					chart.GetSeriesAttributes(first).SetGalleryState(gallery, galleryIndex, aGTNew, aGTEx);
 				}
 				for ( ; i < oldCount; ++i, ++first )
 				{
-					chart.GetSeriesAttributes2(first).SetGalleryState( Gallery.Lines, 1, null, null );
+					chart.GetSeriesAttributes(first).SetGalleryState( Gallery.Lines, 1, null, null );
 				}
 			}
 			else if ( series != -1 )

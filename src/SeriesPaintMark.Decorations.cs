@@ -48,7 +48,7 @@ namespace DravoTec.NetIEClient
 
 		public override int GetReqSeries(int series)
 		{
-			return(m_chart.GetSeriesAttributes2(series).RequiredSeries);
+			return(m_chart.GetSeriesAttributes(series).RequiredSeries);
 		}
 
 		public void DrawCaption (Font font, string text)
@@ -217,7 +217,7 @@ namespace DravoTec.NetIEClient
 
 			for (int i = 0; i < nLabels; ++i)
 			{
-				if (!m_chart.GetSeriesAttributes2(i).Visible)
+				if (!m_chart.GetSeriesAttributes(i).Visible)
 				{
 					continue;
 				}

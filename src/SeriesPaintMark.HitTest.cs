@@ -37,7 +37,7 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
         // Otherwise walk series in steps of RequiredSeries, counting only visible ones, until the
         // cell-th visible series is reached; if none is left, series ends at or past seriesCount.
         while (series < seriesCount) {
-          SeriesAttributes seriesAttributes = this.m_chart.GetSeriesAttributes2(series);
+          SeriesAttributes seriesAttributes = this.m_chart.GetSeriesAttributes(series);
           if (seriesAttributes.Visible) {
             if (visibleIndex >= cell) {
               break;

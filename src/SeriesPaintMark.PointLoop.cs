@@ -52,7 +52,7 @@ namespace DravoTec.NetIEClient
 						}
 					}
 
-					SeriesAttributes l_seriesAttributes = m_chart.GetSeriesAttributes2 ( m_currentSeries );
+					SeriesAttributes l_seriesAttributes = m_chart.GetSeriesAttributes ( m_currentSeries );
 					bool l_bVisible = l_seriesAttributes.Visible;
 					Gallery l_gallery = l_seriesAttributes.Gallery;
 
@@ -127,10 +127,10 @@ namespace DravoTec.NetIEClient
 			if ( m_nThisCluster != 0 )
 				return;
 
-			SeriesAttributes l_sThis = m_chart.GetSeriesAttributes2 ( previousSeries );
+			SeriesAttributes l_sThis = m_chart.GetSeriesAttributes ( previousSeries );
 			Gallery l_currentGallery = l_sThis.Gallery;
 			GalleryProp l_seriesTypeTemp = l_sThis.TypeProp;
-			SeriesAttributes l_sNext = m_chart.GetSeriesAttributes2 ( m_currentSeries );
+			SeriesAttributes l_sNext = m_chart.GetSeriesAttributes ( m_currentSeries );
 			Gallery l_seriesGallery = l_sNext.Gallery;
 			GalleryProp l_seriesType = l_sNext.TypeProp;
 
@@ -142,12 +142,12 @@ namespace DravoTec.NetIEClient
 			}
 			else if ( m_seriesSign >= 0 )
 			{
-				bool l_bNextStacked = m_chart.GetSeriesAttributes2 ( m_currentSeries ).Stacked && ( l_seriesType & GalleryProp.Stacked ) != 0;
+				bool l_bNextStacked = m_chart.GetSeriesAttributes ( m_currentSeries ).Stacked && ( l_seriesType & GalleryProp.Stacked ) != 0;
 				l_bNewGroup = !( l_bNextStacked && ( l_seriesTypeTemp & GalleryProp.Stacked ) != 0 && l_currentGallery == l_seriesGallery );
 			}
 			else
 			{
-				bool l_bThisStacked = m_chart.GetSeriesAttributes2 ( previousSeries ).Stacked && ( l_seriesTypeTemp & GalleryProp.Stacked ) != 0;
+				bool l_bThisStacked = m_chart.GetSeriesAttributes ( previousSeries ).Stacked && ( l_seriesTypeTemp & GalleryProp.Stacked ) != 0;
 				l_bNewGroup = !( l_bThisStacked && ( l_seriesType & GalleryProp.Stacked ) != 0 && l_currentGallery == l_seriesGallery );
 			}
 

@@ -307,7 +307,7 @@ namespace DravoTec.NetIEClient {
                 if (bDefaultColors) {
                     int index = nSeries;
                     if (m_chart.Series.Count > 0)
-                        index = m_chart.GetSeriesAttributes2(nSeries).OriginalPosition;
+                        index = m_chart.GetSeriesAttributes(nSeries).OriginalPosition;
                     this.ApplyDefaultColors(m_attributesBase, index);
                 }
                 m_chart.Series.ApplyAttributeAt(nSeries, m_attributesBase);
