@@ -10,8 +10,8 @@ namespace DravoTec.NetIEClient
 {
 	public abstract class AxisSectionBase : MarshalByRefObject, IRequiresAmbient, IUIObject
 	{		
-		private IAmbient			Amb;
-		private AmbientColor		amb_color_text;
+		private IAmbient			m_Ambient;
+		private AmbientColor		textColor;
 		private Grids				grids;
 		private Link				link;
 		private int					repaintDisable;
@@ -21,19 +21,19 @@ namespace DravoTec.NetIEClient
 
 		internal AxisSectionBase(IAmbient ambient)
 		{
-			Amb					= ambient;
+			m_Ambient					= ambient;
 			grids				= new Grids( ambient );
-			amb_color_text		= new AmbientColor( ElementColor.Text );
+			textColor		= new AmbientColor( ElementColor.Text );
 		}
 		
 		protected void SetAmbient(IAmbient ambient)
 		{
-			Amb					= ambient;
+			m_Ambient					= ambient;
 			AmbientUtils.SetAmbient( grids, Ambient );
 			// A link that already exists is rebound to the new ambient, which must also implement
 			// ILinkHost or the cast throws.
 			if ( link != null )
-				link.Init( this, (ILinkHost) Amb );
+				link.Init( this, (ILinkHost) m_Ambient );
 		}		
 
 		void IRequiresAmbient.SetAmbient(IAmbient ambient)
@@ -51,18 +51,18 @@ namespace DravoTec.NetIEClient
 		/// </summary>
 		protected void Repaint()
 		{
-			if ( Amb != null && repaintDisable == 0 )
-				((IAmbientDisplay) Amb).Repaint();
+			if ( m_Ambient != null && repaintDisable == 0 )
+				((IAmbientDisplay) m_Ambient).Repaint();
 		}
 		
 		protected void Repaint(RepaintFlags flags)
 		{
-			if ( Amb != null && repaintDisable == 0 )
-				Amb.Repaint( flags );
+			if ( m_Ambient != null && repaintDisable == 0 )
+				m_Ambient.Repaint( flags );
 		}
 		
 		internal IAmbient Ambient
-		{ get{ return Amb; } }
+		{ get{ return m_Ambient; } }
 		
 		protected void SerializeSectionBase(IPersistBase persistence)
 		{
@@ -76,7 +76,7 @@ namespace DravoTec.NetIEClient
 			// styles; grids and link are always handled.
 			if ( (fcFileContents & FileContents.ColorsAndStyles ) != 0 )
 			{
-				amb_color_text.Serialize( "TextColor", persistence );
+				textColor.Serialize( "TextColor", persistence );
 			}
 		}
 
@@ -87,10 +87,10 @@ namespace DravoTec.NetIEClient
 		[NotifyParentProperty(true)]
 		public Color TextColor
 		{ 
-			get{ return amb_color_text.Get( Amb ); }
+			get{ return textColor.Get( m_Ambient ); }
 			set
 			{
-				amb_color_text.Set( value );
+				textColor.Set( value );
 				Repaint();
 			}
 		}
@@ -100,7 +100,7 @@ namespace DravoTec.NetIEClient
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool ShouldSerializeTextColor()
-		{ return !amb_color_text.IsFromAmbient; }
+		{ return !textColor.IsFromAmbient; }
 
 
 		
