@@ -14,7 +14,7 @@ namespace DravoTec.NetIEClient.Galleries {
 		//
 		private IAmbient ambient;
 		private int maximumBubbleSize = MAX_BUBBLE_SIZE;
-		private bool _np = false;
+		private bool secondOfPair = false;
 		//
 		void IRequiresAmbient.SetAmbient(IAmbient ambient)
 		{
@@ -27,7 +27,7 @@ namespace DravoTec.NetIEClient.Galleries {
 		//
 		void IGalleryType.Reset()
 		{
-			_np = false;
+			secondOfPair = false;
 		}
 		int IGalleryType.GetNumSeries(int type)
 		{
@@ -54,13 +54,13 @@ namespace DravoTec.NetIEClient.Galleries {
 			bool skip;
 			Rectangle p=pmb.m_rcThisPane;
 
-			// A bubble uses two series, value and size, and Paint is called for both. _np toggles
+			// A bubble uses two series, value and size, and Paint is called for both. secondOfPair toggles
 			// on every call so that only every other call draws. The parity flips when the series
 			// order is reversed.
 			if (pmb.m_firstSeries < pmb.m_lastSeries)
-				skip = _np;
+				skip = secondOfPair;
 			else if (pmb.m_firstSeries > pmb.m_lastSeries)
-				skip = !_np;
+				skip = !secondOfPair;
 			else
 				skip = false;
 
@@ -69,11 +69,11 @@ namespace DravoTec.NetIEClient.Galleries {
 				pmb.m_bPaint = false;
 				startSeries=1;
 				endSeries=0;
-				_np = !_np;
+				secondOfPair = !secondOfPair;
 				return;
 			}
 
-			_np = !_np;
+			secondOfPair = !secondOfPair;
 			px = pmb.m_p3DMarker.x;
 			py = pmb.m_p3DMarker.y;
 			AxisX axisX;
