@@ -14,8 +14,8 @@ namespace DravoTec.NetIEClient
 		private Attributes3D			attributes;
 		private	int						centerX;
 		private int						centerY;
-		private double					fx;
-		private double					fy;
+		private double					scaleX;
+		private double					scaleY;
 		private int						offX;
 		private int						offY;
 		private int						maxZ;
@@ -49,8 +49,8 @@ namespace DravoTec.NetIEClient
 		public Renderer3D(Attributes3D attributes)
 		{
 			this.attributes = attributes;
-			this.fx			= 1;
-			this.fy			= 1;
+			this.scaleX			= 1;
+			this.scaleY			= 1;
 		}
 
 		void IDisposable.Dispose()
@@ -158,11 +158,11 @@ namespace DravoTec.NetIEClient
 			// positions.
 			Point3D[] points = new Point3D[8];
 
-			double fx = 0;
-			double fy = 0;
+			double fitScaleX = 0;
+			double fitScaleY = 0;
 
-			this.fx		= 1;
-			this.fy		= 1;
+			this.scaleX		= 1;
+			this.scaleY		= 1;
 			this.offY	= this.offX = 0;
 
 			this.centerX	= (rect.right + rect.left)/2;
@@ -216,30 +216,30 @@ namespace DravoTec.NetIEClient
 			}
 
 			// The scale only ever shrinks, capped at 1. For example, a rect 400 wide whose
-			// projection spans 500 gives fx = 0.8. A zero span leaves the factor at 0 before the
+			// projection spans 500 gives fitScaleX = 0.8. A zero span leaves the factor at 0 before the
 			// cap.
 			if (left != right)
-				fx = (double)rect.Width/(double)(right - left);
+				fitScaleX = (double)rect.Width/(double)(right - left);
 
 			if (top != bottom)
-				fy = (double)rect.Height/(double)(bottom - top);
+				fitScaleY = (double)rect.Height/(double)(bottom - top);
 
-			fx = Math.Min(fx, 1);
-			fy = Math.Min(fy, 1);
+			fitScaleX = Math.Min(fitScaleX, 1);
+			fitScaleY = Math.Min(fitScaleY, 1);
 
-			left			= (int)(fx*left);
-			right			= (int)(fx*right);
+			left			= (int)(fitScaleX*left);
+			right			= (int)(fitScaleX*right);
 
-			top				= (int)(fy*top);
-			bottom			= (int)(fy*bottom);
+			top				= (int)(fitScaleY*top);
+			bottom			= (int)(fitScaleY*bottom);
 
 			// This centres the scaled projected bounds inside rect. The average of the left and
 			// right gaps is the shift.
 			this.offX		= (rect.left - left + rect.right - right)/2;
 			this.offY		= (rect.bottom - bottom + rect.top - top)/2;
 
-			this.fx			= fx;
-			this.fy			= fy;
+			this.scaleX			= fitScaleX;
+			this.scaleY			= fitScaleY;
 		}
 
 		public bool IsVisible(int x, int y, int z, out Point3D vector)
@@ -980,8 +980,8 @@ namespace DravoTec.NetIEClient
 
 		internal void ApplyScale(ref Point3D point)
 		{
-			point.x = (int)(point.x*fx);
-			point.y = (int)(point.y*fy);
+			point.x = (int)(point.x*scaleX);
+			point.y = (int)(point.y*scaleY);
 		}
 
 		internal void DisposeBrushes()
