@@ -23,14 +23,14 @@ namespace DravoTec.NetIEClient
 	sealed internal class BinaryPersister : PersistBase, IPersistBase
 	{
 		BinaryReader m_br;
-		ObjectIdTable m_o;
+		ObjectIdTable m_objects;
 		string m_a, m_p, m_r;
 		Assembly m_asm;
 		bool m_self;
 		public BinaryPersister(Stream S) {
 			// initialize the serializer
 			m_br=new BinaryReader(S);
-			m_o=new ObjectIdTable();
+			m_objects=new ObjectIdTable();
 			persFlags |= PersFlags.Binary;
 		}
 		#region IPersistBase Members
@@ -125,7 +125,7 @@ namespace DravoTec.NetIEClient
 			((IPersistBase)this).Serialize(name,ref fsize,8f);
 			style=(FontStyle)ReadEnum(name,style,FontStyle.Regular);
 			font=new Font(fnames[0],fsize,style,GraphicsUnit.Point);
-			m_o.SetObject(font,index);
+			m_objects.SetObject(font,index);
 			return true;
 		}
 		/// <summary>
@@ -208,7 +208,7 @@ namespace DravoTec.NetIEClient
 				status=false;
 				return null;
 			}
-			object data=m_o.GetObject(index);
+			object data=m_objects.GetObject(index);
 			status=(data==null);
 			return data;
 		}
@@ -218,7 +218,7 @@ namespace DravoTec.NetIEClient
 			index=m_br.ReadInt64();
 			if(index==0L)
 				return null;
-			Type t=(Type)m_o.GetObject(index);
+			Type t=(Type)m_objects.GetObject(index);
 			bool stored=m_br.ReadBoolean();
 			if(t!=null) {
 				status=false;
@@ -233,14 +233,14 @@ namespace DravoTec.NetIEClient
 					Trace.WriteLine(string.Format(CultureInfo.InvariantCulture,"Serializing: Type is null {0}.{1}",m_a,typeName));
 			} else {
 				long asmIndex=m_br.ReadInt64();
-				Assembly asm=(Assembly)m_o.GetObject(asmIndex);
+				Assembly asm=(Assembly)m_objects.GetObject(asmIndex);
 				if(asm==null) {
 					string asmname=m_br.ReadString();
 					if(asmname.Length==0 || asmname==m_r)
 						asm=m_asm;
 					else
 						asm=SerializationHelpers.LoadAssembly(asmname,(persFlags & PersFlags.Binary)!=0);
-					m_o.SetObject(asm,asmIndex);
+					m_objects.SetObject(asm,asmIndex);
 				}
 				string tname=m_br.ReadString();
 				string sname=m_br.ReadString();
@@ -271,7 +271,7 @@ namespace DravoTec.NetIEClient
 					Trace.WriteLine(string.Format(CultureInfo.InvariantCulture,"Serializing: Type is null {0}{1}",tname,sname));
 			}
 			if(t!=null)
-				m_o.SetObject(t,index);
+				m_objects.SetObject(t,index);
 			status=true;
 			return t;
 		}
@@ -424,7 +424,7 @@ namespace DravoTec.NetIEClient
 					res = original;
 			}
 			if(index != 0L)
-				m_o.SetObject(res,index);
+				m_objects.SetObject(res,index);
 			if(kind == 2) {
 				RestoreCollection(res,flags);
 				kind = m_br.ReadByte();
