@@ -274,7 +274,8 @@ namespace DravoTec.NetIEClient {
 
         this.PreAllocateSeries(counts);
 
-        if (_chart.ShouldSerializeConditionalAttributes()) {
+        bool conditional = _chart.ShouldSerializeConditionalAttributes();
+        if (conditional) {
           _chart.ConditionalAttributes.SuspendUpdate();
         }
 
@@ -286,12 +287,12 @@ namespace DravoTec.NetIEClient {
           rawData.CommitChanges();
         }
         finally {
-          if (_chart.ShouldSerializeConditionalAttributes()) {
+          if (conditional) {
             _chart.ConditionalAttributes.ResumeUpdate();
           }
         }
 
-        if (_chart.ShouldSerializeConditionalAttributes()) {
+        if (conditional) {
           _chart.ConditionalAttributes.Recalculate();
         }
 
