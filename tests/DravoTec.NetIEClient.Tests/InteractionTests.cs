@@ -68,6 +68,15 @@ namespace DravoTec.NetIEClient.Tests
 			throw new InvalidOperationException("not found");
 		}
 
+		// Puts the mouse over the given series in a docked bar and hovers there for as long as
+		// the highlight takes to come on.
+		static void HoverUntilHighlighted(Chart chart, IDockableBarMouse bar, Control control, HitType type, int series, int point)
+		{
+			Cursor.Position = chart.PointToScreen(FindInBar(chart, control, type, series, point));
+			for (int i = 0; i < (int)chart.Highlight.Speed; i++)
+				bar.OnMouseHover();
+		}
+
 		[Fact]
 		public void ZoomTo200PercentThenKeysScrollTheViewAndZoomOffRestoresIt()
 		{
@@ -209,11 +218,8 @@ namespace DravoTec.NetIEClient.Tests
 			chart.LegendBox.Visible = true;
 			using (Host(chart))
 			{
-				Point p = FindInBar(chart, chart.LegendBox.Control, HitType.LegendBox, 1, 0);
-				Cursor.Position = chart.PointToScreen(p);
 				IDockableBarMouse legend = chart.LegendBox;
-				for (int i = 0; i < (int)chart.Highlight.Speed; i++)
-					legend.OnMouseHover();
+				HoverUntilHighlighted(chart, legend, chart.LegendBox.Control, HitType.LegendBox, 1, 0);
 				IHighlightManager manager = chart.Highlight;
 				Assert.Equal(HighlightState.Highlighted, manager.GetState(HighlightType.Series, new SeriesPointInfo { Series = 1, Point = -1 }));
 				Assert.Equal(HighlightState.Dimmed, manager.GetState(HighlightType.Series, new SeriesPointInfo { Series = 0, Point = -1 }));
@@ -249,11 +255,8 @@ namespace DravoTec.NetIEClient.Tests
 			chart.DataGrid.Visible = true;
 			using (Host(chart))
 			{
-				Point p = FindInBar(chart, chart.DataGrid.Control, HitType.DataGrid, 1, 2);
-				Cursor.Position = chart.PointToScreen(p);
 				IDockableBarMouse grid = chart.DataGrid;
-				for (int i = 0; i < (int)chart.Highlight.Speed; i++)
-					grid.OnMouseHover();
+				HoverUntilHighlighted(chart, grid, chart.DataGrid.Control, HitType.DataGrid, 1, 2);
 				IHighlightManager manager = chart.Highlight;
 				Assert.NotNull(manager.Resolver);
 				grid.OnMouseLeave();
