@@ -388,7 +388,7 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 					foreach (int id in cmdParent.SubCommands)
 					{
 						int index = GetCommandIndexFromID(id);
-						ICommand command = commands[index];
+						ICommand command = GetCommandAt(index);
 						if ((command.State & CommandStates.Checked) != 0)
 						{
 							releasedPosition = index;
@@ -799,7 +799,8 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 	/// <include file='doc.xml' path='doc/method[@name="CommandCollection_CopyTo"]/*'/>
 	public void CopyTo(Command[] items, int index)
 	{
-		commands.CopyTo(items, index);
+		for (int i = 0; i < instCount; i++)
+			items[index + i] = GetCommandAt(i);
 	}
 
 	/// <include file='doc.xml' path='doc/prop[@name="CommandCollection_Count"]/*'/>
@@ -816,7 +817,8 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 	#region System.Collections.ICollection members
 	void ICollection.CopyTo(Array array, int index)
 	{
-		commands.CopyTo(array, index);
+		for (int i = 0; i < instCount; i++)
+			array.SetValue(GetCommandAt(i), index + i);
 	}
     
 	bool ICollection.IsSynchronized

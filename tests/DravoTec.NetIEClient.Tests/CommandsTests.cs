@@ -56,6 +56,10 @@ namespace DravoTec.NetIEClient.Tests
 				menu.SubCommands.AddRange(new[] { (int)CommandId.Pie, (int)CommandId.Bar });
 				chart.Commands.Add(menu);
 				Assert.Equal(new[] { (int)CommandId.Pie, (int)CommandId.Bar }, chart.Commands[100].SubCommands.Cast<int>());
+				Command[] all = new Command[chart.Commands.Count];
+				chart.Commands.CopyTo(all, 0);
+				Assert.DoesNotContain(null, all);
+				Assert.Same(menu, all[all.Length - 1]);
 			}
 		}
 
