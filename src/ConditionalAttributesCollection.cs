@@ -266,15 +266,15 @@ namespace DravoTec.NetIEClient
 		{
 			base.RemoveAt (index);
 			this.Repaint(RepaintFlags.UpdateLayout);
+			if (this.points != null)
+			{
+				this.points.Clear ();
+			}
 			// When the last item is removed, Recalculate would do nothing because Active needs
 			// items, so it returns early.
 			if (this.Count <= 0)
 			{
 				return;
-			}
-			if (this.points != null)
-			{
-				this.points.Clear ();
 			}
 			this.Recalculate ();
 		}
@@ -285,13 +285,13 @@ namespace DravoTec.NetIEClient
 		{
 			base.Remove (item);
 			this.Repaint(RepaintFlags.UpdateLayout);
-			if (this.Count <= 0)
-			{
-				return;
-			}
 			if (this.points != null)
 			{
 				this.points.Clear ();
+			}
+			if (this.Count <= 0)
+			{
+				return;
 			}
 			this.Recalculate ();
 		}

@@ -114,6 +114,13 @@ namespace DravoTec.NetIEClient.Tests
 							columns++;
 					Assert.Equal(bars, columns);
 				}
+				// Removing the only condition, by index or by reference, takes its colour away.
+				if (series < 0)
+					chart.ConditionalAttributes.RemoveAt(0);
+				else
+					chart.ConditionalAttributes.Remove(condition);
+				using (Bitmap b = PlotPainter.Paint(chart))
+					Assert.Equal(0, PlotPainter.Count(b, Color.Lime));
 			}
 		}
 
