@@ -107,10 +107,7 @@ namespace DravoTec.NetIEClient
 		} }
 		public void AddRange(CustomGridLine[] items) { base.AddRange(items); }
 		public void Add(CustomGridLine constLine) { base.Add(constLine); }
-		/// <summary>
-		/// This overload takes a string and passes it to the base unchanged.
-		/// </summary>
-		public void Insert(int index, String item) { base.Insert(index, item); }
+		public void Insert(int index, CustomGridLine item) { base.Insert(index, item); }
 		public void CopyTo(CustomGridLine[] items, int index) { base.CopyTo(items, index); }
 		public void Remove(CustomGridLine item) { base.Remove(item); }
 

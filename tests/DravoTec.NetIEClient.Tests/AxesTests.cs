@@ -189,10 +189,11 @@ namespace DravoTec.NetIEClient.Tests
 				line.Color = Color.Lime;
 				line.TextColor = Color.Blue;
 				chart.AxisY.CustomGridLines.Add(line);
+				chart.AxisY.CustomGridLines.Insert(0, new CustomGridLine(25, "") { Color = Color.Lime });
 				using (Bitmap b = PlotPainter.PaintAxes(chart))
 				{
 					int y = chart.AxisY.ValueToPixel(15);
-					Assert.Equal(new List<int> { y }, Rows(b, Color.Lime));
+					Assert.Equal(new List<int> { chart.AxisY.ValueToPixel(25), y }, Rows(b, Color.Lime));
 					Assert.True(PlotPainter.Count(b, Color.Blue, new Rectangle(0, y - 15, 400, 15)) > 0);
 				}
 			}
