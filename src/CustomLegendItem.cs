@@ -144,9 +144,9 @@ namespace DravoTec.NetIEClient
 		bool System.Collections.ICollection.IsSynchronized {get{return m_items.IsSynchronized;}}
 #endregion
 
-		public void CopyTo(PointAttributes[] items, int index)
+		public void CopyTo(LegendItemAttributes[] items, int index)
 		{
-			m_items.CopyTo(items, index);
+			m_items.Values.CopyTo(items, index);
 		}
 #region IListPersist implementation
 

@@ -63,6 +63,11 @@ namespace DravoTec.NetIEClient.Tests
 						Assert.Equal(0, Near(b, c, rest));
 					}
 				}
+				LegendItemAttributes shown = new LegendItemAttributes();
+				chart.LegendBox.ItemAttributes[chart.LegendBox.CustomItems] = shown;
+				LegendItemAttributes[] copy = new LegendItemAttributes[1];
+				chart.LegendBox.ItemAttributes.CopyTo(copy, 0);
+				Assert.Same(shown, copy[0]);
 			}
 		}
 
