@@ -606,6 +606,7 @@ namespace DravoTec.NetIEClient.Galleries
 				if (x1 > x2)
 				{
 					AdornmentPainter.Swap(ref x1, ref x2);
+					AdornmentPainter.Swap(ref y1, ref y2);
 				}
 
 				x1 = Math.Max(paint.m_minXPix, x1);

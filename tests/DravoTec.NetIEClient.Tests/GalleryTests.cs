@@ -77,6 +77,25 @@ namespace DravoTec.NetIEClient.Tests
 			}
 		}
 
+		// A curve drawn pixel by pixel joins each interval's own ends, also where the X values
+		// fall, so no column holds a jump from one end's height to the other's.
+		[Fact]
+		public void PixelCurveOnFallingXValuesHasNoJumps()
+		{
+			using (Chart chart = TwoSeries(Gallery.Curve, 1))
+			{
+				((Galleries.Curve)chart.Series[0].GalleryType).Native = false;
+				for (int p = 0; p < 6; p++)
+				{
+					chart.Data[0, p] = p % 2 == 0 ? 10 : 30;
+					chart.Data.X[0, p] = 10 - p;
+				}
+				using (Bitmap b = PlotPainter.Paint(chart))
+					for (int x = 0; x < 400; x++)
+						Assert.InRange(Hue(b, Color.Blue, Column(x)), 0, 60);
+			}
+		}
+
 		// An area of a single point is still painted, as a thin area from its value down to 0.
 		[Fact]
 		public void AreaOfOnePointIsPainted()
