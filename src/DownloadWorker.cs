@@ -159,8 +159,8 @@ namespace DravoTec.NetIEClient
 			MemoryStream memoryStream = new MemoryStream();
 			byte[] buffer = new byte[1024];
 			int nRead = buffer.Length;
-			// The copy stops at 0x0FFFFFFF bytes (268,435,455). A read error ends the copy early
-			// and keeps what was read so far.
+			// The copy stops at 0x0FFFFFFF bytes (268,435,455). A read error, such as a connection
+			// dropped before the announced length, goes to the caller, which reports it.
 			int nMaxSize = 0x0FFFFFFF;
 			int nWrote = 0;
 			while (nWrote < nMaxSize)
@@ -168,17 +168,10 @@ namespace DravoTec.NetIEClient
 				int nTotal = nWrote + nRead;
 				if (nTotal > nMaxSize)
 					nRead = nMaxSize - nWrote;
-				try
-				{
-					nRead = stream.Read(buffer, 0, nRead);
-					if (nRead <= 0)
-						break;
-					memoryStream.Write(buffer, 0, nRead);
-				}
-				catch
-				{
+				nRead = stream.Read(buffer, 0, nRead);
+				if (nRead <= 0)
 					break;
-				}
+				memoryStream.Write(buffer, 0, nRead);
 				nWrote = nTotal;
 			}
 			// The stream is rewound so the handler reads from the first byte.
