@@ -122,7 +122,7 @@ namespace DravoTec.NetIEClient
 					}
 					attributes.border.Serialize(storeData, persist);
 					attributes.borderEffect = (BorderEffect) persist.Serialize(null, attributes.borderEffect, BorderEffect.Dark);
-					attributes.line.Serialize(storeData, persist);
+					attributes.line.Serialize(persist, (short) 2);
 				}
 				persist.Serialize("Color", ref attributes.color);
 				attributes.fillMode = (FillMode) persist.Serialize("FillMode", attributes.fillMode, FillMode.Solid);

@@ -40,7 +40,7 @@ namespace DravoTec.NetIEClient.Internal
 
         /// <summary>
         /// Defaults set here match the defaults PointLabelAttributesBase and LineInfo use when
-        /// serializing: Center/Far alignment, border width 1.
+        /// serializing: Center/Far alignment, border width 1, line width 2.
         /// </summary>
         public AttributesBase()
         {
@@ -317,9 +317,15 @@ namespace DravoTec.NetIEClient.Internal
 
 		public void Serialize(bool saving, IPersistBase pers)
 		{
-			// 1 is the default width here, but the series line defaults to 2 in AttributesBase. A
-			// line saved at width 1 therefore loads with whatever width it held before loading.
-			pers.Serialize("Width",ref width,(short)1);
+			Serialize(pers, (short)1);
+		}
+
+		/// <summary>
+		/// The default width is 1 for a border; the series line passes its own default, 2.
+		/// </summary>
+		internal void Serialize(IPersistBase pers, short defaultWidth)
+		{
+			pers.Serialize("Width",ref width,defaultWidth);
 			pers.Serialize("Color",ref color);
 			dashStyle = (System.Drawing.Drawing2D.DashStyle)pers.Serialize("Style", dashStyle, System.Drawing.Drawing2D.DashStyle.Solid );
 			startCap = (System.Drawing.Drawing2D.LineCap)pers.Serialize("StartCap", startCap, System.Drawing.Drawing2D.LineCap.Flat );

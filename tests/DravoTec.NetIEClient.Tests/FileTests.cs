@@ -163,6 +163,7 @@ namespace DravoTec.NetIEClient.Tests
 				Assert.Equal(Gallery.Lines, chart.Gallery);
 				Assert.Empty(chart.Titles);
 				Assert.False(chart.Series[0].Stacked);
+				Assert.Equal(2, chart.AllSeries.Line.Width);
 			}
 		}
 
