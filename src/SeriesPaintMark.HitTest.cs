@@ -27,9 +27,9 @@ internal sealed partial class SeriesPaintMark : PaintMarkBase {
       int row = (y - this.m_scaleInfo.m_rcChart.top) / cellHeight;
       int cell = row * columns + column;
       // With every series visible and no multi-gallery flag, the cell maps straight to a series by
-      // dividing by the series each cell consumes.
+      // multiplying by the series each cell consumes, as painting steps through them.
       if (!this.IsMulti(MultiFlag.Gallery) && this.m_scaleInfo.m_visibleSeriesCount == seriesCount) {
-        this.m_currentSeries = cell / this.m_attributesBase.GetReqSeries();
+        this.m_currentSeries = cell * this.m_attributesBase.GetReqSeries();
       }
       else {
         int series = 0;
