@@ -228,8 +228,8 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 		if (instCount == 0)
 			instCount = resPublicCount;
 		firstCommand = firstId;
-		// With lastId -1 the top of the public range is resPublicCount itself.
-		lastCommand = lastId != -1 ? lastId : resPublicCount;
+		// With lastId -1 the public range ends at the last resource command's id.
+		lastCommand = lastId != -1 ? lastId : firstId + resPublicCount - 1;
 		// Reserved ids are handed out from reservedId upward; ResetReserved goes back to this
 		// start.
 		firstReservedCmd = preModalID = reservedId;
