@@ -49,8 +49,6 @@ namespace DravoTec.NetIEClient.DataProviders
 			AttributesBase gSetup = a_Mind.GlobalAttributes;
 			m_axisY = new AxisRange();
 			m_axisY.Configure((Axis)gSetup.axisY, a_Points, false, (m_randomDataStyles & RandomDataStyles.NegativeValues) != 0);
-			m_axisX = new AxisRange();
-			m_axisX.Configure((Axis)gSetup.axisX, a_Points, true, (m_randomDataStyles & RandomDataStyles.NegativeValues) != 0);
 			m_design = (IGalleryDesign)gSetup.galleryType.GetAttr(gSetup.galleryIndex, GalleryAttribute.DesignObject, 0, null);
 			if (m_design != null)
 			{
@@ -74,6 +72,9 @@ namespace DravoTec.NetIEClient.DataProviders
 				if (desiredPoints != -1)
 					m_points = desiredPoints;
 			}
+			// The fixed X sequence is sized by the final point count, after the designer's wish.
+			m_axisX = new AxisRange();
+			m_axisX.Configure((Axis)gSetup.axisX, m_points, true, (m_randomDataStyles & RandomDataStyles.NegativeValues) != 0);
 			// Starts before the first point; MoveNext advances to 0 before anything is read.
 			m_position = -1;
 		}
