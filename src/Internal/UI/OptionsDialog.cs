@@ -37,9 +37,10 @@ namespace DravoTec.NetIEClient.Internal.UI
             this.resources = resources;
             InitializeComponent();
             // Set after InitializeComponent, so these values replace any AutoScaleDimensions that
-            // ApplyFormProperties read from the resources.
+            // ApplyFormProperties read from the resources. ApplyControlProperties already scales
+            // every control to the screen DPI, so the form does no scaling of its own.
             this.AutoScaleDimensions = new System.Drawing.SizeF(96, 96);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             pages = loader.GetElements(this);
             // One flag per page, all false at first. A flag is set once the page has been given
             // its first-shown HandleAction call, so that call never repeats.
