@@ -34,12 +34,12 @@ namespace DravoTec.NetIEClient
 
 		void IHitTestHandler.HandleHitMove( HitTestEventArgs hitTestArgs ) 
 		{
-			OnMouseUp( hitTestArgs );
+			OnMouseMove( hitTestArgs );
 		}
 
 		void IHitTestHandler.HandleHitUp( HitTestEventArgs hitTestArgs ) 
 		{
-			OnMouseMove( hitTestArgs );
+			OnMouseUp( hitTestArgs );
 		}
 
 		void IHitTestHandler.HandleHitClick( HitTestEventArgs hitTestArgs ) 

@@ -110,7 +110,7 @@ namespace DravoTec.NetIEClient {
 			// Passes no element, so moves are reported without hit-testing the bar.
 			HitTestEventArgs hitTest = this.HitTest(e, null);
 			if (m_iFace != null) {
-				m_iFace.HandleHitUp(hitTest);
+				m_iFace.HandleHitMove(hitTest);
 				if (hitTest.Handled)
 					return;
 			}
@@ -134,7 +134,7 @@ namespace DravoTec.NetIEClient {
 			// Passes the element from the press, not the one under the release point.
 			HitTestEventArgs hitTest = this.HitTest(e, m_hit);
 			if (m_iFace != null) {
-				m_iFace.HandleHitMove(hitTest);
+				m_iFace.HandleHitUp(hitTest);
 				if (hitTest.Handled)
 					return;
 			}
