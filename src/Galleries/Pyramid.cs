@@ -139,8 +139,9 @@ namespace DravoTec.NetIEClient.Galleries
 			nSum=(rcTemp.Right+rcTemp.Left)/2;
 
 			bool angleReversed=paint.m_engine3D.AngleX>90;
-			// Points are walked from last to first when exactly one of inversion and a camera X
-			// angle past 90 holds, and from first to last otherwise.
+			// Points are walked from last to first when inversion and a camera X angle past 90
+			// agree, and from first to last otherwise, so the slice farther from the viewer is
+			// drawn first.
 			if(inverted==angleReversed) 
 			{
 				paint.m_pointSign=-1;
