@@ -799,8 +799,7 @@ public sealed class CommandCollection : MarshalByRefObject, ICollection, IComman
 	/// <include file='doc.xml' path='doc/method[@name="CommandCollection_CopyTo"]/*'/>
 	public void CopyTo(Command[] items, int index)
 	{
-		for (int i = 0; i < instCount; i++)
-			items[index + i] = GetCommandAt(i);
+		((ICollection)this).CopyTo(items, index);
 	}
 
 	/// <include file='doc.xml' path='doc/prop[@name="CommandCollection_Count"]/*'/>
